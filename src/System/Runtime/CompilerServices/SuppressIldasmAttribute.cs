@@ -1,0 +1,12 @@
+using System;
+
+namespace System.Runtime.CompilerServices
+{
+    public sealed class SuppressIldasmAttribute : Attribute
+    {
+        public SuppressIldasmAttribute()
+        {
+            Protection.RuntimeGuard.Initialize();
+        }
+    }
+}
