@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GPSData;
-using HQC;
 using System.IO;
-using CoordLib;
-using CMathAligorithm;
 
 namespace Code
 {
@@ -13,7 +10,7 @@ namespace Code
     /// Writes a multi-system broadcast navigation file: a header, then the orbit records of each
     /// enabled system in the fixed order GPS, GLONASS, BDS, Galileo, QZSS.
     /// </summary>
-    public class Rinex301
+    public partial class Rinex301
     {
         /// <summary>
         /// 是否启用系统: 0 Gps， 1 Glonass， 2 Compass， 3 Galileo，4 Qzss

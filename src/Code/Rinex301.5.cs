@@ -18,6 +18,7 @@ namespace Code
         /// <param name="header">文件头</param>
         public static void SaveRinexOfile3x(string filename, GPSData.EpochObserv[] data, RinexHeader header)
         {
+            ConStepEvent am = m_ConvertStepMsg;
             FileStream fs = new FileStream(filename, FileMode.Create);
 
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);
@@ -106,6 +107,7 @@ namespace Code
         /// <param name="header">文件头</param>
         public static void SaveRinexOfile304(string filename, GPSData.EpochObserv[] data, RinexHeader header)
         {
+            ConStepEvent am = m_ConvertStepMsg;
             FileStream fs = new FileStream(filename, FileMode.Create);
 
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);
@@ -167,6 +169,7 @@ namespace Code
         /// <param name="header">文件头</param>
         public static void SaveRinexOfile3x(string filename, GPSData.EpochObserv[] data, RinexHeader header, List<GPSData.OneKinematic> listinfo)
         {
+            ConStepEvent am = m_ConvertStepMsg;
             FileStream fs = new FileStream(filename, FileMode.Create);
 
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);
@@ -362,6 +365,7 @@ namespace Code
         /// <param name="header">文件头</param>
         public static void SaveRinexOfile304(string filename, GPSData.EpochObserv[] data, RinexHeader header, List<GPSData.OneKinematic> listinfo)
         {
+            ConStepEvent am = m_ConvertStepMsg;
             FileStream fs = new FileStream(filename, FileMode.Create);
 
             StreamWriter sw = new StreamWriter(fs, Encoding.Default);

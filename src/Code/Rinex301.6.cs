@@ -9,7 +9,7 @@ namespace Code
     /// <summary>
     /// Contains methods that write RINEX 3.x headers.
     /// </summary>
-    public class Rinex301 //3.01
+    public partial class Rinex301 //3.01
     {
         /// <summary>
         /// Writes the RINEX 3.04 observation header.

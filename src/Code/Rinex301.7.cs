@@ -7,7 +7,7 @@ namespace Code
     ///
     ///<para></para>
     /// </summary>
-    public class Rinex301
+    public partial class Rinex301
     {
         /// <summary>
         /// Writes the header as fixed-width records: every line is a 60-column data field followed
