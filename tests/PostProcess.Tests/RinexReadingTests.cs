@@ -13,7 +13,7 @@ namespace PostProcess.Tests
         {
             var epochs = new List<EpochObserv>();
             var header = new RinexHeader();
-            Assert.True(RinexDecoder.Load_OFile(TestData.File("net_BASE_GO.rnx"), epochs, ref header));
+            Assert.True(RinexDecoder.Load_OFile(TestData.File("BASE0750.24O"), epochs, ref header));
 
             Assert.Equal(240, epochs.Count);
             Assert.Equal("BASE", header.markerName.Trim());
@@ -26,9 +26,9 @@ namespace PostProcess.Tests
             Assert.Equal(8, epochs[0].Gps.obsnum);
             GpsObsev g10 = epochs[0].Gps.GpsObsevN[0];
             Assert.Equal(10, g10.Prn);
-            Assert.Equal(FirstValue("net_BASE_GO.rnx", "G10", 0), g10.C1, 3);
-            Assert.Equal(FirstValue("net_BASE_GO.rnx", "G10", 1), g10.L1, 3);
-            Assert.Equal(FirstValue("net_BASE_GO.rnx", "G10", 4), g10.L2, 3);
+            Assert.Equal(FirstValue("BASE0750.24O", "G10", 0), g10.C1, 3);
+            Assert.Equal(FirstValue("BASE0750.24O", "G10", 1), g10.L1, 3);
+            Assert.Equal(FirstValue("BASE0750.24O", "G10", 4), g10.L2, 3);
         }
 
         [Fact]
@@ -36,7 +36,7 @@ namespace PostProcess.Tests
         {
             string dir = TestData.NewTempDir();
             string bad = Path.Combine(dir, "bad.rnx");
-            string[] lines = File.ReadAllLines(TestData.File("net_BASE_GO.rnx"));
+            string[] lines = File.ReadAllLines(TestData.File("BASE0750.24O"));
             lines[0] = lines[0].Substring(0, 60) + "RINEX VERSION";
             File.WriteAllLines(bad, lines);
             var header = new RinexHeader();
@@ -51,7 +51,7 @@ namespace PostProcess.Tests
             var cmp = new List<CMPNav>();
             var gal = new List<GALNav>();
             var ion = new NFileHeader();
-            Assert.True(RinexDecoder.Load_NAVFile(TestData.File("net_BRDC_GN.rnx"), "", "", "", ref gps, ref glo, ref cmp, ref gal, ref ion));
+            Assert.True(RinexDecoder.Load_NAVFile(TestData.File("BASE0750.24N"), "", "", "", ref gps, ref glo, ref cmp, ref gal, ref ion));
 
             Assert.Equal(9, gps.Count);
             NavData g10 = gps.Find(n => n.ulPRN == 10);
