@@ -24,19 +24,19 @@ namespace PostProcess
         	// Dual frequency unless the mode is L1 only or L2 only; this doubles the per-epoch
         	// counts and enables both delta checks.
         	int nFrqCnt = 1;
-            if (tPngSqdDq != StaticSloveMode.L1 && tPngSqdDq != StaticSloveMode.L2)
+            if (usedsolvemode != StaticSloveMode.L1 && usedsolvemode != StaticSloveMode.L2)
     	        nFrqCnt = 2;
 		    double el = Staticline.SolveConfig.MinSloveEpoch;
 		    double cyclelmt = Staticline.SolveConfig.Cyclelimit;
 		    double ft = Staticline.SolveConfig.GrossErrorTolerance;
-            Bxttq4ybN.Clear();
-            for (int n = 0; n < m1rWoG0MC.Count; n++)
+            AmbParmList.Clear();
+            for (int n = 0; n < m_StaPeriodList.Count; n++)
             {
                 // A period without a reference satellite is not screened.
-                if (m1rWoG0MC[n].RefSate == -1)
+                if (m_StaPeriodList[n].RefSate == -1)
                     continue;
-                SpatialPosition trefpos = fRFu1gPmm.Clone();
-                int ref_prn = m1rWoG0MC[n].RefSate;
+                SpatialPosition trefpos = MovSite_Pos.Clone();
+                int ref_prn = m_StaPeriodList[n].RefSate;
                 int[] sigcnt = new int[MAXPRN + 1], rtcnt = new int[MAXPRN + 1], sigold = new int[MAXPRN + 1];
                 double[] sigrms = new double[MAXPRN + 1], siglmt = new double[MAXPRN + 1];
                 // Starting rms of 1 gives a first-pass tolerance of ft cycles.
@@ -80,35 +80,35 @@ namespace PostProcess
                         sigrms[i] = 0;
                     }
 
-                    int j = m1rWoG0MC[n].StartIndex;
-                    while (j <= m1rWoG0MC[n].EndIndex)
+                    int j = m_StaPeriodList[n].StartIndex;
+                    while (j <= m_StaPeriodList[n].EndIndex)
                     {
                         double[] modsd_l1, modsd_l2;
                         double modsd_l1_1, modsd_l1_0;
                         double modsd_l2_1, modsd_l2_0;
                         // An epoch without the reference satellite can't be differenced, so every
                         // satellite there counts it as a bad epoch and its good run resets.
-                        if (TWoTyug6q[j].prnForSolve.Contains(ref_prn))
+                        if (sdObsDatas[j].prnForSolve.Contains(ref_prn))
                         {
                             double factor = 1;
-                            TWoTyug6q[j].GetPhaseModSdf(factor, ref_prn, aq3K21VbY, trefpos, out modsd_l1, out modsd_l1_0);
-                            double modpcmf_l1 = GetModpfcmL(1, 0, LAMBDA_L1, LAMBDA_L2,
-                                                            TWoTyug6q[j].AEle[ref_prn], TWoTyug6q[j].BEle[ref_prn]);
+                            sdObsDatas[j].GetPhaseModSdf(factor, ref_prn, RefSite_Pos, trefpos, out modsd_l1, out modsd_l1_0);
+                            double modpcmf_l1 = AntennaHeightCorrection(1, 0, LAMBDA_L1, LAMBDA_L2,
+                                                            sdObsDatas[j].AEle[ref_prn], sdObsDatas[j].BEle[ref_prn]);
                             // The reference's phase-centre model term is taken off its modelled
                             // single difference, just as for each other satellite below.
                             modsd_l1_0 -= modpcmf_l1;
                             factor = IONO_L2;
-                            TWoTyug6q[j].GetPhaseModSdf(factor, ref_prn, aq3K21VbY, trefpos, out modsd_l2, out modsd_l2_0);
-                            double modpcmf_l2 = GetModpfcmL(0, 1, LAMBDA_L1, LAMBDA_L2,
-                                                            TWoTyug6q[j].AEle[ref_prn], TWoTyug6q[j].BEle[ref_prn]);
+                            sdObsDatas[j].GetPhaseModSdf(factor, ref_prn, RefSite_Pos, trefpos, out modsd_l2, out modsd_l2_0);
+                            double modpcmf_l2 = AntennaHeightCorrection(0, 1, LAMBDA_L1, LAMBDA_L2,
+                                                            sdObsDatas[j].AEle[ref_prn], sdObsDatas[j].BEle[ref_prn]);
                             modsd_l2_0 -= modpcmf_l2;
                         }
                         else
                         {
                             int prn;
-                            for (int k = 0; k < TWoTyug6q[j].prnForSolve.Count; k++)
+                            for (int k = 0; k < sdObsDatas[j].prnForSolve.Count; k++)
                             {
-                                prn = TWoTyug6q[j].prnForSolve[k];
+                                prn = sdObsDatas[j].prnForSolve[k];
                                 cycle_current[prn]++;
                                 hsg[prn] = 0;
                             }
@@ -118,9 +118,9 @@ namespace PostProcess
                         }
 
                         int i;
-                        for (int k = 0; k < TWoTyug6q[j].prnForSolve.Count; k++)
+                        for (int k = 0; k < sdObsDatas[j].prnForSolve.Count; k++)
                         {
-                            i = TWoTyug6q[j].prnForSolve[k];
+                            i = sdObsDatas[j].prnForSolve[k];
                             if (i == ref_prn)
                                 continue;
                             if (ppp.Contains(i))
@@ -138,32 +138,32 @@ namespace PostProcess
                                 hsg[i] = 0;
                             }
 
-                            if (nFrqCnt == 2 || tPngSqdDq == StaticSloveMode.L1)
+                            if (nFrqCnt == 2 || usedsolvemode == StaticSloveMode.L1)
                             {
                                 double factor = 1;
                                 double lambda = LAMBDA_L1;
-                                TWoTyug6q[j].GetPhaseModSdf(factor, i, aq3K21VbY, trefpos, out modsd_l1, out modsd_l1_1);
-                                double modpcmf_l1_1 = GetModpfcmL(1, 0, LAMBDA_L1, LAMBDA_L2,
-                                                            TWoTyug6q[j].AEle[i], TWoTyug6q[j].BEle[i]);
+                                sdObsDatas[j].GetPhaseModSdf(factor, i, RefSite_Pos, trefpos, out modsd_l1, out modsd_l1_1);
+                                double modpcmf_l1_1 = AntennaHeightCorrection(1, 0, LAMBDA_L1, LAMBDA_L2,
+                                                            sdObsDatas[j].AEle[i], sdObsDatas[j].BEle[i]);
                                 modsd_l1_1 -= modpcmf_l1_1;
                                 // Single difference against the reference satellite in cycles,
                                 // with modelled range and phase-centre terms removed. delta_N1 is
                                 // the change since the last accepted epoch, so a cycle slip shows
                                 // up as a jump of about one whole cycle.
-                                delta_L1 = TWoTyug6q[j].L1[i] - modsd_l1_1 / lambda - (TWoTyug6q[j].L1[ref_prn] - modsd_l1_0 / lambda);
+                                delta_L1 = sdObsDatas[j].L1[i] - modsd_l1_1 / lambda - (sdObsDatas[j].L1[ref_prn] - modsd_l1_0 / lambda);
                                 if (sigsum[i, 0] >= 0)
                                     delta_N1 = delta_L1 - sigsum[i, 4];
                             }
 
-                            if (nFrqCnt == 2 || tPngSqdDq == StaticSloveMode.L2)
+                            if (nFrqCnt == 2 || usedsolvemode == StaticSloveMode.L2)
                             {
                                 double factor = IONO_L2;
                                 double lambda = LAMBDA_L2;
-                                TWoTyug6q[j].GetPhaseModSdf(factor, i, aq3K21VbY, trefpos, out modsd_l2, out modsd_l2_1);
-                                double modpcmf_l2_1 = GetModpfcmL(0, 1, LAMBDA_L1, LAMBDA_L2,
-                                                            TWoTyug6q[j].AEle[i], TWoTyug6q[j].BEle[i]);
+                                sdObsDatas[j].GetPhaseModSdf(factor, i, RefSite_Pos, trefpos, out modsd_l2, out modsd_l2_1);
+                                double modpcmf_l2_1 = AntennaHeightCorrection(0, 1, LAMBDA_L1, LAMBDA_L2,
+                                                            sdObsDatas[j].AEle[i], sdObsDatas[j].BEle[i]);
                                 modsd_l2_1 -= modpcmf_l2_1;
-                                delta_L2 = TWoTyug6q[j].L2[i] - modsd_l2_1 / lambda - (TWoTyug6q[j].L2[ref_prn] - modsd_l2_0 / lambda);
+                                delta_L2 = sdObsDatas[j].L2[i] - modsd_l2_1 / lambda - (sdObsDatas[j].L2[ref_prn] - modsd_l2_0 / lambda);
                                 if (rtsum[i, 0] >= 0)
                                     delta_N2 = delta_L2 - rtsum[i, 4];
                             }
@@ -184,9 +184,9 @@ namespace PostProcess
                                     int backindex = j - hsg[i];
                                     while (backindex < j)
                                     {
-                                        if (TWoTyug6q[backindex].prnForSolve.Contains(i))
+                                        if (sdObsDatas[backindex].prnForSolve.Contains(i))
                                         {
-                                            TWoTyug6q[backindex].prnForSolve.Remove(i);
+                                            sdObsDatas[backindex].prnForSolve.Remove(i);
                                             sigcnt[i]++; cnt[i]--;
                                             if (nFrqCnt == 2)
                                             {
@@ -228,9 +228,9 @@ namespace PostProcess
                                         int backindex = j - cycle_current[i];
                                         while (backindex < j)
                                         {
-                                            if (TWoTyug6q[backindex].prnForSolve.Contains(i))
+                                            if (sdObsDatas[backindex].prnForSolve.Contains(i))
                                             {
-                                                TWoTyug6q[backindex].prnForSolve.Remove(i);
+                                                sdObsDatas[backindex].prnForSolve.Remove(i);
                                                 sigcnt[i]++;
                                                 if (nFrqCnt == 2)
                                                     sigcnt[i] += 1;
@@ -275,9 +275,9 @@ namespace PostProcess
                                             }
                                             else
                                             {
-                                                if (TWoTyug6q[j].prnForSolve.Contains(i))
+                                                if (sdObsDatas[j].prnForSolve.Contains(i))
                                                 {
-                                                    TWoTyug6q[j].prnForSolve.Remove(i);
+                                                    sdObsDatas[j].prnForSolve.Remove(i);
                                                     // The removal shifts the prnForSolve list down by
                                                     // one, so k is stepped back to avoid skipping the
                                                     // next satellite.
@@ -309,9 +309,9 @@ namespace PostProcess
                                                     ff1sum[i]--;
                                                 }
 
-                                                if (TWoTyug6q[j].prnForSolve.Contains(i))
+                                                if (sdObsDatas[j].prnForSolve.Contains(i))
                                                 {
-                                                    TWoTyug6q[j].prnForSolve.Remove(i);
+                                                    sdObsDatas[j].prnForSolve.Remove(i);
                                                     k--;
                                                 }
                                                 sigcnt[i]++; if (nFrqCnt == 2)
@@ -357,8 +357,8 @@ namespace PostProcess
                             // The correction accumulates within a pass, so every later epoch is
                             // shifted by all slips found so far. The phase arrays are edited in
                             // place and the next pass sees the corrected data.
-                            TWoTyug6q[j].L1[i] -= dN1current[i];
-                            TWoTyug6q[j].L2[i] -= dN2Current[i];
+                            sdObsDatas[j].L1[i] -= dN1current[i];
+                            sdObsDatas[j].L2[i] -= dN2Current[i];
                             cnt[i]++;
                             if (nFrqCnt == 2)
                                 cnt[i]++;
@@ -428,7 +428,7 @@ namespace PostProcess
 
                 // Only intervals from the last pass survive, since unsettled satellites were
                 // stripped of theirs above.
-                Bxttq4ybN.AddRange(AmbiParaUpdated);
+                AmbParmList.AddRange(AmbiParaUpdated);
             }
         }
     }

@@ -19,63 +19,63 @@ namespace PostProcess
 
             int i = 0; 
             int j = 0;
-            m1rWoG0MC = new List<StaticSolvePeriod>();
-            GPStime startTime = TWoTyug6q[0].EpochTime.Clone();
+            m_StaPeriodList = new List<StaticSolvePeriod>();
+            GPStime startTime = sdObsDatas[0].EpochTime.Clone();
             // This counts the epochs already in the open period, not counting epoch i. That is why
             // the close test and EpochNum use epochCount + 1.
             int epochCount = 0; //解算历元数
             int startIndex = 0; //起始历元编号
             //这段代码与计算途中可用星不同，需要搜寻基站和动站同时都可用的星
-            for (i = 0; i < TWoTyug6q.Count; i++)//检查每个历元
+            for (i = 0; i < sdObsDatas.Count; i++)//检查每个历元
             {
                
-                if(tPngSqdDq == StaticSloveMode.L1)
+                if(usedsolvemode == StaticSloveMode.L1)
                 {
                     // The list is copied, so the filtering below never changes the cut-angle lists
                     // it starts from.
-                    TWoTyug6q[i].prnForSolve = new List<int>(TWoTyug6q[i].prnForL1AboveCutAngle);
+                    sdObsDatas[i].prnForSolve = new List<int>(sdObsDatas[i].prnForL1AboveCutAngle);
                 }
-                else if(tPngSqdDq == StaticSloveMode.L2)
+                else if(usedsolvemode == StaticSloveMode.L2)
                 {
-                    TWoTyug6q[i].prnForSolve = new List<int>(TWoTyug6q[i].prnForL2AboveCutAngle);
+                    sdObsDatas[i].prnForSolve = new List<int>(sdObsDatas[i].prnForL2AboveCutAngle);
                 }
                 else
                 {
-                    TWoTyug6q[i].prnForSolve = new List<int>(TWoTyug6q[i].prnForL1L2AboveCutAngle);
+                    sdObsDatas[i].prnForSolve = new List<int>(sdObsDatas[i].prnForL1L2AboveCutAngle);
                 }
 
                 // The loop runs backwards so that RemoveAt does not shift the entries still to be
                 // visited.
-                for (j = TWoTyug6q[i].prnForSolve.Count - 1; j >= 0; j--)//基站与动站的公用星问题
+                for (j = sdObsDatas[i].prnForSolve.Count - 1; j >= 0; j--)//基站与动站的公用星问题
                 {
-                    int prn = TWoTyug6q[i].prnForSolve[j];
+                    int prn = sdObsDatas[i].prnForSolve[j];
                     // A satellite stays only if isPrnDeleted is nonzero in all three track lists.
                     // A zero from any one of them drops it for this epoch.
-                    if (Staticline.SatetrackList.isPrnDeleted(prn , TWoTyug6q[i].EpochTime) == 0)
+                    if (Staticline.SatetrackList.isPrnDeleted(prn , sdObsDatas[i].EpochTime) == 0)
                     {
-                        TWoTyug6q[i].prnForSolve.RemoveAt(j);//如果出现观测文件中不含有卫星的情况则舍弃该颗卫星
+                        sdObsDatas[i].prnForSolve.RemoveAt(j);//如果出现观测文件中不含有卫星的情况则舍弃该颗卫星
                         continue;
                     }
-                    if (Staticline.RefObsfile.SatetrackList.isPrnDeleted(prn, TWoTyug6q[i].EpochTime) == 0)
+                    if (Staticline.RefObsfile.SatetrackList.isPrnDeleted(prn, sdObsDatas[i].EpochTime) == 0)
                     {
-                        TWoTyug6q[i].prnForSolve.RemoveAt(j);//如果出现观测文件中不含有卫星的情况则舍弃该颗卫星
+                        sdObsDatas[i].prnForSolve.RemoveAt(j);//如果出现观测文件中不含有卫星的情况则舍弃该颗卫星
                         continue;
                     }
-                    if (Staticline.MovObsfile.SatetrackList.isPrnDeleted(prn, TWoTyug6q[i].EpochTime) == 0)
+                    if (Staticline.MovObsfile.SatetrackList.isPrnDeleted(prn, sdObsDatas[i].EpochTime) == 0)
                     {
-                        TWoTyug6q[i].prnForSolve.RemoveAt(j);//如果出现观测文件中不含有卫星的情况则舍弃该颗卫星
+                        sdObsDatas[i].prnForSolve.RemoveAt(j);//如果出现观测文件中不含有卫星的情况则舍弃该颗卫星
                         continue;
                     }
                 }
 
                 // Excluded satellites are dropped after the common-satellite check, on the same
                 // backward walk.
-                for (j = TWoTyug6q[i].prnForSolve.Count - 1; j >= 0; j--)
+                for (j = sdObsDatas[i].prnForSolve.Count - 1; j >= 0; j--)
                 {
-                    int prn = TWoTyug6q[i].prnForSolve[j];
-                    if (pTZXR50gV.Contains(prn))
+                    int prn = sdObsDatas[i].prnForSolve[j];
+                    if (bad_prn_List.Contains(prn))
                     {
-                        TWoTyug6q[i].prnForSolve.RemoveAt(j);//舍弃设置中排除的卫星
+                        sdObsDatas[i].prnForSolve.RemoveAt(j);//舍弃设置中排除的卫星
 
                     }
                   
@@ -84,25 +84,25 @@ namespace PostProcess
                 //当前时间-起始时间 不小于设定时长 且历元数不小于最小解算历元数
                 //满足条件说明基线需要进行解算,将上一组解算历元添加到解算时段列表中去
 
-                if (TWoTyug6q[i].EpochTime - startTime >= Staticline.SolveConfig.PeriodTime && epochCount + 1 >= Staticline.SolveConfig.MinSloveEpoch)
+                if (sdObsDatas[i].EpochTime - startTime >= Staticline.SolveConfig.PeriodTime && epochCount + 1 >= Staticline.SolveConfig.MinSloveEpoch)
                 {
                     // The period runs from startIndex to i, both ends included. For example,
                     // startIndex 10 and i 29 give EpochNum 20.
                     StaticSolvePeriod period = new StaticSolvePeriod();
                     period.StartTime = startTime.Clone(); //浅拷贝和深拷贝的区分
                     period.StartIndex = startIndex;
-                    period.EndTime = TWoTyug6q[i].EpochTime.Clone();
+                    period.EndTime = sdObsDatas[i].EpochTime.Clone();
                     period.EndIndex = i;
                     period.EpochNum = epochCount + 1;
-                    m1rWoG0MC.Add(period);
+                    m_StaPeriodList.Add(period);
 
                     //初始化并进入下一轮循环
-                    if (i != TWoTyug6q.Count - 1)
+                    if (i != sdObsDatas.Count - 1)
                     {
                         // The next period starts at the following epoch. The continue skips the
                         // increment below, so the new count starts at 0. On the last epoch there
                         // is no next one, so it falls through and the count is increased.
-                        startTime = TWoTyug6q[i + 1].EpochTime.Clone();
+                        startTime = sdObsDatas[i + 1].EpochTime.Clone();
                         startIndex = i + 1;
                         epochCount = 0;
                         continue;
@@ -118,21 +118,21 @@ namespace PostProcess
             // The tail left after the last full period must reach five times the minimum to be
             // kept. With MinSloveEpoch 10, a tail needs 50 epochs once any period exists, but only
             // 10 when it would be the only period.
-            if (m1rWoG0MC.Count > 0)
+            if (m_StaPeriodList.Count > 0)
                 minLastEpochs = Staticline.SolveConfig.MinSloveEpoch * 5 ;
             if (epochCount >= minLastEpochs)
             {
                 StaticSolvePeriod period = new StaticSolvePeriod();
                 period.StartTime = startTime.Clone(); //浅拷贝和深拷贝的区分
                 period.StartIndex = startIndex;
-                period.EndTime = TWoTyug6q[TWoTyug6q.Count - 1].EpochTime.Clone();
-                period.EndIndex = TWoTyug6q.Count - 1;
+                period.EndTime = sdObsDatas[sdObsDatas.Count - 1].EpochTime.Clone();
+                period.EndIndex = sdObsDatas.Count - 1;
                 period.EpochNum = epochCount;
-                m1rWoG0MC.Add(period);
+                m_StaPeriodList.Add(period);
             }
 
             //如果段数为0，则表明没有
-            if (m1rWoG0MC.Count < 1)
+            if (m_StaPeriodList.Count < 1)
             {
                 return false;
             }
@@ -154,7 +154,7 @@ namespace PostProcess
             int i= 0; int j= 0; int k = 0; int d = 0;
         
                 
-            for (d = 0; d < m1rWoG0MC.Count; d++)
+            for (d = 0; d < m_StaPeriodList.Count; d++)
             {
 
                 //用于统计每颗卫星在本段历元中出现的次数
@@ -171,11 +171,11 @@ namespace PostProcess
                 List<int> cmpCount = new List<int>();
                 List<double> cmpEleAvg = new List<double>();
 
-                for (i = m1rWoG0MC[d].StartIndex; i <= m1rWoG0MC[d].EndIndex; i++)
+                for (i = m_StaPeriodList[d].StartIndex; i <= m_StaPeriodList[d].EndIndex; i++)
                 {
-                    for (j = 0; j < TWoTyug6q[i].prnForSolve.Count; j++)
+                    for (j = 0; j < sdObsDatas[i].prnForSolve.Count; j++)
                     {
-                        int prn = TWoTyug6q[i].prnForSolve[j];//临时卫星变量
+                        int prn = sdObsDatas[i].prnForSolve[j];//临时卫星变量
                         if (prn < 35)
                         {
                             int nIndex = gpsPrns.IndexOf(prn);
@@ -186,13 +186,13 @@ namespace PostProcess
                                 gpsCount.Add(1);//计数
                                 // EleAvg holds a running sum of the base and rover mean elevation.
                                 // It is divided by Count only when satellites are compared.
-                                gpsEleAvg.Add((TWoTyug6q[i].AEle[prn] + TWoTyug6q[i].BEle[prn]) / 2d);
+                                gpsEleAvg.Add((sdObsDatas[i].AEle[prn] + sdObsDatas[i].BEle[prn]) / 2d);
                                 //添加平均高度角
                             }
                             else
                             {
                                 gpsCount[nIndex] += 1;//计数
-                                gpsEleAvg[nIndex] += (TWoTyug6q[i].AEle[prn] + TWoTyug6q[i].BEle[prn]) / 2d;
+                                gpsEleAvg[nIndex] += (sdObsDatas[i].AEle[prn] + sdObsDatas[i].BEle[prn]) / 2d;
                             }
                         }
                         else if (prn > 35 && prn < 67)
@@ -202,13 +202,13 @@ namespace PostProcess
                             {
                                 gloPrns.Add(prn);
                                 gloCount.Add(1);
-                                gloEleAvg.Add((TWoTyug6q[i].AEle[prn] + TWoTyug6q[i].BEle[prn]) / 2d);
+                                gloEleAvg.Add((sdObsDatas[i].AEle[prn] + sdObsDatas[i].BEle[prn]) / 2d);
                             }
                             else
                             {
                                 gloCount[nIndex] += 1;
 
-                                gloEleAvg[nIndex] += (TWoTyug6q[i].AEle[prn] + TWoTyug6q[i].BEle[prn]) / 2d;
+                                gloEleAvg[nIndex] += (sdObsDatas[i].AEle[prn] + sdObsDatas[i].BEle[prn]) / 2d;
 
                             }
                         }
@@ -219,12 +219,12 @@ namespace PostProcess
                             {
                                 cmpPrns.Add(prn);
                                 cmpCount.Add(1);
-                                cmpEleAvg.Add((TWoTyug6q[i].AEle[prn] + TWoTyug6q[i].BEle[prn]) / 2d);
+                                cmpEleAvg.Add((sdObsDatas[i].AEle[prn] + sdObsDatas[i].BEle[prn]) / 2d);
                             }
                             else
                             {
                                 cmpCount[nIndex] += 1;
-                                cmpEleAvg[nIndex] += (TWoTyug6q[i].AEle[prn] + TWoTyug6q[i].BEle[prn]) / 2d;
+                                cmpEleAvg[nIndex] += (sdObsDatas[i].AEle[prn] + sdObsDatas[i].BEle[prn]) / 2d;
 
                             }
                         }
@@ -267,26 +267,26 @@ namespace PostProcess
                 // only if it was seen in this period and reached the minimum count. Otherwise the
                 // automatic choice is used.
                 if (Staticline.SolveConfig.RefSate == -1)
-                    m1rWoG0MC[d].RefSate = gpsRef;
+                    m_StaPeriodList[d].RefSate = gpsRef;
                 else if(gpsPrns.Contains(Staticline.SolveConfig.RefSate) && !gpsRemove.Contains(Staticline.SolveConfig.RefSate))
-                    m1rWoG0MC[d].RefSate = Staticline.SolveConfig.RefSate;
+                    m_StaPeriodList[d].RefSate = Staticline.SolveConfig.RefSate;
                 else
-                    m1rWoG0MC[d].RefSate = gpsRef;
+                    m_StaPeriodList[d].RefSate = gpsRef;
 
                 ////删除不是参考星且不满足基站和流动站都有共同可视卫星的个数的卫星
                 ////注意，这样的做法可能会减少共同卫星的个数，可以将该顶帽子摘掉
-                for (i = m1rWoG0MC[d].StartIndex; i <= m1rWoG0MC[d].EndIndex; i++)
+                for (i = m_StaPeriodList[d].StartIndex; i <= m_StaPeriodList[d].EndIndex; i++)
                 {
                     // An epoch that lacks the GPS reference loses all its GPS satellites, since
                     // differences against the reference cannot be formed there. With reference -1,
                     // this applies to every epoch.
-                    if (!TWoTyug6q[i].prnForSolve.Contains(m1rWoG0MC[d].RefSate))
+                    if (!sdObsDatas[i].prnForSolve.Contains(m_StaPeriodList[d].RefSate))
                     {
-                        for (k = TWoTyug6q[i].prnForSolve.Count - 1; k >= 0; k--)
+                        for (k = sdObsDatas[i].prnForSolve.Count - 1; k >= 0; k--)
                         {
-                            if (TWoTyug6q[i].prnForSolve[k] < 35)
+                            if (sdObsDatas[i].prnForSolve[k] < 35)
                             {
-                                TWoTyug6q[i].prnForSolve.RemoveAt(k);
+                                sdObsDatas[i].prnForSolve.RemoveAt(k);
                             }
                         }
                     }
@@ -296,9 +296,9 @@ namespace PostProcess
                     for (k = 0; k < gpsRemove.Count; k++)
                     {
                         int nIndex = gpsRemove[k];
-                        if (TWoTyug6q[i].prnForSolve.Contains(nIndex))
+                        if (sdObsDatas[i].prnForSolve.Contains(nIndex))
                         {
-                            TWoTyug6q[i].prnForSolve.Remove(nIndex);
+                            sdObsDatas[i].prnForSolve.Remove(nIndex);
                         }
                     }
                 }
@@ -333,18 +333,18 @@ namespace PostProcess
 
                 }
                 // Unlike GPS, there is no configured override for GLONASS or Compass.
-                m1rWoG0MC[d].RefSateGlo = gpsRef;
-                for (i = m1rWoG0MC[d].StartIndex; i <= m1rWoG0MC[d].EndIndex; i++)
+                m_StaPeriodList[d].RefSateGlo = gpsRef;
+                for (i = m_StaPeriodList[d].StartIndex; i <= m_StaPeriodList[d].EndIndex; i++)
                 {
                     // An epoch without the GLONASS reference loses every PRN in the 36 to 66
                     // range.
-                    if (!TWoTyug6q[i].prnForSolve.Contains(m1rWoG0MC[d].RefSateGlo))
+                    if (!sdObsDatas[i].prnForSolve.Contains(m_StaPeriodList[d].RefSateGlo))
                     {
-                        for (k = TWoTyug6q[i].prnForSolve.Count - 1; k >= 0; k--)
+                        for (k = sdObsDatas[i].prnForSolve.Count - 1; k >= 0; k--)
                         {
-                            if (TWoTyug6q[i].prnForSolve[k] > 35 && TWoTyug6q[i].prnForSolve[k] < 67)
+                            if (sdObsDatas[i].prnForSolve[k] > 35 && sdObsDatas[i].prnForSolve[k] < 67)
                             {
-                                TWoTyug6q[i].prnForSolve.RemoveAt(k);
+                                sdObsDatas[i].prnForSolve.RemoveAt(k);
                             }
                         }
                     }
@@ -352,9 +352,9 @@ namespace PostProcess
                     for (k = 0; k < gpsRemove.Count; k++)
                     {
                         int nIndex = gpsRemove[k];
-                        if (TWoTyug6q[i].prnForSolve.Contains(nIndex))
+                        if (sdObsDatas[i].prnForSolve.Contains(nIndex))
                         {
-                            TWoTyug6q[i].prnForSolve.Remove(nIndex);
+                            sdObsDatas[i].prnForSolve.Remove(nIndex);
                         }
                     }
                 }
@@ -388,17 +388,17 @@ namespace PostProcess
 
 
                 }
-                m1rWoG0MC[d].RefSateCmp = gpsRef;
-                for (i = m1rWoG0MC[d].StartIndex; i <= m1rWoG0MC[d].EndIndex; i++)
+                m_StaPeriodList[d].RefSateCmp = gpsRef;
+                for (i = m_StaPeriodList[d].StartIndex; i <= m_StaPeriodList[d].EndIndex; i++)
                 {
                     // An epoch without the Compass reference loses every PRN above 67.
-                    if (!TWoTyug6q[i].prnForSolve.Contains(m1rWoG0MC[d].RefSateCmp))
+                    if (!sdObsDatas[i].prnForSolve.Contains(m_StaPeriodList[d].RefSateCmp))
                     {
-                        for (k = TWoTyug6q[i].prnForSolve.Count - 1; k >= 0; k--)
+                        for (k = sdObsDatas[i].prnForSolve.Count - 1; k >= 0; k--)
                         {
-                            if (TWoTyug6q[i].prnForSolve[k] > 67)
+                            if (sdObsDatas[i].prnForSolve[k] > 67)
                             {
-                                TWoTyug6q[i].prnForSolve.RemoveAt(k);
+                                sdObsDatas[i].prnForSolve.RemoveAt(k);
                             }
                         }
                     }
@@ -406,9 +406,9 @@ namespace PostProcess
                     for (k = 0; k < gpsRemove.Count; k++)
                     {
                         int nIndex = gpsRemove[k];
-                        if (TWoTyug6q[i].prnForSolve.Contains(nIndex))
+                        if (sdObsDatas[i].prnForSolve.Contains(nIndex))
                         {
-                            TWoTyug6q[i].prnForSolve.Remove(nIndex);
+                            sdObsDatas[i].prnForSolve.Remove(nIndex);
                         }
                     }
                 }
@@ -418,9 +418,9 @@ namespace PostProcess
             // The result is true as soon as any period has a reference in at least one
             // constellation. It is false when there are no periods at all.
             bool Sucess = false; 
-            for (i = 0; i < m1rWoG0MC.Count; ++i)
+            for (i = 0; i < m_StaPeriodList.Count; ++i)
             {
-                if (m1rWoG0MC[i].RefSate == -1 && m1rWoG0MC[i].RefSateGlo == -1 && m1rWoG0MC[i].RefSateCmp == -1)
+                if (m_StaPeriodList[i].RefSate == -1 && m_StaPeriodList[i].RefSateGlo == -1 && m_StaPeriodList[i].RefSateCmp == -1)
                 {
                                      
                 }

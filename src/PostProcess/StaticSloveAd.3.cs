@@ -42,7 +42,7 @@ namespace PostProcess
             double waveL1 = Staticline.SolveConfig.PhaseStd * gpsWaveL1 * 2 * Math.Sqrt(2);
             // Working copy of the rover position, refined by each iteration. The rover field is
             // only overwritten at the end, after a successful solve.
-            Position.SpatialPosition adjustP = fRFu1gPmm.Clone();
+            Position.SpatialPosition adjustP = MovSite_Pos.Clone();
             Matrix Qx = new Matrix();
 
             int refL1Index = -1;
@@ -78,15 +78,15 @@ namespace PostProcess
                 #region calculate matrix NN Ww
                 int dicunduanNum = -1;
                 int i;
-                for (i = 0; i < TWoTyug6q.Count; i++)
+                for (i = 0; i < sdObsDatas.Count; i++)
                 {
 
                     int curCunduanNum = -1;
-                    for (int dicunIn = 0; dicunIn < m1rWoG0MC.Count; dicunIn++)
+                    for (int dicunIn = 0; dicunIn < m_StaPeriodList.Count; dicunIn++)
                     {
                         // Finds the slip segment containing this epoch. Epochs in no segment, or
                         // in a segment with no reference satellite in any system, are skipped.
-                        if (i >= m1rWoG0MC[dicunIn].StartIndex && i <= m1rWoG0MC[dicunIn].EndIndex)
+                        if (i >= m_StaPeriodList[dicunIn].StartIndex && i <= m_StaPeriodList[dicunIn].EndIndex)
                         {
                             curCunduanNum = dicunIn;
                             break;
@@ -99,14 +99,14 @@ namespace PostProcess
                         continue;
                     }
 
-                    if (m1rWoG0MC[curCunduanNum].RefSate == -1 && m1rWoG0MC[curCunduanNum].RefSateGlo == -1 && m1rWoG0MC[curCunduanNum].RefSateCmp == -1)
+                    if (m_StaPeriodList[curCunduanNum].RefSate == -1 && m_StaPeriodList[curCunduanNum].RefSateGlo == -1 && m_StaPeriodList[curCunduanNum].RefSateCmp == -1)
                     {//当前周跳范围没有基准星
                         continue;
                     }
 
-                    refL1Index = m1rWoG0MC[curCunduanNum].RefSate;
-                    refL2Index = m1rWoG0MC[curCunduanNum].RefSateGlo;
-                    refL5Index = m1rWoG0MC[curCunduanNum].RefSateCmp;
+                    refL1Index = m_StaPeriodList[curCunduanNum].RefSate;
+                    refL2Index = m_StaPeriodList[curCunduanNum].RefSateGlo;
+                    refL5Index = m_StaPeriodList[curCunduanNum].RefSateCmp;
                     // Entering a different slip segment invalidates every stored residual, because
                     // ambiguities may differ. Writing -1 into the epoch column blocks the
                     // adjacency test below until each satellite is seen again.
@@ -126,7 +126,7 @@ namespace PostProcess
                     double wetdiff;
                     double waveLen;
 
-                    if (tPngSqdDq != StaticSloveMode.L2)
+                    if (usedsolvemode != StaticSloveMode.L2)
                     {// L1相位
                         double[] refGpsMod = new double[3]; double refGpsOrg = 0;
                         double[] refGloMod = new double[3]; double refGloOrg = 0;
@@ -141,38 +141,38 @@ namespace PostProcess
                         // Builds the model and the corrected observed range of each system's
                         // reference satellite. Only satellites of a system whose reference is
                         // present at this epoch are differenced.
-                        if (TWoTyug6q[i].prnForSolve.Contains(refL1Index))
+                        if (sdObsDatas[i].prnForSolve.Contains(refL1Index))
                         {
                             f = 1;
-                            TWoTyug6q[i].GetPhaseModSdf(f, refL1Index, aq3K21VbY, adjustP, ref refGpsMod, ref refGpsOrg);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL1Index, RefSite_Pos, adjustP, ref refGpsMod, ref refGpsOrg);
                             // Model correction from the elevations at both receivers, subtracted
                             // from the computed term before differencing.
-                            wetdiff = KfUsjUe60(1, 0, gpsWaveL1, gpsWaveL2, TWoTyug6q[i].AEle[refL1Index], TWoTyug6q[i].BEle[refL1Index]);
+                            wetdiff = AntennaHeightCorrection(1, 0, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[refL1Index], sdObsDatas[i].BEle[refL1Index]);
                             refGpsOrg -= wetdiff;
 
                             isRefGpsInPhaseOrgPrn = true;
                         }
 
 
-                        if (TWoTyug6q[i].prnForSolve.Contains(refL2Index))
+                        if (sdObsDatas[i].prnForSolve.Contains(refL2Index))
                         {
-                            int channel = (int)((BaseObsData)TWoTyug6q[i]).channel[refL2Index];
+                            int channel = (int)((BaseObsData)sdObsDatas[i]).channel[refL2Index];
                             // GLONASS frequency-dependent scale: a constant divided by the squared
                             // channel frequency, so each FDMA channel gets its own factor.
                             f = gloFreFactor / (Constant.GetGloL1Fre(channel) * Constant.GetGloL1Fre(channel));
-                            TWoTyug6q[i].GetPhaseModSdf(f, refL2Index, aq3K21VbY, adjustP, ref refGloMod, ref refGloOrg);
-                            wetdiff = KfUsjUe60(1, 0, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), TWoTyug6q[i].AEle[refL2Index], TWoTyug6q[i].BEle[refL2Index]);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL2Index, RefSite_Pos, adjustP, ref refGloMod, ref refGloOrg);
+                            wetdiff = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[refL2Index], sdObsDatas[i].BEle[refL2Index]);
                             refGloOrg -= wetdiff;
                             gloWaveL1 = Constant.GetGloL1B1(channel);
 
                             isRefGloInPhaseOrgPrn = true;
                         }
 
-                        if (TWoTyug6q[i].prnForSolve.Contains(refL5Index))
+                        if (sdObsDatas[i].prnForSolve.Contains(refL5Index))
                         {
                             f = 1.0184327918525378;
-                            TWoTyug6q[i].GetPhaseModSdf(f, refL5Index, aq3K21VbY, adjustP, ref refCmpMod, ref refCmpOrg);
-                            wetdiff = KfUsjUe60(1, 0, cmpWaveB1, cmpWaveB2, TWoTyug6q[i].AEle[refL5Index], TWoTyug6q[i].BEle[refL5Index]);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL5Index, RefSite_Pos, adjustP, ref refCmpMod, ref refCmpOrg);
+                            wetdiff = AntennaHeightCorrection(1, 0, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[refL5Index], sdObsDatas[i].BEle[refL5Index]);
                             refCmpOrg -= wetdiff;
 
                             isRefCmpInPhaseOrgPrn = true;
@@ -186,9 +186,9 @@ namespace PostProcess
                         }
                         #endregion
 
-                        for (int j = 0; j < TWoTyug6q[i].prnForSolve.Count; j++)
+                        for (int j = 0; j < sdObsDatas[i].prnForSolve.Count; j++)
                         {
-                            int curPrn = TWoTyug6q[i].prnForSolve[j];
+                            int curPrn = sdObsDatas[i].prnForSolve[j];
                             // Reference satellites are never differenced against themselves.
                             if (curPrn == refL1Index || curPrn == refL2Index || curPrn == refL5Index) { continue; }
 
@@ -200,8 +200,8 @@ namespace PostProcess
                             if (curPrn < 35 && isRefGpsInPhaseOrgPrn)
                             {//GPS
                                 f = 1;
-                                TWoTyug6q[i].GetPhaseModSdf(f, curPrn, aq3K21VbY, adjustP, ref PhaseMod, ref PhaseOrg);
-                                wetdiff = KfUsjUe60(1, 0, gpsWaveL1, gpsWaveL2, TWoTyug6q[i].AEle[curPrn], TWoTyug6q[i].BEle[curPrn]);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                wetdiff = AntennaHeightCorrection(1, 0, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
                                 sdMod[0] = PhaseMod[0] - refGpsMod[0];
@@ -212,14 +212,14 @@ namespace PostProcess
                                 // Between-satellite difference of (wavelength·phase − computed
                                 // range) in metres. GLONASS uses each satellite's own wavelength,
                                 // since channels differ.
-                                sdResi = waveLen * ((BaseObsData)TWoTyug6q[i]).L1[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)TWoTyug6q[i]).L1[refL1Index] - refGpsOrg);
+                                sdResi = waveLen * ((BaseObsData)sdObsDatas[i]).L1[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)sdObsDatas[i]).L1[refL1Index] - refGpsOrg);
                             }
                             else if (curPrn > 35 && curPrn < 67 && isRefGloInPhaseOrgPrn)
                             {//Glonass
-                                int channel = (int)((BaseObsData)TWoTyug6q[i]).channel[curPrn];
+                                int channel = (int)((BaseObsData)sdObsDatas[i]).channel[curPrn];
                                 f = gloFreFactor / (Constant.GetGloL1Fre(channel) * Constant.GetGloL1Fre(channel));
-                                TWoTyug6q[i].GetPhaseModSdf(f, curPrn, aq3K21VbY, adjustP, ref PhaseMod, ref PhaseOrg);
-                                wetdiff = KfUsjUe60(1, 0, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), TWoTyug6q[i].AEle[curPrn], TWoTyug6q[i].BEle[curPrn]);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                wetdiff = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
                                 sdMod[0] = PhaseMod[0] - refGloMod[0];
@@ -229,13 +229,13 @@ namespace PostProcess
                                 waveLen = Constant.GetGloL1B1(channel);
                                 // The reference part uses the reference satellite's channel
                                 // wavelength, which differs from this satellite's.
-                                sdResi = waveLen * ((BaseObsData)TWoTyug6q[i]).L1[curPrn] - PhaseOrg - (gloWaveL1 * ((BaseObsData)TWoTyug6q[i]).L1[refL2Index] - refGloOrg);
+                                sdResi = waveLen * ((BaseObsData)sdObsDatas[i]).L1[curPrn] - PhaseOrg - (gloWaveL1 * ((BaseObsData)sdObsDatas[i]).L1[refL2Index] - refGloOrg);
                             }
                             else if (curPrn > 67 && isRefCmpInPhaseOrgPrn)
                             {//CMP
                                 f = 1.0184327918525378;
-                                TWoTyug6q[i].GetPhaseModSdf(f, curPrn, aq3K21VbY, adjustP, ref PhaseMod, ref PhaseOrg);
-                                wetdiff = KfUsjUe60(1, 0, cmpWaveB1, cmpWaveB2, TWoTyug6q[i].AEle[curPrn], TWoTyug6q[i].BEle[curPrn]);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                wetdiff = AntennaHeightCorrection(1, 0, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
                                 sdMod[0] = PhaseMod[0] - refCmpMod[0];
@@ -243,7 +243,7 @@ namespace PostProcess
                                 sdMod[2] = PhaseMod[2] - refCmpMod[2];
 
                                 waveLen = cmpWaveB1;
-                                sdResi = waveLen * ((BaseObsData)TWoTyug6q[i]).L1[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)TWoTyug6q[i]).L1[refL5Index] - refCmpOrg);
+                                sdResi = waveLen * ((BaseObsData)sdObsDatas[i]).L1[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)sdObsDatas[i]).L1[refL5Index] - refCmpOrg);
                             }
                             else
                             {
@@ -312,7 +312,7 @@ namespace PostProcess
                     // The L2 block mirrors L1 with its own factors and its own residual table, so
                     // L1 and L2 differences never mix. In combined mode both feed the same normal
                     // equations.
-                    if (tPngSqdDq != StaticSloveMode.L1)
+                    if (usedsolvemode != StaticSloveMode.L1)
                     {// L2相位
                         double[] refGpsMod = new double[3]; double refGpsOrg = 0;
                         double[] refGloMod = new double[3]; double refGloOrg = 0;
@@ -324,33 +324,33 @@ namespace PostProcess
                         bool isRefGloInPhaseOrgPrn = false;
                         bool isRefCmpInPhaseOrgPrn = false;
                         double gloWaveL2 = 0;
-                        if (TWoTyug6q[i].prnForSolve.Contains(refL1Index))
+                        if (sdObsDatas[i].prnForSolve.Contains(refL1Index))
                         {
                             f = 1.6469444444444445;
-                            TWoTyug6q[i].GetPhaseModSdf(f, refL1Index, aq3K21VbY, adjustP, ref refGpsMod, ref refGpsOrg);
-                            wetdiff = KfUsjUe60(0, 1, gpsWaveL1, gpsWaveL2, TWoTyug6q[i].AEle[refL1Index], TWoTyug6q[i].BEle[refL1Index]);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL1Index, RefSite_Pos, adjustP, ref refGpsMod, ref refGpsOrg);
+                            wetdiff = AntennaHeightCorrection(0, 1, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[refL1Index], sdObsDatas[i].BEle[refL1Index]);
                             refGpsOrg -= wetdiff;
 
                             isRefGpsInPhaseOrgPrn = true;
                         }
 
-                        if (TWoTyug6q[i].prnForSolve.Contains(refL2Index))
+                        if (sdObsDatas[i].prnForSolve.Contains(refL2Index))
                         {
-                            int channel = (int)((BaseObsData)TWoTyug6q[i]).channel[refL2Index];
+                            int channel = (int)((BaseObsData)sdObsDatas[i]).channel[refL2Index];
                             f = gloFreFactor / (Constant.GetGloL2Fre(channel) * Constant.GetGloL2Fre(channel));
-                            TWoTyug6q[i].GetPhaseModSdf(f, refL2Index, aq3K21VbY, adjustP, ref refGloMod, ref refGloOrg);
-                            wetdiff = KfUsjUe60(0, 1, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), TWoTyug6q[i].AEle[refL2Index], TWoTyug6q[i].BEle[refL2Index]);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL2Index, RefSite_Pos, adjustP, ref refGloMod, ref refGloOrg);
+                            wetdiff = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[refL2Index], sdObsDatas[i].BEle[refL2Index]);
                             refGloOrg -= wetdiff;
                             gloWaveL2 = Constant.GetGloL2B2(channel);
 
                             isRefGloInPhaseOrgPrn = true;
                         }
 
-                        if (TWoTyug6q[i].prnForSolve.Contains(refL5Index))
+                        if (sdObsDatas[i].prnForSolve.Contains(refL5Index))
                         {
                             f = 1.7032461936225223;
-                            TWoTyug6q[i].GetPhaseModSdf(f, refL5Index, aq3K21VbY, adjustP, ref refCmpMod, ref refCmpOrg);
-                            wetdiff = KfUsjUe60(0, 1, cmpWaveB1, cmpWaveB2, TWoTyug6q[i].AEle[refL5Index], TWoTyug6q[i].BEle[refL5Index]);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL5Index, RefSite_Pos, adjustP, ref refCmpMod, ref refCmpOrg);
+                            wetdiff = AntennaHeightCorrection(0, 1, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[refL5Index], sdObsDatas[i].BEle[refL5Index]);
                             refCmpOrg -= wetdiff;
 
                             isRefCmpInPhaseOrgPrn = true;
@@ -362,9 +362,9 @@ namespace PostProcess
                         }
                         #endregion
 
-                        for (int j = 0; j < TWoTyug6q[i].prnForSolve.Count; j++)
+                        for (int j = 0; j < sdObsDatas[i].prnForSolve.Count; j++)
                         {
-                            int curPrn = TWoTyug6q[i].prnForSolve[j];
+                            int curPrn = sdObsDatas[i].prnForSolve[j];
                             if (curPrn == refL1Index || curPrn == refL2Index || curPrn == refL5Index) { continue; }
 
                             double[] sdMod = new double[3];
@@ -372,8 +372,8 @@ namespace PostProcess
                             if (curPrn < 35 && isRefGpsInPhaseOrgPrn)
                             {//GPS
                                 f = 1.6469444444444445;
-                                TWoTyug6q[i].GetPhaseModSdf(f, curPrn, aq3K21VbY, adjustP, ref PhaseMod, ref PhaseOrg);
-                                wetdiff = KfUsjUe60(0, 1, gpsWaveL1, gpsWaveL2, TWoTyug6q[i].AEle[curPrn], TWoTyug6q[i].BEle[curPrn]);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                wetdiff = AntennaHeightCorrection(0, 1, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
                                 sdMod[0] = PhaseMod[0] - refGpsMod[0];
@@ -381,14 +381,14 @@ namespace PostProcess
                                 sdMod[2] = PhaseMod[2] - refGpsMod[2];
 
                                 waveLen = gpsWaveL2;
-                                sdResi = waveLen * ((BaseObsData)TWoTyug6q[i]).L2[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)TWoTyug6q[i]).L2[refL1Index] - refGpsOrg);
+                                sdResi = waveLen * ((BaseObsData)sdObsDatas[i]).L2[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)sdObsDatas[i]).L2[refL1Index] - refGpsOrg);
                             }
                             else if (curPrn > 35 && curPrn < 67 && isRefGloInPhaseOrgPrn)
                             {//Glonass
-                                int channel = (int)((BaseObsData)TWoTyug6q[i]).channel[curPrn];
+                                int channel = (int)((BaseObsData)sdObsDatas[i]).channel[curPrn];
                                 f = gloFreFactor / (Constant.GetGloL2Fre(channel) * Constant.GetGloL2Fre(channel));
-                                TWoTyug6q[i].GetPhaseModSdf(f, curPrn, aq3K21VbY, adjustP, ref PhaseMod, ref PhaseOrg);
-                                wetdiff = KfUsjUe60(0, 1, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), TWoTyug6q[i].AEle[curPrn], TWoTyug6q[i].BEle[curPrn]);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                wetdiff = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
                                 sdMod[0] = PhaseMod[0] - refGloMod[0];
@@ -396,13 +396,13 @@ namespace PostProcess
                                 sdMod[2] = PhaseMod[2] - refGloMod[2];
 
                                 waveLen = Constant.GetGloL2B2(channel);
-                                sdResi = waveLen * ((BaseObsData)TWoTyug6q[i]).L2[curPrn] - PhaseOrg - (gloWaveL2 * ((BaseObsData)TWoTyug6q[i]).L2[refL2Index] - refGloOrg);
+                                sdResi = waveLen * ((BaseObsData)sdObsDatas[i]).L2[curPrn] - PhaseOrg - (gloWaveL2 * ((BaseObsData)sdObsDatas[i]).L2[refL2Index] - refGloOrg);
                             }
                             else if (curPrn > 67 && isRefCmpInPhaseOrgPrn)
                             {//CMP
                                 f = 1.7032461936225223;
-                                TWoTyug6q[i].GetPhaseModSdf(f, curPrn, aq3K21VbY, adjustP, ref PhaseMod, ref PhaseOrg);
-                                wetdiff = KfUsjUe60(0, 1, cmpWaveB1, cmpWaveB2, TWoTyug6q[i].AEle[curPrn], TWoTyug6q[i].BEle[curPrn]);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                wetdiff = AntennaHeightCorrection(0, 1, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
                                 sdMod[0] = PhaseMod[0] - refCmpMod[0];
@@ -410,7 +410,7 @@ namespace PostProcess
                                 sdMod[2] = PhaseMod[2] - refCmpMod[2];
 
                                 waveLen = cmpWaveB2;
-                                sdResi = waveLen * ((BaseObsData)TWoTyug6q[i]).L2[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)TWoTyug6q[i]).L2[refL5Index] - refCmpOrg);
+                                sdResi = waveLen * ((BaseObsData)sdObsDatas[i]).L2[curPrn] - PhaseOrg - (waveLen * ((BaseObsData)sdObsDatas[i]).L2[refL5Index] - refCmpOrg);
                             }
                             else
                             {
@@ -458,13 +458,13 @@ namespace PostProcess
                 {
                     #region 先验值处理奇异方阵
                     //如果有先验值则引入先验方差阵
-                    if (GJXF4yRcu && i7bDqPSWA != null && cgF2gakic != null && cgF2gakic.Columns == 3 && cgF2gakic.Rows == 3)
+                    if (IsQuickMode && DgpsPosition != null && DgpsCovariance != null && DgpsCovariance.Columns == 3 && DgpsCovariance.Rows == 3)
                     {
-                        Matrix PP = cgF2gakic.InvertGaussJordan() * waveL1;
+                        Matrix PP = DgpsCovariance.InvertGaussJordan() * waveL1;
                         Matrix LL = new Matrix(3, 1);
-                        LL[0, 0] = i7bDqPSWA.x - adjustP.x;
-                        LL[1, 0] = i7bDqPSWA.y - adjustP.y;
-                        LL[2, 0] = i7bDqPSWA.z - adjustP.z;
+                        LL[0, 0] = DgpsPosition.x - adjustP.x;
+                        LL[1, 0] = DgpsPosition.y - adjustP.y;
+                        LL[2, 0] = DgpsPosition.z - adjustP.z;
                         NN = NN + PP;
                         W = W + PP * LL;
                         vv = vv + LL;
@@ -510,14 +510,14 @@ namespace PostProcess
             #region 记录结果
 
             StaticSloveTriResult sloveResult = new StaticSloveTriResult();
-            sloveResult.SolveMode = tPngSqdDq;
+            sloveResult.SolveMode = usedsolvemode;
 
             // Any mode other than L1 alone or L2 alone is recorded as combined.
             if (sloveResult.SolveMode != StaticSloveMode.L1 && sloveResult.SolveMode != StaticSloveMode.L2)
                 sloveResult.SolveMode = StaticSloveMode.L1L2;
-            sloveResult.DX = adjustP.x - aq3K21VbY.x;
-            sloveResult.DY = adjustP.y - aq3K21VbY.y;
-            sloveResult.DZ = adjustP.z - aq3K21VbY.z;
+            sloveResult.DX = adjustP.x - RefSite_Pos.x;
+            sloveResult.DY = adjustP.y - RefSite_Pos.y;
+            sloveResult.DZ = adjustP.z - RefSite_Pos.z;
             sloveResult.DXYZ = new Matrix(Qx);
 
             Position.GeoPosition GPos = adjustP.ConvertToGeoPosition();
@@ -542,7 +542,7 @@ namespace PostProcess
             Position.PlanePosition fromP = new Position.PlanePosition();
             Position.PlanePosition toP = new Position.PlanePosition();
 
-            Position.GeoPosition GeoP = aq3K21VbY.ConvertToGeoPosition();
+            Position.GeoPosition GeoP = RefSite_Pos.ConvertToGeoPosition();
 
             Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar,
                 Staticline.ProDoc.ProInfo.myTempPar, GeoP.b, GeoP.l, GeoP.h,
@@ -564,9 +564,9 @@ namespace PostProcess
             #endregion
 
             // The rover field is updated only here, after the result has been stored.
-            fRFu1gPmm.x = aq3K21VbY.x + sloveResult.DX;
-            fRFu1gPmm.y = aq3K21VbY.y + sloveResult.DY;
-            fRFu1gPmm.z = aq3K21VbY.z + sloveResult.DZ;
+            MovSite_Pos.x = RefSite_Pos.x + sloveResult.DX;
+            MovSite_Pos.y = RefSite_Pos.y + sloveResult.DY;
+            MovSite_Pos.z = RefSite_Pos.z + sloveResult.DZ;
 
             return true;
         }

@@ -18,10 +18,10 @@ namespace PostProcess
         {
             double[] modval1 = null; double modval2 = 0;
             int k;
-            int nfreq = (tPngSqdDq == StaticSloveMode.L1 || tPngSqdDq == StaticSloveMode.L2) ? 1 : 2;
+            int nfreq = (usedsolvemode == StaticSloveMode.L1 || usedsolvemode == StaticSloveMode.L2) ? 1 : 2;
 
             double l1lab, l2lab, thres;      /* incremental phase(local var.) */
-            SpatialPosition walk = fRFu1gPmm.Clone();
+            SpatialPosition walk = MovSite_Pos.Clone();
 
             int refsat = -1;
 
@@ -52,7 +52,7 @@ namespace PostProcess
                 sumres[k] = 1;
             }
 
-            Bxttq4ybN.Clear();
+            AmbParmList.Clear();
             // Up to ten passes; each pass tightens the per-satellite threshold from the previous
             // pass's RMS, and the loop stops early once no satellite's limit moves by 0.001 or
             // more.
@@ -93,15 +93,15 @@ namespace PostProcess
                     // Reset so that this pass sums only its own squared residuals.
                     sumres[k] = 0;
                 }
-                for (k = 0; k < TWoTyug6q.Count; k++)
+                for (k = 0; k < sdObsDatas.Count; k++)
                 {
 
                     #region //循环每个历元
 
                     int sloveblockIndex = -1;
-                    for (int i_idx = 0; i_idx < m1rWoG0MC.Count; i_idx++)
+                    for (int i_idx = 0; i_idx < m_StaPeriodList.Count; i_idx++)
                     {
-                        if (k >= m1rWoG0MC[i_idx].StartIndex && k <= m1rWoG0MC[i_idx].EndIndex)
+                        if (k >= m_StaPeriodList[i_idx].StartIndex && k <= m_StaPeriodList[i_idx].EndIndex)
                         {
                             sloveblockIndex = i_idx;
                             break;
@@ -114,11 +114,11 @@ namespace PostProcess
                     }
 
                     //GPS参考星
-                    refsat = m1rWoG0MC[sloveblockIndex].RefSate;
+                    refsat = m_StaPeriodList[sloveblockIndex].RefSate;
                     //GLO参考星
-                    refsatglo = m1rWoG0MC[sloveblockIndex].RefSateGlo;
+                    refsatglo = m_StaPeriodList[sloveblockIndex].RefSateGlo;
                     //CMP参考星
-                    refsatcmp = m1rWoG0MC[sloveblockIndex].RefSateCmp;
+                    refsatcmp = m_StaPeriodList[sloveblockIndex].RefSateCmp;
 
                     if (refsat == -1 && refsatglo == -1 && refsatcmp == -1)
                     {
@@ -138,7 +138,7 @@ namespace PostProcess
                             if ((refepochforlocalcompute[j] - startepoch[j]) >= Staticline.SolveConfig.MinSloveEpoch - 1 && refepochforlocalcompute[j] > -1 && startepoch[j] > -1)
                             {
                                 AmbiguityParm ambiguityparm2 = new AmbiguityParm(j, startepoch[j], refepochforlocalcompute[j]);
-                                Bxttq4ybN.Add(ambiguityparm2);
+                                AmbParmList.Add(ambiguityparm2);
                             }
 
                             // Setting refsatres[j,0] to -1 forces the next epoch of each satellite
@@ -194,22 +194,22 @@ namespace PostProcess
 
                     // The reference satellite's modelled single difference is computed once per
                     // epoch and then subtracted from every other satellite of the same system.
-                    if (TWoTyug6q[k].prnForSolve.Contains(refsat))//这里只限定参考星在里
+                    if (sdObsDatas[k].prnForSolve.Contains(refsat))//这里只限定参考星在里
                     {
 
                         tempGPSl1 = 1;
 
-                        TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, refsat, aq3K21VbY, walk, ref gpsmodval1, ref gpsmod1);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsat, RefSite_Pos, walk, ref gpsmodval1, ref gpsmod1);
 
-                        double gpsttpAnte = KfUsjUe60(1, 0, 0.19029367279836487, 0.24421021342456825, TWoTyug6q[k].AEle[refsat], TWoTyug6q[k].BEle[refsat]);
+                        double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[refsat], sdObsDatas[k].BEle[refsat]);
 
                         gpsmod1 -= gpsttpAnte;
 
                         tempGPSl1 = 1.6469444444444445;
 
-                        TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, refsat, aq3K21VbY, walk, ref gpsmodval2, ref gpsmod2);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsat, RefSite_Pos, walk, ref gpsmodval2, ref gpsmod2);
 
-                        gpsttpAnte = KfUsjUe60(0, 1, 0.19029367279836487, 0.24421021342456825, TWoTyug6q[k].AEle[refsat], TWoTyug6q[k].BEle[refsat]);
+                        gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[refsat], sdObsDatas[k].BEle[refsat]);
 
                         gpsmod2 -= gpsttpAnte;
 
@@ -222,9 +222,9 @@ namespace PostProcess
 
                         // Without a GPS reference this epoch, GPS satellites are counted as
                         // drifting, and their run of clean epochs is cut.
-                        for (int pnr_i = 0; pnr_i < TWoTyug6q[k].prnForSolve.Count; pnr_i++)
+                        for (int pnr_i = 0; pnr_i < sdObsDatas[k].prnForSolve.Count; pnr_i++)
                         {
-                            int prnint = TWoTyug6q[k].prnForSolve[pnr_i];
+                            int prnint = sdObsDatas[k].prnForSolve[pnr_i];
                             if (prnint >= 35)
                             {
                                 continue;
@@ -237,26 +237,26 @@ namespace PostProcess
                         }
                     }
 
-                    if (TWoTyug6q[k].prnForSolve.Contains(refsatglo))//这里只限定参考星在里
+                    if (sdObsDatas[k].prnForSolve.Contains(refsatglo))//这里只限定参考星在里
                     {
-                        tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL1Fre(TWoTyug6q[k].channel[refsatglo]) * Constant.GetGloL1Fre(TWoTyug6q[k].channel[refsatglo]));
+                        tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL1Fre(sdObsDatas[k].channel[refsatglo]) * Constant.GetGloL1Fre(sdObsDatas[k].channel[refsatglo]));
 
-                        TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, refsatglo, aq3K21VbY, walk, ref satmodval, ref sateleweight);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatglo, RefSite_Pos, walk, ref satmodval, ref sateleweight);
 
-                        double gpsttpAnte = KfUsjUe60(1, 0, Constant.GetGloL1B1(TWoTyug6q[k].channel[refsatglo]), Constant.GetGloL2B2(TWoTyug6q[k].channel[refsatglo]), TWoTyug6q[k].AEle[refsatglo], TWoTyug6q[k].BEle[refsatglo]);
+                        double gpsttpAnte = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(sdObsDatas[k].channel[refsatglo]), Constant.GetGloL2B2(sdObsDatas[k].channel[refsatglo]), sdObsDatas[k].AEle[refsatglo], sdObsDatas[k].BEle[refsatglo]);
 
                         sateleweight -= gpsttpAnte;
 
-                        GLOWave1 = Constant.GetGloL1B1(TWoTyug6q[k].channel[refsatglo]);
+                        GLOWave1 = Constant.GetGloL1B1(sdObsDatas[k].channel[refsatglo]);
 
-                        tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL2Fre(TWoTyug6q[k].channel[refsatglo]) * Constant.GetGloL2Fre(TWoTyug6q[k].channel[refsatglo]));
+                        tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL2Fre(sdObsDatas[k].channel[refsatglo]) * Constant.GetGloL2Fre(sdObsDatas[k].channel[refsatglo]));
 
-                        TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, refsatglo, aq3K21VbY, walk, ref satmodval2, ref sateleweight2);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatglo, RefSite_Pos, walk, ref satmodval2, ref sateleweight2);
 
-                        gpsttpAnte = KfUsjUe60(0, 1, Constant.GetGloL1B1(TWoTyug6q[k].channel[refsatglo]), Constant.GetGloL2B2(TWoTyug6q[k].channel[refsatglo]), TWoTyug6q[k].AEle[refsatglo], TWoTyug6q[k].BEle[refsatglo]);
+                        gpsttpAnte = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(sdObsDatas[k].channel[refsatglo]), Constant.GetGloL2B2(sdObsDatas[k].channel[refsatglo]), sdObsDatas[k].AEle[refsatglo], sdObsDatas[k].BEle[refsatglo]);
                         sateleweight2 -= gpsttpAnte;
 
-                        GLOWave2 = Constant.GetGloL2B2(TWoTyug6q[k].channel[refsatglo]);
+                        GLOWave2 = Constant.GetGloL2B2(sdObsDatas[k].channel[refsatglo]);
 
                         Hasglo = true;
 
@@ -265,9 +265,9 @@ namespace PostProcess
                     {
 
 
-                        for (int pnr_i = 0; pnr_i < TWoTyug6q[k].prnForSolve.Count; pnr_i++)
+                        for (int pnr_i = 0; pnr_i < sdObsDatas[k].prnForSolve.Count; pnr_i++)
                         {
-                            int prnint = TWoTyug6q[k].prnForSolve[pnr_i];
+                            int prnint = sdObsDatas[k].prnForSolve[pnr_i];
                             // The GLONASS band is the slot numbers strictly between 35 and 67.
                             if (prnint <= 35 || prnint >= 67)
                             {
@@ -281,22 +281,22 @@ namespace PostProcess
                         }
                     }
 
-                    if (TWoTyug6q[k].prnForSolve.Contains(refsatcmp))//这里只限定参考星在里
+                    if (sdObsDatas[k].prnForSolve.Contains(refsatcmp))//这里只限定参考星在里
                     {
 
                         tempGPSl1 = 1.018432791852537840000;
 
-                        TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, refsatcmp, aq3K21VbY, walk, ref cmpmodval1, ref cmpmod1);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatcmp, RefSite_Pos, walk, ref cmpmodval1, ref cmpmod1);
 
-                        double gpsttpAnte = KfUsjUe60(1, 0, 0.19203948631027648, 0.2483493695843067, TWoTyug6q[k].AEle[refsatcmp], TWoTyug6q[k].BEle[refsatcmp]);
+                        double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[refsatcmp], sdObsDatas[k].BEle[refsatcmp]);
 
                         cmpmod1 -= gpsttpAnte;
 
                         tempGPSl1 = 1.703246193622522300000;
 
-                        TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, refsatcmp, aq3K21VbY, walk, ref cmpmodval2, ref cmpmod2);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatcmp, RefSite_Pos, walk, ref cmpmodval2, ref cmpmod2);
 
-                        gpsttpAnte = KfUsjUe60(0, 1, 0.19203948631027648, 0.2483493695843067, TWoTyug6q[k].AEle[refsatcmp], TWoTyug6q[k].BEle[refsatcmp]);
+                        gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[refsatcmp], sdObsDatas[k].BEle[refsatcmp]);
 
                         cmpmod2 -= gpsttpAnte;
 
@@ -307,9 +307,9 @@ namespace PostProcess
                     {
 
 
-                        for (int pnr_i = 0; pnr_i < TWoTyug6q[k].prnForSolve.Count; pnr_i++)
+                        for (int pnr_i = 0; pnr_i < sdObsDatas[k].prnForSolve.Count; pnr_i++)
                         {
-                            int prnint = TWoTyug6q[k].prnForSolve[pnr_i];
+                            int prnint = sdObsDatas[k].prnForSolve[pnr_i];
                             // Slot numbers above 67 are handled by the BeiDou branches.
                             if (prnint <= 67)
                             {
@@ -330,9 +330,9 @@ namespace PostProcess
                         continue;
                     }
 
-                        for (int pnr_i = 0; pnr_i < TWoTyug6q[k].prnForSolve.Count; pnr_i++)
+                        for (int pnr_i = 0; pnr_i < sdObsDatas[k].prnForSolve.Count; pnr_i++)
                         {
-                            int ipos = TWoTyug6q[k].prnForSolve[pnr_i];
+                            int ipos = sdObsDatas[k].prnForSolve[pnr_i];
 
                             if (ipos == refsat || ipos == refsatglo || ipos == refsatcmp)
                             {
@@ -363,7 +363,7 @@ namespace PostProcess
                                 n[ipos] = 0;
                             }
 
-                            if (nfreq == 2 || tPngSqdDq == StaticSloveMode.L1)
+                            if (nfreq == 2 || usedsolvemode == StaticSloveMode.L1)
                             {
                                 #region GPS
 
@@ -372,14 +372,14 @@ namespace PostProcess
                                     tempGPSl1 = 1;
                                     tempGPSl2 = 0.19029367279836487;
 
-                                    TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, ipos, aq3K21VbY, walk, ref modval1, ref modval2);
-                                    double gpsttpAnte = KfUsjUe60(1, 0, 0.19029367279836487, 0.24421021342456825, TWoTyug6q[k].AEle[ipos], TWoTyug6q[k].BEle[ipos]);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
                                     // The double difference is observed phase minus modelled range
                                     // in cycles for this satellite, minus the same quantity for
                                     // the GPS reference.
-                                    sinelab1 = TWoTyug6q[k].L1[ipos] - modval2 / tempGPSl2 - (TWoTyug6q[k].L1[refsat] - gpsmod1 / tempGPSl2);//观测历元间一次差减参考星一次差
+                                    sinelab1 = sdObsDatas[k].L1[ipos] - modval2 / tempGPSl2 - (sdObsDatas[k].L1[refsat] - gpsmod1 / tempGPSl2);//观测历元间一次差减参考星一次差
 
 
                                 }
@@ -389,17 +389,17 @@ namespace PostProcess
                                 else if (ipos > 35 && ipos < 67 && Hasglo)
                                 {
 
-                                    tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL1Fre(TWoTyug6q[k].channel[ipos]) * Constant.GetGloL1Fre(TWoTyug6q[k].channel[ipos]));
+                                    tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL1Fre(sdObsDatas[k].channel[ipos]) * Constant.GetGloL1Fre(sdObsDatas[k].channel[ipos]));
 
-                                    tempGPSl2 = Constant.GetGloL1B1(TWoTyug6q[k].channel[ipos]);
-                                    TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, ipos, aq3K21VbY, walk, ref modval1, ref modval2);
-                                    double gpsttpAnte = KfUsjUe60(1, 0, Constant.GetGloL1B1(TWoTyug6q[k].channel[ipos]), Constant.GetGloL2B2(TWoTyug6q[k].channel[ipos]), TWoTyug6q[k].AEle[ipos], TWoTyug6q[k].BEle[ipos]);
+                                    tempGPSl2 = Constant.GetGloL1B1(sdObsDatas[k].channel[ipos]);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    double gpsttpAnte = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(sdObsDatas[k].channel[ipos]), Constant.GetGloL2B2(sdObsDatas[k].channel[ipos]), sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
                                     // GLONASS wavelengths differ per channel, so both sides are
                                     // formed in metres with their own wavelength and then divided
                                     // by this satellite's wavelength.
-                                    sinelab1 = (tempGPSl2 * TWoTyug6q[k].L1[ipos] - modval2 - (GLOWave1 * TWoTyug6q[k].L1[refsatglo] - sateleweight)) / tempGPSl2;//观测历元间一次差减参考星一次差
+                                    sinelab1 = (tempGPSl2 * sdObsDatas[k].L1[ipos] - modval2 - (GLOWave1 * sdObsDatas[k].L1[refsatglo] - sateleweight)) / tempGPSl2;//观测历元间一次差减参考星一次差
 
 
                                 }
@@ -412,11 +412,11 @@ namespace PostProcess
 
                                     tempGPSl2 = 0.19203948631027648;
 
-                                    TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, ipos, aq3K21VbY, walk, ref modval1, ref modval2);
-                                    double gpsttpAnte = KfUsjUe60(1, 0, 0.19203948631027648, 0.2483493695843067, TWoTyug6q[k].AEle[ipos], TWoTyug6q[k].BEle[ipos]);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
-                                    sinelab1 = TWoTyug6q[k].L1[ipos] - modval2 / tempGPSl2 - (TWoTyug6q[k].L1[refsatcmp] - cmpmod1 / tempGPSl2);//观测历元间一次差减参考星一次差
+                                    sinelab1 = sdObsDatas[k].L1[ipos] - modval2 / tempGPSl2 - (sdObsDatas[k].L1[refsatcmp] - cmpmod1 / tempGPSl2);//观测历元间一次差减参考星一次差
 
                                 }
                                 #endregion
@@ -437,7 +437,7 @@ namespace PostProcess
                                 }
                             }
 
-                            if (nfreq == 2 || tPngSqdDq == StaticSloveMode.L2)
+                            if (nfreq == 2 || usedsolvemode == StaticSloveMode.L2)
                             {
                                 #region GPS
 
@@ -446,25 +446,25 @@ namespace PostProcess
                                     tempGPSl1 = 1.6469444444444445;
                                     tempGPSl2 = 0.24421021342456825;
 
-                                    TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, ipos, aq3K21VbY, walk, ref modval1, ref modval2);
-                                    double gpsttpAnte = KfUsjUe60(0, 1, 0.19029367279836487, 0.24421021342456825, TWoTyug6q[k].AEle[ipos], TWoTyug6q[k].BEle[ipos]);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    double gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
-                                    sinelab2 = TWoTyug6q[k].L2[ipos] - modval2 / tempGPSl2 - (TWoTyug6q[k].L2[refsat] - gpsmod2 / tempGPSl2);//观测历元间一次差减参考星一次差
+                                    sinelab2 = sdObsDatas[k].L2[ipos] - modval2 / tempGPSl2 - (sdObsDatas[k].L2[refsat] - gpsmod2 / tempGPSl2);//观测历元间一次差减参考星一次差
                                 }
                                 #endregion
 
                                 #region GLO
                                 else if (ipos > 35 && ipos < 67 && Hasglo)
                                 {
-                                    tempGPSl1 =  2.48194817640e+18 / (Constant.GetGloL2Fre(TWoTyug6q[k].channel[ipos]) * Constant.GetGloL2Fre(TWoTyug6q[k].channel[ipos]));
+                                    tempGPSl1 =  2.48194817640e+18 / (Constant.GetGloL2Fre(sdObsDatas[k].channel[ipos]) * Constant.GetGloL2Fre(sdObsDatas[k].channel[ipos]));
 
-                                    tempGPSl2 = Constant.GetGloL2B2(TWoTyug6q[k].channel[ipos]);
-                                    TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, ipos, aq3K21VbY, walk, ref modval1, ref modval2);
-                                    double gpsttpAnte = KfUsjUe60(0, 1, Constant.GetGloL1B1(TWoTyug6q[k].channel[ipos]), Constant.GetGloL2B2(TWoTyug6q[k].channel[ipos]), TWoTyug6q[k].AEle[ipos], TWoTyug6q[k].BEle[ipos]);
+                                    tempGPSl2 = Constant.GetGloL2B2(sdObsDatas[k].channel[ipos]);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    double gpsttpAnte = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(sdObsDatas[k].channel[ipos]), Constant.GetGloL2B2(sdObsDatas[k].channel[ipos]), sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
-                                    sinelab2 = (tempGPSl2 * TWoTyug6q[k].L2[ipos] - modval2 - (GLOWave2 * TWoTyug6q[k].L2[refsatglo] - sateleweight2)) / tempGPSl2;//观测历元间一次差减参考星一次差
+                                    sinelab2 = (tempGPSl2 * sdObsDatas[k].L2[ipos] - modval2 - (GLOWave2 * sdObsDatas[k].L2[refsatglo] - sateleweight2)) / tempGPSl2;//观测历元间一次差减参考星一次差
                                    
                                 }
                                 #endregion
@@ -476,12 +476,12 @@ namespace PostProcess
 
                                     tempGPSl2 = 0.2483493695843067;
 
-                                    TWoTyug6q[k].GetPhaseModSdf(tempGPSl1, ipos, aq3K21VbY, walk, ref modval1, ref modval2);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
 
-                                    double gpsttpAnte = KfUsjUe60(0, 1, 0.19203948631027648, 0.2483493695843067, TWoTyug6q[k].AEle[ipos], TWoTyug6q[k].BEle[ipos]);
+                                    double gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
-                                    sinelab2 = TWoTyug6q[k].L2[ipos] - modval2 / tempGPSl2 - (TWoTyug6q[k].L2[refsatcmp] - cmpmod2 / tempGPSl2);//观测历元间一次差减参考星一次差
+                                    sinelab2 = sdObsDatas[k].L2[ipos] - modval2 / tempGPSl2 - (sdObsDatas[k].L2[refsatcmp] - cmpmod2 / tempGPSl2);//观测历元间一次差减参考星一次差
 
                                 }
                                 #endregion
@@ -519,9 +519,9 @@ namespace PostProcess
                                     // prnForSolve excludes those epochs from later solving.
                                     for (int i2 = k - n[ipos]; i2 < k; i2++)
                                     {
-                                        if (TWoTyug6q[i2].prnForSolve.Contains(ipos))
+                                        if (sdObsDatas[i2].prnForSolve.Contains(ipos))
                                         {
-                                            TWoTyug6q[i2].prnForSolve.Remove(ipos);
+                                            sdObsDatas[i2].prnForSolve.Remove(ipos);
                                             // drpprn and nres count once per frequency, so
                                             // two-frequency data counts twice.
                                             drpprn[ipos]++;
@@ -550,7 +550,7 @@ namespace PostProcess
                                     if (refepochforlocalcompute[ipos] - startepoch[ipos] >= Staticline.SolveConfig.MinSloveEpoch - 1 && refepochforlocalcompute[ipos] > -1 && startepoch[ipos] > -1)
                                     {
                                         AmbiguityParm ambiguityparm2 = new AmbiguityParm(ipos, startepoch[ipos], refepochforlocalcompute[ipos]);
-                                        Bxttq4ybN.Add(ambiguityparm2);
+                                        AmbParmList.Add(ambiguityparm2);
                                     }
                                     startepoch[ipos] = k;
                                 }
@@ -559,9 +559,9 @@ namespace PostProcess
 
 										for (int i2 = k - nsdrift1[ipos]; i2 < k; i2++)
 										{
-											if (TWoTyug6q[i2].prnForSolve.Contains(ipos))
+											if (sdObsDatas[i2].prnForSolve.Contains(ipos))
 											{
-												TWoTyug6q[i2].prnForSolve.Remove(ipos);
+												sdObsDatas[i2].prnForSolve.Remove(ipos);
 												drpprn[ipos]++;
 												if (nfreq == 2)
 												{
@@ -583,7 +583,7 @@ namespace PostProcess
                                     if (refepochforlocalcompute[ipos] - startepoch[ipos] >= Staticline.SolveConfig.MinSloveEpoch - 1 && refepochforlocalcompute[ipos] > -1 && startepoch[ipos] > -1)
                                     {
                                         AmbiguityParm ambiguityparm2 = new AmbiguityParm(ipos, startepoch[ipos], refepochforlocalcompute[ipos]);
-                                        Bxttq4ybN.Add(ambiguityparm2);
+                                        AmbParmList.Add(ambiguityparm2);
                                     }
                                     startepoch[ipos] = k;
                                 }
@@ -608,9 +608,9 @@ namespace PostProcess
                                         }
                                         else
                                         {
-                                            if (TWoTyug6q[k].prnForSolve.Contains(ipos))
+                                            if (sdObsDatas[k].prnForSolve.Contains(ipos))
                                             {
-                                                TWoTyug6q[k].prnForSolve.Remove(ipos);
+                                                sdObsDatas[k].prnForSolve.Remove(ipos);
                                                 // The current entry was removed from the list being
                                                 // walked, so the index steps back to avoid skipping
                                                 // the next satellite.
@@ -643,9 +643,9 @@ namespace PostProcess
                                                 l1slip[ipos] = 0;
                                                 nslip1[ipos]--;
                                             }
-                                            if (TWoTyug6q[k].prnForSolve.Contains(ipos))
+                                            if (sdObsDatas[k].prnForSolve.Contains(ipos))
                                             {
-                                                TWoTyug6q[k].prnForSolve.Remove(ipos);
+                                                sdObsDatas[k].prnForSolve.Remove(ipos);
                                                 pnr_i--;
                                             }
                                             drpprn[ipos]++;
@@ -701,8 +701,8 @@ namespace PostProcess
 
                             // The phase arrays are corrected in place, so later passes and later
                             // methods see repaired data.
-                            TWoTyug6q[k].L1[ipos] -= sumslip1[ipos];
-                            TWoTyug6q[k].L2[ipos] -= sumslip2[ipos];
+                            sdObsDatas[k].L1[ipos] -= sumslip1[ipos];
+                            sdObsDatas[k].L2[ipos] -= sumslip2[ipos];
 
                             if (Math.Abs(l1lab) != 0)
                             {
@@ -724,12 +724,12 @@ namespace PostProcess
                         if ((refepochforlocalcompute[prn] - startepoch[prn]) >= Staticline.SolveConfig.MinSloveEpoch - 1 && refepochforlocalcompute[prn] > -1 && startepoch[prn] > -1)
                         {
                             AmbiguityParm ambiguityparm2 = new AmbiguityParm(prn, startepoch[prn], refepochforlocalcompute[prn]);
-                            Bxttq4ybN.Add(ambiguityparm2);
+                            AmbParmList.Add(ambiguityparm2);
                         }
                     }
                 }
                 // Sort relies on AmbiguityParm's own ordering.
-                Bxttq4ybN.Sort();
+                AmbParmList.Sort();
                 for (int a = 0; a < 103; ++a)
                 {
                     int satidx = a;
@@ -755,11 +755,11 @@ namespace PostProcess
                     if (Math.Abs(lastres[k] - sumres[k] * Staticline.SolveConfig.GrossErrorTolerance) >= 0.001)
                     {
                         jump = false;
-                        for (int j2 = 0; j2 < Bxttq4ybN.Count; j2++)
+                        for (int j2 = 0; j2 < AmbParmList.Count; j2++)
                         {
-                            if (Bxttq4ybN[j2].Prn == k)
+                            if (AmbParmList[j2].Prn == k)
                             {
-                                Bxttq4ybN.RemoveAt(j2);
+                                AmbParmList.RemoveAt(j2);
                                 j2--;
                             }
                         }
@@ -792,23 +792,23 @@ namespace PostProcess
         public void iFixGLOSdRefAm()
         {
             // Walks backward so that removing a segment does not shift the entries still to visit.
-            for (int findgloambstart = Bxttq4ybN.Count - 1; findgloambstart >= 0; findgloambstart--)
+            for (int findgloambstart = AmbParmList.Count - 1; findgloambstart >= 0; findgloambstart--)
             {
-                int prn = Bxttq4ybN[findgloambstart].Prn;
+                int prn = AmbParmList[findgloambstart].Prn;
                 if (prn > 35 && prn < 67)
                 {
                     int start, end;
-                    start = Bxttq4ybN[findgloambstart].StartIndex;
-                    end = Bxttq4ybN[findgloambstart].EndIndex;
+                    start = AmbParmList[findgloambstart].StartIndex;
+                    end = AmbParmList[findgloambstart].EndIndex;
                     List<double> GLOAmbL1 = new List<double>();
                     List<double> GLOAmbL2 = new List<double>();
                     for (int etofind = start; etofind <= end; etofind++)
                     {
                         int refslocalnumber = -1;
 
-                        for (int i = 0; i < m1rWoG0MC.Count; i++)
+                        for (int i = 0; i < m_StaPeriodList.Count; i++)
                         {
-                            if (etofind >= m1rWoG0MC[i].StartIndex && etofind <= m1rWoG0MC[i].EndIndex)
+                            if (etofind >= m_StaPeriodList[i].StartIndex && etofind <= m_StaPeriodList[i].EndIndex)
                             {
                                 refslocalnumber = i;
 
@@ -822,20 +822,20 @@ namespace PostProcess
 
                         int GPSrefsat = -1;
 
-                        if (m1rWoG0MC[refslocalnumber].RefSateGlo == -1)
+                        if (m_StaPeriodList[refslocalnumber].RefSateGlo == -1)
                         {
                             continue;
                         }
                         else
                         {
-                            GPSrefsat = m1rWoG0MC[refslocalnumber].RefSateGlo;
+                            GPSrefsat = m_StaPeriodList[refslocalnumber].RefSateGlo;
 
-                            double l1wavegps = Constant.GetGloL1B1(TWoTyug6q[etofind].channel[GPSrefsat]);
-                            double l2wavegps = Constant.GetGloL2B2(TWoTyug6q[etofind].channel[GPSrefsat]);
+                            double l1wavegps = Constant.GetGloL1B1(sdObsDatas[etofind].channel[GPSrefsat]);
+                            double l2wavegps = Constant.GetGloL2B2(sdObsDatas[etofind].channel[GPSrefsat]);
                             // Phase in cycles times wavelength minus code gives metres, divided
                             // back into cycles of the reference channel.
-                            double sdl1 = (TWoTyug6q[etofind].L1[GPSrefsat] * l1wavegps - TWoTyug6q[etofind].CA[GPSrefsat]) / l1wavegps;
-                            double sdl2 = (TWoTyug6q[etofind].L2[GPSrefsat] * l2wavegps - TWoTyug6q[etofind].CY[GPSrefsat]) / l2wavegps;
+                            double sdl1 = (sdObsDatas[etofind].L1[GPSrefsat] * l1wavegps - sdObsDatas[etofind].CA[GPSrefsat]) / l1wavegps;
+                            double sdl2 = (sdObsDatas[etofind].L2[GPSrefsat] * l2wavegps - sdObsDatas[etofind].CY[GPSrefsat]) / l2wavegps;
                             GLOAmbL1.Add(sdl1);
                             GLOAmbL2.Add(sdl2);
                         }
@@ -911,11 +911,11 @@ namespace PostProcess
                     if (GLOAmbL1.Count >= (Staticline.SolveConfig.MinSloveEpoch - 1))
                     {
                         // Rounding to an integer keeps the reference ambiguity whole.
-                        Bxttq4ybN[findgloambstart].RefSdAM1 = Math.Round(meanGLOAmbL1);
+                        AmbParmList[findgloambstart].RefSdAM1 = Math.Round(meanGLOAmbL1);
                     }
                     else
                     {
-                        Bxttq4ybN.RemoveAt(findgloambstart);
+                        AmbParmList.RemoveAt(findgloambstart);
                         continue;
                     }
 
@@ -987,11 +987,11 @@ namespace PostProcess
                     // even though RefSdAM1 was already set.
                     if (GLOAmbL2.Count >= (Staticline.SolveConfig.MinSloveEpoch - 1))
                     {
-                        Bxttq4ybN[findgloambstart].RefSdAM2 = Math.Round(meanGLOAmbL1);
+                        AmbParmList[findgloambstart].RefSdAM2 = Math.Round(meanGLOAmbL1);
                     }
                     else
                     {
-                        Bxttq4ybN.RemoveAt(findgloambstart);
+                        AmbParmList.RemoveAt(findgloambstart);
                     }
                     #endregion
                 }

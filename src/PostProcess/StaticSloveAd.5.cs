@@ -23,14 +23,14 @@ namespace PostProcess
             List<List<DN>> DNSList = new List<List<DN>>();
             sresult = new StaticSloveFixedResult();
             sresult.SolveMode = StaticSloveMode.Lw;//暂时取MW组合                     
-            for (q = 0; q < Bxttq4ybN.Count; q++)
+            for (q = 0; q < AmbParmList.Count; q++)
             {
                 AmresultInfo ainfo = new AmresultInfo();                
-                ainfo.Prn = Bxttq4ybN[q].Prn;
-                ainfo.StartIndex = Bxttq4ybN[q].StartIndex;
-                ainfo.EndIndex = Bxttq4ybN[q].EndIndex;
-                ainfo.StartGpsTime = TWoTyug6q[ainfo.StartIndex].EpochTime.Clone();
-                ainfo.EndGpsTime = TWoTyug6q[ainfo.EndIndex].EpochTime.Clone();
+                ainfo.Prn = AmbParmList[q].Prn;
+                ainfo.StartIndex = AmbParmList[q].StartIndex;
+                ainfo.EndIndex = AmbParmList[q].EndIndex;
+                ainfo.StartGpsTime = sdObsDatas[ainfo.StartIndex].EpochTime.Clone();
+                ainfo.EndGpsTime = sdObsDatas[ainfo.EndIndex].EpochTime.Clone();
                 sresult.AmFixedList.Add(ainfo);
                 DNSList.Add(new List<DN>());
             }
@@ -39,12 +39,12 @@ namespace PostProcess
                 // before pass 1 starts.
                 for (n = 0; n < 2; n++)
                 {
-                    for (m = 0; m < TWoTyug6q.Count; m++)
+                    for (m = 0; m < sdObsDatas.Count; m++)
                     {
                         int perindex = -1;
-                        for (p = 0; p < m1rWoG0MC.Count; p++)
+                        for (p = 0; p < m_StaPeriodList.Count; p++)
                         {
-                            if (m >= m1rWoG0MC[p].StartIndex && m <= m1rWoG0MC[p].EndIndex)
+                            if (m >= m_StaPeriodList[p].StartIndex && m <= m_StaPeriodList[p].EndIndex)
                             {
                                 perindex = p;
                                 break;
@@ -53,14 +53,14 @@ namespace PostProcess
                         // An epoch is skipped if no period covers it, its period has no reference
                         // satellite, or the reference is not observed at that epoch.
                         if (perindex == -1) continue;
-                        if (m1rWoG0MC[perindex].RefSate == -1) continue;
-                        referPrn = m1rWoG0MC[perindex].RefSate;
-                        if (!TWoTyug6q[m].prnForSolve.Contains(referPrn)) continue;
+                        if (m_StaPeriodList[perindex].RefSate == -1) continue;
+                        referPrn = m_StaPeriodList[perindex].RefSate;
+                        if (!sdObsDatas[m].prnForSolve.Contains(referPrn)) continue;
                         //构造一个
                         SortedList<int, int> satelliteLink = new SortedList<int, int>();//现历元可以和历史历元对应的索引关系
-                        for (q = 0; q < TWoTyug6q[m].prnForSolve.Count; q++)
+                        for (q = 0; q < sdObsDatas[m].prnForSolve.Count; q++)
                         {
-                            int prn = TWoTyug6q[m].prnForSolve[q];
+                            int prn = sdObsDatas[m].prnForSolve[q];
                             if (prn == referPrn) continue;
                             int foundq = -1;
                             for (p = 0; p < sresult.AmFixedList.Count; p++)
@@ -85,7 +85,7 @@ namespace PostProcess
                             // LW is the wide-lane carrier difference minus scaled code
                             // differences, both single-differenced against the reference
                             // satellite, so its mean over an arc estimates the wide-lane integer.
-                            double LW = L1Coef * (TWoTyug6q[m].L1[prn] - TWoTyug6q[m].L1[referPrn]) + L2Coef * (TWoTyug6q[m].L2[prn] - TWoTyug6q[m].L2[referPrn]) - Lcoff * (L1Coef * (TWoTyug6q[m].CA[prn] - TWoTyug6q[m].CA[referPrn]) / 0.19029367279836487 - L2Coef * (TWoTyug6q[m].CY[prn] - TWoTyug6q[m].CY[referPrn]) / 0.24421021342456825);
+                            double LW = L1Coef * (sdObsDatas[m].L1[prn] - sdObsDatas[m].L1[referPrn]) + L2Coef * (sdObsDatas[m].L2[prn] - sdObsDatas[m].L2[referPrn]) - Lcoff * (L1Coef * (sdObsDatas[m].CA[prn] - sdObsDatas[m].CA[referPrn]) / 0.19029367279836487 - L2Coef * (sdObsDatas[m].CY[prn] - sdObsDatas[m].CY[referPrn]) / 0.24421021342456825);
                             if (n == 0)
                             {
                                 sresult.AmFixedList[satelliteLink[prn]].NCombinCalued += LW;

@@ -27,17 +27,17 @@ namespace PostProcess
             result.SolveMode=SolvModeUsed;
 
             int i, j, k = 0, m,n;
-            for (n = 0; n < this.RelatedBase.Count; n++)
+            for (n = 0; n < this.AmbParmList.Count; n++)
             {
-                // Each float ambiguity covers one satellite's continuous arc in RelatedBase. The
+                // Each float ambiguity covers one satellite's continuous arc in AmbParmList. The
                 // epoch range is copied so the float list can later drop arcs without touching
-                // RelatedBase.
+                // AmbParmList.
                 AmresultInfo am_Am = new AmresultInfo();
-                am_Am.Prn = this.RelatedBase[n].Prn;
-                am_Am.StartIndex = this.RelatedBase[n].StartIndex ;
-                am_Am.EndIndex = this.RelatedBase[n].EndIndex;
-                am_Am.StartGpsTime = this.HandledrAldata[am_Am.StartIndex ].EpochTime.Clone();
-                am_Am.EndGpsTime = this.HandledrAldata[am_Am.EndIndex].EpochTime.Clone();
+                am_Am.Prn = this.AmbParmList[n].Prn;
+                am_Am.StartIndex = this.AmbParmList[n].StartIndex ;
+                am_Am.EndIndex = this.AmbParmList[n].EndIndex;
+                am_Am.StartGpsTime = this.sdObsDatas[am_Am.StartIndex ].EpochTime.Clone();
+                am_Am.EndGpsTime = this.sdObsDatas[am_Am.EndIndex].EpochTime.Clone();
                 result.AmFloatList.Add(am_Am);
             }
             // The Lw fixed result is looked up for every mode, but only Lc reads it. It supplies
@@ -114,7 +114,7 @@ namespace PostProcess
             double wkp2glol1 = 0;
             double wkp2gal = GetCombinedIoef(f, h, 1.561098e9, 1.20714e9);
 
-            SpatialPosition pos0 = this.roverPos.Clone();
+            SpatialPosition pos0 = this.MovSite_Pos.Clone();
 
             // This is the a-priori sigma used to scale the constraint weight and to normalise the
             // final variance factor. Example: with PhaseStd 0.003, lamd 0.19 and a=1, b=0, it
@@ -187,16 +187,16 @@ namespace PostProcess
 
                 // Epochs outside every reference-satellite segment, or whose segment has no
                 // reference satellite in any system, add nothing to the normal equations.
-                for (i = 0; i < HandledrAldata.Count; i++)
+                for (i = 0; i < sdObsDatas.Count; i++)
                 {
 
 
 
                     int matchindex = -1;
 
-                    for (k3 = 0; k3 < this.RefSateSegments.Count; k3++)
+                    for (k3 = 0; k3 < this.m_StaPeriodList.Count; k3++)
                     {
-                        if (i < RefSateSegments[k3].StartIndex || i > RefSateSegments[k3].EndIndex)
+                        if (i < m_StaPeriodList[k3].StartIndex || i > m_StaPeriodList[k3].EndIndex)
                             continue;
                         matchindex = k3;
                         break;
@@ -204,13 +204,13 @@ namespace PostProcess
 
                     if (matchindex == -1)
                         continue;
-                    if (RefSateSegments[matchindex].RefSate == -1 &&
-                        RefSateSegments[matchindex].RefSateGlo == -1 && RefSateSegments[matchindex].RefSateCmp == -1)
+                    if (m_StaPeriodList[matchindex].RefSate == -1 &&
+                        m_StaPeriodList[matchindex].RefSateGlo == -1 && m_StaPeriodList[matchindex].RefSateCmp == -1)
                         continue;
 
-                    refsat = RefSateSegments[matchindex].RefSate;
-                    refsatglo = RefSateSegments[matchindex].RefSateGlo;
-                    refsatgal = RefSateSegments[matchindex].RefSateCmp;
+                    refsat = m_StaPeriodList[matchindex].RefSate;
+                    refsatglo = m_StaPeriodList[matchindex].RefSateGlo;
+                    refsatgal = m_StaPeriodList[matchindex].RefSateCmp;
 
 
                     double[] vs0 = new double[3];
@@ -233,23 +233,23 @@ namespace PostProcess
 
                     // The reference satellite is only usable if it is being solved in this epoch.
                     // Otherwise no double differences are formed for that system at this epoch.
-                    if (refsat != -1 && this.HandledrAldata[i].prnForSolve.Contains(refsat))
+                    if (refsat != -1 && this.sdObsDatas[i].prnForSolve.Contains(refsat))
                     {
-                        this.HandledrAldata[i].GetPhaseModSdf(wkp2, refsat, givenPos, pos0, out vs0, out ns0);
+                        this.sdObsDatas[i].GetPhaseModSdf(wkp2, refsat, RefSite_Pos, pos0, out vs0, out ns0);
                         // The ionospheric term is taken off the modelled single difference of the
                         // reference satellite. The same is done for every other satellite, so it
                         // cancels consistently in the double difference.
-                        n12 = GetIonoCorrection(a, b, 0.19029367279836487, 0.24421021342456825, HandledrAldata[i].AEle[refsat], HandledrAldata[i].BEle[refsat]);
+                        n12 = AntennaHeightCorrection(a, b, 0.19029367279836487, 0.24421021342456825, sdObsDatas[i].AEle[refsat], sdObsDatas[i].BEle[refsat]);
                         ns0 -= n12;
                         bRefg = true;
                     }
 
                     //GLONASS卫星
-                    if (refsatglo != -1 && this.HandledrAldata[i].prnForSolve.Contains(refsatglo))
+                    if (refsatglo != -1 && this.sdObsDatas[i].prnForSolve.Contains(refsatglo))
                     {
                         
-                        cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.HandledrAldata[i].channel[refsatglo]);
-                        cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.HandledrAldata[i].channel[refsatglo]);
+                        cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.sdObsDatas[i].channel[refsatglo]);
+                        cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.sdObsDatas[i].channel[refsatglo]);
 
                         #region 如果选择的是LC相位组合，则更改组合系数
                         if (SolvModeUsed == StaticSloveMode.Lc)
@@ -266,9 +266,9 @@ namespace PostProcess
 
                         
 
-                        this.HandledrAldata[i].GetPhaseModSdf(wkp2glol1, refsatglo, givenPos, pos0, out vsglo0, out nsglo0);
+                        this.sdObsDatas[i].GetPhaseModSdf(wkp2glol1, refsatglo, RefSite_Pos, pos0, out vsglo0, out nsglo0);
                         
-                        nl1l2 = GetIonoCorrection(c, e, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO2, HandledrAldata[i].AEle[refsatglo], HandledrAldata[i].BEle[refsatglo]);
+                        nl1l2 = AntennaHeightCorrection(c, e, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO2, sdObsDatas[i].AEle[refsatglo], sdObsDatas[i].BEle[refsatglo]);
                         nsglo0 -= nl1l2;
 
                         // The reference satellite's wavelength is kept separately because GLONASS
@@ -281,11 +281,11 @@ namespace PostProcess
 
                     
                     //北斗卫星
-                    if (refsatgal != -1 && this.HandledrAldata[i].prnForSolve.Contains(refsatgal))
+                    if (refsatgal != -1 && this.sdObsDatas[i].prnForSolve.Contains(refsatgal))
                     {
 
-                        this.HandledrAldata[i].GetPhaseModSdf(wkp2gal, refsatgal, givenPos, pos0, out refv, out refn);
-                        errFromRef = GetIonoCorrection(f, h, 0.19203948631027648, 0.2483493695843067, HandledrAldata[i].AEle[refsatgal], HandledrAldata[i].BEle[refsatgal]);
+                        this.sdObsDatas[i].GetPhaseModSdf(wkp2gal, refsatgal, RefSite_Pos, pos0, out refv, out refn);
+                        errFromRef = AntennaHeightCorrection(f, h, 0.19203948631027648, 0.2483493695843067, sdObsDatas[i].AEle[refsatgal], sdObsDatas[i].BEle[refsatgal]);
                         refn -= errFromRef;
 
 
@@ -300,9 +300,9 @@ namespace PostProcess
                     // a duplicate PRN, and prnForSolve is expected to hold each PRN only once.
                     SortedList<int, int[]> mySolList = new SortedList<int, int[]>();
 
-                    for (j = 0; j < this.HandledrAldata[i].prnForSolve.Count; j++)
+                    for (j = 0; j < this.sdObsDatas[i].prnForSolve.Count; j++)
                     {
-                        int curS = this.HandledrAldata[i].prnForSolve[j];
+                        int curS = this.sdObsDatas[i].prnForSolve[j];
 
                         // Reference satellites are skipped because they are the base of the double
                         // differences and carry no ambiguity column.
@@ -335,11 +335,11 @@ namespace PostProcess
                                 }
                             }
                         }
-                        for (k2 = 0; k2 < RelatedBase.Count; k2++)
+                        for (k2 = 0; k2 < AmbParmList.Count; k2++)
                         {
-                            if (RelatedBase[k2].Prn == curS)
+                            if (AmbParmList[k2].Prn == curS)
                             {
-                                if (i >= RelatedBase[k2].StartIndex && i <= RelatedBase[k2].EndIndex)
+                                if (i >= AmbParmList[k2].StartIndex && i <= AmbParmList[k2].EndIndex)
                                 {
                                     indeph3 = k2;
                                     break;
@@ -349,7 +349,7 @@ namespace PostProcess
 
 
                         // A satellite is used only if it has a float arc covering this epoch. Lc
-                        // also needs a fixed Lw arc. GLONASS also needs a RelatedBase arc for the
+                        // also needs a fixed Lw arc. GLONASS also needs a AmbParmList arc for the
                         // inter-frequency reference term.
                         if (indeph1 == -1
                             || (SolvModeUsed == StaticSloveMode.Lc && indeph2 == -1)
@@ -382,8 +382,8 @@ namespace PostProcess
                         // the continue branch.
                         if (curS < 35 && bRefg)
                         {
-                            HandledrAldata[i].GetPhaseModSdf(wkp2, curS, givenPos, pos0, out vs, out mydlt);
-                            errFromRef = GetIonoCorrection(a, b, 0.19029367279836487, 0.24421021342456825, HandledrAldata[i].AEle[curS], HandledrAldata[i].BEle[curS]);
+                            sdObsDatas[i].GetPhaseModSdf(wkp2, curS, RefSite_Pos, pos0, out vs, out mydlt);
+                            errFromRef = AntennaHeightCorrection(a, b, 0.19029367279836487, 0.24421021342456825, sdObsDatas[i].AEle[curS], sdObsDatas[i].BEle[curS]);
                             mydlt -= errFromRef;
 
                             vs[0] -= vs0[0];
@@ -392,7 +392,7 @@ namespace PostProcess
 
                             // The observed double difference in metres, minus the modelled double
                             // difference, gives the observed-minus-computed value for this pair.
-                            mydlt = lamd * (a * HandledrAldata[i].L1[curS] + b * HandledrAldata[i].L2[curS]) - mydlt - (lamd * (a * HandledrAldata[i].L1[refsat] + b * HandledrAldata[i].L2[refsat]) - ns0);
+                            mydlt = lamd * (a * sdObsDatas[i].L1[curS] + b * sdObsDatas[i].L2[curS]) - mydlt - (lamd * (a * sdObsDatas[i].L1[refsat] + b * sdObsDatas[i].L2[refsat]) - ns0);
 
                             if (double.IsNaN(result.AmFloatList[mySolList[curS][0]].NCombinCalued))
                             {
@@ -433,8 +433,8 @@ namespace PostProcess
                         else if (curS > 35 && curS < 67 && bRefgglo)
                         {
 
-                            cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.HandledrAldata[i].channel[curS]);
-                            cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.HandledrAldata[i].channel[curS]);
+                            cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.sdObsDatas[i].channel[curS]);
+                            cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.sdObsDatas[i].channel[curS]);
 
                             #region 如果选择的是LC相位组合，则更改组合系数
                             if (SolvModeUsed == StaticSloveMode.Lc)
@@ -448,8 +448,8 @@ namespace PostProcess
 
                             wkp2glol1 = GetCombinedIoef(c, e, cfreqGLO1, cfreqGLO2);
                             
-                            HandledrAldata[i].GetPhaseModSdf(wkp2glol1, curS, givenPos, pos0, out vs, out mydlt);
-                            errFromRef = GetIonoCorrection(c, e, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO2, HandledrAldata[i].AEle[curS], HandledrAldata[i].BEle[curS]);
+                            sdObsDatas[i].GetPhaseModSdf(wkp2glol1, curS, RefSite_Pos, pos0, out vs, out mydlt);
+                            errFromRef = AntennaHeightCorrection(c, e, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO2, sdObsDatas[i].AEle[curS], sdObsDatas[i].BEle[curS]);
                             mydlt -= errFromRef;
                             vs[0] -= vsglo0[0];
                             vs[1] -= vsglo0[1];
@@ -459,9 +459,9 @@ namespace PostProcess
                             // satellites having different wavelengths. Without it, the reference
                             // satellite's single-difference ambiguity would leak into the double
                             // difference.
-                            mydlt = lmdglol1l2 * (c * HandledrAldata[i].L1[curS] + e * HandledrAldata[i].L2[curS]) - mydlt -
-                                (lmdRefGlo * (c * HandledrAldata[i].L1[refsatglo] + e * HandledrAldata[i].L2[refsatglo]) - nsglo0) - 
-                                (lmdglol1l2 - lmdRefGlo) * (c * RelatedBase[mySolList[curS][2]].RefSdAM1 + e * RelatedBase[mySolList[curS][2]].RefSdAM2);
+                            mydlt = lmdglol1l2 * (c * sdObsDatas[i].L1[curS] + e * sdObsDatas[i].L2[curS]) - mydlt -
+                                (lmdRefGlo * (c * sdObsDatas[i].L1[refsatglo] + e * sdObsDatas[i].L2[refsatglo]) - nsglo0) - 
+                                (lmdglol1l2 - lmdRefGlo) * (c * AmbParmList[mySolList[curS][2]].RefSdAM1 + e * AmbParmList[mySolList[curS][2]].RefSdAM2);
                             if (double.IsNaN(result.AmFloatList[mySolList[curS][0]].NCombinCalued))
                             {
                                 if (SolvModeUsed == StaticSloveMode.Lc)
@@ -492,8 +492,8 @@ namespace PostProcess
                         }
                         else if (curS > 67 && bRefggal)
                         {
-                            HandledrAldata[i].GetPhaseModSdf(wkp2gal, curS, givenPos, pos0, out vs, out mydlt);
-                            errFromRef = GetIonoCorrection(f, h, 0.19203948631027648, 0.2483493695843067, HandledrAldata[i].AEle[curS], HandledrAldata[i].BEle[curS]);
+                            sdObsDatas[i].GetPhaseModSdf(wkp2gal, curS, RefSite_Pos, pos0, out vs, out mydlt);
+                            errFromRef = AntennaHeightCorrection(f, h, 0.19203948631027648, 0.2483493695843067, sdObsDatas[i].AEle[curS], sdObsDatas[i].BEle[curS]);
                             mydlt -= errFromRef;
 
 
@@ -501,8 +501,8 @@ namespace PostProcess
                             vs[1] -= refv[1];
                             vs[2] -= refv[2];
 
-                            mydlt = lamdglol1 * (f * HandledrAldata[i].L1[curS] + h * HandledrAldata[i].L2[curS]) - mydlt -
-                                (lamdglol1 * (f * HandledrAldata[i].L1[refsatgal] + h * HandledrAldata[i].L2[refsatgal]) - refn);
+                            mydlt = lamdglol1 * (f * sdObsDatas[i].L1[curS] + h * sdObsDatas[i].L2[curS]) - mydlt -
+                                (lamdglol1 * (f * sdObsDatas[i].L1[refsatgal] + h * sdObsDatas[i].L2[refsatgal]) - refn);
                             if (double.IsNaN(result.AmFloatList[mySolList[curS][0]].NCombinCalued))
                             {
                                 if (SolvModeUsed == StaticSloveMode.Lc)
@@ -573,7 +573,7 @@ namespace PostProcess
                         
                         result.AmFloatList[mySolList[curS][0]].RelatedCombinObsNum++;
                         result.AmFloatList[mySolList[curS][0]].CombinRms += (mydlt * mydlt);
-                        result.Reslist.AddResidual(0, curS, HandledrAldata[i].EpochTime, mydlt);
+                        result.Reslist.AddResidual(0, curS, sdObsDatas[i].EpochTime, mydlt);
                     }
                     #endregion
 
@@ -597,28 +597,28 @@ namespace PostProcess
 
                         //先计算参考星的卫星钟差部分
 
-                        if (refsat != -1 && this.HandledrAldata[i].prnForSolve.Contains(refsat))
+                        if (refsat != -1 && this.sdObsDatas[i].prnForSolve.Contains(refsat))
                         {
                             wkpL2 = 1.6469444444444445;
-                            this.HandledrAldata[i].GetPhaseModSdf(wkpL2, refsat, givenPos, pos0, out vs0, out ns0);
-                            n12 = GetIonoCorrection(0, 1, 0.19029367279836487, 0.24421021342456825, HandledrAldata[i].AEle[refsat], HandledrAldata[i].BEle[refsat]);
+                            this.sdObsDatas[i].GetPhaseModSdf(wkpL2, refsat, RefSite_Pos, pos0, out vs0, out ns0);
+                            n12 = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsDatas[i].AEle[refsat], sdObsDatas[i].BEle[refsat]);
                             ns0 -= n12;
                             bRefg = true;
                         }
 
                         //GLONASS卫星
-                        if (refsatglo != -1 && this.HandledrAldata[i].prnForSolve.Contains(refsatglo))
+                        if (refsatglo != -1 && this.sdObsDatas[i].prnForSolve.Contains(refsatglo))
                         {
 
-                            cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.HandledrAldata[i].channel[refsatglo]);
-                            cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.HandledrAldata[i].channel[refsatglo]);
+                            cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.sdObsDatas[i].channel[refsatglo]);
+                            cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.sdObsDatas[i].channel[refsatglo]);
                             wkpL2 = GetCombinedIoef(0, 1, cfreqGLO1, cfreqGLO2);
 
-                            this.HandledrAldata[i].GetPhaseModSdf(wkpL2, refsatglo, givenPos, pos0, out vsglo0, out nsglo0);
+                            this.sdObsDatas[i].GetPhaseModSdf(wkpL2, refsatglo, RefSite_Pos, pos0, out vsglo0, out nsglo0);
                             // The GLONASS L2 reference ionospheric correction here passes the L1
                             // wavelength twice, while the per-satellite call below passes L1 and
                             // L2.
-                            nl1l2 = GetIonoCorrection(0, 1, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO1, HandledrAldata[i].AEle[refsatglo], HandledrAldata[i].BEle[refsatglo]);
+                            nl1l2 = AntennaHeightCorrection(0, 1, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO1, sdObsDatas[i].AEle[refsatglo], sdObsDatas[i].BEle[refsatglo]);
                             nsglo0 -= nl1l2;
 
                             lmdRefGlo = GetCombinedWavelength(0, 1, cfreqGLO1, cfreqGLO2);
@@ -627,12 +627,12 @@ namespace PostProcess
                         }
 
                         //北斗卫星
-                        if (refsatgal != -1 && this.HandledrAldata[i].prnForSolve.Contains(refsatgal))
+                        if (refsatgal != -1 && this.sdObsDatas[i].prnForSolve.Contains(refsatgal))
                         {
                             wkpL2 = 1.7032461936225223;
 
-                            this.HandledrAldata[i].GetPhaseModSdf(wkpL2, refsatgal, givenPos, pos0, out refv, out refn);
-                            errFromRef = GetIonoCorrection(0, 1, 0.19203948631027648, 0.2483493695843067, HandledrAldata[i].AEle[refsatgal], HandledrAldata[i].BEle[refsatgal]);
+                            this.sdObsDatas[i].GetPhaseModSdf(wkpL2, refsatgal, RefSite_Pos, pos0, out refv, out refn);
+                            errFromRef = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067, sdObsDatas[i].AEle[refsatgal], sdObsDatas[i].BEle[refsatgal]);
                             refn -= errFromRef;
 
 
@@ -658,17 +658,17 @@ namespace PostProcess
                             {
                                 wkpL2 = 1.6469444444444445;
                                 double ll2 = 0.24421021342456825;
-                                HandledrAldata[i].GetPhaseModSdf(wkpL2, curS, givenPos, pos0, out vs, out mydlt);
+                                sdObsDatas[i].GetPhaseModSdf(wkpL2, curS, RefSite_Pos, pos0, out vs, out mydlt);
 
-                                errFromRef = GetIonoCorrection(0, 1, 0.19029367279836487, 0.24421021342456825,
-                                   HandledrAldata[i].AEle[curS], HandledrAldata[i].BEle[curS]);
+                                errFromRef = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825,
+                                   sdObsDatas[i].AEle[curS], sdObsDatas[i].BEle[curS]);
                                 mydlt -= errFromRef;
 
                                 vs[0] -= vs0[0];
                                 vs[1] -= vs0[1];
                                 vs[2] -= vs0[2];
 
-                                mydlt = ll2 * (0 * HandledrAldata[i].L1[curS] + 1 * HandledrAldata[i].L2[curS]) - mydlt - (ll2 * (0 * HandledrAldata[i].L1[refsat] + 1 * HandledrAldata[i].L2[refsat]) - ns0);
+                                mydlt = ll2 * (0 * sdObsDatas[i].L1[curS] + 1 * sdObsDatas[i].L2[curS]) - mydlt - (ll2 * (0 * sdObsDatas[i].L1[refsat] + 1 * sdObsDatas[i].L2[refsat]) - ns0);
                                 if (double.IsNaN(result.AmFloatList[mySolList[curS][0]].N2Calued))
                                 {
                                     result.AmFloatList[mySolList[curS][0]].N2Calued = Math.Round((mydlt) / ll2);
@@ -680,23 +680,23 @@ namespace PostProcess
                             }
                             else if (curS > 35 && curS < 67 && bRefgglo)
                             {
-                                cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.HandledrAldata[i].channel[curS]);
-                                cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.HandledrAldata[i].channel[curS]);
+                                cfreqGLO1 = GPSData.Constant.GetGloL1Fre((int)this.sdObsDatas[i].channel[curS]);
+                                cfreqGLO2 = GPSData.Constant.GetGloL2Fre((int)this.sdObsDatas[i].channel[curS]);
 
                                 wkpL2 = GetCombinedIoef(0, 1, cfreqGLO1, cfreqGLO2);
                                 lmdglol1l2 = GetCombinedWavelength(0, 1, cfreqGLO1, cfreqGLO2);
 
-                                HandledrAldata[i].GetPhaseModSdf(wkpL2, curS, givenPos, pos0, out vs, out mydlt);
-                                errFromRef = GetIonoCorrection(0, 1, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO2, HandledrAldata[i].AEle[curS], HandledrAldata[i].BEle[curS]);
+                                sdObsDatas[i].GetPhaseModSdf(wkpL2, curS, RefSite_Pos, pos0, out vs, out mydlt);
+                                errFromRef = AntennaHeightCorrection(0, 1, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO2, sdObsDatas[i].AEle[curS], sdObsDatas[i].BEle[curS]);
                                 mydlt -= errFromRef;
                                 vs[0] -= vsglo0[0];
                                 vs[1] -= vsglo0[1];
                                 vs[2] -= vsglo0[2];
 
 
-                                mydlt = lmdglol1l2 * (0 * HandledrAldata[i].L1[curS] + 1 * HandledrAldata[i].L2[curS]) - mydlt -
-                                    (lmdRefGlo * (0 * HandledrAldata[i].L1[refsatglo] + 1 * HandledrAldata[i].L2[refsatglo]) - nsglo0) - 
-                                    (lmdglol1l2 - lmdRefGlo) * (0 * RelatedBase[mySolList[curS][2]].RefSdAM1 + 1 * RelatedBase[mySolList[curS][2]].RefSdAM2);
+                                mydlt = lmdglol1l2 * (0 * sdObsDatas[i].L1[curS] + 1 * sdObsDatas[i].L2[curS]) - mydlt -
+                                    (lmdRefGlo * (0 * sdObsDatas[i].L1[refsatglo] + 1 * sdObsDatas[i].L2[refsatglo]) - nsglo0) - 
+                                    (lmdglol1l2 - lmdRefGlo) * (0 * AmbParmList[mySolList[curS][2]].RefSdAM1 + 1 * AmbParmList[mySolList[curS][2]].RefSdAM2);
                                 if (double.IsNaN(result.AmFloatList[mySolList[curS][0]].N2Calued))
                                 {
                                     result.AmFloatList[mySolList[curS][0]].N2Calued = Math.Round((mydlt) / lmdglol1l2);
@@ -710,15 +710,15 @@ namespace PostProcess
                             {
                                 wkpL2 = 1.7032461936225223;
                                 double lamdcmpL2 = 0.2483493695843067;
-                                HandledrAldata[i].GetPhaseModSdf(wkpL2, curS, givenPos, pos0, out vs, out mydlt);
-                                errFromRef = GetIonoCorrection(0, 1, 0.19203948631027648, 0.2483493695843067,
-                             HandledrAldata[i].AEle[curS], HandledrAldata[i].BEle[curS]);
+                                sdObsDatas[i].GetPhaseModSdf(wkpL2, curS, RefSite_Pos, pos0, out vs, out mydlt);
+                                errFromRef = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067,
+                             sdObsDatas[i].AEle[curS], sdObsDatas[i].BEle[curS]);
                                 mydlt -= errFromRef;
                                 vs[0] -= refv[0];
                                 vs[1] -= refv[1];
                                 vs[2] -= refv[2];
 
-                                mydlt = lamdcmpL2 * (0 * HandledrAldata[i].L1[curS] + 1 * HandledrAldata[i].L2[curS]) - mydlt - (lamdcmpL2 * (0 * HandledrAldata[i].L1[refsatgal] + 1 * HandledrAldata[i].L2[refsatgal]) - refn);
+                                mydlt = lamdcmpL2 * (0 * sdObsDatas[i].L1[curS] + 1 * sdObsDatas[i].L2[curS]) - mydlt - (lamdcmpL2 * (0 * sdObsDatas[i].L1[refsatgal] + 1 * sdObsDatas[i].L2[refsatgal]) - refn);
                                 if (double.IsNaN(result.AmFloatList[mySolList[curS][0]].N2Calued))
                                 {
                                     result.AmFloatList[mySolList[curS][0]].N2Calued = Math.Round((mydlt) / lamdcmpL2);
@@ -759,7 +759,7 @@ namespace PostProcess
                            
                             result.AmFloatList[mySolList[curS][0]].RelatedL2ObsNum++;
                             result.AmFloatList[mySolList[curS][0]].L2Rms += (mydlt * mydlt);
-                            result.Reslist.AddResidual(1, curS, HandledrAldata[i].EpochTime, mydlt);
+                            result.Reslist.AddResidual(1, curS, sdObsDatas[i].EpochTime, mydlt);
                         }
 
                         //求法方程
@@ -821,15 +821,15 @@ namespace PostProcess
                 {
                     // An optional a-priori position adds a 3x3 weight to the coordinate block. The
                     // weight is the inverse constraint covariance scaled by N12_0, and the offset
-                    // vc pulls the solution toward constraintPos.
-                    if (useConstraint && constraintPos != null && 
-                        constraintDxyz != null && constraintDxyz.Columns == 3 && constraintDxyz.Rows == 3)
+                    // vc pulls the solution toward DgpsPosition.
+                    if (IsQuickMode && DgpsPosition != null && 
+                        DgpsCovariance != null && DgpsCovariance.Columns == 3 && DgpsCovariance.Rows == 3)
                     {
-                        Matrix DA = constraintDxyz.InvertGaussJordan() *N12_0;
+                        Matrix DA = DgpsCovariance.InvertGaussJordan() *N12_0;
                         Matrix vc = new Matrix(3, 1);
-                        vc[0, 0] = constraintPos.x - pos0.x;
-                        vc[1, 0] = constraintPos.y - pos0.y;
-                        vc[2, 0] = constraintPos.z - pos0.z;
+                        vc[0, 0] = DgpsPosition.x - pos0.x;
+                        vc[1, 0] = DgpsPosition.y - pos0.y;
+                        vc[2, 0] = DgpsPosition.z - pos0.z;
                         Matrix qw = DA * vc;
                         for (i = 0; i < 3; i++)
                         {
@@ -898,9 +898,9 @@ namespace PostProcess
 
             }
             // The baseline runs from the fixed base position to the estimated rover position.
-            result.DX = pos0.x - givenPos.x;
-            result.DY = pos0.y - givenPos.y;
-            result.DZ = pos0.z - givenPos.z;
+            result.DX = pos0.x - RefSite_Pos.x;
+            result.DY = pos0.y - RefSite_Pos.y;
+            result.DZ = pos0.z - RefSite_Pos.z;
             result.DXYZ = new Matrix(3, 3);
             for (i = 0; i < 3; i++)
             {
@@ -930,7 +930,7 @@ namespace PostProcess
             PlanePosition a_dpstart = new PlanePosition();
             PlanePosition a_dpend = new PlanePosition();
 
-            GeoPosition givenPosstart = this.givenPos.ConvertToGeoPosition();
+            GeoPosition givenPosstart = this.RefSite_Pos.ConvertToGeoPosition();
             QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, givenPosstart.b, givenPosstart.l, givenPosstart.h, out a_dpstart.n, out a_dpstart.e, out a_dpstart.u);
             QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, blh.b, blh.l, blh.h, out a_dpend.n, out a_dpend.e, out a_dpend.u);
             // The horizontal length is taken as the slant length with the projected height
@@ -969,9 +969,9 @@ namespace PostProcess
         
 
             // The rover position is updated so that later solves start from this float solution.
-            roverPos.x = givenPos.x + result.DX;
-            roverPos.y = givenPos.y + result.DY;
-            roverPos.z = givenPos.z + result.DZ;
+            MovSite_Pos.x = RefSite_Pos.x + result.DX;
+            MovSite_Pos.y = RefSite_Pos.y + result.DY;
+            MovSite_Pos.z = RefSite_Pos.z + result.DZ;
 
 
             return true;

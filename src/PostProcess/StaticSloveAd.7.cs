@@ -42,13 +42,13 @@ namespace PostProcess
                 lastSolveperoidIndex = -1;
                 for (i = 0; i < fltresult.AmFloatList.Count; i++)
                 {
-                    // This stays -1 when no entry of m1rWoG0MC fully contains the ambiguity's
+                    // This stays -1 when no entry of m_StaPeriodList fully contains the ambiguity's
                     // index range.
                     curSolveperoidIndex = -1;
                     int j;
-                    for (j = 0; j < m1rWoG0MC.Count; j++)
+                    for (j = 0; j < m_StaPeriodList.Count; j++)
                     {
-                        if (fltresult.AmFloatList[i].StartIndex >= m1rWoG0MC[j].StartIndex && fltresult.AmFloatList[i].EndIndex <= m1rWoG0MC[j].EndIndex)
+                        if (fltresult.AmFloatList[i].StartIndex >= m_StaPeriodList[j].StartIndex && fltresult.AmFloatList[i].EndIndex <= m_StaPeriodList[j].EndIndex)
                         {
                             curSolveperoidIndex = j;
                             break;
@@ -757,8 +757,8 @@ namespace PostProcess
                             iGetFixSolveLL(SolvModeUsed, curProcessingFltResult, out _marFormatData, out _arrModeStat, out _arrCLGF, out __marCLMetric);//准备数据
 
                             bool block = false;
-                            // The block flag follows tPngSqdDq, not SolvModeUsed.
-                            if (tPngSqdDq == StaticSloveMode.L1L2)
+                            // The block flag follows usedsolvemode, not SolvModeUsed.
+                            if (usedsolvemode == StaticSloveMode.L1L2)
                             {
                                 block = true;
                             }

@@ -102,7 +102,7 @@ namespace PostProcess
             double ionCoef_CMP = GetCombinedIoef(da2, db2, 1.561098e+09, 1.20714e+09);
             // Works on a copy, so the stored rover position changes only once, after the
             // iterations finish.
-            SpatialPosition baseline = fRFu1gPmm.Clone();//基线
+            SpatialPosition baseline = MovSite_Pos.Clone();//基线
 
             Matrix DXYZ = new Matrix();
 
@@ -151,15 +151,15 @@ namespace PostProcess
                 Matrix W = new Matrix(3, 1);	 // 法方程右边自由项；
                 Matrix WW = new Matrix(3, 1); 
 
-                for (i1 = 0; i1 < TWoTyug6q.Count; i1++)
+                for (i1 = 0; i1 < sdObsDatas.Count; i1++)
                 {
                     //查找历元所在的解算时段
                     int iTemp = -1;
                     // An epoch outside every solve period, or a period with no reference satellite
                     // in any system, adds nothing to the equations.
-                    for (j1 = 0; j1 < m1rWoG0MC.Count; j1++)
+                    for (j1 = 0; j1 < m_StaPeriodList.Count; j1++)
                     {
-                        if (i1 >= m1rWoG0MC[j1].StartIndex && i1 <= m1rWoG0MC[j1].EndIndex)
+                        if (i1 >= m_StaPeriodList[j1].StartIndex && i1 <= m_StaPeriodList[j1].EndIndex)
                         {
                             iTemp = j1;//第j1个解算时段内
                             break;
@@ -167,10 +167,10 @@ namespace PostProcess
                     }
 
                     if (iTemp == -1) continue;
-                    if (m1rWoG0MC[iTemp].RefSate == -1 && m1rWoG0MC[iTemp].RefSateGlo == -1 && m1rWoG0MC[iTemp].RefSateCmp == -1) continue;
-                    irefPrn = m1rWoG0MC[iTemp].RefSate;//参考卫星号,GPS
-                    irefPrn_GLO = m1rWoG0MC[iTemp].RefSateGlo;//参考卫星号,GLO
-                    irefPrn_CMP = m1rWoG0MC[iTemp].RefSateCmp;//参考卫星号,CMP
+                    if (m_StaPeriodList[iTemp].RefSate == -1 && m_StaPeriodList[iTemp].RefSateGlo == -1 && m_StaPeriodList[iTemp].RefSateCmp == -1) continue;
+                    irefPrn = m_StaPeriodList[iTemp].RefSate;//参考卫星号,GPS
+                    irefPrn_GLO = m_StaPeriodList[iTemp].RefSateGlo;//参考卫星号,GLO
+                    irefPrn_CMP = m_StaPeriodList[iTemp].RefSateCmp;//参考卫星号,CMP
 
                     double[] ext_n = new double[3];
                     double[] ext_n_GLO = new double[3];
@@ -190,19 +190,19 @@ namespace PostProcess
                     // The reference satellite's model terms and corrected range are computed once
                     // per epoch. Every other satellite of that system is then differenced against
                     // them.
-                    if (TWoTyug6q[i1].prnForSolve.Contains(irefPrn))
+                    if (sdObsDatas[i1].prnForSolve.Contains(irefPrn))
                     {
-                        TWoTyug6q[i1].GetPhaseModSdf(ionCoef, irefPrn, aq3K21VbY, baseline, ref dPhaseMod_n, ref ext_n[1]);
+                        sdObsDatas[i1].GetPhaseModSdf(ionCoef, irefPrn, RefSite_Pos, baseline, ref dPhaseMod_n, ref ext_n[1]);
                         // GPS L1 and L2 wavelengths (c/f) in metres, passed with the elevations of
                         // both receivers.
-                        double reltocorr = KfUsjUe60(da1, db1, 0.19029367279836487, 0.24421021342456825,
-                            TWoTyug6q[i1].AEle[irefPrn], TWoTyug6q[i1].BEle[irefPrn]);
+                        double reltocorr = AntennaHeightCorrection(da1, db1, 0.19029367279836487, 0.24421021342456825,
+                            sdObsDatas[i1].AEle[irefPrn], sdObsDatas[i1].BEle[irefPrn]);
                         ext_n[1] -= reltocorr;
                         flag_n = true;
                     }
-                    if (TWoTyug6q[i1].prnForSolve.Contains(irefPrn_GLO))
+                    if (sdObsDatas[i1].prnForSolve.Contains(irefPrn_GLO))
                     {
-                        double n_freqL_1 = GPSData.Constant.GetGloL1Fre((int)TWoTyug6q[i1].channel[irefPrn_GLO]), n_freqL_2 = GPSData.Constant.GetGloL2Fre((int)TWoTyug6q[i1].channel[irefPrn_GLO]);
+                        double n_freqL_1 = GPSData.Constant.GetGloL1Fre((int)sdObsDatas[i1].channel[irefPrn_GLO]), n_freqL_2 = GPSData.Constant.GetGloL2Fre((int)sdObsDatas[i1].channel[irefPrn_GLO]);
 
 
                         // GLONASS Lc coefficients come from this reference satellite's own channel
@@ -215,9 +215,9 @@ namespace PostProcess
                         ionCoef_GLO = GetCombinedIoef(da1_GLO, db1_GLO, n_freqL_1, n_freqL_2);
 
 
-                        TWoTyug6q[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, aq3K21VbY, baseline, ref dPhaseMod_n_GLO, ref ext_n_GLO[1]);
-                        double reltocorr = KfUsjUe60(da1_GLO, db1_GLO, 2.99792458e+08 / n_freqL_1, 2.99792458e+08 / n_freqL_2,
-                            TWoTyug6q[i1].AEle[irefPrn_GLO], TWoTyug6q[i1].BEle[irefPrn_GLO]);
+                        sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, RefSite_Pos, baseline, ref dPhaseMod_n_GLO, ref ext_n_GLO[1]);
+                        double reltocorr = AntennaHeightCorrection(da1_GLO, db1_GLO, 2.99792458e+08 / n_freqL_1, 2.99792458e+08 / n_freqL_2,
+                            sdObsDatas[i1].AEle[irefPrn_GLO], sdObsDatas[i1].BEle[irefPrn_GLO]);
                         ext_n_GLO[1] -= reltocorr;
                         // The reference satellite's combined wavelength is kept separately,
                         // because other GLONASS satellites on different channels have different
@@ -225,11 +225,11 @@ namespace PostProcess
                         wave_GLO = GetCombinedWavelength(da1_GLO, db1_GLO, n_freqL_1, n_freqL_2);  //GLO参考卫星组合波长
                         flag_n_GLO = true;
                     }
-                    if (TWoTyug6q[i1].prnForSolve.Contains(irefPrn_CMP))
+                    if (sdObsDatas[i1].prnForSolve.Contains(irefPrn_CMP))
                     {
-                        TWoTyug6q[i1].GetPhaseModSdf(ionCoef_CMP, irefPrn_CMP, aq3K21VbY, baseline, ref dPhaseMod_n_CMP, ref ext_n_CMP[1]);
-                        double reltocorr = KfUsjUe60(da2, db2, 0.19203948631027648, 0.2483493695843067,
-                            TWoTyug6q[i1].AEle[irefPrn_CMP], TWoTyug6q[i1].BEle[irefPrn_CMP]);
+                        sdObsDatas[i1].GetPhaseModSdf(ionCoef_CMP, irefPrn_CMP, RefSite_Pos, baseline, ref dPhaseMod_n_CMP, ref ext_n_CMP[1]);
+                        double reltocorr = AntennaHeightCorrection(da2, db2, 0.19203948631027648, 0.2483493695843067,
+                            sdObsDatas[i1].AEle[irefPrn_CMP], sdObsDatas[i1].BEle[irefPrn_CMP]);
                         ext_n_CMP[1] -= reltocorr;
                         flag_n_CMP = true;
                     }
@@ -239,9 +239,9 @@ namespace PostProcess
                     SortedList<int, int[]> saPrnOrder = new SortedList<int, int[]>();//模糊度固定及浮点解列表索引值
 
                         //找出模糊度列表中的相对应的卫星
-                    for (j1 = 0; j1 < TWoTyug6q[i1].prnForSolve.Count; j1++)
+                    for (j1 = 0; j1 < sdObsDatas[i1].prnForSolve.Count; j1++)
                     {
-                        int iPrn = TWoTyug6q[i1].prnForSolve[j1];
+                        int iPrn = sdObsDatas[i1].prnForSolve[j1];
                         if (iPrn == irefPrn || iPrn == irefPrn_GLO|| iPrn == irefPrn_CMP) continue;
                         int ifind = -1;
                         int ifind_GLO = -1;
@@ -272,11 +272,11 @@ namespace PostProcess
                             }
                         }
                         //对应双差模糊度参数的索引
-                        for (int k1 = 0; k1 < Bxttq4ybN.Count; k1++)
+                        for (int k1 = 0; k1 < AmbParmList.Count; k1++)
                         {
                             //判断历元及卫星是否匹配
-                            if (Bxttq4ybN[k1].Prn == iPrn && 
-                                i1 >= Bxttq4ybN[k1].StartIndex && i1 <= Bxttq4ybN[k1].EndIndex)
+                            if (AmbParmList[k1].Prn == iPrn && 
+                                i1 >= AmbParmList[k1].StartIndex && i1 <= AmbParmList[k1].EndIndex)
                             {
                                 ifind_CMP = k1;
                                 break;
@@ -310,9 +310,9 @@ namespace PostProcess
                         // skipped.
                         if (iPrn < 35 && flag_n)  //GPS
                         {
-                            TWoTyug6q[i1].GetPhaseModSdf(ionCoef, iPrn, aq3K21VbY, baseline, ref dPhaseMod_m, ref ext_p[1]);
-                            double reltocorr = KfUsjUe60(da1, db1, 0.19029367279836487, 0.24421021342456825,
-                                TWoTyug6q[i1].AEle[iPrn], TWoTyug6q[i1].BEle[iPrn]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m, ref ext_p[1]);
+                            double reltocorr = AntennaHeightCorrection(da1, db1, 0.19029367279836487, 0.24421021342456825,
+                                sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                             ext_p[1] -= reltocorr;
 
                             // The design row is this satellite's partials minus the reference
@@ -321,8 +321,8 @@ namespace PostProcess
                             Bab[j1, 1] = dPhaseMod_m[1] - dPhaseMod_n[1];
                             Bab[j1, 2] = dPhaseMod_m[2] - dPhaseMod_n[2];
                             // 计算双差观测值残差
-                            gross_d = (GPSlamda * ((TWoTyug6q[i1].L1[iPrn] * da1) + (TWoTyug6q[i1].L2[iPrn] * db1)) - ext_p[1])
-             - (GPSlamda * ((TWoTyug6q[i1].L1[irefPrn] * da1) + (TWoTyug6q[i1].L2[irefPrn] * db1)) - ext_n[1]);
+                            gross_d = (GPSlamda * ((sdObsDatas[i1].L1[iPrn] * da1) + (sdObsDatas[i1].L2[iPrn] * db1)) - ext_p[1])
+             - (GPSlamda * ((sdObsDatas[i1].L1[irefPrn] * da1) + (sdObsDatas[i1].L2[irefPrn] * db1)) - ext_n[1]);
                             if (SolvModeUsed == StaticSloveMode.Lc)  //Lc使用窄巷及宽巷模糊度
                                 gross_d -= (db3 * sresult.AmFixedList[saPrnOrder[iPrn][0]].NCombinCalued
                                 + db4 * sresult_Phs.AmFixedList[saPrnOrder[iPrn][1]].NCombinCalued) * GPSlamda;
@@ -332,7 +332,7 @@ namespace PostProcess
                         }
                         else if (iPrn > 35 && iPrn < 67 && flag_n_GLO) //GLO
                         {
-                            double freqL_1 = GPSData.Constant.GetGloL1Fre((int)TWoTyug6q[i1].channel[iPrn]), freqL_2 = GPSData.Constant.GetGloL2Fre((int)TWoTyug6q[i1].channel[iPrn]);
+                            double freqL_1 = GPSData.Constant.GetGloL1Fre((int)sdObsDatas[i1].channel[iPrn]), freqL_2 = GPSData.Constant.GetGloL2Fre((int)sdObsDatas[i1].channel[iPrn]);
                             if (SolvModeUsed == StaticSloveMode.Lc)
                             {
                                 da1_GLO = Math.Pow(freqL_1, 2) / (Math.Pow(freqL_1, 2) - Math.Pow(freqL_2, 2));
@@ -341,18 +341,18 @@ namespace PostProcess
                             GLOlamda = GetCombinedWavelength(da1_GLO, db1_GLO, freqL_1, freqL_2);
                             ionCoef_GLO = GetCombinedIoef(da1_GLO, db1_GLO, freqL_1, freqL_2);
 
-                            TWoTyug6q[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, aq3K21VbY, baseline, ref dPhaseMod_m_GLO, ref ext_p[1]);
-                            double reltocorr = KfUsjUe60(da1_GLO, db1_GLO, 2.99792458e+08 / freqL_1, 2.99792458e+08 / freqL_2,
-                                TWoTyug6q[i1].AEle[iPrn], TWoTyug6q[i1].BEle[iPrn]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_GLO, ref ext_p[1]);
+                            double reltocorr = AntennaHeightCorrection(da1_GLO, db1_GLO, 2.99792458e+08 / freqL_1, 2.99792458e+08 / freqL_2,
+                                sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                             ext_p[1] -= reltocorr;
 
                             Bab[j1, 0] = dPhaseMod_m_GLO[0] - dPhaseMod_n_GLO[0];
                             Bab[j1, 1] = dPhaseMod_m_GLO[1] - dPhaseMod_n_GLO[1];
                             Bab[j1, 2] = dPhaseMod_m_GLO[2] - dPhaseMod_n_GLO[2];
                             // 计算双差观测值残差
-                            gross_d = (GLOlamda * ((TWoTyug6q[i1].L1[iPrn] * da1_GLO) + (TWoTyug6q[i1].L2[iPrn] * db1_GLO)) - ext_p[1])
-                                -(wave_GLO * ((TWoTyug6q[i1].L1[irefPrn_GLO] * da1_GLO) + (TWoTyug6q[i1].L2[irefPrn_GLO] * db1_GLO)) - ext_n_GLO[1])
-                                -(GLOlamda-wave_GLO)*(da1_GLO * Bxttq4ybN[saPrnOrder[iPrn][2]].RefSdAM1+db1_GLO * Bxttq4ybN[saPrnOrder[iPrn][2]].RefSdAM2);
+                            gross_d = (GLOlamda * ((sdObsDatas[i1].L1[iPrn] * da1_GLO) + (sdObsDatas[i1].L2[iPrn] * db1_GLO)) - ext_p[1])
+                                -(wave_GLO * ((sdObsDatas[i1].L1[irefPrn_GLO] * da1_GLO) + (sdObsDatas[i1].L2[irefPrn_GLO] * db1_GLO)) - ext_n_GLO[1])
+                                -(GLOlamda-wave_GLO)*(da1_GLO * AmbParmList[saPrnOrder[iPrn][2]].RefSdAM1+db1_GLO * AmbParmList[saPrnOrder[iPrn][2]].RefSdAM2);
                             if (SolvModeUsed == StaticSloveMode.Lc)  //Lc使用窄巷及宽巷模糊度
                             {
                                 // The GLONASS narrow- and wide-lane split uses this satellite's
@@ -366,17 +366,17 @@ namespace PostProcess
                         }
                         else if (iPrn > 67 && flag_n_CMP) //CMP
                         {
-                            TWoTyug6q[i1].GetPhaseModSdf(ionCoef_CMP, iPrn, aq3K21VbY, baseline, ref dPhaseMod_m_CMP, ref ext_p[1]);
-                            double reltocorr = KfUsjUe60(da2, db2, 0.19203948631027648, 0.2483493695843067,
-                                TWoTyug6q[i1].AEle[iPrn], TWoTyug6q[i1].BEle[iPrn]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_CMP, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_CMP, ref ext_p[1]);
+                            double reltocorr = AntennaHeightCorrection(da2, db2, 0.19203948631027648, 0.2483493695843067,
+                                sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                             ext_p[1] -= reltocorr;
 
                             Bab[j1, 0] = dPhaseMod_m_CMP[0] - dPhaseMod_n_CMP[0];
                             Bab[j1, 1] = dPhaseMod_m_CMP[1] - dPhaseMod_n_CMP[1];
                             Bab[j1, 2] = dPhaseMod_m_CMP[2] - dPhaseMod_n_CMP[2];
                             // 计算双差观测值残差
-                            gross_d = (CMPlamda * ((TWoTyug6q[i1].L1[iPrn] * da2) + (TWoTyug6q[i1].L2[iPrn] * db2)) - ext_p[1])
-                - (CMPlamda * ((TWoTyug6q[i1].L1[irefPrn_CMP] * da2) + (TWoTyug6q[i1].L2[irefPrn_CMP] * db2)) - ext_n_CMP[1]);
+                            gross_d = (CMPlamda * ((sdObsDatas[i1].L1[iPrn] * da2) + (sdObsDatas[i1].L2[iPrn] * db2)) - ext_p[1])
+                - (CMPlamda * ((sdObsDatas[i1].L1[irefPrn_CMP] * da2) + (sdObsDatas[i1].L2[irefPrn_CMP] * db2)) - ext_n_CMP[1]);
                             if (SolvModeUsed == StaticSloveMode.Lc)  //Lc使用窄巷及宽巷模糊度
                                 gross_d -= (0.5639320029563932 * sresult.AmFixedList[saPrnOrder[iPrn][0]].NCombinCalued
                                 + 1.9232363106605321 * sresult_Phs.AmFixedList[saPrnOrder[iPrn][1]].NCombinCalued) * CMPlamda;
@@ -419,7 +419,7 @@ namespace PostProcess
                             sresult.AmFixedList[saPrnOrder[iPrn][0]].CombinRms += gross_d * gross_d;
 
                             sresult.Reslist.AddResidual(0, iPrn,
-                                TWoTyug6q[i1].EpochTime, gross_d);
+                                sdObsDatas[i1].EpochTime, gross_d);
                         }
                     }
 
@@ -438,36 +438,36 @@ namespace PostProcess
                         flag_n_GLO = false;
                         flag_n_CMP = false;
                         //我观测到了irefPrn
-                        if (TWoTyug6q[i1].prnForSolve.Contains(irefPrn))
+                        if (sdObsDatas[i1].prnForSolve.Contains(irefPrn))
                         {
                             // L2 ionosphere coefficient (f1/f2)² = (1575.42/1227.6)² = 1.6469 for
                             // GPS. The BeiDou value below comes from its own frequency pair.
                             double m2 = 1.6469444444444445;
-                            TWoTyug6q[i1].GetPhaseModSdf(m2, irefPrn, aq3K21VbY, baseline, ref dPhaseMod_n, ref ext_n[1]);
-                            double reltocorr = KfUsjUe60(0, 1, 0.19029367279836487, 0.24421021342456825,
-                                TWoTyug6q[i1].AEle[irefPrn], TWoTyug6q[i1].BEle[irefPrn]);
+                            sdObsDatas[i1].GetPhaseModSdf(m2, irefPrn, RefSite_Pos, baseline, ref dPhaseMod_n, ref ext_n[1]);
+                            double reltocorr = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825,
+                                sdObsDatas[i1].AEle[irefPrn], sdObsDatas[i1].BEle[irefPrn]);
                             ext_n[1] -= reltocorr;
                             flag_n = true;
                         }
                         //我观测到了irefPrn__GLO
-                        if (TWoTyug6q[i1].prnForSolve.Contains(irefPrn_GLO))
+                        if (sdObsDatas[i1].prnForSolve.Contains(irefPrn_GLO))
                         {
-                            double n_freqL_1 = GPSData.Constant.GetGloL1Fre((int)TWoTyug6q[i1].channel[irefPrn_GLO]), n_freqL_2 = GPSData.Constant.GetGloL2Fre((int)TWoTyug6q[i1].channel[irefPrn_GLO]);
+                            double n_freqL_1 = GPSData.Constant.GetGloL1Fre((int)sdObsDatas[i1].channel[irefPrn_GLO]), n_freqL_2 = GPSData.Constant.GetGloL2Fre((int)sdObsDatas[i1].channel[irefPrn_GLO]);
                             ionCoef_GLO = GetCombinedIoef(0, 1, n_freqL_1, n_freqL_2);
-                            TWoTyug6q[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, aq3K21VbY, baseline, ref dPhaseMod_n_GLO, ref ext_n_GLO[1]);
-                            double reltocorr = KfUsjUe60(0, 1, 2.99792458e+08 / n_freqL_1, 2.99792458e+08 / n_freqL_2,
-                                TWoTyug6q[i1].AEle[irefPrn_GLO], TWoTyug6q[i1].BEle[irefPrn_GLO]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, RefSite_Pos, baseline, ref dPhaseMod_n_GLO, ref ext_n_GLO[1]);
+                            double reltocorr = AntennaHeightCorrection(0, 1, 2.99792458e+08 / n_freqL_1, 2.99792458e+08 / n_freqL_2,
+                                sdObsDatas[i1].AEle[irefPrn_GLO], sdObsDatas[i1].BEle[irefPrn_GLO]);
                             ext_n_GLO[1] -= reltocorr;
                             wave_GLO = GetCombinedWavelength(0, 1, n_freqL_1, n_freqL_2);  //GLO参考卫星L2波长
                             flag_n_GLO = true;
                         }
                         //我观测到了irefPrn_CMP
-                        if (TWoTyug6q[i1].prnForSolve.Contains(irefPrn_CMP))
+                        if (sdObsDatas[i1].prnForSolve.Contains(irefPrn_CMP))
                         {
                             double m2 = 1.7032461936225223;
-                            TWoTyug6q[i1].GetPhaseModSdf(m2, irefPrn_CMP, aq3K21VbY, baseline, ref dPhaseMod_n_CMP, ref ext_n_CMP[1]);
-                            double reltocorr = KfUsjUe60(0, 1, 0.19203948631027648, 0.2483493695843067,
-                                TWoTyug6q[i1].AEle[irefPrn_CMP], TWoTyug6q[i1].BEle[irefPrn_CMP]);
+                            sdObsDatas[i1].GetPhaseModSdf(m2, irefPrn_CMP, RefSite_Pos, baseline, ref dPhaseMod_n_CMP, ref ext_n_CMP[1]);
+                            double reltocorr = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067,
+                                sdObsDatas[i1].AEle[irefPrn_CMP], sdObsDatas[i1].BEle[irefPrn_CMP]);
                             ext_n_CMP[1] -= reltocorr;
                             flag_n_CMP = true;
                         }
@@ -488,39 +488,39 @@ namespace PostProcess
                             {
                                 double m2 = 1.6469444444444445;
                                 double GPSlamdaL2 = 0.24421021342456825;
-                                TWoTyug6q[i1].GetPhaseModSdf(m2, iPrn, aq3K21VbY, baseline, ref dPhaseMod_m, ref ext_p[1]);
-                                double reltocorr = KfUsjUe60(0, 1, 0.19029367279836487, 0.24421021342456825,
-                                    TWoTyug6q[i1].AEle[iPrn], TWoTyug6q[i1].BEle[iPrn]);
+                                sdObsDatas[i1].GetPhaseModSdf(m2, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m, ref ext_p[1]);
+                                double reltocorr = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825,
+                                    sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                                 ext_p[1] -= reltocorr;
 
                                 Bab[j1, 0] = dPhaseMod_m[0] - dPhaseMod_n[0];
                                 Bab[j1, 1] = dPhaseMod_m[1] - dPhaseMod_n[1];
                                 Bab[j1, 2] = dPhaseMod_m[2] - dPhaseMod_n[2];
                                 // 计算双差观测值残差
-                                gross_d = (GPSlamdaL2 * ((TWoTyug6q[i1].L1[iPrn] * 0) + (TWoTyug6q[i1].L2[iPrn] * 1)) - ext_p[1])
-                 - (GPSlamdaL2 * ((TWoTyug6q[i1].L1[irefPrn] * 0) + (TWoTyug6q[i1].L2[irefPrn] * 1)) - ext_n[1])
+                                gross_d = (GPSlamdaL2 * ((sdObsDatas[i1].L1[iPrn] * 0) + (sdObsDatas[i1].L2[iPrn] * 1)) - ext_p[1])
+                 - (GPSlamdaL2 * ((sdObsDatas[i1].L1[irefPrn] * 0) + (sdObsDatas[i1].L2[irefPrn] * 1)) - ext_n[1])
                        - sresult.AmFixedList[saPrnOrder[iPrn][0]].N2Calued * GPSlamdaL2;
                                 q1 = GPSlamdaL2;
                             }
                             else if (iPrn > 35 && iPrn < 67 && flag_n_GLO) //GLO
                             {
-                                double freqL_1 = GPSData.Constant.GetGloL1Fre((int)TWoTyug6q[i1].channel[iPrn]), freqL_2 = GPSData.Constant.GetGloL2Fre((int)TWoTyug6q[i1].channel[iPrn]);
+                                double freqL_1 = GPSData.Constant.GetGloL1Fre((int)sdObsDatas[i1].channel[iPrn]), freqL_2 = GPSData.Constant.GetGloL2Fre((int)sdObsDatas[i1].channel[iPrn]);
                                 ionCoef_GLO = GetCombinedIoef(0, 1, freqL_1, freqL_2);
 
                                 GLOlamda = GetCombinedWavelength(0, 1, freqL_1, freqL_2);
-                                TWoTyug6q[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, aq3K21VbY, baseline, ref dPhaseMod_m_GLO, ref ext_p[1]);
-                                double reltocorr = KfUsjUe60(0, 1, 2.99792458e+08 / freqL_1, 2.99792458e+08 / freqL_2,
-                                    TWoTyug6q[i1].AEle[iPrn], TWoTyug6q[i1].BEle[iPrn]);
+                                sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_GLO, ref ext_p[1]);
+                                double reltocorr = AntennaHeightCorrection(0, 1, 2.99792458e+08 / freqL_1, 2.99792458e+08 / freqL_2,
+                                    sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                                 ext_p[1] -= reltocorr;
 
                                 Bab[j1, 0] = dPhaseMod_m_GLO[0] - dPhaseMod_n_GLO[0];
                                 Bab[j1, 1] = dPhaseMod_m_GLO[1] - dPhaseMod_n_GLO[1];
                                 Bab[j1, 2] = dPhaseMod_m_GLO[2] - dPhaseMod_n_GLO[2];
                                 // 计算双差观测值残差
-                                gross_d = (GLOlamda * ((TWoTyug6q[i1].L1[iPrn] * 0) + (TWoTyug6q[i1].L2[iPrn] * 1)) - ext_p[1])
-                                    - (wave_GLO * ((TWoTyug6q[i1].L1[irefPrn_GLO] * 0) + (TWoTyug6q[i1].L2[irefPrn_GLO] * 1)) - ext_n_GLO[1])
-                                    - (GLOlamda - wave_GLO) * (0 * Bxttq4ybN[saPrnOrder[iPrn][2]].RefSdAM1
-                                    + 1 * Bxttq4ybN[saPrnOrder[iPrn][2]].RefSdAM2)
+                                gross_d = (GLOlamda * ((sdObsDatas[i1].L1[iPrn] * 0) + (sdObsDatas[i1].L2[iPrn] * 1)) - ext_p[1])
+                                    - (wave_GLO * ((sdObsDatas[i1].L1[irefPrn_GLO] * 0) + (sdObsDatas[i1].L2[irefPrn_GLO] * 1)) - ext_n_GLO[1])
+                                    - (GLOlamda - wave_GLO) * (0 * AmbParmList[saPrnOrder[iPrn][2]].RefSdAM1
+                                    + 1 * AmbParmList[saPrnOrder[iPrn][2]].RefSdAM2)
                                   - sresult.AmFixedList[saPrnOrder[iPrn][0]].N2Calued * GLOlamda;
                                 q1 = GLOlamda;
                             }
@@ -528,17 +528,17 @@ namespace PostProcess
                             {
                                 double m2 = 1.7032461936225223;
                                 double CMPlamdaL2 = 0.2483493695843067;
-                                TWoTyug6q[i1].GetPhaseModSdf(m2, iPrn, aq3K21VbY, baseline, ref dPhaseMod_m_CMP, ref ext_p[1]);
-                                double reltocorr = KfUsjUe60(0, 1, 0.19203948631027648, 0.2483493695843067,
-                                    TWoTyug6q[i1].AEle[iPrn], TWoTyug6q[i1].BEle[iPrn]);
+                                sdObsDatas[i1].GetPhaseModSdf(m2, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_CMP, ref ext_p[1]);
+                                double reltocorr = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067,
+                                    sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                                 ext_p[1] -= reltocorr;
 
                                 Bab[j1, 0] = dPhaseMod_m_CMP[0] - dPhaseMod_n_CMP[0];
                                 Bab[j1, 1] = dPhaseMod_m_CMP[1] - dPhaseMod_n_CMP[1];
                                 Bab[j1, 2] = dPhaseMod_m_CMP[2] - dPhaseMod_n_CMP[2];
                                 // 计算双差观测值残差
-                                gross_d = (CMPlamdaL2 * ((TWoTyug6q[i1].L1[iPrn] * 0) + (TWoTyug6q[i1].L2[iPrn] * 1)) - ext_p[1])
-                    - (CMPlamdaL2 * ((TWoTyug6q[i1].L1[irefPrn_CMP] * 0) + (TWoTyug6q[i1].L2[irefPrn_CMP] * 1)) - ext_n_CMP[1])
+                                gross_d = (CMPlamdaL2 * ((sdObsDatas[i1].L1[iPrn] * 0) + (sdObsDatas[i1].L2[iPrn] * 1)) - ext_p[1])
+                    - (CMPlamdaL2 * ((sdObsDatas[i1].L1[irefPrn_CMP] * 0) + (sdObsDatas[i1].L2[irefPrn_CMP] * 1)) - ext_n_CMP[1])
                           - sresult.AmFixedList[saPrnOrder[iPrn][0]].N2Calued * CMPlamdaL2;
                                 q1 = CMPlamdaL2;
                             }
@@ -572,7 +572,7 @@ namespace PostProcess
                                 sresult.AmFixedList[saPrnOrder[iPrn][0]].RelatedL2ObsNum++;
                                 sresult.AmFixedList[saPrnOrder[iPrn][0]].L2Rms += gross_d * gross_d;
                                 sresult.Reslist.AddResidual(1, iPrn,
-                                    TWoTyug6q[i1].EpochTime, gross_d);
+                                    sdObsDatas[i1].EpochTime, gross_d);
                             }
                         }
                         //累加
@@ -641,9 +641,9 @@ namespace PostProcess
             }
 
             //固定解的基线向量
-            sresult.DX = baseline.x - aq3K21VbY.x;
-            sresult.DY = baseline.y - aq3K21VbY.y;
-            sresult.DZ = baseline.z - aq3K21VbY.z;
+            sresult.DX = baseline.x - RefSite_Pos.x;
+            sresult.DY = baseline.y - RefSite_Pos.y;
+            sresult.DZ = baseline.z - RefSite_Pos.z;
 
             sresult.DXYZ = new Matrix(3, 3);
 
@@ -675,7 +675,7 @@ namespace PostProcess
 
             PlanePosition plnFrom = new PlanePosition();
             PlanePosition plnTo = new PlanePosition();
-            GeoPosition geoFrom = aq3K21VbY.ConvertToGeoPosition();
+            GeoPosition geoFrom = RefSite_Pos.ConvertToGeoPosition();
             QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, geoFrom.b, geoFrom.l, geoFrom.h, ref plnFrom.n, ref plnFrom.e, ref plnFrom.u);
             QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, basepos.b, basepos.l, basepos.h, ref plnTo.n, ref plnTo.e, ref plnTo.u);
             // Horizontal length is found from the slant length and the height difference between
@@ -693,9 +693,9 @@ namespace PostProcess
 
             // The stored rover position is updated only after a successful solve, so a later mode
             // starts from this fixed solution.
-            fRFu1gPmm.x = aq3K21VbY.x + sresult.DX;
-            fRFu1gPmm.y = aq3K21VbY.y + sresult.DY;
-            fRFu1gPmm.z = aq3K21VbY.z + sresult.DZ;
+            MovSite_Pos.x = RefSite_Pos.x + sresult.DX;
+            MovSite_Pos.y = RefSite_Pos.y + sresult.DY;
+            MovSite_Pos.z = RefSite_Pos.z + sresult.DZ;
 
             return true;
         }

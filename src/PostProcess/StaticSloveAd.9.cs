@@ -105,7 +105,7 @@ namespace PostProcess
             double num13 = 0.0;
             double num14 = this.GetCombinedIoef(num5, num6, 1561098000.0, 1207140000.0);
             // Positions the phase model against a copy of the position, not the field itself.
-            SpatialPosition position = this.fRFu1gPmm.Clone();
+            SpatialPosition position = this.MovSite_Pos.Clone();
             Matrix matrix = new Matrix(3, 3);
             int refSate = -1;
             int refSateGlo = -1;
@@ -113,12 +113,12 @@ namespace PostProcess
             // Each epoch takes its reference satellites from the first segment whose
             // StartIndex..EndIndex range contains it. Epochs outside every segment add nothing to
             // the outputs.
-            for (int i = 0; i < this.TWoTyug6q.Count; i++)
+            for (int i = 0; i < this.sdObsDatas.Count; i++)
             {
                 int index = -1;
-                for (int idx = 0; idx < this.m1rWoG0MC.Count; idx++)
+                for (int idx = 0; idx < this.m_StaPeriodList.Count; idx++)
                 {
-                    if ((i >= this.m1rWoG0MC[idx].StartIndex) && (i <= this.m1rWoG0MC[idx].EndIndex))
+                    if ((i >= this.m_StaPeriodList[idx].StartIndex) && (i <= this.m_StaPeriodList[idx].EndIndex))
                     {
                         index = idx;
                         break;
@@ -131,12 +131,12 @@ namespace PostProcess
                 // A segment with no reference satellite in any system is skipped. If at least one
                 // is set, only the systems whose reference is actually tracked in this epoch get
                 // rows.
-                if ((this.m1rWoG0MC[index].RefSate != -1) || (this.m1rWoG0MC[index].RefSateGlo != -1) || (this.m1rWoG0MC[index].RefSateCmp != -1))
+                if ((this.m_StaPeriodList[index].RefSate != -1) || (this.m_StaPeriodList[index].RefSateGlo != -1) || (this.m_StaPeriodList[index].RefSateCmp != -1))
                 {
-                    refSate = this.m1rWoG0MC[index].RefSate;
-                    refSateGlo = this.m1rWoG0MC[index].RefSateGlo;
-                    refSateCmp = this.m1rWoG0MC[index].RefSateCmp;
-                    BaseObsData baseObs = this.TWoTyug6q[i];
+                    refSate = this.m_StaPeriodList[index].RefSate;
+                    refSateGlo = this.m_StaPeriodList[index].RefSateGlo;
+                    refSateCmp = this.m_StaPeriodList[index].RefSateCmp;
+                    BaseObsData baseObs = this.sdObsDatas[i];
                     double[] satPos = new double[3];
                     double dion = 0.0;
                     double[] vector2 = new double[3];
@@ -150,18 +150,18 @@ namespace PostProcess
                     double dionTmp = 0.0;
                     double obsSd = 0.0;
                     double refWaveGlo = 0.0;
-                    if (this.TWoTyug6q[i].prnForSolve.Contains(refSate))
+                    if (this.sdObsDatas[i].prnForSolve.Contains(refSate))
                     {
-                        this.TWoTyug6q[i].GetPhaseModSdf(combinedIoef, refSate, this.aq3K21VbY, position, ref satPos, ref dion);
+                        this.sdObsDatas[i].GetPhaseModSdf(combinedIoef, refSate, this.RefSite_Pos, position, ref satPos, ref dion);
                         // The modelled term for the reference satellite is reduced by the value
-                        // from KfUsjUe60, using the same coefficients and L1/L2 wavelengths. The
+                        // from AntennaHeightCorrection, using the same coefficients and L1/L2 wavelengths. The
                         // same reduction is applied to every other satellite, so the term matches
                         // within a single difference.
-                        double num32 = this.KfUsjUe60(num, num2, 0.1902936727983649, 0.2442102134245683, this.TWoTyug6q[i].AEle[refSate], this.TWoTyug6q[i].BEle[refSate]);
+                        double num32 = this.AntennaHeightCorrection(num, num2, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[refSate], this.sdObsDatas[i].BEle[refSate]);
                         dion -= num32;
                         flag = true;
                     }
-                    if (this.TWoTyug6q[i].prnForSolve.Contains(refSateGlo))
+                    if (this.sdObsDatas[i].prnForSolve.Contains(refSateGlo))
                     {
                         double gloL1Fre = Constant.GetGloL1Fre((int) baseObs.channel[refSateGlo]);
                         double gloL2Fre = Constant.GetGloL2Fre((int) baseObs.channel[refSateGlo]);
@@ -174,16 +174,16 @@ namespace PostProcess
                             num4 = -(gloL1Fre * gloL2Fre) / ((gloL1Fre * gloL1Fre) - (gloL2Fre * gloL2Fre));
                         }
                         num13 = this.GetCombinedIoef(num3, num4, gloL1Fre, gloL2Fre);
-                        this.TWoTyug6q[i].GetPhaseModSdf(num13, refSateGlo, this.aq3K21VbY, position, ref vector2, ref num25);
-                        double num34 = this.KfUsjUe60(num3, num4, 299792458.0 / gloL1Fre, 299792458.0 / gloL2Fre, this.TWoTyug6q[i].AEle[refSateGlo], this.TWoTyug6q[i].BEle[refSateGlo]);
+                        this.sdObsDatas[i].GetPhaseModSdf(num13, refSateGlo, this.RefSite_Pos, position, ref vector2, ref num25);
+                        double num34 = this.AntennaHeightCorrection(num3, num4, 299792458.0 / gloL1Fre, 299792458.0 / gloL2Fre, this.sdObsDatas[i].AEle[refSateGlo], this.sdObsDatas[i].BEle[refSateGlo]);
                         num25 -= num34;
                         refWaveGlo = this.GetCombinedWavelength(num3, num4, gloL1Fre, gloL2Fre);
                         flag2 = true;
                     }
-                    if (this.TWoTyug6q[i].prnForSolve.Contains(refSateCmp))
+                    if (this.sdObsDatas[i].prnForSolve.Contains(refSateCmp))
                     {
-                        this.TWoTyug6q[i].GetPhaseModSdf(num14, refSateCmp, this.aq3K21VbY, position, ref vector3, ref num27);
-                        double num35 = this.KfUsjUe60(num5, num6, 0.1920394863102765, 0.2483493695843067, this.TWoTyug6q[i].AEle[refSateCmp], this.TWoTyug6q[i].BEle[refSateCmp]);
+                        this.sdObsDatas[i].GetPhaseModSdf(num14, refSateCmp, this.RefSite_Pos, position, ref vector3, ref num27);
+                        double num35 = this.AntennaHeightCorrection(num5, num6, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[refSateCmp], this.sdObsDatas[i].BEle[refSateCmp]);
                         num27 -= num35;
                         flag3 = true;
                     }
@@ -193,9 +193,9 @@ namespace PostProcess
                         // order in every output. A PRN listed twice in prnForSolve would make Add
                         // throw.
                         SortedList<int, int[]> list = new SortedList<int, int[]>();
-                        for (int j = 0; j < this.TWoTyug6q[i].prnForSolve.Count; j++)
+                        for (int j = 0; j < this.sdObsDatas[i].prnForSolve.Count; j++)
                         {
-                            int prn = this.TWoTyug6q[i].prnForSolve[j];
+                            int prn = this.sdObsDatas[i].prnForSolve[j];
                             // Reference satellites get no row of their own; they are the
                             // subtrahend of every difference in their system.
                             if ((prn == refSate) || (prn == refSateGlo))
@@ -211,7 +211,7 @@ namespace PostProcess
                             int num39 = -1;
                             // Each satellite needs a float ambiguity arc covering this epoch. Slot
                             // 0 of amIndex holds that arc's position in AmFloatList, slot 1 the
-                            // wide-lane fixed arc (Lc only) and slot 2 the Bxttq4ybN arc.
+                            // wide-lane fixed arc (Lc only) and slot 2 the AmbParmList arc.
                             for (int num40 = 0; num40 < AmFloatList.Count; num40++)
                             {
                                 if ((AmFloatList[num40].Prn == prn) && ((i >= AmFloatList[num40].StartIndex) && (i <= AmFloatList[num40].EndIndex)))
@@ -231,15 +231,15 @@ namespace PostProcess
                                     }
                                 }
                             }
-                            for (int num42 = 0; num42 < this.Bxttq4ybN.Count; num42++)
+                            for (int num42 = 0; num42 < this.AmbParmList.Count; num42++)
                             {
-                                if ((this.Bxttq4ybN[num42].Prn == prn) && ((i >= this.Bxttq4ybN[num42].StartIndex) && (i <= this.Bxttq4ybN[num42].EndIndex)))
+                                if ((this.AmbParmList[num42].Prn == prn) && ((i >= this.AmbParmList[num42].StartIndex) && (i <= this.AmbParmList[num42].EndIndex)))
                                 {
                                     num39 = num42;
                                     break;
                                 }
                             }
-                            // Satellites numbered from 36 to 66 need a Bxttq4ybN arc because the
+                            // Satellites numbered from 36 to 66 need a AmbParmList arc because the
                             // GLONASS branch reads its RefSdAM values. Other satellites are
                             // accepted without one, and in Lc every satellite also needs a fixed
                             // wide-lane arc.
@@ -268,8 +268,8 @@ namespace PostProcess
                             // its system's reference was set up above.
                             if ((key < 0x23) && flag)
                             {
-                                this.TWoTyug6q[i].GetPhaseModSdf(combinedIoef, key, this.aq3K21VbY, position, ref satPosTmp, ref dionTmp);
-                                double num48 = this.KfUsjUe60(num, num2, 0.1902936727983649, 0.2442102134245683, this.TWoTyug6q[i].AEle[key], this.TWoTyug6q[i].BEle[key]);
+                                this.sdObsDatas[i].GetPhaseModSdf(combinedIoef, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                double num48 = this.AntennaHeightCorrection(num, num2, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                 dionTmp -= num48;
                                 numArray5[0] = satPosTmp[0] - satPos[0];
                                 numArray5[1] = satPosTmp[1] - satPos[1];
@@ -301,8 +301,8 @@ namespace PostProcess
                                 }
                                 num10 = this.GetCombinedWavelength(num3, num4, gloL1Fre, gloL2Fre);
                                 num13 = this.GetCombinedIoef(num3, num4, gloL1Fre, gloL2Fre);
-                                this.TWoTyug6q[i].GetPhaseModSdf(num13, key, this.aq3K21VbY, position, ref satPosTmp, ref dionTmp);
-                                double num51 = this.KfUsjUe60(num3, num4, 299792458.0 / gloL1Fre, 299792458.0 / gloL2Fre, this.TWoTyug6q[i].AEle[key], this.TWoTyug6q[i].BEle[key]);
+                                this.sdObsDatas[i].GetPhaseModSdf(num13, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                double num51 = this.AntennaHeightCorrection(num3, num4, 299792458.0 / gloL1Fre, 299792458.0 / gloL2Fre, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                 dionTmp -= num51;
                                 numArray5[0] = satPosTmp[0] - vector2[0];
                                 numArray5[1] = satPosTmp[1] - vector2[1];
@@ -310,9 +310,9 @@ namespace PostProcess
                                 // GLONASS satellites have different wavelengths, so the
                                 // reference's ambiguity does not cancel in metres. The last term
                                 // takes (own wavelength - reference wavelength) times the
-                                // Bxttq4ybN RefSdAM values combined with the same coefficients,
+                                // AmbParmList RefSdAM values combined with the same coefficients,
                                 // and removes it.
-                                obsSd = (((num10 * ((num3 * baseObs.L1[key]) + (num4 * baseObs.L2[key]))) - dionTmp) - ((refWaveGlo * ((num3 * baseObs.L1[refSateGlo]) + (num4 * baseObs.L2[refSateGlo]))) - num25)) - ((num10 - refWaveGlo) * ((num3 * this.Bxttq4ybN[list[key][2]].RefSdAM1) + (num4 * this.Bxttq4ybN[list[key][2]].RefSdAM2)));
+                                obsSd = (((num10 * ((num3 * baseObs.L1[key]) + (num4 * baseObs.L2[key]))) - dionTmp) - ((refWaveGlo * ((num3 * baseObs.L1[refSateGlo]) + (num4 * baseObs.L2[refSateGlo]))) - num25)) - ((num10 - refWaveGlo) * ((num3 * this.AmbParmList[list[key][2]].RefSdAM1) + (num4 * this.AmbParmList[list[key][2]].RefSdAM2)));
                                 if (SolvModeUsed == StaticSloveMode.Lc)
                                 {
                                     // For GLONASS the Lc scaling is taken from this satellite's
@@ -326,8 +326,8 @@ namespace PostProcess
                             }
                             else if ((key > 0x43) && flag3)
                             {
-                                this.TWoTyug6q[i].GetPhaseModSdf(num14, key, this.aq3K21VbY, position, ref satPosTmp, ref dionTmp);
-                                double num53 = this.KfUsjUe60(num5, num6, 0.1920394863102765, 0.2483493695843067, this.TWoTyug6q[i].AEle[key], this.TWoTyug6q[i].BEle[key]);
+                                this.sdObsDatas[i].GetPhaseModSdf(num14, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                double num53 = this.AntennaHeightCorrection(num5, num6, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                 dionTmp -= num53;
                                 numArray5[0] = satPosTmp[0] - vector3[0];
                                 numArray5[1] = satPosTmp[1] - vector3[1];
@@ -371,7 +371,7 @@ namespace PostProcess
                         {
                             int key = list.Keys[num55];
                             // Only the float-arc index (slot 0) is returned. The fixed and
-                            // Bxttq4ybN indices are used only while the rows are built.
+                            // AmbParmList indices are used only while the rows are built.
                             item[num55] = list[key][0];
                         }
                         AmIndexlist.Add(item);
@@ -384,33 +384,33 @@ namespace PostProcess
                             flag = false;
                             flag2 = false;
                             flag3 = false;
-                            if (this.TWoTyug6q[i].prnForSolve.Contains(refSate))
+                            if (this.sdObsDatas[i].prnForSolve.Contains(refSate))
                             {
                                 // GPS L2 factor for GetPhaseModSdf, equal to (1575.42/1227.6)² ≈
                                 // 1.6469. The BeiDou block uses the same ratio for its own
                                 // frequencies, ≈ 1.7032.
                                 double num56 = 1.6469444444444445;
-                                this.TWoTyug6q[i].GetPhaseModSdf(num56, refSate, this.aq3K21VbY, position, ref satPos, ref dion);
-                                double num57 = this.KfUsjUe60(0.0, 1.0, 0.1902936727983649, 0.2442102134245683, this.TWoTyug6q[i].AEle[refSate], this.TWoTyug6q[i].BEle[refSate]);
+                                this.sdObsDatas[i].GetPhaseModSdf(num56, refSate, this.RefSite_Pos, position, ref satPos, ref dion);
+                                double num57 = this.AntennaHeightCorrection(0.0, 1.0, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[refSate], this.sdObsDatas[i].BEle[refSate]);
                                 dion -= num57;
                                 flag = true;
                             }
-                            if (this.TWoTyug6q[i].prnForSolve.Contains(refSateGlo))
+                            if (this.sdObsDatas[i].prnForSolve.Contains(refSateGlo))
                             {
                                 double num58 = Constant.GetGloL1Fre((int) baseObs.channel[refSateGlo]);
                                 double num59 = Constant.GetGloL2Fre((int) baseObs.channel[refSateGlo]);
                                 double num60 = this.GetCombinedIoef(0.0, 1.0, num58, num59);
-                                this.TWoTyug6q[i].GetPhaseModSdf(num60, refSateGlo, this.aq3K21VbY, position, ref vector2, ref num25);
-                                double num61 = this.KfUsjUe60(0.0, 1.0, 299792458.0 / num58, 299792458.0 / num59, this.TWoTyug6q[i].AEle[refSateGlo], this.TWoTyug6q[i].BEle[refSateGlo]);
+                                this.sdObsDatas[i].GetPhaseModSdf(num60, refSateGlo, this.RefSite_Pos, position, ref vector2, ref num25);
+                                double num61 = this.AntennaHeightCorrection(0.0, 1.0, 299792458.0 / num58, 299792458.0 / num59, this.sdObsDatas[i].AEle[refSateGlo], this.sdObsDatas[i].BEle[refSateGlo]);
                                 num25 -= num61;
                                 refWaveGlo = this.GetCombinedWavelength(0.0, 1.0, num58, num59);
                                 flag2 = true;
                             }
-                            if (this.TWoTyug6q[i].prnForSolve.Contains(refSateCmp))
+                            if (this.sdObsDatas[i].prnForSolve.Contains(refSateCmp))
                             {
                                 double num62 = 1.7032461936225223;
-                                this.TWoTyug6q[i].GetPhaseModSdf(num62, refSateCmp, this.aq3K21VbY, position, ref vector3, ref num27);
-                                double num63 = this.KfUsjUe60(0.0, 1.0, 0.1920394863102765, 0.2483493695843067, this.TWoTyug6q[i].AEle[refSateCmp], this.TWoTyug6q[i].BEle[refSateCmp]);
+                                this.sdObsDatas[i].GetPhaseModSdf(num62, refSateCmp, this.RefSite_Pos, position, ref vector3, ref num27);
+                                double num63 = this.AntennaHeightCorrection(0.0, 1.0, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[refSateCmp], this.sdObsDatas[i].BEle[refSateCmp]);
                                 num27 -= num63;
                                 flag3 = true;
                             }
@@ -428,8 +428,8 @@ namespace PostProcess
                                     {
                                         double num66 = 1.6469444444444445;
                                         double num67 = 0.2442102134245683;
-                                        this.TWoTyug6q[i].GetPhaseModSdf(num66, key, this.aq3K21VbY, position, ref satPosTmp, ref dionTmp);
-                                        double num68 = this.KfUsjUe60(num, num2, 0.1902936727983649, 0.2442102134245683, this.TWoTyug6q[i].AEle[key], this.TWoTyug6q[i].BEle[key]);
+                                        this.sdObsDatas[i].GetPhaseModSdf(num66, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                        double num68 = this.AntennaHeightCorrection(num, num2, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num68;
                                         numArray5[0] = satPosTmp[0] - satPos[0];
                                         numArray5[1] = satPosTmp[1] - satPos[1];
@@ -446,23 +446,23 @@ namespace PostProcess
                                         double num71 = Constant.GetGloL2Fre((int) baseObs.channel[key]);
                                         double num72 = this.GetCombinedIoef(0.0, 1.0, num70, num71);
                                         double num73 = this.GetCombinedWavelength(0.0, 1.0, num70, num71);
-                                        this.TWoTyug6q[i].GetPhaseModSdf(num72, key, this.aq3K21VbY, position, ref satPosTmp, ref dionTmp);
-                                        double num74 = this.KfUsjUe60(num3, num4, 299792458.0 / num70, 299792458.0 / num71, this.TWoTyug6q[i].AEle[key], this.TWoTyug6q[i].BEle[key]);
+                                        this.sdObsDatas[i].GetPhaseModSdf(num72, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                        double num74 = this.AntennaHeightCorrection(num3, num4, 299792458.0 / num70, 299792458.0 / num71, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num74;
                                         numArray5[0] = satPosTmp[0] - vector2[0];
                                         numArray5[1] = satPosTmp[1] - vector2[1];
                                         numArray5[2] = satPosTmp[2] - vector2[2];
                                         // Same inter-wavelength term as in the L1 pass, but only
                                         // RefSdAM2 contributes because the L1 weight is zero.
-                                        obsSd = (((num73 * ((0.0 * baseObs.L1[key]) + (1.0 * baseObs.L2[key]))) - dionTmp) - ((refWaveGlo * ((0.0 * baseObs.L1[refSateGlo]) + (1.0 * baseObs.L2[refSateGlo]))) - num25)) - ((num73 - refWaveGlo) * ((0.0 * this.Bxttq4ybN[list[key][2]].RefSdAM1) + (1.0 * this.Bxttq4ybN[list[key][2]].RefSdAM2)));
+                                        obsSd = (((num73 * ((0.0 * baseObs.L1[key]) + (1.0 * baseObs.L2[key]))) - dionTmp) - ((refWaveGlo * ((0.0 * baseObs.L1[refSateGlo]) + (1.0 * baseObs.L2[refSateGlo]))) - num25)) - ((num73 - refWaveGlo) * ((0.0 * this.AmbParmList[list[key][2]].RefSdAM1) + (1.0 * this.AmbParmList[list[key][2]].RefSdAM2)));
                                         wavelength = num73;
                                     }
                                     else if ((key > 0x43) && flag3)
                                     {
                                         double num76 = 1.7032461936225223;
                                         double num77 = 0.2483493695843067;
-                                        this.TWoTyug6q[i].GetPhaseModSdf(num76, key, this.aq3K21VbY, position, ref satPosTmp, ref dionTmp);
-                                        double num78 = this.KfUsjUe60(0.0, 1.0, 0.1920394863102765, 0.2483493695843067, this.TWoTyug6q[i].AEle[key], this.TWoTyug6q[i].BEle[key]);
+                                        this.sdObsDatas[i].GetPhaseModSdf(num76, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                        double num78 = this.AntennaHeightCorrection(0.0, 1.0, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num78;
                                         numArray5[0] = satPosTmp[0] - vector3[0];
                                         numArray5[1] = satPosTmp[1] - vector3[1];

@@ -652,7 +652,7 @@ namespace PostProcess
                     {
                         j = ls;
                         SdObs.GetPhaseModSdf(L1, j, RefSite_Pos, Dgpsxyz1, ref Mxyz, ref M_cm);
-                        double modpcL1 = GetModPCpcSdf(1, 0, 0.19029367279836487, 0.24421021342456825, SdObs.AEle[j], SdObs.BEle[j]);
+                        double modpcL1 = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, SdObs.AEle[j], SdObs.BEle[j]);
                         M_cm = M_cm - modpcL1;
                         isGps = true;
                     }
@@ -668,7 +668,7 @@ namespace PostProcess
                         f2gl3 = Constant.GetGloL2Fre((int)((BaseObsData)SdObs).channel[j]);
 
                         SdObs.GetPhaseModSdf(L2, j, RefSite_Pos, Dgpsxyz1, ref Mxyz1, ref M_cm1);
-                        double modpcL1 = GetModPCpcSdf(1, 0, 2.99792458e+08 / f1gl3, 2.99792458e+08 / f2gl3, SdObs.AEle[j], SdObs.BEle[j]);
+                        double modpcL1 = AntennaHeightCorrection(1, 0, 2.99792458e+08 / f1gl3, 2.99792458e+08 / f2gl3, SdObs.AEle[j], SdObs.BEle[j]);
                         M_cm1 = M_cm1 - modpcL1;
 
                         isGlo = true;
@@ -677,7 +677,7 @@ namespace PostProcess
                     {
                         j = ls2;
                         SdObs.GetPhaseModSdf(L3, j, RefSite_Pos, Dgpsxyz1, ref Mxyz2, ref M_cm2);
-                        double modpcL1 = GetModPCpcSdf(1, 0, 0.19203948631027648, 0.2483493695843067, SdObs.AEle[j], SdObs.BEle[j]);
+                        double modpcL1 = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, SdObs.AEle[j], SdObs.BEle[j]);
                         M_cm2 -= modpcL1;
                         isCmp = true;
 
@@ -694,7 +694,7 @@ namespace PostProcess
                         {
                             SdObs.GetPhaseModSdf(L1, s, RefSite_Pos, Dgpsxyz1, ref Mxyz3, ref M_cm3);
 
-                            double modpcL1 = GetModPCpcSdf(1, 0, 0.19029367279836487, 0.24421021342456825, SdObs.AEle[s], SdObs.BEle[s]);
+                            double modpcL1 = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, SdObs.AEle[s], SdObs.BEle[s]);
                             M_cm3 -= modpcL1;
 
                             dMxyz[0] = Mxyz3[0] - Mxyz[0];
@@ -710,7 +710,7 @@ namespace PostProcess
                             f1gl3 = Constant.GetGloL1Fre((int)((BaseObsData)SdObs).channel[s]);
                             f2gl3 = Constant.GetGloL2Fre((int)((BaseObsData)SdObs).channel[s]);
                             SdObs.GetPhaseModSdf(L2, s, RefSite_Pos, Dgpsxyz1, ref Mxyz3, ref M_cm3);
-                            double modpcL1 = GetModPCpcSdf(1, 0, 2.99792458e+08 / f1gl3, 2.99792458e+08 / f2gl3, SdObs.AEle[s], SdObs.BEle[s]);
+                            double modpcL1 = AntennaHeightCorrection(1, 0, 2.99792458e+08 / f1gl3, 2.99792458e+08 / f2gl3, SdObs.AEle[s], SdObs.BEle[s]);
                             M_cm3 -= modpcL1;
                             dMxyz[0] = Mxyz3[0] - Mxyz1[0];
                             dMxyz[1] = Mxyz3[1] - Mxyz1[1];
@@ -722,7 +722,7 @@ namespace PostProcess
                         {
                             SdObs.GetPhaseModSdf(L3, s, RefSite_Pos, Dgpsxyz1, ref Mxyz3, ref M_cm3);
 
-                            double modpcL1 = GetModPCpcSdf(1, 0, 0.19203948631027648, 0.2483493695843067, SdObs.AEle[s], SdObs.BEle[s]);
+                            double modpcL1 = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, SdObs.AEle[s], SdObs.BEle[s]);
                             M_cm3 -= modpcL1;
 
                             dMxyz[0] = Mxyz3[0] - Mxyz2[0];
