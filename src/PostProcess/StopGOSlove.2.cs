@@ -16,83 +16,83 @@ namespace PostProcess
         /// <returns></returns>
         public bool SplitSolvePeriod()
         {
-            // Produces Staticline_Result as consecutive, non-overlapping index ranges over
-            // SdobsList. SdobsList must not be empty, because element 0 is read before the loop.
+            // Produces StaticSolvePeriodList as consecutive, non-overlapping index ranges over
+            // sdObsList. sdObsList must not be empty, because element 0 is read before the loop.
             int n = 0;
             int k=0;
-            Staticline_Result = new List<StaticSolvePeriod>();
-            GPSData.GPStime TempGpsTime = SdobsList[0].EpochTime.Clone();
+            StaticSolvePeriodList = new List<StaticSolvePeriod>();
+            GPSData.GPStime TempGpsTime = sdObsList[0].EpochTime.Clone();
             int numTemp = 0;
             int leastEpochTime = 0;
 
-            for (n = 0; n < SdobsList.Count; n++)
+            for (n = 0; n < sdObsList.Count; n++)
             {
                 // prnForSolve is rebuilt from a fresh copy on every call, so earlier removals on
                 // it do not carry over between runs.
-                if (SlovemodeInput == StaticSloveMode.L1)
+                if (mode == StaticSloveMode.L1)
                 {
-                    SdobsList[n].prnForSolve = new List<int>(SdobsList[n].prnForL1AboveCutAngle);
+                    sdObsList[n].prnForSolve = new List<int>(sdObsList[n].prnForL1AboveCutAngle);
                 }
-                else if (SlovemodeInput == StaticSloveMode.L2)
+                else if (mode == StaticSloveMode.L2)
                 {
-                    SdobsList[n].prnForSolve = new List<int>(SdobsList[n].prnForL1AboveCutAngle);
+                    sdObsList[n].prnForSolve = new List<int>(sdObsList[n].prnForL1AboveCutAngle);
                 }
                 else
                 {
-                    SdobsList[n].prnForSolve = new List<int>(SdobsList[n].prnForL1L2AboveCutAngle);
+                    sdObsList[n].prnForSolve = new List<int>(sdObsList[n].prnForL1L2AboveCutAngle);
                 }
 
                 //删除流动站或参考站或动态基线中 电离层参数估计出问题的卫星
-                for (k = SdobsList[n].prnForSolve.Count - 1; k >= 0; k--)
+                for (k = sdObsList[n].prnForSolve.Count - 1; k >= 0; k--)
                 {
-                    int Prn = SdobsList[n].prnForSolve[k];
-                    if (Dynamicline.SatetrackList.isPrnDeleted(Prn, SdobsList[n].EpochTime) != 0)
+                    int Prn = sdObsList[n].prnForSolve[k];
+                    if (Dynamicline.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) != 0)
                     {
-                        SdobsList[n].prnForSolve.RemoveAt(k);
+                        sdObsList[n].prnForSolve.RemoveAt(k);
                         continue;
                     }
-                    if (Dynamicline.RefObsfile.SatetrackList.isPrnDeleted(Prn, SdobsList[n].EpochTime) != 0)
+                    if (Dynamicline.RefObsfile.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) != 0)
                     {
-                        SdobsList[n].prnForSolve.RemoveAt(k);
+                        sdObsList[n].prnForSolve.RemoveAt(k);
                         continue;
                     }
-                    if (Dynamicline.MovObsfile.SatetrackList.isPrnDeleted(Prn, SdobsList[n].EpochTime) != 0)
+                    if (Dynamicline.MovObsfile.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) != 0)
                     {
-                        SdobsList[n].prnForSolve.RemoveAt(k);
+                        sdObsList[n].prnForSolve.RemoveAt(k);
                         continue;
                     }
                 }
 
                 //剔除不能用于定位的卫星
-                for (k = SdobsList[n].prnForSolve.Count - 1; k >= 0; k--)
+                for (k = sdObsList[n].prnForSolve.Count - 1; k >= 0; k--)
                 {
-                    int prn = SdobsList[n].prnForSolve[k];
-                    if (Initprn_Canbe_Chosen.Contains(prn))
+                    int prn = sdObsList[n].prnForSolve[k];
+                    if (iGpsList.Contains(prn))
                     {
-                        SdobsList[n].prnForSolve.RemoveAt(k);
+                        sdObsList[n].prnForSolve.RemoveAt(k);
                         continue;
                     }
                 }
 
                 // A period closes only when both the configured period length has elapsed since
                 // its start and it holds at least MinSloveEpoch epochs, counting the current one.
-                if (SdobsList[n].EpochTime - TempGpsTime >= Dynamicline.SolveConfig.PeriodTime && numTemp + 1 >= Dynamicline.SolveConfig.MinSloveEpoch)
+                if (sdObsList[n].EpochTime - TempGpsTime >= Dynamicline.SolveConfig.PeriodTime && numTemp + 1 >= Dynamicline.SolveConfig.MinSloveEpoch)
                 {
                     StaticSolvePeriod Period = new StaticSolvePeriod();
                     Period.StartTime = TempGpsTime.Clone();
                     Period.StartIndex = leastEpochTime;
-                    Period.EndTime = SdobsList[n].EpochTime.Clone();
+                    Period.EndTime = sdObsList[n].EpochTime.Clone();
                     Period.EndIndex = n;
                     Period.EpochNum = numTemp + 1;
-                    Staticline_Result.Add(Period);
+                    StaticSolvePeriodList.Add(Period);
                     // If the closing epoch is the last one, no new period starts. numTemp is
                     // bumped to 1 instead, so the tail check after the loop sees a count but adds
                     // nothing unless MinEpoch is at most 1.
-                    if (n != SdobsList.Count - 1)
+                    if (n != sdObsList.Count - 1)
                     {
                         // The next period starts at the epoch after the closing one, so epochs are
                         // never shared between consecutive periods.
-                        TempGpsTime = SdobsList[n + 1].EpochTime.Clone();
+                        TempGpsTime = sdObsList[n + 1].EpochTime.Clone();
                         leastEpochTime = n + 1;
                         numTemp = 0;
                     }
@@ -110,7 +110,7 @@ namespace PostProcess
             // MinSloveEpoch epochs; otherwise it needs five times that, e.g. 10 gives 50. A
             // shorter tail is dropped.
             double MinEpoch = Dynamicline.SolveConfig.MinSloveEpoch;//单时间段解情况下可用历元最小个数
-            if (Staticline_Result.Count>0)//解分时段情况下可用历元最小个数
+            if (StaticSolvePeriodList.Count>0)//解分时段情况下可用历元最小个数
             {
                 MinEpoch = Dynamicline.SolveConfig.MinSloveEpoch * 5;
             }
@@ -121,16 +121,16 @@ namespace PostProcess
                 StaticSolvePeriod Period = new StaticSolvePeriod();
                 Period.StartTime = TempGpsTime.Clone();
                 Period.StartIndex = leastEpochTime;
-                Period.EndTime = SdobsList[SdobsList.Count - 1].EpochTime.Clone();
-                Period.EndIndex = SdobsList.Count - 1;
+                Period.EndTime = sdObsList[sdObsList.Count - 1].EpochTime.Clone();
+                Period.EndIndex = sdObsList.Count - 1;
                 Period.EpochNum = numTemp;
-                Staticline_Result.Add(Period);
+                StaticSolvePeriodList.Add(Period);
 
 
             }
             // True when at least one period was produced; later steps work only on
-            // Staticline_Result.
-            return Staticline_Result.Count >= 1 ? true : false;
+            // StaticSolvePeriodList.
+            return StaticSolvePeriodList.Count >= 1 ? true : false;
         }
         /// <summary>
         /// 针对每个时段选择一个基准卫星,动态数据预处理
@@ -141,7 +141,7 @@ namespace PostProcess
             int n, i, k;
             // Each period gets its own reference satellite per group, chosen from that period's
             // epochs only. The PRN ranges are below 35, 36 to 66, and above 67.
-            for (i = 0; i < Staticline_Result.Count; i++)
+            for (i = 0; i < StaticSolvePeriodList.Count; i++)
             {
                 List<int> Gpsprn = new List<int>();
                 List<int> Gpsnum = new List<int>();
@@ -154,11 +154,11 @@ namespace PostProcess
                 List<double> Bdweight = new List<double>();
                 //根据当前历元每颗卫星的仰角主要选择进入计算的卫星中出现频率最多,
                 //且平均仰角最大的卫星作为当前历元的直接作为基准星
-                for (n = Staticline_Result[i].StartIndex; n <= Staticline_Result[i].EndIndex; n++)
+                for (n = StaticSolvePeriodList[i].StartIndex; n <= StaticSolvePeriodList[i].EndIndex; n++)
                 {
-                    for (k = 0; k < SdobsList[n].prnForSolve.Count; k++)
+                    for (k = 0; k < sdObsList[n].prnForSolve.Count; k++)
                     {
-                        int prn = SdobsList[n].prnForSolve[k];
+                        int prn = sdObsList[n].prnForSolve[k];
                         // This range test is repeated in the removal loops below. All of them must
                         // stay in step, or the groups will disagree.
                         if (prn< 35 )
@@ -168,12 +168,12 @@ namespace PostProcess
                             {
                                 Gpsprn.Add(prn);//保存所有卫星prn号
                                 Gpsnum.Add(1);//保存卫星对应的出现历元个数
-                                Gpsweight.Add((SdobsList[n].AEle[prn] + SdobsList[n].BEle[prn])/2);//保存平均仰角
+                                Gpsweight.Add((sdObsList[n].AEle[prn] + sdObsList[n].BEle[prn])/2);//保存平均仰角
                             }
                             else
                             {
                                 Gpsnum[pos1]++;
-                                Gpsweight[pos1] += (SdobsList[n].AEle[prn] + SdobsList[n].BEle[prn])/2;
+                                Gpsweight[pos1] += (sdObsList[n].AEle[prn] + sdObsList[n].BEle[prn])/2;
                             }
                         }
                         else if (prn>35 && prn<67)
@@ -183,12 +183,12 @@ namespace PostProcess
                             {
                                 Gloprn.Add(prn);//保存所有卫星prn号
                                 Glonum.Add(1);//保存卫星对应的出现历元个数
-                                Gloweight.Add((SdobsList[n].AEle[prn] + SdobsList[n].BEle[prn]) / 2);//保存平均仰角
+                                Gloweight.Add((sdObsList[n].AEle[prn] + sdObsList[n].BEle[prn]) / 2);//保存平均仰角
                             }
                             else
                             {
                                 Glonum[pos1]++;
-                                Gloweight[pos1] += (SdobsList[n].AEle[prn] + SdobsList[n].BEle[prn]) / 2;
+                                Gloweight[pos1] += (sdObsList[n].AEle[prn] + sdObsList[n].BEle[prn]) / 2;
                             }
                         }
                         else if (prn>67)
@@ -198,12 +198,12 @@ namespace PostProcess
                             {
                                 Bdprn.Add(prn);//保存所有卫星prn号
                                 Bdnum.Add(1);//保存卫星对应的出现历元个数
-                                Bdweight.Add((SdobsList[n].AEle[prn] + SdobsList[n].BEle[prn]) / 2);//保存平均仰角
+                                Bdweight.Add((sdObsList[n].AEle[prn] + sdObsList[n].BEle[prn]) / 2);//保存平均仰角
                             }
                             else
                             {
                                 Bdnum[pos1]++;
-                                Bdweight[pos1] += (SdobsList[n].AEle[prn] + SdobsList[n].BEle[prn]) / 2;
+                                Bdweight[pos1] += (sdObsList[n].AEle[prn] + sdObsList[n].BEle[prn]) / 2;
                             }
                         }
                     }
@@ -237,28 +237,28 @@ namespace PostProcess
                         }
                     }
                 }
-                Staticline_Result[i].RefSate = index;
-                for (n = Staticline_Result[i].StartIndex; n <= Staticline_Result[i].EndIndex; n++)
+                StaticSolvePeriodList[i].RefSate = index;
+                for (n = StaticSolvePeriodList[i].StartIndex; n <= StaticSolvePeriodList[i].EndIndex; n++)
                 {
                     // Epochs that lack the chosen reference lose every satellite of that group. A
                     // RefSate of -1 is never in the list, so with no reference the whole group is
                     // cleared in all epochs of the period.
-                    if (!SdobsList[n].prnForSolve.Contains(Staticline_Result[i].RefSate))
+                    if (!sdObsList[n].prnForSolve.Contains(StaticSolvePeriodList[i].RefSate))
                     {
-                        for (k = SdobsList[n].prnForSolve.Count - 1; k >= 0; k--)
+                        for (k = sdObsList[n].prnForSolve.Count - 1; k >= 0; k--)
                         {
-                            if (SdobsList[n].prnForSolve[k] < 35)
+                            if (sdObsList[n].prnForSolve[k] < 35)
                             {
-                                SdobsList[n].prnForSolve.RemoveAt(k);
+                                sdObsList[n].prnForSolve.RemoveAt(k);
                             }
                         }
                     }
                     for (k = 0; k < tempSat.Count; k++)
                     {
                         int sat = tempSat[k];
-                        if (SdobsList[n].prnForSolve.Contains(sat))
+                        if (sdObsList[n].prnForSolve.Contains(sat))
                         {
-                            SdobsList[n].prnForSolve.Remove(sat);
+                            sdObsList[n].prnForSolve.Remove(sat);
                         }
                     }
                 }
@@ -290,25 +290,25 @@ namespace PostProcess
                         }
                     }
                 }
-                Staticline_Result[i].RefSateGlo = index;
-                for (n = Staticline_Result[i].StartIndex; n <= Staticline_Result[i].EndIndex; n++)
+                StaticSolvePeriodList[i].RefSateGlo = index;
+                for (n = StaticSolvePeriodList[i].StartIndex; n <= StaticSolvePeriodList[i].EndIndex; n++)
                 {
-                    if (!SdobsList[n].prnForSolve.Contains(Staticline_Result[i].RefSateGlo))
+                    if (!sdObsList[n].prnForSolve.Contains(StaticSolvePeriodList[i].RefSateGlo))
                     {
-                        for (k = SdobsList[n].prnForSolve.Count - 1; k >= 0; k--)
+                        for (k = sdObsList[n].prnForSolve.Count - 1; k >= 0; k--)
                         {
-                            if (SdobsList[n].prnForSolve[k] > 35 && SdobsList[n].prnForSolve[k] < 67)
+                            if (sdObsList[n].prnForSolve[k] > 35 && sdObsList[n].prnForSolve[k] < 67)
                             {
-                                SdobsList[n].prnForSolve.RemoveAt(k);
+                                sdObsList[n].prnForSolve.RemoveAt(k);
                             }
                         }
                     }
                     for (k = 0; k < tempSat.Count; k++)
                     {
                         int sat = tempSat[k];
-                        if (SdobsList[n].prnForSolve.Contains(sat))
+                        if (sdObsList[n].prnForSolve.Contains(sat))
                         {
-                            SdobsList[n].prnForSolve.Remove(sat);
+                            sdObsList[n].prnForSolve.Remove(sat);
                         }
                     }
                 }
@@ -339,25 +339,25 @@ namespace PostProcess
                         }
                     }
                 }
-                Staticline_Result[i].RefSateCmp = index;
-                for (n = Staticline_Result[i].StartIndex; n <= Staticline_Result[i].EndIndex; n++)
+                StaticSolvePeriodList[i].RefSateCmp = index;
+                for (n = StaticSolvePeriodList[i].StartIndex; n <= StaticSolvePeriodList[i].EndIndex; n++)
                 {
-                    if (!SdobsList[n].prnForSolve.Contains(Staticline_Result[i].RefSateCmp))
+                    if (!sdObsList[n].prnForSolve.Contains(StaticSolvePeriodList[i].RefSateCmp))
                     {
-                        for (k = SdobsList[n].prnForSolve.Count - 1; k >= 0; k--)
+                        for (k = sdObsList[n].prnForSolve.Count - 1; k >= 0; k--)
                         {
-                            if (SdobsList[n].prnForSolve[k] > 67)
+                            if (sdObsList[n].prnForSolve[k] > 67)
                             {
-                                SdobsList[n].prnForSolve.RemoveAt(k);
+                                sdObsList[n].prnForSolve.RemoveAt(k);
                             }
                         }
                     }
                     for (k = 0; k < tempSat.Count; k++)
                     {
                         int sat = tempSat[k];
-                        if (SdobsList[n].prnForSolve.Contains(sat))
+                        if (sdObsList[n].prnForSolve.Contains(sat))
                         {
-                            SdobsList[n].prnForSolve.Remove(sat);
+                            sdObsList[n].prnForSolve.Remove(sat);
                         }
                     }
                 }
@@ -365,9 +365,9 @@ namespace PostProcess
             // Succeeds if any period has a reference in at least one group. Periods with no
             // reference at all stay in the list.
             bool find = false;
-            for (i = 0; i < Staticline_Result.Count; i++)
+            for (i = 0; i < StaticSolvePeriodList.Count; i++)
             {
-                if (Staticline_Result[i].RefSate != -1 || Staticline_Result[i].RefSateGlo != -1 || Staticline_Result[i].RefSateCmp != -1)
+                if (StaticSolvePeriodList[i].RefSate != -1 || StaticSolvePeriodList[i].RefSateGlo != -1 || StaticSolvePeriodList[i].RefSateCmp != -1)
                 {
                     find = true;
                     break;

@@ -30,7 +30,7 @@ namespace PostProcess
             List<int> stablePrns = new List<int>();
             int lastPeriod = -1;
             //初始化当前模糊度的起始弧段记录
-            this.NwjDufvko.Clear();
+            this.mTotProResultList.Clear();
 
             // At most ten passes are made. The loop stops early once every PRN's threshold
             // settles.
@@ -56,24 +56,24 @@ namespace PostProcess
                     sum3[epoch] = 0.0;
                 }
 
-                for (epoch = 0; epoch < this.fi6YZM66K.Count; epoch++)
+                for (epoch = 0; epoch < this.sdObsList.Count; epoch++)
                 {
                     SpatialPosition position = null;
                     // At a stop, the position for that stop is used. Otherwise the per-epoch
                     // position is used.
-                    int stopIndex = this.GetStopIndex(this.fi6YZM66K[epoch].EpochTime);
+                    int stopIndex = this.GetStopIndex(this.sdObsList[epoch].EpochTime);
                     if (stopIndex > -1)
-                        position = this.SA2FucL8M[stopIndex].Clone();
+                        position = this.Parkpos[stopIndex].Clone();
                     else
-                        position = this.eAyuveOdW[epoch].Clone();
+                        position = this.RefpositionBUfferList[epoch].Clone();
 
                     int period = -1;
                     int p = 0;
                     // Finds the first period whose index range contains this epoch. Epochs outside
                     // every period are skipped.
-                    while (p < this.B1540wUa1.Count)
+                    while (p < this.StaticSolvePeriodList.Count)
                     {
-                        if (epoch >= this.B1540wUa1[p].StartIndex && epoch <= this.B1540wUa1[p].EndIndex)
+                        if (epoch >= this.StaticSolvePeriodList[p].StartIndex && epoch <= this.StaticSolvePeriodList[p].EndIndex)
                         {
                             period = p;
                             break;
@@ -86,12 +86,12 @@ namespace PostProcess
 
                     // A period with no reference satellite in any system gives nothing to
                     // difference against.
-                    if (this.B1540wUa1[period].RefSate == -1 && this.B1540wUa1[period].RefSateGlo == -1 && this.B1540wUa1[period].RefSateCmp == -1)
+                    if (this.StaticSolvePeriodList[period].RefSate == -1 && this.StaticSolvePeriodList[period].RefSateGlo == -1 && this.StaticSolvePeriodList[period].RefSateCmp == -1)
                         continue;
 
-                    refGps = this.B1540wUa1[period].RefSate;
-                    refGlo = this.B1540wUa1[period].RefSateGlo;
-                    refBds = this.B1540wUa1[period].RefSateCmp;
+                    refGps = this.StaticSolvePeriodList[period].RefSate;
+                    refGlo = this.StaticSolvePeriodList[period].RefSateGlo;
+                    refBds = this.StaticSolvePeriodList[period].RefSateCmp;
 
                     //当参考卫星发生变化时更新基线弧段记录，并写入上一弧段模糊度记录
                     if (period != lastPeriod)
@@ -104,7 +104,7 @@ namespace PostProcess
                             if (arcEnd[k] - arcStart[k] >= minEpochs - 1.0 && arcEnd[k] > -1 && arcStart[k] > -1)
                             {
                                 AmbiguityParm ambiguity = new AmbiguityParm(k, arcStart[k], arcEnd[k]);
-                                this.NwjDufvko.Add(ambiguity);
+                                this.mTotProResultList.Add(ambiguity);
                             }
                             arcStart[k] = -1;
                             arcEnd[k] = -1;
@@ -126,29 +126,29 @@ namespace PostProcess
                     bool hasGloRef = false;   //记录当前GLONASS
                     bool hasBdsRef = false;   //记录当前BD2参考卫星观测值是否合格
                     //获取当前参考卫星的观测值
-                    if (fi6YZM66K[epoch].prnForSolve.Contains(refGps))
+                    if (sdObsList[epoch].prnForSolve.Contains(refGps))
                     {
                         // W combination L1 − (f1/f2)·L2. Here 1.57542e9 / 1.2276e9 = 1.28333…,
                         // which is the factor used.
-                        gpsW = fi6YZM66K[epoch].L1[refGps] - 1.2833333333333334 * fi6YZM66K[epoch].L2[refGps];  //参考卫星的W组合观测值
+                        gpsW = sdObsList[epoch].L1[refGps] - 1.2833333333333334 * sdObsList[epoch].L2[refGps];  //参考卫星的W组合观测值
                         //计算参考卫星的IF系数
                         double lambdaIF, lambdaFused;    //1与2、-7和9倍的综合系数
                         lambdaIF = StaticSloveAd.GetCombinedWavelength(1, -1, 1.57542e+09, 1.2276e+09);
                         // The code divides the CA range by the wavelength of the (1,−1)
                         // combination so it is in cycles of that combination. This gives a
                         // phase-minus-range value that should stay nearly constant without a slip.
-                        gpsIF = fi6YZM66K[epoch].L1[refGps] - fi6YZM66K[epoch].L2[refGps] - fi6YZM66K[epoch].CA[refGps] / lambdaIF;
+                        gpsIF = sdObsList[epoch].L1[refGps] - sdObsList[epoch].L2[refGps] - sdObsList[epoch].CA[refGps] / lambdaIF;
                         lambdaFused = StaticSloveAd.GetCombinedWavelength(-7, 9, 1.57542e+09, 1.2276e+09);
                         // Same construction with the (−7, 9) combination and its own wavelength.
-                        gpsFused = -7 * fi6YZM66K[epoch].L1[refGps] + 9 * fi6YZM66K[epoch].L2[refGps] - fi6YZM66K[epoch].CA[refGps] / lambdaFused;
+                        gpsFused = -7 * sdObsList[epoch].L1[refGps] + 9 * sdObsList[epoch].L2[refGps] - sdObsList[epoch].CA[refGps] / lambdaFused;
                         hasGpsRef = true;
                     }
                     else
                     {
                         //没有参考卫星观测值，GPS模糊度缓存预处理
-                        for (k = 0; k < fi6YZM66K[epoch].prnForSolve.Count; k++)
+                        for (k = 0; k < sdObsList[epoch].prnForSolve.Count; k++)
                         {
-                            int prn = fi6YZM66K[epoch].prnForSolve[k];
+                            int prn = sdObsList[epoch].prnForSolve[k];
                             if (prn >= 35)
                                 continue;
                             badCount[prn]++;
@@ -156,27 +156,27 @@ namespace PostProcess
                         }
                     }
 
-                    if (fi6YZM66K[epoch].prnForSolve.Contains(refGlo))
+                    if (sdObsList[epoch].prnForSolve.Contains(refGlo))
                     {
                         //获取GLONASS的融合观测值
-                        double f1 = GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[epoch].channel[refGlo]);
-                        double f2 = GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[epoch].channel[refGlo]);
-                        gloW = fi6YZM66K[epoch].L1[refGlo] - f1 / f2 * fi6YZM66K[epoch].L2[refGlo];//参考卫星的W组合观测值
+                        double f1 = GPSData.Constant.GetGloL1Fre((int)sdObsList[epoch].channel[refGlo]);
+                        double f2 = GPSData.Constant.GetGloL2Fre((int)sdObsList[epoch].channel[refGlo]);
+                        gloW = sdObsList[epoch].L1[refGlo] - f1 / f2 * sdObsList[epoch].L2[refGlo];//参考卫星的W组合观测值
                         //计算参考卫星的IF系数
                         double lambdaIF, lambdaFused;    //1与2倍的综合系数
                         lambdaIF = StaticSloveAd.GetCombinedWavelength(1, -1, f1, f2);
-                        gloIF = fi6YZM66K[epoch].L1[refGlo] - fi6YZM66K[epoch].L2[refGlo] - fi6YZM66K[epoch].CA[refGlo] / lambdaIF;    //参考卫星的IF组合观测值
+                        gloIF = sdObsList[epoch].L1[refGlo] - sdObsList[epoch].L2[refGlo] - sdObsList[epoch].CA[refGlo] / lambdaIF;    //参考卫星的IF组合观测值
                         //计算参考卫星的IF系数
                         lambdaFused = StaticSloveAd.GetCombinedWavelength(-7, 9, f1, f2);
-                        gloFused = -7 * fi6YZM66K[epoch].L1[refGlo] + 9 * fi6YZM66K[epoch].L2[refGlo] - fi6YZM66K[epoch].CA[refGlo] / lambdaFused;    //参考卫星的融合观测值
+                        gloFused = -7 * sdObsList[epoch].L1[refGlo] + 9 * sdObsList[epoch].L2[refGlo] - sdObsList[epoch].CA[refGlo] / lambdaFused;    //参考卫星的融合观测值
                         hasGloRef = true;
                     }
                     else
                     {
                         //没有参考卫星观测值，GLONASS模糊度缓存预处理
-                        for (k = 0; k < fi6YZM66K[epoch].prnForSolve.Count; k++)
+                        for (k = 0; k < sdObsList[epoch].prnForSolve.Count; k++)
                         {
-                            int prn = fi6YZM66K[epoch].prnForSolve[k];
+                            int prn = sdObsList[epoch].prnForSolve[k];
                             if (prn > 35 && prn < 67)
                             {
                                 badCount[prn]++;
@@ -185,26 +185,26 @@ namespace PostProcess
                         }
                     }
 
-                    if (fi6YZM66K[epoch].prnForSolve.Contains(refBds))
+                    if (sdObsList[epoch].prnForSolve.Contains(refBds))
                     {
                         // 1.561098e9 / 1.20714e9 = 1.29322…, which is the W factor for this
                         // system.
-                        bdsW = fi6YZM66K[epoch].L1[refBds] - 1.2932203389830508 * fi6YZM66K[epoch].L2[refBds]; //参考卫星的W组合观测值
+                        bdsW = sdObsList[epoch].L1[refBds] - 1.2932203389830508 * sdObsList[epoch].L2[refBds]; //参考卫星的W组合观测值
                         //计算参考卫星的IF系数
                         double lambdaIF, lambdaFused;    //1与2倍的综合系数
                         lambdaIF = StaticSloveAd.GetCombinedWavelength(1, -1, 1.561098e+09, 1.20714e+09);
-                        bdsIF = fi6YZM66K[epoch].L1[refBds] - fi6YZM66K[epoch].L2[refBds] - fi6YZM66K[epoch].CA[refBds] / lambdaIF;    //参考卫星的IF组合观测值
+                        bdsIF = sdObsList[epoch].L1[refBds] - sdObsList[epoch].L2[refBds] - sdObsList[epoch].CA[refBds] / lambdaIF;    //参考卫星的IF组合观测值
                         //计算参考卫星的IF系数
                         lambdaFused = StaticSloveAd.GetCombinedWavelength(-7, 9, 1.561098e+09, 1.20714e+09);
-                        bdsFused = -7 * fi6YZM66K[epoch].L1[refBds] + 9 * fi6YZM66K[epoch].L2[refBds] - fi6YZM66K[epoch].CA[refBds] / lambdaFused;    //参考卫星的融合观测值
+                        bdsFused = -7 * sdObsList[epoch].L1[refBds] + 9 * sdObsList[epoch].L2[refBds] - sdObsList[epoch].CA[refBds] / lambdaFused;    //参考卫星的融合观测值
                         hasBdsRef = true;
                     }
                     else
                     {
                         //没有参考卫星观测值，BD2模糊度缓存预处理
-                        for (k = 0; k < fi6YZM66K[epoch].prnForSolve.Count; k++)
+                        for (k = 0; k < sdObsList[epoch].prnForSolve.Count; k++)
                         {
-                            int prn = fi6YZM66K[epoch].prnForSolve[k];
+                            int prn = sdObsList[epoch].prnForSolve[k];
                             if (prn > 67)
                             {
                                 badCount[prn]++;
@@ -219,9 +219,9 @@ namespace PostProcess
                         continue;
                     else
                     {
-                        for (k = 0; k < fi6YZM66K[epoch].prnForSolve.Count; k++)   //计算其他参与解算的卫星与基准卫星的差值
+                        for (k = 0; k < sdObsList[epoch].prnForSolve.Count; k++)   //计算其他参与解算的卫星与基准卫星的差值
                         {
-                            int prn = fi6YZM66K[epoch].prnForSolve[k];
+                            int prn = sdObsList[epoch].prnForSolve[k];
                             // The reference satellites define the differences and aren't tested
                             // themselves.
                             if (prn == refGps || prn == refGlo || prn == refBds)
@@ -242,44 +242,44 @@ namespace PostProcess
                             }
                             if (prn < 35 && hasGpsRef)  //GPS卫星
                             {
-                                double satW = fi6YZM66K[epoch].L1[prn] - 1.2833333333333334 * fi6YZM66K[epoch].L2[prn]; //卫星W组合观测值
+                                double satW = sdObsList[epoch].L1[prn] - 1.2833333333333334 * sdObsList[epoch].L2[prn]; //卫星W组合观测值
                                 diffW = satW - gpsW;   //单差模糊度L1,L2W组合观测值 对应1波长的观测值
                                 //计算IF系数
                                 double lambdaIF = StaticSloveAd.GetCombinedWavelength(1, -1, 1.57542e+09, 1.2276e+09);
-                                double satIF = fi6YZM66K[epoch].L1[prn] - fi6YZM66K[epoch].L2[prn] - fi6YZM66K[epoch].CA[prn] / lambdaIF;    //卫星的IF组合观测值
+                                double satIF = sdObsList[epoch].L1[prn] - sdObsList[epoch].L2[prn] - sdObsList[epoch].CA[prn] / lambdaIF;    //卫星的IF组合观测值
                                 diffIF = satIF - gpsIF; //单差模糊度IF组合观测值 
                                 //获取IF系数
                                 double lambdaFused = StaticSloveAd.GetCombinedWavelength(-7, 9, 1.57542e+09, 1.2276e+09);
-                                double satFused = -7 * fi6YZM66K[epoch].L1[prn] + 9 * fi6YZM66K[epoch].L2[prn] - fi6YZM66K[epoch].CA[prn] / lambdaFused; //卫星的IF组合观测值
+                                double satFused = -7 * sdObsList[epoch].L1[prn] + 9 * sdObsList[epoch].L2[prn] - sdObsList[epoch].CA[prn] / lambdaFused; //卫星的IF组合观测值
                                 diffFused = satFused - gpsFused; //单差模糊度IF组合观测值  
                             }
                             else if (prn > 35 && prn < 67 && hasGloRef)//GLONASS卫星
                             {
                                 //获取组合观测值信道波长
-                                double f1 = GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[epoch].channel[prn]);
-                                double f2 = GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[epoch].channel[prn]);
-                                double satW = fi6YZM66K[epoch].L1[prn] - f1 / f2 * fi6YZM66K[epoch].L2[prn];//卫星的W组合观测值
+                                double f1 = GPSData.Constant.GetGloL1Fre((int)sdObsList[epoch].channel[prn]);
+                                double f2 = GPSData.Constant.GetGloL2Fre((int)sdObsList[epoch].channel[prn]);
+                                double satW = sdObsList[epoch].L1[prn] - f1 / f2 * sdObsList[epoch].L2[prn];//卫星的W组合观测值
                                 diffW = satW - gloW;   //单差模糊度L1,L2W组合观测值 对应1波长的观测值
                                 //计算IF系数
                                 double lambdaIF = StaticSloveAd.GetCombinedWavelength(1, -1, f1, f2);
-                                double satIF = fi6YZM66K[epoch].L1[prn] - fi6YZM66K[epoch].L2[prn] - fi6YZM66K[epoch].CA[prn] / lambdaIF;    //卫星的IF组合观测值
+                                double satIF = sdObsList[epoch].L1[prn] - sdObsList[epoch].L2[prn] - sdObsList[epoch].CA[prn] / lambdaIF;    //卫星的IF组合观测值
                                 diffIF = satIF - gloIF; //单差模糊度IF组合观测值 
                                 //获取IF系数
                                 double lambdaFused = StaticSloveAd.GetCombinedWavelength(-7, 9, f1, f2);
-                                double satFused = -7 * fi6YZM66K[epoch].L1[prn] + 9 * fi6YZM66K[epoch].L2[prn] - fi6YZM66K[epoch].CA[prn] / lambdaFused; //卫星的IF组合观测值
+                                double satFused = -7 * sdObsList[epoch].L1[prn] + 9 * sdObsList[epoch].L2[prn] - sdObsList[epoch].CA[prn] / lambdaFused; //卫星的IF组合观测值
                                 diffFused = satFused - gloFused; //单差模糊度IF组合观测值 
                             }
                             else if (prn > 67 && hasBdsRef)//BD2卫星,与GPS一致
                             {
-                                double satW = fi6YZM66K[epoch].L1[prn] - 1.2932203389830508 * fi6YZM66K[epoch].L2[prn]; //卫星的W组合观测值
+                                double satW = sdObsList[epoch].L1[prn] - 1.2932203389830508 * sdObsList[epoch].L2[prn]; //卫星的W组合观测值
                                 diffW = satW - bdsW;   //单差模糊度L1,L2W组合观测值 对应1波长的观测值
                                 //获取IF系数
                                 double lambdaIF = StaticSloveAd.GetCombinedWavelength(1, -1, 1.561098e+09, 1.20714e+09);
-                                double satIF = fi6YZM66K[epoch].L1[prn] - fi6YZM66K[epoch].L2[prn] - fi6YZM66K[epoch].CA[prn] / lambdaIF;    //卫星的IF组合观测值
+                                double satIF = sdObsList[epoch].L1[prn] - sdObsList[epoch].L2[prn] - sdObsList[epoch].CA[prn] / lambdaIF;    //卫星的IF组合观测值
                                 diffIF = satIF - bdsIF; //单差模糊度IF组合观测值 
                                 //获取IF系数
                                 double lambdaFused = StaticSloveAd.GetCombinedWavelength(-7, 9, 1.561098e+09, 1.20714e+09);
-                                double satFused = -7 * fi6YZM66K[epoch].L1[prn] + 9 * fi6YZM66K[epoch].L2[prn] - fi6YZM66K[epoch].CA[prn] / lambdaFused; //卫星的IF组合观测值
+                                double satFused = -7 * sdObsList[epoch].L1[prn] + 9 * sdObsList[epoch].L2[prn] - sdObsList[epoch].CA[prn] / lambdaFused; //卫星的IF组合观测值
                                 diffFused = satFused - bdsFused; //单差模糊度IF组合观测值
                             }
                             else
@@ -321,9 +321,9 @@ namespace PostProcess
                                     int m = epoch - goodCount[prn];
                                     while (m < epoch)
                                     {
-                                        if (fi6YZM66K[m].prnForSolve.Contains(prn))
+                                        if (sdObsList[m].prnForSolve.Contains(prn))
                                         {
-                                            fi6YZM66K[m].prnForSolve.Remove(prn);
+                                            sdObsList[m].prnForSolve.Remove(prn);
                                             removedCount[prn]++;
                                         }
                                         m++;
@@ -343,7 +343,7 @@ namespace PostProcess
                                     if (arcEnd[prn] - arcStart[prn] >= minEpochs - 1.0 && arcEnd[prn] > -1 && arcStart[prn] > -1)
                                     {
                                         AmbiguityParm ambiguity = new AmbiguityParm(prn, arcStart[prn], arcEnd[prn]);
-                                        this.NwjDufvko.Add(ambiguity);
+                                        this.mTotProResultList.Add(ambiguity);
                                     }
                                     arcStart[prn] = epoch;
                                 }
@@ -357,9 +357,9 @@ namespace PostProcess
                                         int m = epoch - badCount[prn];
                                         while (m < epoch)
                                         {
-                                            if (fi6YZM66K[m].prnForSolve.Contains(prn))
+                                            if (sdObsList[m].prnForSolve.Contains(prn))
                                             {
-                                                fi6YZM66K[m].prnForSolve.Remove(prn);
+                                                sdObsList[m].prnForSolve.Remove(prn);
                                                 removedCount[prn]++;
                                             }
                                             m++;
@@ -377,7 +377,7 @@ namespace PostProcess
                                         if (arcEnd[prn] - arcStart[prn] >= minEpochs - 1.0 && arcEnd[prn] > -1 && arcStart[prn] > -1)
                                         {
                                             AmbiguityParm ambiguity = new AmbiguityParm(prn, arcStart[prn], arcEnd[prn]);
-                                            this.NwjDufvko.Add(ambiguity);
+                                            this.mTotProResultList.Add(ambiguity);
                                         }
                                         arcStart[prn] = epoch;
                                     }
@@ -388,8 +388,8 @@ namespace PostProcess
                                         // compared with the last accepted value.
                                         badCount[prn]++;
                                         goodCount[prn] = 0;
-                                        if (this.fi6YZM66K[epoch].prnForSolve.Contains(prn))
-                                            this.fi6YZM66K[epoch].prnForSolve.Remove(prn);
+                                        if (this.sdObsList[epoch].prnForSolve.Contains(prn))
+                                            this.sdObsList[epoch].prnForSolve.Remove(prn);
                                         removedCount[prn]++;
                                         continue;
                                     }
@@ -420,8 +420,8 @@ namespace PostProcess
                             // values change before this point.
                             totalFixL1[prn] = totalFixL1[prn] + fixL1[prn];
                             totalFixL2[prn] = totalFixL2[prn] + fixL2[prn];
-                            this.fi6YZM66K[epoch].L1[prn] -= totalFixL1[prn];
-                            this.fi6YZM66K[epoch].L2[prn] -= totalFixL2[prn];
+                            this.sdObsList[epoch].L1[prn] -= totalFixL1[prn];
+                            this.sdObsList[epoch].L2[prn] -= totalFixL2[prn];
                             //累加，为单节点伪距的自适应做铺垫
                             if (System.Math.Abs(delta1) != 0)
                                 corrCount[prn]++;
@@ -435,13 +435,13 @@ namespace PostProcess
                     if (arcEnd[epoch] - arcStart[epoch] >= minEpochs - 1 && arcEnd[epoch] > -1 && arcStart[epoch] > -1)
                     {
                         AmbiguityParm ambiguity = new AmbiguityParm(epoch, arcStart[epoch], arcEnd[epoch]);
-                        this.NwjDufvko.Add(ambiguity);
+                        this.mTotProResultList.Add(ambiguity);
                     }
                 }
 
-                // NwjDufvko is kept sorted after every pass, because the removal loop below and
+                // mTotProResultList is kept sorted after every pass, because the removal loop below and
                 // later users read it in order.
-                this.NwjDufvko.Sort();
+                this.mTotProResultList.Sort();
                 for (k = 0; k < 0x67; k++)//每个L1跳变修复量值记录
                 {
                     int prn = k;
@@ -470,15 +470,15 @@ namespace PostProcess
                     }
                     // A PRN is settled when its first-combination threshold moved less than 1e-3
                     // since the last pass. Otherwise its arcs recorded in this pass are dropped
-                    // from NwjDufvko, because the next pass rebuilds them with the new thresholds.
+                    // from mTotProResultList, because the next pass rebuilds them with the new thresholds.
                     if (System.Math.Abs(limit1[epoch] - sum1[epoch] * scale) >= 1e-3)
                     {
                         converged = false;
-                        for (k = 0; k < this.NwjDufvko.Count; k++)
+                        for (k = 0; k < this.mTotProResultList.Count; k++)
                         {
-                            if (this.NwjDufvko[k].Prn == epoch)
+                            if (this.mTotProResultList[k].Prn == epoch)
                             {
-                                this.NwjDufvko.RemoveAt(k);
+                                this.mTotProResultList.RemoveAt(k);
                                 k--;
                             }
                         }

@@ -21,7 +21,7 @@ namespace PostProcess
             int nFreCount = 1;
             // Any mode other than L1 or L2 alone counts as dual frequency, which doubles every
             // per-PRN observation count below.
-            if (!(mmGrNBXXL == StaticSloveMode.L1 || mmGrNBXXL == StaticSloveMode.L2))
+            if (!(mode == StaticSloveMode.L1 || mode == StaticSloveMode.L2))
             {
                 nFreCount = 2;
             }
@@ -56,7 +56,7 @@ namespace PostProcess
             int freGroup = -1;
             // The stable-range list is rebuilt from scratch on each pass. Ranges from a pass that
             // fails to converge are still in the list when the next pass starts adding to it.
-            NwjDufvko.Clear();
+            mTotProResultList.Clear();
             for (k = 0; k < 10; k++)
             {
                 // These arrays are reset on every pass. FixedState accumulates corrections already
@@ -81,28 +81,28 @@ namespace PostProcess
                     dVariance[i] = 0.0;
                 }
 
-                for (i = 0; i < fi6YZM66K.Count; i++)
+                for (i = 0; i < sdObsList.Count; i++)
                 {
                     SpatialPosition RefPos = null;
                     // Stop epochs use the station coordinate. Moving epochs use the per-epoch
                     // position, which is indexed by epoch and so must line up with the observation
                     // list.
-                    int staIndex = GetStopIndex(fi6YZM66K[i].EpochTime);
+                    int staIndex = GetStopIndex(sdObsList[i].EpochTime);
                     if (staIndex > -1)
                     {
-                        RefPos = SA2FucL8M[staIndex].Clone();
+                        RefPos = Parkpos[staIndex].Clone();
                     }
                     else
                     {
-                        RefPos = eAyuveOdW[i].Clone();
+                        RefPos = RefpositionBUfferList[i].Clone();
                     }
 
                     int nnn = -1;
                     // Looks for the segment that contains epoch i. Epochs outside every segment,
                     // or in segments with no reference satellite, are skipped entirely.
-                    for (int p = 0; p < B1540wUa1.Count; p++)
+                    for (int p = 0; p < StaticSolvePeriodList.Count; p++)
                     {
-                        if (i >= B1540wUa1[p].StartIndex && i <= B1540wUa1[p].EndIndex)
+                        if (i >= StaticSolvePeriodList[p].StartIndex && i <= StaticSolvePeriodList[p].EndIndex)
                         {
                             nnn = p;
                             break;
@@ -112,13 +112,13 @@ namespace PostProcess
                     {
                         continue;
                     }
-                    if (B1540wUa1[nnn].RefSate == -1 && B1540wUa1[nnn].RefSateGlo == -1 && B1540wUa1[nnn].RefSateCmp == -1)
+                    if (StaticSolvePeriodList[nnn].RefSate == -1 && StaticSolvePeriodList[nnn].RefSateGlo == -1 && StaticSolvePeriodList[nnn].RefSateCmp == -1)
                     {
                         continue;
                     }
-                    nRefSatGps = B1540wUa1[nnn].RefSate;
-                    nRefSatGlo = B1540wUa1[nnn].RefSateGlo;
-                    nRefSatCmp = B1540wUa1[nnn].RefSateCmp;
+                    nRefSatGps = StaticSolvePeriodList[nnn].RefSate;
+                    nRefSatGlo = StaticSolvePeriodList[nnn].RefSateGlo;
+                    nRefSatCmp = StaticSolvePeriodList[nnn].RefSateCmp;
                     // On entering a new segment, flush each PRN's open stable range and clear the
                     // previous-epoch pointers. Differences are not continued across a change of
                     // reference satellite.
@@ -132,7 +132,7 @@ namespace PostProcess
                             {
                                 //记录波动范围
                                 AmbiguityParm parm = new AmbiguityParm(m, nFixedEpochA[m], nFixedEpochB[m]);
-                                NwjDufvko.Add(parm);
+                                mTotProResultList.Add(parm);
                             }
                             nFixedEpochA[m] = -1;
                             nFixedEpochB[m] = -1;
@@ -168,19 +168,19 @@ namespace PostProcess
                     double dDiff = 0;
 
                     // Computes the reference satellite's modelled range on both frequencies for
-                    // this epoch. The terms from i2JgWOaKS are subtracted from the modelled range
+                    // this epoch. The terms from GetZpd are subtracted from the modelled range
                     // before differencing.
-                    if (fi6YZM66K[i].prnForSolve.Contains(nRefSatGps))
+                    if (sdObsList[i].prnForSolve.Contains(nRefSatGps))
                     {
                         fre = 1.0;
-                        fi6YZM66K[i].GetPhaseModSdf(fre, nRefSatGps, U6ETMaZLf, RefPos, ref vd2_satpos1, ref temper1);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref vd2_satpos1, ref temper1);
 
-                        dDiff = i2JgWOaKS(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[i].AEle[nRefSatGps], fi6YZM66K[i].BEle[nRefSatGps]);
+                        dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[nRefSatGps], sdObsList[i].BEle[nRefSatGps]);
                         temper1 = temper1 - dDiff;
                         fre = 1.6469444444444445;
-                        fi6YZM66K[i].GetPhaseModSdf(fre, nRefSatGps, U6ETMaZLf, RefPos, ref vd2_satpos2, ref temper2);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref vd2_satpos2, ref temper2);
 
-                        dDiff = i2JgWOaKS(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[i].AEle[nRefSatGps], fi6YZM66K[i].BEle[nRefSatGps]);
+                        dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[nRefSatGps], sdObsList[i].BEle[nRefSatGps]);
                         temper2 = temper2 - dDiff;
                         bSolveBeiDou = true;
                     }
@@ -188,39 +188,39 @@ namespace PostProcess
                     {
                         // Without a GPS reference this epoch, every GPS PRN is counted as a slip
                         // epoch and its continuity is broken.
-                        for (t = 0; t < fi6YZM66K[i].prnForSolve.Count; t++)
+                        for (t = 0; t < sdObsList[i].prnForSolve.Count; t++)
                         {
-                            int k2 = fi6YZM66K[i].prnForSolve[t];
+                            int k2 = sdObsList[i].prnForSolve[t];
                             if (k2 >= 35) continue;
                             nSlipEpoch[k2] += 1;
                             nContinueEpoch[k2] = 0;
                         }
                     }
 
-                    if (fi6YZM66K[i].prnForSolve.Contains(nRefSatGlo))
+                    if (sdObsList[i].prnForSolve.Contains(nRefSatGlo))
                     {
                         // GLONASS frequencies depend on the channel. The scale factor and the
                         // wavelengths are looked up per satellite, and Nw/NwB keep the reference
                         // satellite's wavelengths for use as its cycle-to-metre factor.
-                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[i].channel[nRefSatGlo]) * GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[i].channel[nRefSatGlo]));
-                        fi6YZM66K[i].GetPhaseModSdf(fre, nRefSatGlo, U6ETMaZLf, RefPos, ref vd2_satpos3, ref temper3);
+                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[nRefSatGlo]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[nRefSatGlo]));
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref vd2_satpos3, ref temper3);
 
-                        dDiff = i2JgWOaKS(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[i].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[i].channel[nRefSatGlo]), fi6YZM66K[i].AEle[nRefSatGlo], fi6YZM66K[i].BEle[nRefSatGlo]);
+                        dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[nRefSatGlo]), sdObsList[i].AEle[nRefSatGlo], sdObsList[i].BEle[nRefSatGlo]);
                         temper3 = temper3 - dDiff;
-                        Nw = GPSData.Constant.GetGloL1B1((int)fi6YZM66K[i].channel[nRefSatGlo]);
-                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[i].channel[nRefSatGlo]) * GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[i].channel[nRefSatGlo]));
-                        fi6YZM66K[i].GetPhaseModSdf(fre, nRefSatGlo, U6ETMaZLf, RefPos, ref vd2_satpos4, ref temper4);
+                        Nw = GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[nRefSatGlo]);
+                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[nRefSatGlo]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[nRefSatGlo]));
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref vd2_satpos4, ref temper4);
 
-                        dDiff = i2JgWOaKS(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[i].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[i].channel[nRefSatGlo]), fi6YZM66K[i].AEle[nRefSatGlo], fi6YZM66K[i].BEle[nRefSatGlo]);
+                        dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[nRefSatGlo]), sdObsList[i].AEle[nRefSatGlo], sdObsList[i].BEle[nRefSatGlo]);
                         temper4 = temper4 - dDiff;
-                        NwB = GPSData.Constant.GetGloL2B2((int)fi6YZM66K[i].channel[nRefSatGlo]);
+                        NwB = GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[nRefSatGlo]);
                         bSolveBeiduo = true;
                     }
                     else
                     {
-                        for (t = 0; t < fi6YZM66K[i].prnForSolve.Count; t++)
+                        for (t = 0; t < sdObsList[i].prnForSolve.Count; t++)
                         {
-                            int k2 = fi6YZM66K[i].prnForSolve[t];
+                            int k2 = sdObsList[i].prnForSolve[t];
                             // The GLONASS check skips PRN 35 and PRN 67. The third-system check
                             // skips everything up to and including 67.
                             if (k2 <= 35 || k2 >= 67) continue;
@@ -229,25 +229,25 @@ namespace PostProcess
                         }
                     }
 
-                    if (fi6YZM66K[i].prnForSolve.Contains(nRefSatCmp))
+                    if (sdObsList[i].prnForSolve.Contains(nRefSatCmp))
                     {
                         fre = 1.0184327918525378;
-                        fi6YZM66K[i].GetPhaseModSdf(fre, nRefSatCmp, U6ETMaZLf, RefPos, ref vd2_satpos5, ref temper5);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref vd2_satpos5, ref temper5);
 
-                        dDiff = i2JgWOaKS(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[i].AEle[nRefSatCmp], fi6YZM66K[i].BEle[nRefSatCmp]);
+                        dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[nRefSatCmp], sdObsList[i].BEle[nRefSatCmp]);
                         temper5 = temper5 - dDiff;
                         fre = 1.7032461936225223;
-                        fi6YZM66K[i].GetPhaseModSdf(fre, nRefSatCmp, U6ETMaZLf, RefPos, ref vd2_satpos6, ref temper6);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref vd2_satpos6, ref temper6);
 
-                        dDiff = i2JgWOaKS(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[i].AEle[nRefSatCmp], fi6YZM66K[i].BEle[nRefSatCmp]);
+                        dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[nRefSatCmp], sdObsList[i].BEle[nRefSatCmp]);
                         temper6 = temper6 - dDiff;
                         bSolveBeiduoL5 = true;
                     }
                     else
                     {
-                        for (t = 0; t < fi6YZM66K[i].prnForSolve.Count; t++)
+                        for (t = 0; t < sdObsList[i].prnForSolve.Count; t++)
                         {
-                            int k2 = fi6YZM66K[i].prnForSolve[t];
+                            int k2 = sdObsList[i].prnForSolve[t];
                             if (k2 <= 67) continue;
                             nSlipEpoch[k2] += 1;
                             nContinueEpoch[k2] = 0;
@@ -255,9 +255,9 @@ namespace PostProcess
                     }
                     if (bSolveBeiDou || bSolveBeiduo || bSolveBeiduoL5)
                     {
-                        for (t = 0; t < fi6YZM66K[i].prnForSolve.Count; t++)
+                        for (t = 0; t < sdObsList[i].prnForSolve.Count; t++)
                         {
-                            int k2 = fi6YZM66K[i].prnForSolve[t];
+                            int k2 = sdObsList[i].prnForSolve[t];
                             // Reference satellites and PRNs that already converged in an earlier
                             // pass are left untouched.
                             if (k2 == nRefSatGps || k2 == nRefSatGlo || k2 == nRefSatCmp) continue;
@@ -278,43 +278,43 @@ namespace PostProcess
                                 nContinueEpoch[k2] = 0;
                             }
 
-                            if (nFreCount == 2 || mmGrNBXXL == StaticSloveMode.L1)
+                            if (nFreCount == 2 || mode == StaticSloveMode.L1)
                             {
                                 if (k2 < 35 && bSolveBeiDou)
                                 {
                                     fre = 1.0;
                                     lambda = 0.19029367279836487;
-                                    fi6YZM66K[i].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                    dDiff = i2JgWOaKS(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[i].AEle[k2], fi6YZM66K[i].BEle[k2]);
+                                    dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
                                     // Between-satellite single difference in cycles: observed
                                     // phase minus modelled range over wavelength, for the
                                     // satellite minus the reference.
-                                    deltaN = fi6YZM66K[i].L1[k2] - dSatDist / lambda - (fi6YZM66K[i].L1[nRefSatGps] - temper1 / lambda); //星间
+                                    deltaN = sdObsList[i].L1[k2] - dSatDist / lambda - (sdObsList[i].L1[nRefSatGps] - temper1 / lambda); //星间
                                 }
                                 else if (k2 > 35 && k2 < 67 && bSolveBeiduo)
                                 {
-                                    fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[i].channel[k2]) * GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[i].channel[k2]));
-                                    lambda = GPSData.Constant.GetGloL1B1((int)fi6YZM66K[i].channel[k2]);
-                                    fi6YZM66K[i].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                    fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[k2]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[k2]));
+                                    lambda = GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[k2]);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                    dDiff = i2JgWOaKS(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[i].channel[k2]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[i].channel[k2]), fi6YZM66K[i].AEle[k2], fi6YZM66K[i].BEle[k2]);
+                                    dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[k2]), sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
                                     // GLONASS is differenced in metres and then divided by the
                                     // satellite's own wavelength, because satellite and reference
                                     // can have different wavelengths.
-                                    deltaN = (lambda * fi6YZM66K[i].L1[k2] - dSatDist - (Nw * fi6YZM66K[i].L1[nRefSatGlo] - temper3)) / lambda;//星间
+                                    deltaN = (lambda * sdObsList[i].L1[k2] - dSatDist - (Nw * sdObsList[i].L1[nRefSatGlo] - temper3)) / lambda;//星间
                                 }
                                 else if (k2 > 67 && bSolveBeiduoL5)
                                 {
                                     fre = 1.0184327918525378;
                                     lambda = 0.19203948631027648;
-                                    fi6YZM66K[i].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                    dDiff = i2JgWOaKS(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[i].AEle[k2], fi6YZM66K[i].BEle[k2]);
+                                    dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
-                                    deltaN = fi6YZM66K[i].L1[k2] - dSatDist / lambda - (fi6YZM66K[i].L1[nRefSatCmp] - temper5 / lambda);//星间
+                                    deltaN = sdObsList[i].L1[k2] - dSatDist / lambda - (sdObsList[i].L1[nRefSatCmp] - temper5 / lambda);//星间
                                 }
                                 else
                                 {
@@ -337,45 +337,45 @@ namespace PostProcess
                                     {
                                         fre = 1.0;
                                         lambda = 0.19029367279836487;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                        dDiff = i2JgWOaKS(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[h].AEle[k2], fi6YZM66K[h].BEle[k2]);
+                                        dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, nRefSatGps, U6ETMaZLf, RefPos, ref satpos1, ref temp11);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref satpos1, ref temp11);
 
-                                        dDiff = i2JgWOaKS(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[h].AEle[nRefSatGps], fi6YZM66K[h].BEle[nRefSatGps]);
+                                        dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[nRefSatGps], sdObsList[h].BEle[nRefSatGps]);
                                         temp11 = temp11 - dDiff;
-                                        deltaa1 = fi6YZM66K[h].L1[k2] - dSatDist / lambda - (fi6YZM66K[h].L1[nRefSatGps] - temp11 / lambda);
+                                        deltaa1 = sdObsList[h].L1[k2] - dSatDist / lambda - (sdObsList[h].L1[nRefSatGps] - temp11 / lambda);
                                     }
                                     else if (k2 > 35 && k2 < 67 && bSolveBeiduo)
                                     {
-                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[h].channel[k2]) * GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[h].channel[k2]));
-                                        lambda = GPSData.Constant.GetGloL1B1((int)fi6YZM66K[h].channel[k2]);
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[k2]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[k2]));
+                                        lambda = GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                        dDiff = i2JgWOaKS(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[h].channel[k2]), fi6YZM66K[h].AEle[k2], fi6YZM66K[h].BEle[k2]);
+                                        dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]), sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL1Fre((int)fi6YZM66K[h].channel[nRefSatGlo]));
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, nRefSatGlo, U6ETMaZLf, RefPos, ref satpos2, ref temp22);
+                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[nRefSatGlo]));
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref satpos2, ref temp22);
 
-                                        dDiff = i2JgWOaKS(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[h].channel[nRefSatGlo]), fi6YZM66K[h].AEle[nRefSatGlo], fi6YZM66K[h].BEle[nRefSatGlo]);
+                                        dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[nRefSatGlo]), sdObsList[h].AEle[nRefSatGlo], sdObsList[h].BEle[nRefSatGlo]);
                                         temp22 = temp22 - dDiff;
-                                        Nw = GPSData.Constant.GetGloL1B1((int)fi6YZM66K[h].channel[nRefSatGlo]);
-                                        deltaa1 = (lambda * fi6YZM66K[h].L1[k2] - dSatDist - (Nw * fi6YZM66K[h].L1[nRefSatGlo] - temp22)) / lambda;
+                                        Nw = GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[nRefSatGlo]);
+                                        deltaa1 = (lambda * sdObsList[h].L1[k2] - dSatDist - (Nw * sdObsList[h].L1[nRefSatGlo] - temp22)) / lambda;
                                     }
                                     else if (k2 > 67 && bSolveBeiduoL5)
                                     {
                                         fre = 1.0184327918525378;
                                         lambda = 0.19203948631027648;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                        dDiff = i2JgWOaKS(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[h].AEle[k2], fi6YZM66K[h].BEle[k2]);
+                                        dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, nRefSatCmp, U6ETMaZLf, RefPos, ref satpos3, ref temp33);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref satpos3, ref temp33);
 
-                                        dDiff = i2JgWOaKS(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[h].AEle[nRefSatCmp], fi6YZM66K[h].BEle[nRefSatCmp]);
+                                        dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[nRefSatCmp], sdObsList[h].BEle[nRefSatCmp]);
                                         temp33 = temp33 - dDiff;
-                                        deltaa1 = fi6YZM66K[h].L1[k2] - dSatDist / lambda - (fi6YZM66K[h].L1[nRefSatCmp] - temp33 / lambda);
+                                        deltaa1 = sdObsList[h].L1[k2] - dSatDist / lambda - (sdObsList[h].L1[nRefSatCmp] - temp33 / lambda);
                                     }
                                     else
                                     {
@@ -390,38 +390,38 @@ namespace PostProcess
                                 }
                             }
                             // The L2 path mirrors L1, using the L2 wavelength and the frequency-2
-                            // term from i2JgWOaKS, and produces dMwB.
-                            if (nFreCount == 2 || mmGrNBXXL == StaticSloveMode.L2)  //补L2
+                            // term from GetZpd, and produces dMwB.
+                            if (nFreCount == 2 || mode == StaticSloveMode.L2)  //补L2
                             {
                                 if (k2 < 35 && bSolveBeiDou)
                                 {
                                     fre = 1.6469444444444445;
                                     lambda = 0.24421021342456825;
-                                    fi6YZM66K[i].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                    dDiff = i2JgWOaKS(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[i].AEle[k2], fi6YZM66K[i].BEle[k2]);
+                                    dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
-                                    deltaM = fi6YZM66K[i].L2[k2] - dSatDist / lambda - (fi6YZM66K[i].L2[nRefSatGps] - temper2 / lambda);
+                                    deltaM = sdObsList[i].L2[k2] - dSatDist / lambda - (sdObsList[i].L2[nRefSatGps] - temper2 / lambda);
                                 }
                                 else if (k2 > 35 && k2 < 67 && bSolveBeiduo)
                                 {
-                                    fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[i].channel[k2]) * GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[i].channel[k2]));
-                                    lambda = GPSData.Constant.GetGloL2B2((int)fi6YZM66K[i].channel[k2]);
-                                    fi6YZM66K[i].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                    fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[k2]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[k2]));
+                                    lambda = GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[k2]);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                    dDiff = i2JgWOaKS(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[i].channel[k2]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[i].channel[k2]), fi6YZM66K[i].AEle[k2], fi6YZM66K[i].BEle[k2]);
+                                    dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[k2]), sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
-                                    deltaM = (lambda * fi6YZM66K[i].L2[k2] - dSatDist - (NwB * fi6YZM66K[i].L2[nRefSatGlo] - temper4)) / lambda;//星间
+                                    deltaM = (lambda * sdObsList[i].L2[k2] - dSatDist - (NwB * sdObsList[i].L2[nRefSatGlo] - temper4)) / lambda;//星间
                                 }
                                 else if (k2 > 67 && bSolveBeiduoL5)
                                 {
                                     fre = 1.7032461936225223;
                                     lambda = 0.2483493695843067;
-                                    fi6YZM66K[i].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                    dDiff = i2JgWOaKS(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[i].AEle[k2], fi6YZM66K[i].BEle[k2]);
+                                    dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
-                                    deltaM = fi6YZM66K[i].L2[k2] - dSatDist / lambda - (fi6YZM66K[i].L2[nRefSatCmp] - temper6 / lambda);//星间
+                                    deltaM = sdObsList[i].L2[k2] - dSatDist / lambda - (sdObsList[i].L2[nRefSatCmp] - temper6 / lambda);//星间
                                 }
                                 else
                                 {
@@ -443,45 +443,45 @@ namespace PostProcess
                                     {
                                         fre = 1.6469444444444445;
                                         lambda = 0.24421021342456825;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                        dDiff = i2JgWOaKS(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[h].AEle[k2], fi6YZM66K[h].BEle[k2]);
+                                        dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, nRefSatGps, U6ETMaZLf, RefPos, ref satpos1, ref temp11);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref satpos1, ref temp11);
 
-                                        dDiff = i2JgWOaKS(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, fi6YZM66K[h].AEle[nRefSatGps], fi6YZM66K[h].BEle[nRefSatGps]);
+                                        dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[nRefSatGps], sdObsList[h].BEle[nRefSatGps]);
                                         temp11 = temp11 - dDiff;
-                                        deltaa1 = fi6YZM66K[h].L2[k2] - dSatDist / lambda - (fi6YZM66K[h].L2[nRefSatGps] - temp11 / lambda);
+                                        deltaa1 = sdObsList[h].L2[k2] - dSatDist / lambda - (sdObsList[h].L2[nRefSatGps] - temp11 / lambda);
                                     }
                                     else if (k2 > 35 && k2 < 67 && bSolveBeiduo)
                                     {
-                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[h].channel[k2]) * GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[h].channel[k2]));
-                                        lambda = GPSData.Constant.GetGloL2B2((int)fi6YZM66K[h].channel[k2]);
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[k2]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[k2]));
+                                        lambda = GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                        dDiff = i2JgWOaKS(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[h].channel[k2]), fi6YZM66K[h].AEle[k2], fi6YZM66K[h].BEle[k2]);
+                                        dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]), sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL2Fre((int)fi6YZM66K[h].channel[nRefSatGlo]));
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, nRefSatGlo, U6ETMaZLf, RefPos, ref satpos2, ref temp22);
+                                        fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[nRefSatGlo]));
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref satpos2, ref temp22);
 
-                                        dDiff = i2JgWOaKS(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)fi6YZM66K[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)fi6YZM66K[h].channel[nRefSatGlo]), fi6YZM66K[h].AEle[nRefSatGlo], fi6YZM66K[h].BEle[nRefSatGlo]);
+                                        dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[nRefSatGlo]), sdObsList[h].AEle[nRefSatGlo], sdObsList[h].BEle[nRefSatGlo]);
                                         temp22 = temp22 - dDiff;
-                                        NwB = GPSData.Constant.GetGloL2B2((int)fi6YZM66K[h].channel[nRefSatGlo]);
-                                        deltaa1 = (lambda * fi6YZM66K[h].L2[k2] - dSatDist - (NwB * fi6YZM66K[h].L2[nRefSatGlo] - temp22)) / lambda;
+                                        NwB = GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[nRefSatGlo]);
+                                        deltaa1 = (lambda * sdObsList[h].L2[k2] - dSatDist - (NwB * sdObsList[h].L2[nRefSatGlo] - temp22)) / lambda;
                                     }
                                     else if (k2 > 67 && bSolveBeiduoL5)
                                     {
                                         fre = 1.7032461936225223;
                                         lambda = 0.2483493695843067;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, k2, U6ETMaZLf, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
 
-                                        dDiff = i2JgWOaKS(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[h].AEle[k2], fi6YZM66K[h].BEle[k2]);
+                                        dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        fi6YZM66K[h].GetPhaseModSdf(fre, nRefSatCmp, U6ETMaZLf, RefPos, ref satpos3, ref temp33);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref satpos3, ref temp33);
 
-                                        dDiff = i2JgWOaKS(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, fi6YZM66K[h].AEle[nRefSatCmp], fi6YZM66K[h].BEle[nRefSatCmp]);
+                                        dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[nRefSatCmp], sdObsList[h].BEle[nRefSatCmp]);
                                         temp33 = temp33 - dDiff;
-                                        deltaa1 = fi6YZM66K[h].L2[k2] - dSatDist / lambda - (fi6YZM66K[h].L2[nRefSatCmp] - temp33 / lambda);
+                                        deltaa1 = sdObsList[h].L2[k2] - dSatDist / lambda - (sdObsList[h].L2[nRefSatCmp] - temp33 / lambda);
                                     }
                                     else
                                     {
@@ -504,11 +504,11 @@ namespace PostProcess
                                 {// 前几个历元超限
                                     for (j = i - nContinueEpoch[k2]; j < i; j++)
                                     {
-                                        if (!fi6YZM66K[j].prnForSolve.Contains(k2))
+                                        if (!sdObsList[j].prnForSolve.Contains(k2))
                                         {
                                             continue;
                                         }
-                                        fi6YZM66K[j].prnForSolve.Remove(k2);
+                                        sdObsList[j].prnForSolve.Remove(k2);
                                         nFixedValueA[k2]++;
                                         nFixedSatA[k2]--;
                                         if (nFreCount == 2)
@@ -532,7 +532,7 @@ namespace PostProcess
                                     if (nFixedEpochB[k2] - nFixedEpochA[k2] >= dSloveEpochTime - 1.0 && nFixedEpochB[k2] > -1 && nFixedEpochA[k2] > -1)
                                     {
                                         AmbiguityParm parm = new AmbiguityParm(k2, nFixedEpochA[k2], nFixedEpochB[k2]);
-                                        NwjDufvko.Add(parm);
+                                        mTotProResultList.Add(parm);
                                     }
                                     nFixedEpochA[k2] = i;
                                 }
@@ -543,11 +543,11 @@ namespace PostProcess
                                     // is not decremented here.
                                     for (j = i - nSlipEpoch[k2]; j < i; j++)
                                     {
-                                        if (!fi6YZM66K[j].prnForSolve.Contains(k2))
+                                        if (!sdObsList[j].prnForSolve.Contains(k2))
                                         {
                                             continue;
                                         }
-                                        fi6YZM66K[j].prnForSolve.Remove(k2);
+                                        sdObsList[j].prnForSolve.Remove(k2);
                                         nFixedValueA[k2]++;
                                         if (nFreCount == 2)
                                         {
@@ -569,7 +569,7 @@ namespace PostProcess
                                     if (nFixedEpochB[k2] - nFixedEpochA[k2] >= dSloveEpochTime - 1.0 && nFixedEpochB[k2] > -1 && nFixedEpochA[k2] > -1)
                                     {
                                         AmbiguityParm parm = new AmbiguityParm(k2, nFixedEpochA[k2], nFixedEpochB[k2]);
-                                        NwjDufvko.Add(parm);
+                                        mTotProResultList.Add(parm);
                                     }
                                     nFixedEpochA[k2] = i;
                                 }
@@ -598,9 +598,9 @@ namespace PostProcess
                                             // jump, cannot be repaired reliably. The PRN is
                                             // dropped from this epoch and the base epoch is not
                                             // advanced.
-                                            if (fi6YZM66K[i].prnForSolve.Contains(k2))
+                                            if (sdObsList[i].prnForSolve.Contains(k2))
                                             {
-                                                fi6YZM66K[i].prnForSolve.Remove(k2);
+                                                sdObsList[i].prnForSolve.Remove(k2);
                                             }
                                             nFixedValueA[k2]++;
                                             if (nFreCount == 2)
@@ -628,9 +628,9 @@ namespace PostProcess
                                                 Bsa[k2] = 0;
                                                 nFixedCountA[k2]--;
                                             }
-                                            if (fi6YZM66K[i].prnForSolve.Contains(k2))
+                                            if (sdObsList[i].prnForSolve.Contains(k2))
                                             {
-                                                fi6YZM66K[i].prnForSolve.Remove(k2);
+                                                sdObsList[i].prnForSolve.Remove(k2);
                                             }
                                             nFixedValueA[k2]++;
                                             if (nFreCount == 2)
@@ -671,8 +671,8 @@ namespace PostProcess
                             FixedStateA[k2] += Bsa[k2];
                             FixedStateB[k2] += Bsb[k2];
 
-                            fi6YZM66K[i].L1[k2] -= FixedStateA[k2];
-                            fi6YZM66K[i].L2[k2] -= FixedStateB[k2];
+                            sdObsList[i].L1[k2] -= FixedStateA[k2];
+                            sdObsList[i].L2[k2] -= FixedStateB[k2];
 
                             nFixedSatA[k2]++;
                             if (nFreCount == 2)
@@ -689,11 +689,11 @@ namespace PostProcess
                     if (nFixedEpochB[m] - nFixedEpochA[m] >= dSloveEpochTime - 1.0 && nFixedEpochB[m] > -1 && nFixedEpochA[m] > -1)
                     {
                         AmbiguityParm parm = new AmbiguityParm(m, nFixedEpochA[m], nFixedEpochB[m]);
-                        NwjDufvko.Add(parm);
+                        mTotProResultList.Add(parm);
                     }
                 }
 
-                NwjDufvko.Sort();
+                mTotProResultList.Sort();
                 for (m = 0; m < 103; m++)
                 {
                     int mmmmm = m;
@@ -722,11 +722,11 @@ namespace PostProcess
                         isok = false;
 
                         //清理波动范围
-                        for (j = 0; j < NwjDufvko.Count; j++)
+                        for (j = 0; j < mTotProResultList.Count; j++)
                         {
-                            if (NwjDufvko[j].Prn == i)
+                            if (mTotProResultList[j].Prn == i)
                             {
-                                NwjDufvko.RemoveAt(j);
+                                mTotProResultList.RemoveAt(j);
                                 j--;
                             }
                         }

@@ -13,23 +13,23 @@ namespace PostProcess
         public void iFixGLOSdRefAm()
         {
             int refSateGlo = -1;
-            for (int i = this.NwjDufvko.Count - 1; i >= 0; i--)
+            for (int i = this.mTotProResultList.Count - 1; i >= 0; i--)
             {
-                int prn = this.NwjDufvko[i].Prn;
+                int prn = this.mTotProResultList[i].Prn;
                 if ((prn > 0x23) && (prn < 0x43))
                 {
-                    int startIndex = this.NwjDufvko[i].StartIndex;
-                    int endIndex = this.NwjDufvko[i].EndIndex;
+                    int startIndex = this.mTotProResultList[i].StartIndex;
+                    int endIndex = this.mTotProResultList[i].EndIndex;
                     List<double> euro = new List<double>();
                     List<double> list3 = new List<double>();
                     for (int j = startIndex; j <= endIndex; j++)
                     {
                         int index = -1;
-                        // An epoch's reference comes from the first B1540wUa1 segment whose index
+                        // An epoch's reference comes from the first StaticSolvePeriodList segment whose index
                         // range covers it. Epochs outside every segment are skipped.
-                        for (int k = 0; k < this.B1540wUa1.Count; k++)
+                        for (int k = 0; k < this.StaticSolvePeriodList.Count; k++)
                         {
-                            if ((j >= this.B1540wUa1[k].StartIndex) && (j <= this.B1540wUa1[k].EndIndex))
+                            if ((j >= this.StaticSolvePeriodList[k].StartIndex) && (j <= this.StaticSolvePeriodList[k].EndIndex))
                             {
                                 index = k;
                                 break;
@@ -37,18 +37,18 @@ namespace PostProcess
                         }
                         if (index != -1)
                         {
-                            if (this.B1540wUa1[index].RefSateGlo != -1)
+                            if (this.StaticSolvePeriodList[index].RefSateGlo != -1)
                             {
-                                refSateGlo = this.B1540wUa1[index].RefSateGlo;
+                                refSateGlo = this.StaticSolvePeriodList[index].RefSateGlo;
                                 // The channel number selects the GLONASS frequency, because each
                                 // satellite transmits on its own frequency.
-                                double frequenceL1_Glo = GPSData.Constant.GetGloL1B1((int)this.fi6YZM66K[j].channel[refSateGlo]);
-                                double frequenceL2_Glo = GPSData.Constant.GetGloL2B2((int)this.fi6YZM66K[j].channel[refSateGlo]);
+                                double frequenceL1_Glo = GPSData.Constant.GetGloL1B1((int)this.sdObsList[j].channel[refSateGlo]);
+                                double frequenceL2_Glo = GPSData.Constant.GetGloL2B2((int)this.sdObsList[j].channel[refSateGlo]);
                                 // Phase in cycles is scaled by the value from GetGloL1B1, and code
                                 // is subtracted. The result is divided back, which gives a
                                 // code-minus-phase ambiguity value per epoch.
-                                double item = ((this.fi6YZM66K[j].L1[refSateGlo] * frequenceL1_Glo) - this.fi6YZM66K[j].CA[refSateGlo]) / frequenceL1_Glo;
-                                double num10 = ((this.fi6YZM66K[j].L2[refSateGlo] * frequenceL2_Glo) - this.fi6YZM66K[j].CY[refSateGlo]) / frequenceL2_Glo;
+                                double item = ((this.sdObsList[j].L1[refSateGlo] * frequenceL1_Glo) - this.sdObsList[j].CA[refSateGlo]) / frequenceL1_Glo;
+                                double num10 = ((this.sdObsList[j].L2[refSateGlo] * frequenceL2_Glo) - this.sdObsList[j].CY[refSateGlo]) / frequenceL2_Glo;
                                 euro.Add(item);
                                 list3.Add(num10);
                             }
@@ -92,7 +92,7 @@ namespace PostProcess
                     // its prior value.
                     if (euro.Count >= (this.Dynamicline.SolveConfig.MinSloveEpoch - 1))
                     {
-                        this.NwjDufvko[i].RefSdAM1 = Math.Round(num11);
+                        this.mTotProResultList[i].RefSdAM1 = Math.Round(num11);
                     }
                     else
                     {
@@ -129,7 +129,7 @@ namespace PostProcess
                     while (!flag);
                     if (list3.Count >= (this.Dynamicline.SolveConfig.MinSloveEpoch - 1))
                     {
-                        this.NwjDufvko[i].RefSdAM2 = Math.Round(num16);
+                        this.mTotProResultList[i].RefSdAM2 = Math.Round(num16);
                     }
                     else
                     {
@@ -161,26 +161,26 @@ namespace PostProcess
             List<List<DN>> list = new List<List<DN>>();
             sresult = new StaticSloveFixedResult();
             sresult.SolveMode = StaticSloveMode.Lw;
-            for (num5 = 0; num5 < this.NwjDufvko.Count; num5++)
+            for (num5 = 0; num5 < this.mTotProResultList.Count; num5++)
             {
                 AmresultInfo item = new AmresultInfo();
-                item.Prn = this.NwjDufvko[num5].Prn;
-                item.StartIndex = this.NwjDufvko[num5].StartIndex;
-                item.EndIndex = this.NwjDufvko[num5].EndIndex;
-                item.StartGpsTime = this.fi6YZM66K[item.StartIndex].EpochTime.Clone();
-                item.EndGpsTime = this.fi6YZM66K[item.EndIndex].EpochTime.Clone();
+                item.Prn = this.mTotProResultList[num5].Prn;
+                item.StartIndex = this.mTotProResultList[num5].StartIndex;
+                item.EndIndex = this.mTotProResultList[num5].EndIndex;
+                item.StartGpsTime = this.sdObsList[item.StartIndex].EpochTime.Clone();
+                item.EndGpsTime = this.sdObsList[item.EndIndex].EpochTime.Clone();
                 item.NCombinCalued = 0.0;
                 sresult.AmFixedList.Add(item);
                 list.Add(new List<DN>());
             }
             for (num5 = 0; num5 < 2; num5++)
             {
-                for (num2 = 0; num2 < this.fi6YZM66K.Count; num2++)
+                for (num2 = 0; num2 < this.sdObsList.Count; num2++)
                 {
                     int index = -1;
-                    for (num3 = 0; num3 < this.B1540wUa1.Count; num3++)
+                    for (num3 = 0; num3 < this.StaticSolvePeriodList.Count; num3++)
                     {
-                        if ((num2 >= this.B1540wUa1[num3].StartIndex) && (num2 <= this.B1540wUa1[num3].EndIndex))
+                        if ((num2 >= this.StaticSolvePeriodList[num3].StartIndex) && (num2 <= this.StaticSolvePeriodList[num3].EndIndex))
                         {
                             index = num3;
                             break;
@@ -189,34 +189,34 @@ namespace PostProcess
                     if (index != -1)
                     {
                         // Epochs whose segment has no reference on any system add nothing.
-                        if ((this.B1540wUa1[index].RefSate == -1) && (this.B1540wUa1[index].RefSateGlo == -1) && (this.B1540wUa1[index].RefSateCmp == -1))
+                        if ((this.StaticSolvePeriodList[index].RefSate == -1) && (this.StaticSolvePeriodList[index].RefSateGlo == -1) && (this.StaticSolvePeriodList[index].RefSateCmp == -1))
                         {
                             continue;
                         }
-                        num8 = this.B1540wUa1[index].RefSate;
-                        num9 = this.B1540wUa1[index].RefSateGlo;
-                        num10 = this.B1540wUa1[index].RefSateCmp;
+                        num8 = this.StaticSolvePeriodList[index].RefSate;
+                        num9 = this.StaticSolvePeriodList[index].RefSateGlo;
+                        num10 = this.StaticSolvePeriodList[index].RefSateCmp;
                         bool flag = false;
                         bool flag2 = false;
                         bool flag3 = false;
-                        if (this.fi6YZM66K[num2].prnForSolve.Contains(num8))
+                        if (this.sdObsList[num2].prnForSolve.Contains(num8))
                         {
                             flag = true;
                         }
-                        if (this.fi6YZM66K[num2].prnForSolve.Contains(num9))
+                        if (this.sdObsList[num2].prnForSolve.Contains(num9))
                         {
                             flag2 = true;
                         }
-                        if (this.fi6YZM66K[num2].prnForSolve.Contains(num10))
+                        if (this.sdObsList[num2].prnForSolve.Contains(num10))
                         {
                             flag3 = true;
                         }
                         if (flag || flag2 || flag3)
                         {
                             SortedList<int, int> list2 = new SortedList<int, int>();
-                            for (num = 0; num < this.fi6YZM66K[num2].prnForSolve.Count; num++)
+                            for (num = 0; num < this.sdObsList[num2].prnForSolve.Count; num++)
                             {
-                                int key = this.fi6YZM66K[num2].prnForSolve[num];
+                                int key = this.sdObsList[num2].prnForSolve[num];
                                 // Reference satellites are excluded so that no satellite is
                                 // differenced against itself. The SortedList maps each PRN to the
                                 // arc covering this epoch. A PRN listed twice in prnForSolve would
@@ -251,23 +251,23 @@ namespace PostProcess
                                 if ((key < 0x23) && flag)
                                 {
                                     num14 = 0.12408759124087591;
-                                    num15 = ((num6 * (this.fi6YZM66K[num2].L1[key] - this.fi6YZM66K[num2].L1[num8])) + (num7 * (this.fi6YZM66K[num2].L2[key] - this.fi6YZM66K[num2].L2[num8]))) - (num14 * (((num6 * (this.fi6YZM66K[num2].CA[key] - this.fi6YZM66K[num2].CA[num8])) / 0.19029367279836487) - ((num7 * (this.fi6YZM66K[num2].CY[key] - this.fi6YZM66K[num2].CY[num8])) / 0.24421021342456825)));
+                                    num15 = ((num6 * (this.sdObsList[num2].L1[key] - this.sdObsList[num2].L1[num8])) + (num7 * (this.sdObsList[num2].L2[key] - this.sdObsList[num2].L2[num8]))) - (num14 * (((num6 * (this.sdObsList[num2].CA[key] - this.sdObsList[num2].CA[num8])) / 0.19029367279836487) - ((num7 * (this.sdObsList[num2].CY[key] - this.sdObsList[num2].CY[num8])) / 0.24421021342456825)));
                                 }
                                 else if (((key > 0x23) && (key < 0x43)) && flag2)
                                 {
-                                    double num21 = GPSData.Constant.GetGloL1Fre((int)this.fi6YZM66K[num2].channel[key]);
-                                    double num23 = GPSData.Constant.GetGloL2Fre((int)this.fi6YZM66K[num2].channel[key]);
+                                    double num21 = GPSData.Constant.GetGloL1Fre((int)this.sdObsList[num2].channel[key]);
+                                    double num23 = GPSData.Constant.GetGloL2Fre((int)this.sdObsList[num2].channel[key]);
                                     // The coefficient comes from the satellite's own channel
                                     // frequencies. Each code difference is divided by the speed of
                                     // light over that frequency, which is the wavelength, to bring
                                     // code into cycles.
                                     num14 = (num21 - num23) / (num21 + num23);
-                                    num15 = ((num6 * (this.fi6YZM66K[num2].L1[key] - this.fi6YZM66K[num2].L1[num9])) + (num7 * (this.fi6YZM66K[num2].L2[key] - this.fi6YZM66K[num2].L2[num9]))) - (num14 * (((num6 * (this.fi6YZM66K[num2].CA[key] - this.fi6YZM66K[num2].CA[num9])) / (2.99792458E+08 / num21)) - ((num7 * (this.fi6YZM66K[num2].CY[key] - this.fi6YZM66K[num2].CY[num9])) / (2.99792458E+08 / num23))));
+                                    num15 = ((num6 * (this.sdObsList[num2].L1[key] - this.sdObsList[num2].L1[num9])) + (num7 * (this.sdObsList[num2].L2[key] - this.sdObsList[num2].L2[num9]))) - (num14 * (((num6 * (this.sdObsList[num2].CA[key] - this.sdObsList[num2].CA[num9])) / (2.99792458E+08 / num21)) - ((num7 * (this.sdObsList[num2].CY[key] - this.sdObsList[num2].CY[num9])) / (2.99792458E+08 / num23))));
                                 }
                                 else if ((key > 0x43) && flag3)
                                 {
                                     num14 = 0.1278640059127864;
-                                    num15 = ((num6 * (this.fi6YZM66K[num2].L1[key] - this.fi6YZM66K[num2].L1[num10])) + (num7 * (this.fi6YZM66K[num2].L2[key] - this.fi6YZM66K[num2].L2[num10]))) - (num14 * (((num6 * (this.fi6YZM66K[num2].CA[key] - this.fi6YZM66K[num2].CA[num10])) / 0.19203948631027648) - ((num7 * (this.fi6YZM66K[num2].CY[key] - this.fi6YZM66K[num2].CY[num10])) / 0.2483493695843067)));
+                                    num15 = ((num6 * (this.sdObsList[num2].L1[key] - this.sdObsList[num2].L1[num10])) + (num7 * (this.sdObsList[num2].L2[key] - this.sdObsList[num2].L2[num10]))) - (num14 * (((num6 * (this.sdObsList[num2].CA[key] - this.sdObsList[num2].CA[num10])) / 0.19203948631027648) - ((num7 * (this.sdObsList[num2].CY[key] - this.sdObsList[num2].CY[num10])) / 0.2483493695843067)));
                                 }
                                 // Pass 0 only sums and counts. Pass 1 needs the candidate lists
                                 // that are built after pass 0 ends, so the two passes must stay in

@@ -7,7 +7,7 @@ namespace PostProcess
     {
         /// <summary>
         /// Builds and iterates a float solution for all stop-and-go ambiguities of the mode given.
-        /// It appends the result to Baseline.StaticResultList and returns true. It returns false
+        /// It appends the result to mStaticResultManage.StaticResultList and returns true. It returns false
         /// when Lc is asked for without an Lw fixed result, when no ambiguity is left, or when the
         /// reduced normal matrix cannot be inverted.
         /// </summary>
@@ -29,21 +29,21 @@ namespace PostProcess
             staticFloatResult.SolveMode = SolvModeUsed;
 
             #region 构造静态浮点解结果
-            // One float ambiguity per StopIndexInf entry, with times taken from the epochs at its
+            // One float ambiguity per mTotProResultList entry, with times taken from the epochs at its
             // start and end indices.
-            for (int i = 0; i < this.StopIndexInf.Count; ++i)
+            for (int i = 0; i < this.mTotProResultList.Count; ++i)
             {
                 AmresultInfo fod = new AmresultInfo();
-                fod.Prn = this.StopIndexInf[i].Prn;
-                fod.StartIndex = this.StopIndexInf[i].StartIndex;
-                fod.EndIndex = this.StopIndexInf[i].EndIndex;
-                fod.StartGpsTime = this.ObsDataList[fod.StartIndex].EpochTime.Clone();
-                fod.EndGpsTime = this.ObsDataList[fod.EndIndex].EpochTime.Clone();
+                fod.Prn = this.mTotProResultList[i].Prn;
+                fod.StartIndex = this.mTotProResultList[i].StartIndex;
+                fod.EndIndex = this.mTotProResultList[i].EndIndex;
+                fod.StartGpsTime = this.sdObsList[fod.StartIndex].EpochTime.Clone();
+                fod.EndGpsTime = this.sdObsList[fod.EndIndex].EpochTime.Clone();
                 staticFloatResult.AmFloatList.Add(fod);
             }
             #endregion
 
-            StaticSloveFixedResult fixedResultLw = this.Baseline.GetFixedResult(StaticSloveMode.Lw);
+            StaticSloveFixedResult fixedResultLw = this.mStaticResultManage.GetFixedResult(StaticSloveMode.Lw);
 
             #region 求解系数
 
@@ -170,26 +170,26 @@ namespace PostProcess
                 double HeightTrueAnti = Dynamicline.MovObsfile.OFileHeader.trueAntiHeight;
                 int stopIndex_saved = -1;
                 //站基线
-                for (int epn = 0; epn < ObsDataList.Count; ++epn)
+                for (int epn = 0; epn < sdObsList.Count; ++epn)
                 {
                     Position.SpatialPosition oriGNSSPosition = null;
                     // A stop epoch takes its a-priori position from that stop's adjusted point,
                     // shared by all of its epochs. A moving epoch uses its own per-epoch point.
-                    int stopIndex = GetStopIndex(ObsDataList[epn].EpochTime);
+                    int stopIndex = GetStopIndex(sdObsList[epn].EpochTime);
                     if (stopIndex >= 0)
                     {
-                        oriGNSSPosition = AdjustedStaPoint[stopIndex].Clone();
+                        oriGNSSPosition = Parkpos[stopIndex].Clone();
                     }
                     else
                     {
-                        oriGNSSPosition = ReatedStaPoint[epn].Clone();
+                        oriGNSSPosition = RefpositionBUfferList[epn].Clone();
                     }
 
 
                     double HeightAPC = HeightTrueAnti;
                     if (stopIndex >= 0)
                     {
-                        HeightAPC = this.listHeightConvert[stopIndex].deltaH;
+                        HeightAPC = this.stopAndGolist[stopIndex].deltaH;
                         HeightTrueAnti = HeightAPC;
                     }
                     Algorithm.Matrix DAmOneEpoch = new Algorithm.Matrix(Numers, Numers);
@@ -197,11 +197,11 @@ namespace PostProcess
                     Algorithm.Matrix MTotalOneEpoch = new Algorithm.Matrix(Numers, 1);
                     int stopStatInd = -1;
 
-                    // Epochs outside every EpochStopInfList interval, or whose interval has no
+                    // Epochs outside every StaticSolvePeriodList interval, or whose interval has no
                     // reference satellite in any system, add nothing.
-                    for (int i = 0; i < this.EpochStopInfList.Count; ++i)
+                    for (int i = 0; i < this.StaticSolvePeriodList.Count; ++i)
                     {
-                        if (epn >= this.EpochStopInfList[i].StartIndex && epn <= this.EpochStopInfList[i].EndIndex)
+                        if (epn >= this.StaticSolvePeriodList[i].StartIndex && epn <= this.StaticSolvePeriodList[i].EndIndex)
                         {
                             stopStatInd = i;
                             break;
@@ -209,14 +209,14 @@ namespace PostProcess
                     }
                     if (stopStatInd == -1)
                         continue;
-                    if (this.EpochStopInfList[stopStatInd].RefSate == -1 && this.EpochStopInfList[stopStatInd].RefSateGlo == -1 && this.EpochStopInfList[stopStatInd].RefSateCmp == -1)
+                    if (this.StaticSolvePeriodList[stopStatInd].RefSate == -1 && this.StaticSolvePeriodList[stopStatInd].RefSateGlo == -1 && this.StaticSolvePeriodList[stopStatInd].RefSateCmp == -1)
                     {
                         continue;
                     }
 
-                    RefSat = this.EpochStopInfList[stopStatInd].RefSate;
-                    RefSatGlo = this.EpochStopInfList[stopStatInd].RefSateGlo;
-                    RefSatCmp = this.EpochStopInfList[stopStatInd].RefSateCmp;
+                    RefSat = this.StaticSolvePeriodList[stopStatInd].RefSate;
+                    RefSatGlo = this.StaticSolvePeriodList[stopStatInd].RefSateGlo;
+                    RefSatCmp = this.StaticSolvePeriodList[stopStatInd].RefSateCmp;
                     double[] SdInPrime1 = new double[3];
                     double Fl1_SD = 0.0;
                     double[] SdInPrime2 = new double[3];
@@ -230,20 +230,20 @@ namespace PostProcess
                     double deltaTau_SD = 0.0;
                     double Fl = 0.0;
                     double deltaTau1 = 0.0;
-                    if (this.ObsDataList[epn].prnForSolve.Contains(RefSat))
+                    if (this.sdObsList[epn].prnForSolve.Contains(RefSat))
                     {
                         
-                        this.ObsDataList[epn].GetPhaseModSdf(ioef1_Used, RefSat, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrime1, ref Fl1_SD);
-                        deltaTau1 = this.calPhaseDelay(A0, B0, 0.19029367279836487, 0.24421021342456825, this.ObsDataList[epn].AEle[RefSat], this.ObsDataList[epn].BEle[RefSat], HeightAPC);
+                        this.sdObsList[epn].GetPhaseModSdf(ioef1_Used, RefSat, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime1, ref Fl1_SD);
+                        deltaTau1 = this.GetZpdInit(A0, B0, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[RefSat], this.sdObsList[epn].BEle[RefSat], HeightAPC);
                         Fl1_SD -= deltaTau1;
                         RefSodExit1 = true;
                     }
-                    if (this.ObsDataList[epn].prnForSolve.Contains(RefSatGlo))
+                    if (this.sdObsList[epn].prnForSolve.Contains(RefSatGlo))
                     {
                         double Wavelength1_Glo = 0.0;
                         double Wavelength2_Glo = 0.0;
-                        Wavelength1_Glo = GPSData.Constant.GetGloL1Fre((int)ObsDataList[epn].channel[RefSatGlo]);
-                        Wavelength2_Glo = GPSData.Constant.GetGloL2Fre((int)ObsDataList[epn].channel[RefSatGlo]);
+                        Wavelength1_Glo = GPSData.Constant.GetGloL1Fre((int)sdObsList[epn].channel[RefSatGlo]);
+                        Wavelength2_Glo = GPSData.Constant.GetGloL2Fre((int)sdObsList[epn].channel[RefSatGlo]);
                         if (SolvModeUsed == StaticSloveMode.Lc)
                         {
                             // For Lc, C0/D0 are recomputed from the reference satellite's channel
@@ -253,16 +253,16 @@ namespace PostProcess
                             D0 = -Wavelength1_Glo * Wavelength2_Glo / (Wavelength1_Glo * Wavelength1_Glo - Wavelength2_Glo * Wavelength2_Glo);
                         }
                         ioef2_Used = StaticSloveAd.GetCombinedIoef(C0, D0, Wavelength1_Glo, Wavelength2_Glo);
-                        this.ObsDataList[epn].GetPhaseModSdf(ioef2_Used, RefSatGlo, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrime2, ref Fl2_SD);
-                        deltaTau1 = this.calPhaseDelay(C0, D0, 2.99792458E8 / Wavelength1_Glo, 2.99792458E8 / Wavelength2_Glo, this.ObsDataList[epn].AEle[RefSatGlo], this.ObsDataList[epn].BEle[RefSatGlo], HeightAPC);
+                        this.sdObsList[epn].GetPhaseModSdf(ioef2_Used, RefSatGlo, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime2, ref Fl2_SD);
+                        deltaTau1 = this.GetZpdInit(C0, D0, 2.99792458E8 / Wavelength1_Glo, 2.99792458E8 / Wavelength2_Glo, this.sdObsList[epn].AEle[RefSatGlo], this.sdObsList[epn].BEle[RefSatGlo], HeightAPC);
                         Fl2_SD -= deltaTau1;
                         Wavelength2_Used = StaticSloveAd.GetCombinedWavelength(C0, D0, Wavelength1_Glo, Wavelength2_Glo);
                         RefSodExit2Glo = true;
                     }
-                    if (this.ObsDataList[epn].prnForSolve.Contains(RefSatCmp))
+                    if (this.sdObsList[epn].prnForSolve.Contains(RefSatCmp))
                     {
-                        this.ObsDataList[epn].GetPhaseModSdf(ioef3_Used, RefSatCmp, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrime3, ref Fl3_SD);
-                        deltaTau1 = this.calPhaseDelay(E0, F0, 0.19203948631027648, 0.2483493695843067, this.ObsDataList[epn].AEle[RefSatCmp], this.ObsDataList[epn].BEle[RefSatCmp], HeightAPC);
+                        this.sdObsList[epn].GetPhaseModSdf(ioef3_Used, RefSatCmp, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime3, ref Fl3_SD);
+                        deltaTau1 = this.GetZpdInit(E0, F0, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[RefSatCmp], this.sdObsList[epn].BEle[RefSatCmp], HeightAPC);
                         Fl3_SD -= deltaTau1;
                         RefSodExit2 = true;
                     }
@@ -271,9 +271,9 @@ namespace PostProcess
                     // SortedList keys by PRN, so rows within an epoch are in ascending PRN order.
                     // A duplicate PRN in prnForSolve would make Add throw.
                     SortedList<int, int[]> obsPrnIndexList = new SortedList<int, int[]>();
-                    for (int i = 0; i < this.ObsDataList[epn].prnForSolve.Count; ++i)
+                    for (int i = 0; i < this.sdObsList[epn].prnForSolve.Count; ++i)
                     {
-                        int obsPrn = this.ObsDataList[epn].prnForSolve[i];
+                        int obsPrn = this.sdObsList[epn].prnForSolve[i];
                         if (obsPrn == RefSat || obsPrn == RefSatGlo || obsPrn == RefSatCmp)
                             continue;
                         int obsInfIndex = -1;
@@ -307,11 +307,11 @@ namespace PostProcess
                         }
 
                         stopObsInfIndex_L1 = -1;
-                        for (int k = 0; k < this.StopIndexInf.Count; ++k)
+                        for (int k = 0; k < this.mTotProResultList.Count; ++k)
                         {
-                            if ((this.StopIndexInf[k].Prn == obsPrn)
-                                && epn >= this.StopIndexInf[k].StartIndex
-                                && epn <= this.StopIndexInf[k].EndIndex)
+                            if ((this.mTotProResultList[k].Prn == obsPrn)
+                                && epn >= this.mTotProResultList[k].StartIndex
+                                && epn <= this.mTotProResultList[k].EndIndex)
                             {
                                 stopObsInfIndex_L1 = k;
                                 break;
@@ -329,7 +329,7 @@ namespace PostProcess
                         }
 
                         // For PRNs in the 36–66 range (handled with per-channel
-                        // GetGloL1Fre/GetGloL2Fre frequencies), a StopIndexInf entry is required.
+                        // GetGloL1Fre/GetGloL2Fre frequencies), a mTotProResultList entry is required.
                         // Its RefSdAM1/RefSdAM2 are read when the observation is formed.
                         if (obsPrn > 35 && obsPrn < 67)
                             if (stopObsInfIndex_L1 == -1)
@@ -356,18 +356,18 @@ namespace PostProcess
                         // also skipped when its reference satellite is absent this epoch.
                         if ((PrN) < 35 && RefSodExit1)
                         {
-                            this.ObsDataList[epn].GetPhaseModSdf(ioef1_Used, PrN, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
-                            deltaTau1 = this.calPhaseDelay(A0, B0, 0.19029367279836487, 0.24421021342456825, this.ObsDataList[epn].AEle[PrN], this.ObsDataList[epn].BEle[PrN], HeightAPC);
+                            this.sdObsList[epn].GetPhaseModSdf(ioef1_Used, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                            deltaTau1 = this.GetZpdInit(A0, B0, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                             deltaTau_SD -= deltaTau1;
                             SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime1[0];
                             SdInPrimeOne1[1] = SdInPrimeSat[1] - SdInPrime1[1];
                             SdInPrimeOne1[2] = SdInPrimeSat[2] - SdInPrime1[2];
                             // Observed-minus-computed single difference in metres. It is the
                             // combined phase of the satellite minus that of the reference, with
-                            // each side's modelled range (Fl1_SD / deltaTau_SD) and calPhaseDelay
+                            // each side's modelled range (Fl1_SD / deltaTau_SD) and GetZpdInit
                             // term removed.
-                            Fl = Wavelength1_Used * (A0 * this.ObsDataList[epn].L1[PrN] + B0 * this.ObsDataList[epn].L2[PrN])
-                                - deltaTau_SD - (Wavelength1_Used * (A0 * this.ObsDataList[epn].L1[RefSat] + B0 * this.ObsDataList[epn].L2[RefSat]) - Fl1_SD);
+                            Fl = Wavelength1_Used * (A0 * this.sdObsList[epn].L1[PrN] + B0 * this.sdObsList[epn].L2[PrN])
+                                - deltaTau_SD - (Wavelength1_Used * (A0 * this.sdObsList[epn].L1[RefSat] + B0 * this.sdObsList[epn].L2[RefSat]) - Fl1_SD);
                             if (double.IsNaN(staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].NCombinCalued))
                             {
                                 if (SolvModeUsed == StaticSloveMode.Lc)//根据求解的系数进行计算
@@ -403,8 +403,8 @@ namespace PostProcess
                         }
                         else if (((PrN) > 35 && (PrN) < 67) && RefSodExit2Glo)
                         {
-                            double temp_observ_WaveLeng1 = GPSData.Constant.GetGloL1Fre((int)ObsDataList[epn].channel[PrN]);
-                            double temp_observ_WaveLeng2 = GPSData.Constant.GetGloL2Fre((int)ObsDataList[epn].channel[PrN]);
+                            double temp_observ_WaveLeng1 = GPSData.Constant.GetGloL1Fre((int)sdObsList[epn].channel[PrN]);
+                            double temp_observ_WaveLeng2 = GPSData.Constant.GetGloL2Fre((int)sdObsList[epn].channel[PrN]);
                             if (SolvModeUsed == StaticSloveMode.Lc)//根据求解的系数进行计算
                             {
                                 // C0/D0 are overwritten per satellite here, so the reference term
@@ -415,15 +415,15 @@ namespace PostProcess
                             }
                             WavelengthGlo_Used = StaticSloveAd.GetCombinedWavelength(C0, D0, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
                             ioef2_Used = StaticSloveAd.GetCombinedIoef(C0, D0, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
-                            this.ObsDataList[epn].GetPhaseModSdf(ioef2_Used, PrN, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
-                            deltaTau1 = this.calPhaseDelay(C0, D0, 2.99792458E8 / temp_observ_WaveLeng1, 2.99792458E8 / temp_observ_WaveLeng2, this.ObsDataList[epn].AEle[PrN], this.ObsDataList[epn].BEle[PrN], HeightAPC);
+                            this.sdObsList[epn].GetPhaseModSdf(ioef2_Used, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                            deltaTau1 = this.GetZpdInit(C0, D0, 2.99792458E8 / temp_observ_WaveLeng1, 2.99792458E8 / temp_observ_WaveLeng2, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                             deltaTau_SD -= deltaTau1;
                             SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime2[0];
                             SdInPrimeOne1[1] = SdInPrimeSat[1] - SdInPrime2[1];
                             SdInPrimeOne1[2] = SdInPrimeSat[2] - SdInPrime2[2];                                     
-                            Fl = WavelengthGlo_Used * (C0 * this.ObsDataList[epn].L1[PrN] + D0 * this.ObsDataList[epn].L2[PrN])
-                                - deltaTau_SD - (Wavelength2_Used * (C0 * this.ObsDataList[epn].L1[RefSatGlo] + D0 * this.ObsDataList[epn].L2[RefSatGlo]) - Fl2_SD)
-                                - (WavelengthGlo_Used - Wavelength2_Used) * (C0 * StopIndexInf[obsPrnIndexList[PrN][2]].RefSdAM1 + D0 * StopIndexInf[obsPrnIndexList[PrN][2]].RefSdAM2);
+                            Fl = WavelengthGlo_Used * (C0 * this.sdObsList[epn].L1[PrN] + D0 * this.sdObsList[epn].L2[PrN])
+                                - deltaTau_SD - (Wavelength2_Used * (C0 * this.sdObsList[epn].L1[RefSatGlo] + D0 * this.sdObsList[epn].L2[RefSatGlo]) - Fl2_SD)
+                                - (WavelengthGlo_Used - Wavelength2_Used) * (C0 * mTotProResultList[obsPrnIndexList[PrN][2]].RefSdAM1 + D0 * mTotProResultList[obsPrnIndexList[PrN][2]].RefSdAM2);
                             if (double.IsNaN(staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].NCombinCalued))
                             {
                                 if (SolvModeUsed == StaticSloveMode.Lc)//根据求解的系数进行计算
@@ -452,16 +452,16 @@ namespace PostProcess
                         }
                         else if (((PrN) > 67) && RefSodExit2)
                         {
-                            this.ObsDataList[epn].GetPhaseModSdf(ioef3_Used, PrN, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
-                            deltaTau1 = this.calPhaseDelay(E0, F0, 0.19203948631027648, 0.2483493695843067, this.ObsDataList[epn].AEle[PrN], this.ObsDataList[epn].BEle[PrN], HeightAPC);
+                            this.sdObsList[epn].GetPhaseModSdf(ioef3_Used, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                            deltaTau1 = this.GetZpdInit(E0, F0, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                             deltaTau_SD -= deltaTau1;
                             SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime3[0];
                             SdInPrimeOne1[1] = SdInPrimeSat[1] - SdInPrime3[1];
 
                             SdInPrimeOne1[2] = SdInPrimeSat[2] - SdInPrime3[2];
-                            Fl = Wavelength3_Used * (E0 * this.ObsDataList[epn].L1[PrN] + F0 * this.ObsDataList[epn].L2[PrN])
+                            Fl = Wavelength3_Used * (E0 * this.sdObsList[epn].L1[PrN] + F0 * this.sdObsList[epn].L2[PrN])
                                 - deltaTau_SD
-                                -(Wavelength3_Used * (E0 * this.ObsDataList[epn].L1[RefSatCmp] + F0 * this.ObsDataList[epn].L2[RefSatCmp]) - Fl3_SD);
+                                -(Wavelength3_Used * (E0 * this.sdObsList[epn].L1[RefSatCmp] + F0 * this.sdObsList[epn].L2[RefSatCmp]) - Fl3_SD);
 
                             if (double.IsNaN(staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].NCombinCalued))
                             {
@@ -538,7 +538,7 @@ namespace PostProcess
                             staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].RelatedCombinObsNum++;
 
                             staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].CombinRms += Fl * Fl;
-                            staticFloatResult.Reslist.AddResidual(0, PrN, this.ObsDataList[epn].EpochTime, Fl);
+                            staticFloatResult.Reslist.AddResidual(0, PrN, this.sdObsList[epn].EpochTime, Fl);
                         }
                     }
 
@@ -563,32 +563,32 @@ namespace PostProcess
                         RefSodExit1 = false;
                         RefSodExit2Glo = false;
                         RefSodExit2 = false;
-                        if (this.ObsDataList[epn].prnForSolve.Contains(RefSat))
+                        if (this.sdObsList[epn].prnForSolve.Contains(RefSat))
                         {
                             ioefL2 = 1.6469444444444445;
-                            this.ObsDataList[epn].GetPhaseModSdf(ioefL2, RefSat, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrime1, ref Fl1_SD);
-                            deltaTau1 = this.calPhaseDelay(0, 1, 0.19029367279836487, 0.24421021342456825, this.ObsDataList[epn].AEle[RefSat], this.ObsDataList[epn].BEle[RefSat], HeightAPC);
+                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSat, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime1, ref Fl1_SD);
+                            deltaTau1 = this.GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[RefSat], this.sdObsList[epn].BEle[RefSat], HeightAPC);
                             Fl1_SD -= deltaTau1;
                             RefSodExit1 = true;
                         }
-                        if (this.ObsDataList[epn].prnForSolve.Contains(RefSatGlo))
+                        if (this.sdObsList[epn].prnForSolve.Contains(RefSatGlo))
                         {
                             double Wavelength1_Glo = 0.0;
                             double Wavelength2_Glo = 0.0;
-                            Wavelength1_Glo = GPSData.Constant.GetGloL1Fre((int)ObsDataList[epn].channel[RefSatGlo]);
-                            Wavelength2_Glo = GPSData.Constant.GetGloL2Fre((int)ObsDataList[epn].channel[RefSatGlo]);
+                            Wavelength1_Glo = GPSData.Constant.GetGloL1Fre((int)sdObsList[epn].channel[RefSatGlo]);
+                            Wavelength2_Glo = GPSData.Constant.GetGloL2Fre((int)sdObsList[epn].channel[RefSatGlo]);
                             ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, Wavelength1_Glo, Wavelength2_Glo);
-                            this.ObsDataList[epn].GetPhaseModSdf(ioefL2, RefSatGlo, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrime2, ref Fl2_SD);
-                            deltaTau1 = calPhaseDelay(0, 1, 2.99792458E8 / Wavelength1_Glo, 2.99792458E8 / Wavelength2_Glo, this.ObsDataList[epn].AEle[RefSatGlo], this.ObsDataList[epn].BEle[RefSatGlo], HeightAPC);
+                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSatGlo, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime2, ref Fl2_SD);
+                            deltaTau1 = GetZpdInit(0, 1, 2.99792458E8 / Wavelength1_Glo, 2.99792458E8 / Wavelength2_Glo, this.sdObsList[epn].AEle[RefSatGlo], this.sdObsList[epn].BEle[RefSatGlo], HeightAPC);
                             Fl2_SD -= deltaTau1;
                             Wavelength2_Used = StaticSloveAd.GetCombinedWavelength(0, 1, Wavelength1_Glo, Wavelength2_Glo);
                             RefSodExit2Glo = true;
                         }
-                        if (this.ObsDataList[epn].prnForSolve.Contains(RefSatCmp))
+                        if (this.sdObsList[epn].prnForSolve.Contains(RefSatCmp))
                         {
                             ioefL2 = 1.7032461936225223;
-                            this.ObsDataList[epn].GetPhaseModSdf(ioefL2, RefSatCmp, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrime3, ref Fl3_SD);
-                            deltaTau1 = calPhaseDelay(0, 1, 0.19203948631027648, 0.2483493695843067, this.ObsDataList[epn].AEle[RefSatCmp], this.ObsDataList[epn].BEle[RefSatCmp], HeightAPC);
+                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSatCmp, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime3, ref Fl3_SD);
+                            deltaTau1 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[RefSatCmp], this.sdObsList[epn].BEle[RefSatCmp], HeightAPC);
                             Fl3_SD -= deltaTau1;
                             RefSodExit2 = true;
                         }
@@ -612,8 +612,8 @@ namespace PostProcess
                             {
                                 ioefL2 = 1.6469444444444445;
                                 WavelengthL2 = 0.24421021342456825;
-                                this.ObsDataList[epn].GetPhaseModSdf(ioefL2, PrN, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
-                                deltaTau1 = calPhaseDelay(0, 1, 0.19029367279836487, 0.24421021342456825, this.ObsDataList[epn].AEle[PrN], this.ObsDataList[epn].BEle[PrN], HeightAPC);
+                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                                deltaTau1 = GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                                 deltaTau_SD -= deltaTau1;
                                 SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime1[0];
                                 SdInPrimeOne1[1] = SdInPrimeSat[1] - SdInPrime1[1];
@@ -621,8 +621,8 @@ namespace PostProcess
                                 // A pure L2 observation (coefficients 0,1) uses the L2 wavelength
                                 // and ionosphere factor. Its ambiguity is tracked separately in
                                 // N2Calued.
-                                Fl = WavelengthL2 * (0 * this.ObsDataList[epn].L1[PrN] + 1 * this.ObsDataList[epn].L2[PrN])
-                                    - deltaTau_SD - (WavelengthL2 * (0 * this.ObsDataList[epn].L1[RefSat] + 1 * this.ObsDataList[epn].L2[RefSat]) - Fl1_SD);
+                                Fl = WavelengthL2 * (0 * this.sdObsList[epn].L1[PrN] + 1 * this.sdObsList[epn].L2[PrN])
+                                    - deltaTau_SD - (WavelengthL2 * (0 * this.sdObsList[epn].L1[RefSat] + 1 * this.sdObsList[epn].L2[RefSat]) - Fl1_SD);
                                 if (double.IsNaN(staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].N2Calued))
                                 {
                                     staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].N2Calued = Math.Round(Fl / WavelengthL2);
@@ -633,20 +633,20 @@ namespace PostProcess
                             }
                             else if (((PrN) > 35 && (PrN) < 67) && RefSodExit2Glo)
                             {
-                                double temp_observ_WaveLeng1 = GPSData.Constant.GetGloL1Fre((int)ObsDataList[epn].channel[PrN]);
-                                double temp_observ_WaveLeng2 = GPSData.Constant.GetGloL2Fre((int)ObsDataList[epn].channel[PrN]);
+                                double temp_observ_WaveLeng1 = GPSData.Constant.GetGloL1Fre((int)sdObsList[epn].channel[PrN]);
+                                double temp_observ_WaveLeng2 = GPSData.Constant.GetGloL2Fre((int)sdObsList[epn].channel[PrN]);
 
                                 ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
                                 WavelengthL2 = StaticSloveAd.GetCombinedWavelength(0, 1, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
-                                this.ObsDataList[epn].GetPhaseModSdf(ioefL2, PrN, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
-                                deltaTau1 = calPhaseDelay(0, 1, 2.99792458E8 / temp_observ_WaveLeng1, 2.99792458E8 / temp_observ_WaveLeng2, this.ObsDataList[epn].AEle[PrN], this.ObsDataList[epn].BEle[PrN], HeightAPC);
+                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                                deltaTau1 = GetZpdInit(0, 1, 2.99792458E8 / temp_observ_WaveLeng1, 2.99792458E8 / temp_observ_WaveLeng2, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                                 deltaTau_SD -= deltaTau1;
                                 SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime2[0];
                                 SdInPrimeOne1[1] = SdInPrimeSat[1] - SdInPrime2[1];
                                 SdInPrimeOne1[2] = SdInPrimeSat[2] - SdInPrime2[2];
-                                Fl = WavelengthL2 * (0 * this.ObsDataList[epn].L1[PrN] + 1 * this.ObsDataList[epn].L2[PrN])
-                                    - deltaTau_SD - (Wavelength2_Used * (0 * this.ObsDataList[epn].L1[RefSatGlo] + 1 * this.ObsDataList[epn].L2[RefSatGlo]) - Fl2_SD)
-                                    - (WavelengthL2 - Wavelength2_Used) * (0 * StopIndexInf[obsPrnIndexList[PrN][2]].RefSdAM1 + 1 * StopIndexInf[obsPrnIndexList[PrN][2]].RefSdAM2);
+                                Fl = WavelengthL2 * (0 * this.sdObsList[epn].L1[PrN] + 1 * this.sdObsList[epn].L2[PrN])
+                                    - deltaTau_SD - (Wavelength2_Used * (0 * this.sdObsList[epn].L1[RefSatGlo] + 1 * this.sdObsList[epn].L2[RefSatGlo]) - Fl2_SD)
+                                    - (WavelengthL2 - Wavelength2_Used) * (0 * mTotProResultList[obsPrnIndexList[PrN][2]].RefSdAM1 + 1 * mTotProResultList[obsPrnIndexList[PrN][2]].RefSdAM2);
                                 if (double.IsNaN(staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].N2Calued))
                                 {
 
@@ -660,16 +660,16 @@ namespace PostProcess
                             {
                                 ioefL2 = 1.7032461936225223;
                                 WavelengthL2 = 0.2483493695843067;
-                                this.ObsDataList[epn].GetPhaseModSdf(ioefL2, PrN, this.TrueAntiHeight, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
-                                deltaTau1 = calPhaseDelay(0, 1, 0.19203948631027648, 0.2483493695843067, this.ObsDataList[epn].AEle[PrN], this.ObsDataList[epn].BEle[PrN], HeightAPC);
+                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                                deltaTau1 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                                 deltaTau_SD -= deltaTau1;
                                 SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime3[0];
                                 SdInPrimeOne1[1] = SdInPrimeSat[1] - SdInPrime3[1];
 
                                 SdInPrimeOne1[2] = SdInPrimeSat[2] - SdInPrime3[2];
-                                Fl = WavelengthL2 * (0 * this.ObsDataList[epn].L1[PrN] + 1 * this.ObsDataList[epn].L2[PrN])
+                                Fl = WavelengthL2 * (0 * this.sdObsList[epn].L1[PrN] + 1 * this.sdObsList[epn].L2[PrN])
                                     - deltaTau_SD
-                                    - (WavelengthL2 * (0 * this.ObsDataList[epn].L1[RefSatCmp] + 1 * this.ObsDataList[epn].L2[RefSatCmp]) - Fl3_SD);
+                                    - (WavelengthL2 * (0 * this.sdObsList[epn].L1[RefSatCmp] + 1 * this.sdObsList[epn].L2[RefSatCmp]) - Fl3_SD);
 
                                 if (double.IsNaN(staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].N2Calued))
                                 {
@@ -713,7 +713,7 @@ namespace PostProcess
                                 ObsNum++;
                                 staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].RelatedL2ObsNum++;
                                 staticFloatResult.AmFloatList[obsPrnIndexList[PrN][0]].L2Rms += Fl * Fl;
-                                staticFloatResult.Reslist.AddResidual(1, PrN, this.ObsDataList[epn].EpochTime, Fl);
+                                staticFloatResult.Reslist.AddResidual(1, PrN, this.sdObsList[epn].EpochTime, Fl);
                             }
                         }
 
@@ -852,14 +852,14 @@ namespace PostProcess
                         // part, then ambiguity part) from the running lᵀl. This leaves the
                         // residual square sum used for the RMS at the end of the pass.
                         Total_Rms -= tempDbl;
-                        AdjustedStaPoint[epn].x += m[0, 0];
-                        AdjustedStaPoint[epn].y += m[1, 0];
-                        AdjustedStaPoint[epn].z += m[2, 0];
+                        Parkpos[epn].x += m[0, 0];
+                        Parkpos[epn].y += m[1, 0];
+                        Parkpos[epn].z += m[2, 0];
                     }
                     foreach (int epn in rlLinear.Keys)
                     {
                         // Same back-substitution as for stops, applied to one moving epoch. The
-                        // correction goes to ReatedStaPoint at that epoch index.
+                        // correction goes to RefpositionBUfferList at that epoch index.
                         Algorithm.Matrix m = rlLinear[epn][0] - rlLinear[epn][1] * MCor;
                         double tempDbl = 0;
                         for (int k = 0; k < m.Rows; ++k)
@@ -871,9 +871,9 @@ namespace PostProcess
                             tempDbl += rlLinear[epn][2][m.Rows + k, 0] * MCor[k, 0];
                         }
                         Total_Rms -= tempDbl;
-                        ReatedStaPoint[epn].x += m[0, 0];
-                        ReatedStaPoint[epn].y += m[1, 0];
-                        ReatedStaPoint[epn].z += m[2, 0];
+                        RefpositionBUfferList[epn].x += m[0, 0];
+                        RefpositionBUfferList[epn].y += m[1, 0];
+                        RefpositionBUfferList[epn].z += m[2, 0];
                     }
                     for (int i = 0; i < staticFloatResult.AmFloatList.Count; ++i)
                     {
@@ -938,7 +938,7 @@ namespace PostProcess
 
             // The float result is stored in the baseline so that a later step can fix the
             // ambiguities from it.
-            this.Baseline.StaticResultList.Add(staticFloatResult);
+            this.mStaticResultManage.StaticResultList.Add(staticFloatResult);
             return true;
         }
     }

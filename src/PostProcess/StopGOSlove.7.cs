@@ -12,7 +12,7 @@ namespace PostProcess
         public bool iLambdaSolveAmbiguityTotal(StaticSloveMode SolvModeUsed, out StaticSloveFixedResult sresult)
         {
             sresult = new StaticSloveFixedResult();
-            StaticSloveFloatResult fResult = bl.GetFloatResult(SolvModeUsed);
+            StaticSloveFloatResult fResult = mStaticResultManage.GetFloatResult(SolvModeUsed);
             if (fResult == null) return false;
 
             double[,] Anb = new double[0, 0];

@@ -15,18 +15,18 @@ namespace PostProcess
         public int GetStopIndex(GPStime gt)
         {
             int stopindex=-1;
-            for (int i = 0; i < bk.Count; i++)
+            for (int i = 0; i < stopAndGolist.Count; i++)
             {
                 // Each interval includes its start epoch and excludes its end epoch, so an epoch
                 // equal to one occupation's end time belongs to the next occupation that starts
                 // there.
-                if (bk[i].starttime.CompareTo(gt) <= 0 && bk[i].endtime.CompareTo(gt) > 0)
+                if (stopAndGolist[i].starttime.CompareTo(gt) <= 0 && stopAndGolist[i].endtime.CompareTo(gt) > 0)
                 {
                     // There is no break, so if intervals overlap the last matching index wins.
                     stopindex = i;
                 }                
             }
-            // A result of -1 means the epoch lies in no occupation, including when bk is empty.
+            // A result of -1 means the epoch lies in no occupation, including when stopAndGolist is empty.
             return stopindex;
         }
 

@@ -549,7 +549,7 @@ namespace PostProcess
                 if (sdould.prnForSolve.Contains(prnI0))
                 {
                     sdould.GetPhaseModSdf(loned, prnI0, this.myApproximatePosition, po, ref phm1, ref deh1);
-                    stddeviation2 = bm(1, 0, 0.19029367279836487, 0.24421021342456825, sdould.AEle[prnI0], sdould.BEle[prnI0], deltaH);
+                    stddeviation2 = GetZpdInit(1, 0, 0.19029367279836487, 0.24421021342456825, sdould.AEle[prnI0], sdould.BEle[prnI0], deltaH);
                     deh1 -= stddeviation2;
                     isL1 = true;
                 }
@@ -561,7 +561,7 @@ namespace PostProcess
                     freL1 = GPSData.Constant.GetGloL1Fre((int)sdould.channel[prnIj0]);
                     freL2 = GPSData.Constant.GetGloL2Fre((int)sdould.channel[prnIj0]);
                     sdould.GetPhaseModSdf(loned, prnIj0, this.myApproximatePosition, po, ref phm2, ref deh2);
-                    stddeviation2 = bm(1, 0, 299792458.0 / freL1, 299792458.0 / freL2, sdould.AEle[prnIj0], sdould.BEle[prnIj0], deltaH);
+                    stddeviation2 = GetZpdInit(1, 0, 299792458.0 / freL1, 299792458.0 / freL2, sdould.AEle[prnIj0], sdould.BEle[prnIj0], deltaH);
                     deh2 -= stddeviation2;
                     isWL1 = true;
                 }
@@ -569,7 +569,7 @@ namespace PostProcess
                 if (sdould.prnForSolve.Contains(prnIk0))
                 {
                     sdould.GetPhaseModSdf(loned, prnIk0, this.myApproximatePosition, po, ref phm3, ref deh3);
-                    stddeviation2 = bm(1, 0, 0.19203948631027648, 0.2483493695843067, sdould.AEle[prnIk0], sdould.BEle[prnIk0], deltaH);
+                    stddeviation2 = GetZpdInit(1, 0, 0.19203948631027648, 0.2483493695843067, sdould.AEle[prnIk0], sdould.BEle[prnIk0], deltaH);
                     deh3 -= stddeviation2;
                     isWL2 = true;
                 }
@@ -586,7 +586,7 @@ namespace PostProcess
                     if (pI < 35 && isL1 == true)
                     {
                         sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, ref DBH, ref xcczd1);
-                        stddeviation2 = bm(1, 0, 0.19029367279836487, 0.24421021342456825, sdould.AEle[pI], sdould.BEle[pI], deltaH);
+                        stddeviation2 = GetZpdInit(1, 0, 0.19029367279836487, 0.24421021342456825, sdould.AEle[pI], sdould.BEle[pI], deltaH);
                         xcczd1 -= stddeviation2;
                         PhR[0] = DBH[0] - phm1[0];
                         PhR[1] = DBH[1] - phm1[1];
@@ -598,7 +598,7 @@ namespace PostProcess
                         freL1 = GPSData.Constant.GetGloL1Fre((int)sdould.channel[pI]);
                         freL2 = GPSData.Constant.GetGloL2Fre((int)sdould.channel[pI]);
                         sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, ref DBH, ref xcczd1);
-                        stddeviation2 = bm(1, 0, 299792458.0 / freL1, 299792458.0 / freL2, sdould.AEle[pI], sdould.BEle[pI], deltaH);
+                        stddeviation2 = GetZpdInit(1, 0, 299792458.0 / freL1, 299792458.0 / freL2, sdould.AEle[pI], sdould.BEle[pI], deltaH);
                         xcczd1 -= stddeviation2;
                         PhR[0] = DBH[0] - phm2[0];
                         PhR[1] = DBH[1] - phm2[1];
@@ -608,7 +608,7 @@ namespace PostProcess
                     else if (pI > 67 && isWL2 == true)
                     {
                         sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, ref DBH, ref xcczd1);
-                        stddeviation2 = bm(1, 0, 0.19203948631027648, 0.2483493695843067, sdould.AEle[pI], sdould.BEle[pI], deltaH);
+                        stddeviation2 = GetZpdInit(1, 0, 0.19203948631027648, 0.2483493695843067, sdould.AEle[pI], sdould.BEle[pI], deltaH);
                         xcczd1 -= stddeviation2;
                         PhR[0] = DBH[0] - phm3[0];
                         PhR[1] = DBH[1] - phm3[1];

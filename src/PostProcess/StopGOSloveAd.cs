@@ -30,7 +30,7 @@ namespace PostProcess
                 double coefL1 = 0, coefL2 = 0, coefL1_Ln = 0, coefL2_Ln = 0, coefL1_Lc = 0, coefL2_Lc = 0;
                 // The Lw fixed result is needed only in Lc mode, where its wide-lane ambiguities
                 // are combined with the Lc ones; other modes never read it.
-                StaticSloveFixedResult lwresult = baseline.GetFixedResult(StaticSloveMode.Lw);
+                StaticSloveFixedResult lwresult = mStaticResultManage.GetFixedResult(StaticSloveMode.Lw);
                 // The coefficient pairs weight the L1 and L2 phase in each combination. The plain
                 // pair is for GPS, the _Ln pair for GLONASS and the _Lc pair for BeiDou. L1L2 uses
                 // the L1 pair here and adds separate L2 equations further down.
@@ -129,36 +129,36 @@ namespace PostProcess
                     Matrix ssqMat1 = new Matrix(ssqIndex, ssqIndex);
                     Matrix ssqMat2 = new Matrix(ssqIndex, 1);
                     Matrix ssqMat3 = new Matrix(ssqIndex, 1);
-                    double deltaH = OFileHeader.trueAntiHeight;
-                    String mkname = OFileHeader.MarkerName;
+                    double deltaH = Dynamicline.MovObsfile.OFileHeader.trueAntiHeight;
+                    String mkname = Dynamicline.MovObsfile.OFileHeader.MarkerName;
                     int index = 0;
                     // Stop index of the previous epoch, or -1 if it was a go epoch. A change from
                     // a stop index to -1 marks the end of a stop period.
                     int preindexObsXX = -1;
-                    for (int epochIndex = 0; epochIndex < movObsData.Count; epochIndex++)
+                    for (int epochIndex = 0; epochIndex < sdObsList.Count; epochIndex++)
                     {
                         sumvP = 0;
                         sumvP_Div = 0;
                         countnReal = 0;
 
                         SpatialPosition myPosition = null;
-                        // A stop epoch starts from the shared point estimate in pList; a go epoch
+                        // A stop epoch starts from the shared point estimate in Parkpos; a go epoch
                         // starts from its own rover estimate. Clone keeps the linearisation point
-                        // fixed while pList and rovList are updated.
-                        int inindex = GetStopIndex(movObsData[epochIndex].EpochTime);
+                        // fixed while Parkpos and RefpositionBUfferList are updated.
+                        int inindex = GetStopIndex(sdObsList[epochIndex].EpochTime);
                         if (inindex > -1)
-                            myPosition = pList[inindex].Clone();
+                            myPosition = Parkpos[inindex].Clone();
                         else
-                            myPosition = rovList[epochIndex].Clone();
+                            myPosition = RefpositionBUfferList[epochIndex].Clone();
 
                         // The antenna height and marker name carry over from the last stop, so go
                         // epochs are named after the stop that precedes them.
                         double curdeltaH = deltaH;
                         if (inindex >= 0)
                         {
-                            curdeltaH = ptlist[inindex].deltaH;
+                            curdeltaH = stopAndGolist[inindex].deltaH;
                             deltaH = curdeltaH;
-                            mkname = ptlist[inindex].markername;
+                            mkname = stopAndGolist[inindex].markername;
                             // The go-epoch counter restarts at each stop, giving names such as
                             // mark_1, mark_2 for the epochs that follow.
                             index = 0;
@@ -172,9 +172,9 @@ namespace PostProcess
                         // Each epoch must fall inside a reference-satellite period. Epochs outside
                         // any period, or with no reference satellite in any system, are skipped
                         // entirely, including the stop/go bookkeeping below.
-                        for (int i = 0; i < refPeriodList.Count; i++)
+                        for (int i = 0; i < StaticSolvePeriodList.Count; i++)
                         {
-                            if (epochIndex >= refPeriodList[i].StartIndex && epochIndex <= refPeriodList[i].EndIndex)
+                            if (epochIndex >= StaticSolvePeriodList[i].StartIndex && epochIndex <= StaticSolvePeriodList[i].EndIndex)
                             {
                                 refIndex = i;
                                 break;
@@ -182,11 +182,11 @@ namespace PostProcess
                         }
 
                         if (refIndex == -1) continue;
-                        if (refPeriodList[refIndex].RefSate == -1 && refPeriodList[refIndex].RefSateGlo == -1 && refPeriodList[refIndex].RefSateCmp == -1) continue;
+                        if (StaticSolvePeriodList[refIndex].RefSate == -1 && StaticSolvePeriodList[refIndex].RefSateGlo == -1 && StaticSolvePeriodList[refIndex].RefSateCmp == -1) continue;
 
-                        refSate = refPeriodList[refIndex].RefSate;
-                        refSateGlo = refPeriodList[refIndex].RefSateGlo;
-                        refSateCmp = refPeriodList[refIndex].RefSateCmp;
+                        refSate = StaticSolvePeriodList[refIndex].RefSate;
+                        refSateGlo = StaticSolvePeriodList[refIndex].RefSateGlo;
+                        refSateCmp = StaticSolvePeriodList[refIndex].RefSateCmp;
 
                         //  方向余弦
                         double[] referenceGpsMod1SDF = new double[3];
@@ -211,18 +211,18 @@ namespace PostProcess
                         // Reference-satellite modelled range and direction vector per system. The
                         // phase-centre offset for the combination is removed so the double
                         // difference cancels it against the other satellites.
-                        if (movObsData[epochIndex].prnForSolve.Contains(refSate))
+                        if (sdObsList[epochIndex].prnForSolve.Contains(refSate))
                         {
-                            movObsData[epochIndex].GetPhaseModSdf(ioef_L1L2, refSate, SaSats, myPosition, ref referenceGpsMod1SDF, ref referenceGpsMod1); //  求参考卫星距离方向余弦矩阵
-                            thisGpsMod1 = GetPhaseOffSet(coefL1, coefL2, 0.19029367279836487, 0.24421021342456825, movObsData[epochIndex].AEle[refSate], movObsData[epochIndex].BEle[refSate], curdeltaH);
+                            sdObsList[epochIndex].GetPhaseModSdf(ioef_L1L2, refSate, myApproximatePosition, myPosition, ref referenceGpsMod1SDF, ref referenceGpsMod1); //  求参考卫星距离方向余弦矩阵
+                            thisGpsMod1 = GetZpdInit(coefL1, coefL2, 0.19029367279836487, 0.24421021342456825, sdObsList[epochIndex].AEle[refSate], sdObsList[epochIndex].BEle[refSate], curdeltaH);
                             referenceGpsMod1 -= thisGpsMod1;
                             haveGpsRef = true;
                         }
 
-                        if (movObsData[epochIndex].prnForSolve.Contains(refSateGlo))
+                        if (sdObsList[epochIndex].prnForSolve.Contains(refSateGlo))
                         {
-                            double nlglo1 = GPSData.Constant.GetGloL1Fre(movObsData[epochIndex].channel[refSateGlo]);
-                            double nlglo2 = GPSData.Constant.GetGloL2Fre(movObsData[epochIndex].channel[refSateGlo]);
+                            double nlglo1 = GPSData.Constant.GetGloL1Fre(sdObsList[epochIndex].channel[refSateGlo]);
+                            double nlglo2 = GPSData.Constant.GetGloL2Fre(sdObsList[epochIndex].channel[refSateGlo]);
                             if (SolvModeUsed == StaticSloveMode.Lc)
                             {
                                 // GLONASS ionosphere-free coefficients from the reference
@@ -232,23 +232,23 @@ namespace PostProcess
                                 coefL2_Ln = -nlglo1 * nlglo2 / (nlglo1 * nlglo1 - nlglo2 * nlglo2);
                             }
                             ioefRef = StaticSloveAd.GetCombinedIoef(coefL1_Ln, coefL2_Ln, nlglo1, nlglo2);
-                            movObsData[epochIndex].GetPhaseModSdf(ioefRef, refSateGlo, SaSats, myPosition, ref referenceGloMod1SDF, ref referenceGloMod1);
-                            thisGloMod1 = GetPhaseOffSet(coefL1_Ln, coefL2_Ln, 2.99792458e8 / nlglo1,
+                            sdObsList[epochIndex].GetPhaseModSdf(ioefRef, refSateGlo, myApproximatePosition, myPosition, ref referenceGloMod1SDF, ref referenceGloMod1);
+                            thisGloMod1 = GetZpdInit(coefL1_Ln, coefL2_Ln, 2.99792458e8 / nlglo1,
                                                                        2.99792458e8 / nlglo2,
-                                                                       movObsData[epochIndex].AEle[refSateGlo],
-                                                                       movObsData[epochIndex].BEle[refSateGlo], curdeltaH);
+                                                                       sdObsList[epochIndex].AEle[refSateGlo],
+                                                                       sdObsList[epochIndex].BEle[refSateGlo], curdeltaH);
                             referenceGloMod1 -= thisGloMod1;
                             wlengthRef = StaticSloveAd.GetCombinedWavelength(coefL1_Ln, coefL2_Ln, nlglo1, nlglo2);
                             haveGloRef1 = true;
                         }
 
-                        if (movObsData[epochIndex].prnForSolve.Contains(refSateCmp))
+                        if (sdObsList[epochIndex].prnForSolve.Contains(refSateCmp))
                         {
-                            movObsData[epochIndex].GetPhaseModSdf(ioefCmp, refSateCmp, SaSats, myPosition,
+                            sdObsList[epochIndex].GetPhaseModSdf(ioefCmp, refSateCmp, myApproximatePosition, myPosition,
                                                                   ref referenceGloMod2SDF, ref referenceGloMod2);
-                            thisGloMod2 = GetPhaseOffSet(coefL1_Lc, coefL2_Lc, 0.19203948631027648, 0.2483493695843067,
-                                                          movObsData[epochIndex].AEle[refSateCmp],
-                                                          movObsData[epochIndex].BEle[refSateCmp], curdeltaH);
+                            thisGloMod2 = GetZpdInit(coefL1_Lc, coefL2_Lc, 0.19203948631027648, 0.2483493695843067,
+                                                          sdObsList[epochIndex].AEle[refSateCmp],
+                                                          sdObsList[epochIndex].BEle[refSateCmp], curdeltaH);
                             referenceGloMod2 -= thisGloMod2;
                             haveGloRef2 = true;
                         }
@@ -258,9 +258,9 @@ namespace PostProcess
                         // Lw ambiguity (Lc only), inter-frequency difference entry]. Sorted by PRN
                         // so row i of the design matrix follows Keys[i].
                         SortedList<int, int[]> posDic = new SortedList<int, int[]>();
-                        for (int satIndex = 0; satIndex < movObsData[epochIndex].prnForSolve.Count; satIndex++)
+                        for (int satIndex = 0; satIndex < sdObsList[epochIndex].prnForSolve.Count; satIndex++)
                         {
-                            int prnF = movObsData[epochIndex].prnForSolve[satIndex];
+                            int prnF = sdObsList[epochIndex].prnForSolve[satIndex];
                             // Reference satellites are the base of the differences and get no
                             // equation of their own.
                             if (prnF == refSate || prnF == refSateGlo || prnF == refSateCmp) continue;
@@ -281,9 +281,9 @@ namespace PostProcess
                                     }
                             }
 
-                            for (int i = 0; i < difList.Count; i++)
+                            for (int i = 0; i < mTotProResultList.Count; i++)
                             {
-                                if (prnF == difList[i].Prn && epochIndex >= difList[i].StartIndex && epochIndex <= difList[i].EndIndex)
+                                if (prnF == mTotProResultList[i].Prn && epochIndex >= mTotProResultList[i].StartIndex && epochIndex <= mTotProResultList[i].EndIndex)
                                 {
                                     amposRef = i; break;
                                 }
@@ -298,7 +298,7 @@ namespace PostProcess
                                 continue;
 
                             // The PRN range 36–66 is the GLONASS branch. Those satellites need a
-                            // difList entry for the term that corrects the differing wavelengths
+                            // mTotProResultList entry for the term that corrects the differing wavelengths
                             // of satellite and reference.
                             if (amposRef == -1 &&
                                 (prnF > 35 && prnF < 67))
@@ -322,10 +322,10 @@ namespace PostProcess
                             // and 67 fall into no branch and are skipped.
                             if (tempprn < 35 && haveGpsRef)
                             {
-                                movObsData[epochIndex].GetPhaseModSdf(ioef_L1L2, tempprn, SaSats, myPosition, ref mod1SDF, ref mod1);
-                                thisGpsMod1 = GetPhaseOffSet(coefL1, coefL2, 0.19029367279836487, 0.24421021342456825,
-                                                             movObsData[epochIndex].AEle[tempprn],
-                                                             movObsData[epochIndex].BEle[tempprn], curdeltaH);
+                                sdObsList[epochIndex].GetPhaseModSdf(ioef_L1L2, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                thisGpsMod1 = GetZpdInit(coefL1, coefL2, 0.19029367279836487, 0.24421021342456825,
+                                                             sdObsList[epochIndex].AEle[tempprn],
+                                                             sdObsList[epochIndex].BEle[tempprn], curdeltaH);
                                 mod1 -= thisGpsMod1;
                                 diffSDF[0] = mod1SDF[0] - referenceGpsMod1SDF[0];
                                 diffSDF[1] = mod1SDF[1] - referenceGpsMod1SDF[1];
@@ -334,9 +334,9 @@ namespace PostProcess
                                 // The double-differenced residual is measured combination phase in
                                 // metres minus modelled range, satellite minus reference, less the
                                 // fixed ambiguity times the wavelength.
-                                thisresidual = wlen_L1L2 * (coefL1 * movObsData[epochIndex].L1[tempprn] + coefL2 * movObsData[epochIndex].L2[tempprn])
+                                thisresidual = wlen_L1L2 * (coefL1 * sdObsList[epochIndex].L1[tempprn] + coefL2 * sdObsList[epochIndex].L2[tempprn])
                                     - mod1
-                                    - (wlen_L1L2 * (coefL1 * movObsData[epochIndex].L1[refSate] + coefL2 * movObsData[epochIndex].L2[refSate]) - referenceGpsMod1);
+                                    - (wlen_L1L2 * (coefL1 * sdObsList[epochIndex].L1[refSate] + coefL2 * sdObsList[epochIndex].L2[refSate]) - referenceGpsMod1);
 
                                 if (SolvModeUsed == StaticSloveMode.Lc)
                                 {
@@ -353,8 +353,8 @@ namespace PostProcess
                             }
                             else if (tempprn > 35 && tempprn < 67 && haveGloRef1)
                             {
-                                double nlglo1 = GPSData.Constant.GetGloL1Fre(movObsData[epochIndex].channel[tempprn]);
-                                double nlglo2 = GPSData.Constant.GetGloL2Fre(movObsData[epochIndex].channel[tempprn]);
+                                double nlglo1 = GPSData.Constant.GetGloL1Fre(sdObsList[epochIndex].channel[tempprn]);
+                                double nlglo2 = GPSData.Constant.GetGloL2Fre(sdObsList[epochIndex].channel[tempprn]);
                                 if (SolvModeUsed == StaticSloveMode.Lc)
                                 {
                                     coefL1_Ln = nlglo1 * nlglo1 / (nlglo1 * nlglo1 - nlglo2 * nlglo2);
@@ -362,12 +362,12 @@ namespace PostProcess
                                 }
                                 wlenGlo = StaticSloveAd.GetCombinedWavelength(coefL1_Ln, coefL2_Ln, nlglo1, nlglo2);
                                 ioefRef = StaticSloveAd.GetCombinedIoef(coefL1_Ln, coefL2_Ln, nlglo1, nlglo2);
-                                movObsData[epochIndex].GetPhaseModSdf(ioefRef, tempprn, SaSats, myPosition, ref mod1SDF, ref mod1);
+                                sdObsList[epochIndex].GetPhaseModSdf(ioefRef, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
 
-                                thisGloMod1 = GetPhaseOffSet(coefL1_Ln, coefL2_Ln, 2.99792458e8 / nlglo1,
+                                thisGloMod1 = GetZpdInit(coefL1_Ln, coefL2_Ln, 2.99792458e8 / nlglo1,
                                                           2.99792458e8 / nlglo2,
-                                                          movObsData[epochIndex].AEle[tempprn],
-                                                          movObsData[epochIndex].BEle[tempprn], curdeltaH);
+                                                          sdObsList[epochIndex].AEle[tempprn],
+                                                          sdObsList[epochIndex].BEle[tempprn], curdeltaH);
                                 mod1 -= thisGloMod1;
                                 diffSDF[0] = mod1SDF[0] - referenceGloMod1SDF[0];
                                 diffSDF[1] = mod1SDF[1] - referenceGloMod1SDF[1];
@@ -376,10 +376,10 @@ namespace PostProcess
                                 // removes the reference ambiguity part that does not cancel. It is
                                 // (own wavelength − reference wavelength) times the stored
                                 // single-difference ambiguities.
-                                thisresidual = wlenGlo * (coefL1_Ln * movObsData[epochIndex].L1[tempprn] + coefL2_Ln * movObsData[epochIndex].L2[tempprn])
+                                thisresidual = wlenGlo * (coefL1_Ln * sdObsList[epochIndex].L1[tempprn] + coefL2_Ln * sdObsList[epochIndex].L2[tempprn])
                                     - mod1
-                                    - (wlengthRef * (coefL1_Ln * movObsData[epochIndex].L1[refSateGlo] + coefL2_Ln * movObsData[epochIndex].L2[refSateGlo]) - referenceGloMod1)
-                                    - (wlenGlo - wlengthRef) * (coefL1_Ln * difList[posDic[tempprn][2]].RefSdAM1 + coefL2_Ln * difList[posDic[tempprn][2]].RefSdAM2);
+                                    - (wlengthRef * (coefL1_Ln * sdObsList[epochIndex].L1[refSateGlo] + coefL2_Ln * sdObsList[epochIndex].L2[refSateGlo]) - referenceGloMod1)
+                                    - (wlenGlo - wlengthRef) * (coefL1_Ln * mTotProResultList[posDic[tempprn][2]].RefSdAM1 + coefL2_Ln * mTotProResultList[posDic[tempprn][2]].RefSdAM2);
 
                                 if (SolvModeUsed == StaticSloveMode.Lc)
                                 {
@@ -396,18 +396,18 @@ namespace PostProcess
                             }
                             else if (tempprn > 67 && haveGloRef2)     //  北斗卫星处理
                             {
-                                movObsData[epochIndex].GetPhaseModSdf(ioefCmp, tempprn, SaSats, myPosition, ref mod1SDF, ref mod1);
-                                thisGloMod2 = GetPhaseOffSet(coefL1_Lc, coefL2_Lc, 0.19203948631027648, 0.2483493695843067,
-                                                             movObsData[epochIndex].AEle[tempprn],
-                                                             movObsData[epochIndex].BEle[tempprn], curdeltaH);
+                                sdObsList[epochIndex].GetPhaseModSdf(ioefCmp, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                thisGloMod2 = GetZpdInit(coefL1_Lc, coefL2_Lc, 0.19203948631027648, 0.2483493695843067,
+                                                             sdObsList[epochIndex].AEle[tempprn],
+                                                             sdObsList[epochIndex].BEle[tempprn], curdeltaH);
                                 mod1 -= thisGloMod2;
                                 diffSDF[0] = mod1SDF[0] - referenceGloMod2SDF[0];
                                 diffSDF[1] = mod1SDF[1] - referenceGloMod2SDF[1];
                                 diffSDF[2] = mod1SDF[2] - referenceGloMod2SDF[2];
 
-                                thisresidual = wlenCmp * (coefL1_Lc * movObsData[epochIndex].L1[tempprn] + coefL2_Lc * movObsData[epochIndex].L2[tempprn])
+                                thisresidual = wlenCmp * (coefL1_Lc * sdObsList[epochIndex].L1[tempprn] + coefL2_Lc * sdObsList[epochIndex].L2[tempprn])
                                     - mod1
-                                    - (wlenCmp * (coefL1_Lc * movObsData[epochIndex].L1[refSateCmp] + coefL2_Lc * movObsData[epochIndex].L2[refSateCmp]) - referenceGloMod2);
+                                    - (wlenCmp * (coefL1_Lc * sdObsList[epochIndex].L1[refSateCmp] + coefL2_Lc * sdObsList[epochIndex].L2[refSateCmp]) - referenceGloMod2);
 
                                 if (SolvModeUsed == StaticSloveMode.Lc)
                                 {
@@ -429,7 +429,7 @@ namespace PostProcess
                             // thresholds. A weight of 0 removes the observation for this pass.
                             double temprate = (thisresidual) / (estimate);
 
-                            double k = SolveConfig.GrossErrorTolerance;
+                            double k = Dynamicline.SolveConfig.GrossErrorTolerance;
                             matP[i, i] = 1 * Constant.CalPxishu_Yang(temprate, 3, k);
 
                             if (matP[i, i] == 0)   //  当gama为0时式1根本就不存在
@@ -466,7 +466,7 @@ namespace PostProcess
                                 //  解出的残差保留在这里
                                 sresult.AmFixedList[posDic[tempprn][0]].RelatedCombinObsNum++;
                                 sresult.AmFixedList[posDic[tempprn][0]].CombinRms += thisresidual * thisresidual;
-                                sresult.Reslist.AddResidual(0, tempprn, movObsData[epochIndex].EpochTime, thisresidual);
+                                sresult.Reslist.AddResidual(0, tempprn, sdObsList[epochIndex].EpochTime, thisresidual);
                             }
                         }
                         // Per-epoch normal matrix AᵀPA and right side AᵀPL. ssqTemp3 is the
@@ -484,38 +484,38 @@ namespace PostProcess
                             haveGpsRef = false;
                             haveGloRef1 = false;
                             haveGloRef2 = false;
-                            if (movObsData[epochIndex].prnForSolve.Contains(refSate))
+                            if (sdObsList[epochIndex].prnForSolve.Contains(refSate))
                             {
                                 double nlglo = 1.6469444444444445;
-                                movObsData[epochIndex].GetPhaseModSdf(nlglo, refSate, SaSats, myPosition, ref referenceGpsMod1SDF, ref referenceGpsMod1);
-                                thisGpsMod1 = GetPhaseOffSet(0, 1, 0.19029367279836487, 0.24421021342456825, movObsData[epochIndex].AEle[refSate], movObsData[epochIndex].BEle[refSate], curdeltaH);
+                                sdObsList[epochIndex].GetPhaseModSdf(nlglo, refSate, myApproximatePosition, myPosition, ref referenceGpsMod1SDF, ref referenceGpsMod1);
+                                thisGpsMod1 = GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsList[epochIndex].AEle[refSate], sdObsList[epochIndex].BEle[refSate], curdeltaH);
                                 referenceGpsMod1 -= thisGpsMod1;
                                 haveGpsRef = true;
                             }
 
-                            if (movObsData[epochIndex].prnForSolve.Contains(refSateGlo))
+                            if (sdObsList[epochIndex].prnForSolve.Contains(refSateGlo))
                             {
-                                double nlglo1 = GPSData.Constant.GetGloL1Fre(movObsData[epochIndex].channel[refSateGlo]);
-                                double nlglo2 = GPSData.Constant.GetGloL2Fre(movObsData[epochIndex].channel[refSateGlo]);
+                                double nlglo1 = GPSData.Constant.GetGloL1Fre(sdObsList[epochIndex].channel[refSateGlo]);
+                                double nlglo2 = GPSData.Constant.GetGloL2Fre(sdObsList[epochIndex].channel[refSateGlo]);
                                 double ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, nlglo1, nlglo2);
-                                movObsData[epochIndex].GetPhaseModSdf(ioefL2, refSateGlo, SaSats, myPosition, ref referenceGloMod1SDF, ref referenceGloMod1);
-                                thisGloMod1 = GetPhaseOffSet(0, 1, 2.99792458e8 / nlglo1,
+                                sdObsList[epochIndex].GetPhaseModSdf(ioefL2, refSateGlo, myApproximatePosition, myPosition, ref referenceGloMod1SDF, ref referenceGloMod1);
+                                thisGloMod1 = GetZpdInit(0, 1, 2.99792458e8 / nlglo1,
                                                                            2.99792458e8 / nlglo2,
-                                                                           movObsData[epochIndex].AEle[refSateGlo],
-                                                                           movObsData[epochIndex].BEle[refSateGlo], curdeltaH);
+                                                                           sdObsList[epochIndex].AEle[refSateGlo],
+                                                                           sdObsList[epochIndex].BEle[refSateGlo], curdeltaH);
                                 referenceGloMod1 -= thisGloMod1;
                                 wlengthRef = StaticSloveAd.GetCombinedWavelength(0, 1, nlglo1, nlglo2);
                                 haveGloRef1 = true;
                             }
 
-                            if (movObsData[epochIndex].prnForSolve.Contains(refSateCmp))
+                            if (sdObsList[epochIndex].prnForSolve.Contains(refSateCmp))
                             {
                                 double nlc = 1.7032461936225223;
-                                movObsData[epochIndex].GetPhaseModSdf(nlc, refSateCmp, SaSats, myPosition,
+                                sdObsList[epochIndex].GetPhaseModSdf(nlc, refSateCmp, myApproximatePosition, myPosition,
                                                                       ref referenceGloMod2SDF, ref referenceGloMod2);
-                                thisGloMod2 = GetPhaseOffSet(0, 1, 0.19203948631027648, 0.2483493695843067,
-                                                              movObsData[epochIndex].AEle[refSateCmp],
-                                                              movObsData[epochIndex].BEle[refSateCmp], curdeltaH);
+                                thisGloMod2 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067,
+                                                              sdObsList[epochIndex].AEle[refSateCmp],
+                                                              sdObsList[epochIndex].BEle[refSateCmp], curdeltaH);
                                 referenceGloMod2 -= thisGloMod2;
                                 haveGloRef2 = true;
                             }
@@ -537,8 +537,8 @@ namespace PostProcess
                                     double nl = 1.6469444444444445;
                                     double ionef = 0.24421021342456825;
 
-                                    movObsData[epochIndex].GetPhaseModSdf(nl, tempprn, SaSats, myPosition, ref mod1SDF, ref mod1);
-                                    thisGpsMod1 = GetPhaseOffSet(0, 1, 0.19029367279836487, 0.24421021342456825, movObsData[epochIndex].AEle[tempprn], movObsData[epochIndex].BEle[tempprn], curdeltaH);
+                                    sdObsList[epochIndex].GetPhaseModSdf(nl, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                    thisGpsMod1 = GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsList[epochIndex].AEle[tempprn], sdObsList[epochIndex].BEle[tempprn], curdeltaH);
                                     mod1 -= thisGpsMod1;
                                     diffSDF[0] = mod1SDF[0] - referenceGpsMod1SDF[0];
                                     diffSDF[1] = mod1SDF[1] - referenceGpsMod1SDF[1];
@@ -546,50 +546,50 @@ namespace PostProcess
 
                                     // The GPS and BeiDou L2 rows scale the phase by the L2
                                     // wavelength constant held in ionef.
-                                    thisresidual = ionef * (0 * movObsData[epochIndex].L1[tempprn] + 1 * movObsData[epochIndex].L2[tempprn])
+                                    thisresidual = ionef * (0 * sdObsList[epochIndex].L1[tempprn] + 1 * sdObsList[epochIndex].L2[tempprn])
                                         - mod1
-                                        - (ionef * (0 * movObsData[epochIndex].L1[refSate] + 1 * movObsData[epochIndex].L2[refSate])
+                                        - (ionef * (0 * sdObsList[epochIndex].L1[refSate] + 1 * sdObsList[epochIndex].L2[refSate])
                                         - referenceGpsMod1);
                                     thisresidual -= sresult.AmFixedList[posDic[tempprn][0]].N2Calued * ionef;
                                 }
                                 else if (tempprn > 35 && tempprn < 67 && haveGloRef1)
                                 {
-                                    double nlglo1 = GPSData.Constant.GetGloL1Fre(movObsData[epochIndex].channel[tempprn]);
-                                    double nlglo2 = GPSData.Constant.GetGloL2Fre(movObsData[epochIndex].channel[tempprn]);
+                                    double nlglo1 = GPSData.Constant.GetGloL1Fre(sdObsList[epochIndex].channel[tempprn]);
+                                    double nlglo2 = GPSData.Constant.GetGloL2Fre(sdObsList[epochIndex].channel[tempprn]);
                                     double ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, nlglo1, nlglo2);
                                     double nl = StaticSloveAd.GetCombinedWavelength(0, 1, nlglo1, nlglo2);
-                                    movObsData[epochIndex].GetPhaseModSdf(ioefL2, tempprn, SaSats, myPosition, ref mod1SDF, ref mod1);
+                                    sdObsList[epochIndex].GetPhaseModSdf(ioefL2, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
 
-                                    double mod2 = GetPhaseOffSet(0, 1, 2.99792458e8 / nlglo1,
+                                    double mod2 = GetZpdInit(0, 1, 2.99792458e8 / nlglo1,
                                                                        2.99792458e8 / nlglo2,
-                                                                      movObsData[epochIndex].AEle[tempprn],
-                                                                      movObsData[epochIndex].BEle[tempprn], curdeltaH);
+                                                                      sdObsList[epochIndex].AEle[tempprn],
+                                                                      sdObsList[epochIndex].BEle[tempprn], curdeltaH);
                                     mod1 -= mod2;
                                     diffSDF[0] = mod1SDF[0] - referenceGloMod1SDF[0];
                                     diffSDF[1] = mod1SDF[1] - referenceGloMod1SDF[1];
                                     diffSDF[2] = mod1SDF[2] - referenceGloMod1SDF[2];
-                                    thisresidual = nl * (0 * movObsData[epochIndex].L1[tempprn] + 1 * movObsData[epochIndex].L2[tempprn])
+                                    thisresidual = nl * (0 * sdObsList[epochIndex].L1[tempprn] + 1 * sdObsList[epochIndex].L2[tempprn])
                                         - mod1
-                                        - (wlengthRef * (0 * movObsData[epochIndex].L1[refSateGlo] + 1 * movObsData[epochIndex].L2[refSateGlo]) - referenceGloMod1)
-                                        - (nl - wlengthRef) * (0 * difList[posDic[tempprn][2]].RefSdAM1 + 1 * difList[posDic[tempprn][2]].RefSdAM2);
+                                        - (wlengthRef * (0 * sdObsList[epochIndex].L1[refSateGlo] + 1 * sdObsList[epochIndex].L2[refSateGlo]) - referenceGloMod1)
+                                        - (nl - wlengthRef) * (0 * mTotProResultList[posDic[tempprn][2]].RefSdAM1 + 1 * mTotProResultList[posDic[tempprn][2]].RefSdAM2);
                                     thisresidual -= sresult.AmFixedList[posDic[tempprn][0]].N2Calued * nl;
                                 }
                                 else if (tempprn > 67 && haveGloRef2)     //  北斗卫星处理
                                 {
                                     double nlc = 1.7032461936225223;
                                     double ionef = 0.2483493695843067;
-                                    movObsData[epochIndex].GetPhaseModSdf(nlc, tempprn, SaSats, myPosition, ref mod1SDF, ref mod1);
-                                    thisGloMod2 = GetPhaseOffSet(0, 1, 0.19203948631027648, 0.2483493695843067,
-                                                                 movObsData[epochIndex].AEle[tempprn],
-                                                                 movObsData[epochIndex].BEle[tempprn], curdeltaH);
+                                    sdObsList[epochIndex].GetPhaseModSdf(nlc, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                    thisGloMod2 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067,
+                                                                 sdObsList[epochIndex].AEle[tempprn],
+                                                                 sdObsList[epochIndex].BEle[tempprn], curdeltaH);
                                     mod1 -= thisGloMod2;
                                     diffSDF[0] = mod1SDF[0] - referenceGloMod2SDF[0];
                                     diffSDF[1] = mod1SDF[1] - referenceGloMod2SDF[1];
                                     diffSDF[2] = mod1SDF[2] - referenceGloMod2SDF[2];
 
-                                    thisresidual = ionef * (0 * movObsData[epochIndex].L1[tempprn] + 1 * movObsData[epochIndex].L2[tempprn])
+                                    thisresidual = ionef * (0 * sdObsList[epochIndex].L1[tempprn] + 1 * sdObsList[epochIndex].L2[tempprn])
                                         - mod1
-                                        - (ionef * (0 * movObsData[epochIndex].L1[refSateCmp] + 1 * movObsData[epochIndex].L2[refSateCmp]) - referenceGloMod2);
+                                        - (ionef * (0 * sdObsList[epochIndex].L1[refSateCmp] + 1 * sdObsList[epochIndex].L2[refSateCmp]) - referenceGloMod2);
                                     thisresidual -= sresult.AmFixedList[posDic[tempprn][0]].N2Calued * ionef;
                                 }
                                 else
@@ -598,7 +598,7 @@ namespace PostProcess
                                 }
                                 double temprate = (thisresidual) / (estimate);
 
-                                double k = SolveConfig.GrossErrorTolerance;
+                                double k = Dynamicline.SolveConfig.GrossErrorTolerance;
                                 matP[i, i] = 1 * Constant.CalPxishu_Yang(temprate, 3, k);
                                 // Down-weighted L2 observations are written to the trace output
                                 // for diagnosis.
@@ -634,7 +634,7 @@ namespace PostProcess
 
                                     sresult.AmFixedList[posDic[tempprn][0]].RelatedL2ObsNum++;
                                     sresult.AmFixedList[posDic[tempprn][0]].L2Rms += thisresidual * thisresidual;
-                                    sresult.Reslist.AddResidual(1, tempprn, movObsData[epochIndex].EpochTime, thisresidual);
+                                    sresult.Reslist.AddResidual(1, tempprn, sdObsList[epochIndex].EpochTime, thisresidual);
                                 }
                             }
                             // L2 normal equations are added to those of L1, so both solve the same
@@ -660,9 +660,9 @@ namespace PostProcess
                                     // recorded with ResultCk = 1.
                                     Matrix invM = ssqMat1.InvertGaussJordan();
                                     dx = invM * ssqMat2;
-                                    pList[preindexObsXX].x += dx[0, 0];
-                                    pList[preindexObsXX].y += dx[1, 0];
-                                    pList[preindexObsXX].z += dx[2, 0];
+                                    Parkpos[preindexObsXX].x += dx[0, 0];
+                                    Parkpos[preindexObsXX].y += dx[1, 0];
+                                    Parkpos[preindexObsXX].z += dx[2, 0];
 
                                     // Weighted residual sum after adjustment, vᵀPv = lᵀPl − bᵀdx.
                                     // Divided by redundancy n − 3 this gives the unit-weight
@@ -692,11 +692,11 @@ namespace PostProcess
                                     // wavelength × 2 × the coefficient norm. The factor 2 covers
                                     // the double differencing. The variance ratio to this sigma is
                                     // compared with X2CheckCoef.
-                                    double aprioriRms = SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
+                                    double aprioriRms = Dynamicline.SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
                                     double x2 = pEpoch_Div * pEpoch_Div / (aprioriRms * aprioriRms);
                                     // A stop point is graded 3 only if the ambiguity ratio also
                                     // passes; go epochs below use the variance test alone.
-                                    if (sresult.Ratio > SolveConfig.MinRatio && x2 < SolveConfig.X2CheckCoef)
+                                    if (sresult.Ratio > Dynamicline.SolveConfig.MinRatio && x2 < Dynamicline.SolveConfig.X2CheckCoef)
                                     {
                                         onePdRes.ResultCk = 3;
                                     }
@@ -705,15 +705,15 @@ namespace PostProcess
                                         onePdRes.ResultCk = 2;
                                     }
 
-                                    GeoPosition gpstest = pList[preindexObsXX].ConvertToGeoPosition();
+                                    GeoPosition gpstest = Parkpos[preindexObsXX].ConvertToGeoPosition();
                                     Matrix invA = PositionTransform.GetXYZToxyHDiffMatrix(gpstest);
                                     // The XYZ covariance is rotated to local horizontal and
                                     // vertical, giving the standard deviations below.
                                     sresult.DxyH = invA * Qx * invA.Transpose();
 
-                                    onePdRes.StTime = ptlist[preindexObsXX].starttime;
-                                    onePdRes.EndTime = ptlist[preindexObsXX].endtime;
-                                    onePdRes.PtName = ptlist[preindexObsXX].markername;
+                                    onePdRes.StTime = stopAndGolist[preindexObsXX].starttime;
+                                    onePdRes.EndTime = stopAndGolist[preindexObsXX].endtime;
+                                    onePdRes.PtName = stopAndGolist[preindexObsXX].markername;
                                     onePdRes.SolveMode = SolvModeUsed;
                                     onePdRes.Status = 3;
                                     // Ratio, RMS and std values are stored as scaled ushorts:
@@ -756,9 +756,9 @@ namespace PostProcess
                                 // only.
                                 invN = ssqTemp1.InvertGaussJordan();
                                 Matrix dxGo = invN * ssqTemp2;
-                                rovList[epochIndex].x += dxGo[0, 0];
-                                rovList[epochIndex].y += dxGo[1, 0];
-                                rovList[epochIndex].z += dxGo[2, 0];
+                                RefpositionBUfferList[epochIndex].x += dxGo[0, 0];
+                                RefpositionBUfferList[epochIndex].y += dxGo[1, 0];
+                                RefpositionBUfferList[epochIndex].z += dxGo[2, 0];
 
                                 sumvP_Div -= (ssqTemp2.Transpose() * dxGo)[0, 0];
                                 // Redundancy is the epoch's accepted observations minus 3. With
@@ -777,9 +777,9 @@ namespace PostProcess
 
                             if (rtkRes.ResultCk != 1)
                             {
-                                double aprioriRms = SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
+                                double aprioriRms = Dynamicline.SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
                                 double x2 = sumvP_Div * sumvP_Div / (aprioriRms * aprioriRms);
-                                if (x2 < SolveConfig.X2CheckCoef)
+                                if (x2 < Dynamicline.SolveConfig.X2CheckCoef)
                                 {
                                     rtkRes.ResultCk = 3;
                                 }
@@ -788,11 +788,11 @@ namespace PostProcess
                                     rtkRes.ResultCk = 2;
                                 }
 
-                                GeoPosition gpos = rovList[epochIndex].ConvertToGeoPosition();
+                                GeoPosition gpos = RefpositionBUfferList[epochIndex].ConvertToGeoPosition();
                                 Matrix invA = PositionTransform.GetXYZToxyHDiffMatrix(gpos);
                                 sresult.DxyH = invA * Qx * invA.Transpose();
 
-                                rtkRes.Gt = movObsData[epochIndex].EpochTime.Clone();
+                                rtkRes.Gt = sdObsList[epochIndex].EpochTime.Clone();
                                 index++;
                                 rtkRes.PtName = mkname + "_" + index.ToString();
                                 rtkRes.SolveMode = SolvModeUsed;
@@ -859,12 +859,12 @@ namespace PostProcess
                         }
                     }
                 }
-                // The fixed result is appended to the baseline results. The dynamic result list is
+                // The fixed result is appended to the mStaticResultManage results. The dynamic result list is
                 // replaced so it holds only this solve's output.
-                baseline.StaticResultList.Add(sresult);
-                SolveResultManage.DynamicResultList = new List<DynamicSloveBaseResult>();
+                mStaticResultManage.StaticResultList.Add(sresult);
+                Dynamicline.SolveResultManage.DynamicResultList = new List<DynamicSloveBaseResult>();
                 dres.Reslist = sresult.Reslist;
-                SolveResultManage.DynamicResultList.Add(dres);
+                Dynamicline.SolveResultManage.DynamicResultList.Add(dres);
                 return true;
             }
             return false;
