@@ -1,0 +1,34 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace PostProcess
+{
+    /// <summary>
+    /// A kinematic baseline: a static reference file and a moving file, solved epoch by epoch
+    /// (RTD, PPK or stop-and-go), the dynamic counterpart of StaticLine.
+    /// </summary>
+    [Serializable]
+    public class DynamicLine : BaseLine
+    {
+        public DynamicSloveConfig SolveConfig = new DynamicSloveConfig();
+        public DynamicResultManage SolveResultManage = new DynamicResultManage();
+
+        public DynamicLine(ObsFile refObsfile, ObsFile movObsfile, PostProjectDoc ProDoc)
+            : base(refObsfile, movObsfile, ProDoc)
+        {
+        }
+
+        public DynamicLine(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            SolveConfig = (DynamicSloveConfig)info.GetValue("SolveConfig", typeof(DynamicSloveConfig));
+            SolveResultManage = (DynamicResultManage)info.GetValue("SolveResultManage", typeof(DynamicResultManage));
+        }
+
+        protected override void WriteObjectData(SerializationInfo info, StreamingContext cxt)
+        {
+            info.AddValue("SolveConfig", SolveConfig);
+            info.AddValue("SolveResultManage", SolveResultManage);
+        }
+    }
+}
