@@ -405,15 +405,15 @@ namespace Code
                 GnssEpoch_MSM7.Cmp.obsnum = listobs_MSM7_CMP.Count;
                 GnssEpoch_MSM7.Cmp.Gpstime = timeTrans_Utc.Clone();
                 GnssEpoch_MSM7.Gps.GpsObsevN = listobs_MSM7_GPS.ToArray();
-                GnssEpoch_MSM7.Gps.obsnum = (uint)listobs_MSM7_GPS.Count;
+                GnssEpoch_MSM7.Gps.obsnum = listobs_MSM7_GPS.Count;
                 GnssEpoch_MSM7.Gps.Gpstime = timeTrans_Utc.Clone();
                 GnssEpoch_MSM7.Glo.GlonassObsevN = listobs_MSM7_GLO.ToArray();
-                GnssEpoch_MSM7.Glo.obsnum = (uint)listobs_MSM7_GLO.Count;
+                GnssEpoch_MSM7.Glo.obsnum = listobs_MSM7_GLO.Count;
                 // tk keeps only the time of day in seconds from this message, without the day
                 // count or the time shifts.
                 GnssEpoch_MSM7.Glo.tk = nGLONASSMillisecond / 1000.0;
                 GnssEpoch_MSM7.Gal.GALObsevN = listobs_MSM7_GAL.ToArray();
-                GnssEpoch_MSM7.Gal.obsnum = (uint)listobs_MSM7_GAL.Count;
+                GnssEpoch_MSM7.Gal.obsnum = listobs_MSM7_GAL.Count;
                 GnssEpoch_MSM7.Gal.Gpstime = timeTrans_Utc.Clone();
 
                 GNSSObservs.Add(GnssEpoch_MSM7);
@@ -627,12 +627,12 @@ namespace Code
                 GnssEpoch_MSM1.Cmp.Gpstime = timeTrans_Utc.Clone();
 
                 GnssEpoch_MSM1.Gps.GpsObsevN = listobs_MSM1_GPS.ToArray();
-                GnssEpoch_MSM1.Gps.obsnum = (uint)listobs_MSM1_GPS.Count;
+                GnssEpoch_MSM1.Gps.obsnum = listobs_MSM1_GPS.Count;
                 GnssEpoch_MSM1.Gps.Gpstime = timeTrans_Utc.Clone();
                 GnssEpoch_MSM1.Glo.GlonassObsevN = listobs_MSM1_GLO.ToArray();
-                GnssEpoch_MSM1.Glo.obsnum = (uint)listobs_MSM1_GLO.Count;
+                GnssEpoch_MSM1.Glo.obsnum = listobs_MSM1_GLO.Count;
                 GnssEpoch_MSM1.Gal.GALObsevN = listobs_MSM1_GAL.ToArray();
-                GnssEpoch_MSM1.Gal.obsnum = (uint)listobs_MSM1_GAL.Count;
+                GnssEpoch_MSM1.Gal.obsnum = listobs_MSM1_GAL.Count;
                 GnssEpoch_MSM1.Gal.Gpstime = timeTrans_Utc.Clone();
 
                 GNSSObservs.Add(GnssEpoch_MSM1);              
@@ -880,12 +880,12 @@ namespace Code
                 GnssEpoch_MSM2.Cmp.obsnum = listobs_MSM2_CMP.Count;
                 GnssEpoch_MSM2.Cmp.Gpstime = timeTrans_Utc.Clone();
                 GnssEpoch_MSM2.Gps.GpsObsevN = listobs_MSM2_GPS.ToArray();
-                GnssEpoch_MSM2.Gps.obsnum = (uint)listobs_MSM2_GPS.Count;
+                GnssEpoch_MSM2.Gps.obsnum = listobs_MSM2_GPS.Count;
                 GnssEpoch_MSM2.Gps.Gpstime = timeTrans_Utc.Clone();
                 GnssEpoch_MSM2.Glo.GlonassObsevN = listobs_MSM2_GLO.ToArray();
-                GnssEpoch_MSM2.Glo.obsnum = (uint)listobs_MSM2_GLO.Count;
+                GnssEpoch_MSM2.Glo.obsnum = listobs_MSM2_GLO.Count;
                 GnssEpoch_MSM2.Gal.GALObsevN = listobs_MSM2_GAL.ToArray();
-                GnssEpoch_MSM2.Gal.obsnum = (uint)listobs_MSM2_GAL.Count;
+                GnssEpoch_MSM2.Gal.obsnum = listobs_MSM2_GAL.Count;
                 GnssEpoch_MSM2.Gal.Gpstime = timeTrans_Utc.Clone();
                 GNSSObservs.Add(GnssEpoch_MSM2);
 

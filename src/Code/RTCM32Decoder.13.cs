@@ -285,12 +285,12 @@ namespace Code
                                 obs.C1 = pr;
                                 // This divides metres by the wavelength, which is about 0.1903 m
                                 // at 1575.42 MHz, to give phase in cycles.
-                                obs.L1 = adr / ((GPSData.CLIGHT / 1e6) / 1575.42);
+                                obs.L1 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1575.42);
                                 obs.S1 = signal_cno;
                                 obs.Ch1 = code;
                                 // Doppler is scaled by the same wavelength as the phase of this
                                 // slot.
-                                obs.D1 = doppler / ((GPSData.CLIGHT / 1e6) / 1575.42);
+                                obs.D1 = doppler / ((GPSData.Constant.CLIGHT / 1e6) / 1575.42);
                             }
                             else if (sigVcs[i] == galSigMask[16] || (sigVcs[i] == galSigMask[17]) || (sigVcs[i] == galSigMask[18]))
                             {
@@ -305,10 +305,10 @@ namespace Code
                                 GPSData.Channel code = GetGALCode(sigVcs[i]);
                                 obs.C5 = pr;
                                 // At 1176.45 MHz the wavelength is about 0.2548 m.
-                                obs.L5 = adr / ((GPSData.CLIGHT / 1e6) / 1176.45);
+                                obs.L5 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1176.45);
                                 obs.S5 = signal_cno;
                                 obs.Ch5 = code;
-                                obs.D5 = doppler / ((GPSData.CLIGHT / 1e6) / 1176.45);
+                                obs.D5 = doppler / ((GPSData.Constant.CLIGHT / 1e6) / 1176.45);
                             }
                             else if (sigVcs[i] == galSigMask[10] || (sigVcs[i] == galSigMask[11]) || (sigVcs[i] == galSigMask[12]))
                             {
@@ -323,10 +323,10 @@ namespace Code
                                 GPSData.Channel code = GetGALCode(sigVcs[i]);
                                 obs.C7 = pr;
                                 // At 1207.14 MHz the wavelength is about 0.2483 m.
-                                obs.L7 = adr / ((GPSData.CLIGHT / 1e6) / 1207.14);
+                                obs.L7 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1207.14);
                                 obs.S7 = signal_cno;
                                 obs.Ch7 = code;
-                                obs.D7 = doppler / ((GPSData.CLIGHT / 1e6) / 1207.14);
+                                obs.D7 = doppler / ((GPSData.Constant.CLIGHT / 1e6) / 1207.14);
                             }
                             else if (sigVcs[i] == galSigMask[13] || (sigVcs[i] == galSigMask[14]) || (sigVcs[i] == galSigMask[15]))
                             {
@@ -341,10 +341,10 @@ namespace Code
                                 GPSData.Channel code = GetGALCode(sigVcs[i]);
                                 obs.C8 = pr;
                                 // At 1191.795 MHz the wavelength is about 0.2515 m.
-                                obs.L8 = adr / ((GPSData.CLIGHT / 1e6) / 1191.795);
+                                obs.L8 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1191.795);
                                 obs.S8 = signal_cno;
                                 obs.Ch8 = code;
-                                obs.D8 = doppler / ((GPSData.CLIGHT / 1e6) / 1191.795);
+                                obs.D8 = doppler / ((GPSData.Constant.CLIGHT / 1e6) / 1191.795);
                             }
                         }
                     }
@@ -596,7 +596,7 @@ namespace Code
                             }
                             GPSData.Channel code = GetGALCode(sigVcs[i]);
                             obs.C1 = pr;
-                            obs.L1 = adr / ((GPSData.CLIGHT / 1e6) / 1575.42);
+                            obs.L1 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1575.42);
                             obs.S1 = signal_cno;
                             obs.Ch1 = code;
                         }
@@ -612,7 +612,7 @@ namespace Code
                             }
                             GPSData.Channel code = GetGALCode(sigVcs[i]);
                             obs.C5 = pr;
-                            obs.L5 = adr / ((GPSData.CLIGHT / 1e6) / 1176.45);
+                            obs.L5 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1176.45);
                             obs.S5 = signal_cno;
                             obs.Ch5 = code;
                         }
@@ -628,7 +628,7 @@ namespace Code
                             }
                             GPSData.Channel code = GetGALCode(sigVcs[i]);
                             obs.C7 = pr;
-                            obs.L7 = adr / ((GPSData.CLIGHT / 1e6) / 1207.14);
+                            obs.L7 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1207.14);
                             obs.S7 = signal_cno;
                             obs.Ch7 = code;
                         }
@@ -644,7 +644,7 @@ namespace Code
                             }
                             GPSData.Channel code = GetGALCode(sigVcs[i]);
                             obs.C8 = pr;
-                            obs.L8 = adr / ((GPSData.CLIGHT / 1e6) / 1191.795);
+                            obs.L8 = adr / ((GPSData.Constant.CLIGHT / 1e6) / 1191.795);
                             obs.S8 = signal_cno;
                             obs.Ch8 = code;
                         }

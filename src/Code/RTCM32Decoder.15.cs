@@ -8,13 +8,8 @@ namespace Code
 	/// Writes decoded observation epochs to a text file. Each epoch is one header line, then one
 	/// line per satellite.
 	/// </summary>
-	public class RTCM32Decoder
+	public partial class RTCM32Decoder
 	{
-		/// <summary>
-		/// One entry per epoch. Each entry holds separate GPS, GLONASS, BeiDou and Galileo
-		/// observation sets with their own counts.
-		/// </summary>
-		private List<GPSData.EpochObserv> GNSSObservs;
 		/// <summary>
 		/// Overwrites outfile if it exists. Satellites are written grouped by system in the fixed
 		/// order G, R, C, E.

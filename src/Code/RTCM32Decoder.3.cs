@@ -333,13 +333,13 @@ namespace Code
                             {
                                 obs.P1 = dRange;
                                 // Phase range in metres divided by wavelength gives cycles.
-                                obs.L1A = dPhaseRange / C.L1_WAVELEN;
+                                obs.L1A = dPhaseRange / BaseData.gl1;
                                 obs.Ch1A = num;
                             }
                             else
                             {
                                 obs.C1 = dRange;
-                                obs.L1 = (dPhaseRange / C.L1_WAVELEN);
+                                obs.L1 = (dPhaseRange / BaseData.gl1);
                                 obs.Ch1 = num;
                             }
                         }
@@ -363,13 +363,13 @@ namespace Code
                             if (obs.P2 != 0)
                             {
                                 obs.C2A = dRange;
-                                obs.L2A = (dPhaseRange / C.L2_WAVELEN);
+                                obs.L2A = (dPhaseRange / BaseData.gl2);
                                 obs.Ch2A = num;
                             }
                             else
                             {
                                 obs.P2 = dRange;
-                                obs.L2 = (dPhaseRange / C.L2_WAVELEN);
+                                obs.L2 = (dPhaseRange / BaseData.gl2);
                                 obs.Ch2 = num;
                             }
                         }
@@ -389,13 +389,13 @@ namespace Code
                             if (obs.P5 != 0)
                             {
                                 obs.P5A = dRange;
-                                obs.L5A = (dPhaseRange / C.L5_WAVELEN);
+                                obs.L5A = (dPhaseRange / BaseData.gl5);
                                 obs.Ch5A = num;
                             }
                             else
                             {
                                 obs.P5 = dRange;
-                                obs.L5 = (dPhaseRange / C.L5_WAVELEN);
+                                obs.L5 = (dPhaseRange / BaseData.gl5);
                                 obs.Ch5 = num;
                             }
                         }
@@ -761,14 +761,14 @@ namespace Code
                             if (obs.C1 != 0)
                             {
                                 obs.P1 = dRange;
-                                obs.L1A = dPhaseRange / C.L1_WAVELEN;
+                                obs.L1A = dPhaseRange / BaseData.gl1;
                                 obs.S1A = Gnsssignalstrength;
                                 obs.Ch1A = num;
                             }
                             else
                             {
                                 obs.C1 = dRange;
-                                obs.L1 = (dPhaseRange / C.L1_WAVELEN);
+                                obs.L1 = (dPhaseRange / BaseData.gl1);
                                 obs.S1 = Gnsssignalstrength;
                                 obs.Ch1 = num;
                             }
@@ -792,14 +792,14 @@ namespace Code
                             if (obs.P2 != 0)
                             {
                                 obs.C2A = dRange;
-                                obs.L2A = (dPhaseRange / C.L2_WAVELEN);
+                                obs.L2A = (dPhaseRange / BaseData.gl2);
                                 obs.S2A = Gnsssignalstrength;
                                 obs.Ch2A = num;
                             }
                             else
                             {
                                 obs.P2 = dRange;
-                                obs.L2 = (dPhaseRange / C.L2_WAVELEN);
+                                obs.L2 = (dPhaseRange / BaseData.gl2);
                                 obs.S2 = Gnsssignalstrength;
                                 obs.Ch2 = num;
                             }
@@ -820,14 +820,14 @@ namespace Code
                             if (obs.P5 != 0)
                             {
                                 obs.P5A = dRange;
-                                obs.L5A = (dPhaseRange / C.L5_WAVELEN);
+                                obs.L5A = (dPhaseRange / BaseData.gl5);
                                 obs.S5A = Gnsssignalstrength;
                                 obs.Ch5A = num;
                             }
                             else
                             {
                                 obs.P5 = dRange;
-                                obs.L5 = (dPhaseRange / C.L5_WAVELEN);
+                                obs.L5 = (dPhaseRange / BaseData.gl5);
                                 obs.S5 = Gnsssignalstrength;
                                 obs.Ch5 = num;
                             }

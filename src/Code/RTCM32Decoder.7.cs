@@ -336,10 +336,10 @@ namespace Code
                     // Pseudorange in metres is (whole ms + 10-bit fraction/1024 + fine value/2^24
                     // ms) times the light speed per ms. For example, 70 + 512/1024 = 70.5 ms gives
                     // about 21,135,368 m at 299792458 m/s.
-                    rrom_dm = (DF398[j] + DF399[j] / Math.Pow(2, 10) + DF400[j, k1] / Math.Pow(2, 24)) * BaseData.CLIGHT / 1000;
+                    rrom_dm = (DF398[j] + DF399[j] / Math.Pow(2, 10) + DF400[j, k1] / Math.Pow(2, 24)) * BaseData.C / 1000;
                     // Phase range is built on the same rough range, but the fine part is scaled by
                     // 2^-29 ms.
-                    double L1_0 = (DF398[j] + DF399[j] / Math.Pow(2, 10) + DF401[j, k1] / Math.Pow(2, 29)) * BaseData.CLIGHT / 1000.0;
+                    double L1_0 = (DF398[j] + DF399[j] / Math.Pow(2, 10) + DF401[j, k1] / Math.Pow(2, 29)) * BaseData.C / 1000.0;
                     double rsig_val_1 = DF402[j, k1];
                     // Doppler is the 14-bit rough rate plus the 15-bit fine rate in steps of
                     // 0.0001. Both the rough and fine values are signed.
@@ -777,8 +777,8 @@ namespace Code
                 {
                     // MSM6 pseudorange: (whole ms + fraction/1024 + fine/2^29) ms times the light
                     // speed per ms.
-                    rrom_dm = (DF398[j] + DF416[j] / Math.Pow(2, 10) + DF408[j, k1] / Math.Pow(2, 29)) * BaseData.CLIGHT / 1000.0;
-                    double L1_0 = (DF398[j] + DF416[j] / Math.Pow(2, 10) + DF407[j, k1] / Math.Pow(2, 31)) * BaseData.CLIGHT / 1000.0;
+                    rrom_dm = (DF398[j] + DF416[j] / Math.Pow(2, 10) + DF408[j, k1] / Math.Pow(2, 29)) * BaseData.C / 1000.0;
+                    double L1_0 = (DF398[j] + DF416[j] / Math.Pow(2, 10) + DF407[j, k1] / Math.Pow(2, 31)) * BaseData.C / 1000.0;
                     // MSM6 CNR has a 2^-4 step, unlike the integer 6-bit MSM5 value.
                     double rsig_val_1 = DF420[j, k1] / Math.Pow(2, 4);
 
