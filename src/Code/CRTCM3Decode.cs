@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using CoordLib;
 using System.Windows.Forms;
 using System.IO;
 namespace Code
 {
+#if REPEATED_TYPES // structure_1021/structure_1023 are built from 01_Const.cs, Grid_Points_16 from Common.cs
     /// <summary>
     /// One decoded 1021 record: the source and target datum names, plus Helmert/Molodensky
     /// parameters scaled to the units applied during decoding.
@@ -225,6 +225,7 @@ namespace Code
         /// </summary>
         public double δhi;
     }
+#endif
     /// <summary>
     /// Keeps a byte buffer of incoming stream data, decodes CRC-checked frames from it and queues
     /// the results until a Get method takes them. Observation messages with the sync flag set are
