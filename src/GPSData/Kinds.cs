@@ -55,4 +55,15 @@ namespace GPSData
             return starttime.CompareTo(other.starttime);
         }
     }
+
+    /// <summary>
+    /// Message IDs of the "$BIN" frames CSIDecode reads (BDS D1 ionosphere/UTC, B1I observations,
+    /// raw ephemeris). Nothing in the code states their values: these are placeholders only.
+    /// </summary>
+    public enum HKPackID_def
+    {
+        BDS_D1_ION = 1,
+        BD2_B1I_OBSVM = 2,
+        BD2_B1I_RAWEPH_all = 3
+    }
 }
