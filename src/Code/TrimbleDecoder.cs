@@ -713,8 +713,8 @@ namespace Code
                                 // One GPS entry and one BeiDou entry are allocated for every slot
                                 // the header declares. Slots that turn out unused keep Prn ≤0 and
                                 // are removed after the loop.
-                                GPSData.GpsObsev observ = new GPSData.GpsObsev(); //先新建这么多颗 看实际做多少颗轨道
-                                Gpsobservs.Add(observ);
+                                GPSData.GpsObsev gpsobserv = new GPSData.GpsObsev(); //先新建这么多颗 看实际做多少颗轨道
+                                Gpsobservs.Add(gpsobserv);
                                 GPSData.CmpObsev Cmpobserv = new GPSData.CmpObsev();
                                 Cmpobservs.Add(Cmpobserv);
                             }

@@ -95,5 +95,17 @@ namespace GPSData
         {
             return CLIGHT / GetGloL2Fre(channel);
         }
+
+        /// <summary>
+        /// The system of a track number (GPS 1-35, GLONASS prn+35, BeiDou prn+67, Galileo prn+131, as
+        /// ObsFile numbers them): 0 GPS, 1 GLONASS, 2 BeiDou, 3 Galileo.
+        /// </summary>
+        public static int GetSatSys(int sat)
+        {
+            if (sat <= 35) return 0;
+            if (sat <= 35 + 32) return 1;
+            if (sat <= 35 + 32 + 64) return 2;
+            return 3;
+        }
     }
 }
