@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Code;
+using GPSData;
+using Xunit;
+
+namespace PostProcess.Tests
+{
+    /// <summary>
+    /// The raw-stream decoders, fed in 200-byte chunks and drained through their flags as ObsFile's
+    /// scans drive them. r3_*: gnss_synth.py --out r3_ --duration 60 --rtcm (truth in r3_truth.txt);
+    /// r3m_BASE.rtcm3: the same with --msm.
+    /// </summary>
+    public class DecoderTests
+    {
+        static readonly double[] BaseXyz = { -2263483.8885, 5013061.1228, 3218279.9226 };
+        static readonly double Tow0 = 5 * 86400 + 7200; // 2024-03-15 02:00:00 GPS
+
+        [Fact]
+        public void CRTCM3Decode_decodes_1004_1019_and_1005_as_iScanRTCM3_drives_it()
+        {
+            CRTCM3Decode dec = NewCRTCM3();
+            var epochs = new List<EpochObserv>();
+            var navs = new List<NavData>();
+            var pos = new List<double[]>();
+            Feed(File.ReadAllBytes(TestData.File("r3_BASE.rtcm3")), (buf, n) =>
+            {
+                dec.ParseByteArray(buf, 0, n);
+                if (dec._bIs_1004Finished) epochs.AddRange(dec.GetGNSSEpochdatas());
+                if (dec._bIs_1019Finished) navs.AddRange(dec.GetGPSNdatas());
+                if (dec._bIs_1005Finished) pos.AddRange(dec.GetStationPosList());
+            });
+
+            CheckEpochs(epochs, 0.011);
+            Assert.Equal(8, navs.Count);
+            var rnx = new List<NavData>();
+            var glo = new List<GLONav>();
+            var cmp = new List<CMPNav>();
+            var gal = new List<GALNav>();
+            var ion = new NFileHeader();
+            Assert.True(RinexDecoder.Load_NAVFile(TestData.File("r3_BRDC_GN.rnx"), "", "", "", ref rnx, ref glo, ref cmp, ref gal, ref ion));
+            NavData n13 = navs.Find(e => e.ulPRN == 13), r13 = rnx.Find(e => e.ulPRN == 13);
+            Assert.Equal(r13.lToe, n13.lToe);
+            Assert.Equal(r13.dSqr_A, n13.dSqr_A, 6);
+            Assert.Equal(r13.dE, n13.dE, 10);
+            Assert.Equal(r13.dM0, n13.dM0, 9);
+            Assert.Equal(r13.dAf0, n13.dAf0, 12);
+            Assert.Equal(4, pos.Count); // at the start, then every 15 s epoch
+            for (int k = 0; k < 3; k++) Assert.Equal(BaseXyz[k], pos[0][k], 4);
+        }
+
+        [Fact]
+        public void RTCM32Decoder_decodes_MSM4_and_1005_as_iScanRTCM32_drives_it()
+        {
+            GPStime date = new GPStime(new DateTime(2024, 3, 15));
+            int leapsecond = 17;
+            Constant.GetLeapSecond(date, ref leapsecond);
+            var dec = new RTCM32Decoder(leapsecond);
+            dec.isReal = false;
+            dec.utcDataTime = date.datetime;
+            var epochs = new List<EpochObserv>();
+            var pos = new List<double[]>();
+            Feed(File.ReadAllBytes(TestData.File("r3m_BASE.rtcm3")), (buf, n) =>
+            {
+                dec.ParseByteArray(buf, 0, n);
+                // one finished kind per chunk, in the order iScanRTCM32 checks them
+                if (dec._bIs_MSM4Finished) epochs.AddRange(dec.GetGNSSEpochdatas_MSM4());
+                else if (dec._bIs_1005Finished) pos.AddRange(dec.GetStationPosList());
+            });
+
+            CheckEpochs(epochs, 0.01);
+            Assert.NotEmpty(pos);
+            for (int k = 0; k < 3; k++) Assert.Equal(BaseXyz[k], pos[0][k], 4);
+        }
+
+        [Fact]
+        public void CRTCM3Decode_rejects_a_frame_with_a_bad_CRC()
+        {
+            byte[] all = File.ReadAllBytes(TestData.File("r3_BASE.rtcm3"));
+            int len = 3 + ((all[1] & 3) << 8 | all[2]) + 3; // the first frame, a 1005
+            byte[] stream = new byte[2 * len];
+            Array.Copy(all, 0, stream, 0, len);
+            Array.Copy(all, 0, stream, len, len);
+            stream[len - 1] ^= 0x01; // the first copy's CRC no longer matches
+
+            CRTCM3Decode dec = NewCRTCM3();
+            dec.ParseByteArray(stream, 0, len);
+            Assert.False(dec._bIs_1005Finished);
+            dec.ParseByteArray(stream, len, len);
+            Assert.True(dec._bIs_1005Finished);
+            Assert.Single(dec.GetStationPosList());
+        }
+
+        static CRTCM3Decode NewCRTCM3()
+        {
+            GPStime date = new GPStime(new DateTime(2024, 3, 15));
+            int leaps = 17;
+            Constant.GetLeapSecond(date, ref leaps);
+            var dec = new CRTCM3Decode(leaps);
+            dec.isReal = false;
+            dec.utcDataTime = date.datetime;
+            return dec;
+        }
+
+        /// <summary>Reads like the scans do: 200-byte chunks, the last read returning 0.</summary>
+        static void Feed(byte[] stream, Action<byte[], int> chunk)
+        {
+            var r = new BinaryReader(new MemoryStream(stream));
+            byte[] buf = new byte[512];
+            int n;
+            do
+            {
+                n = r.Read(buf, 0, 200);
+                chunk(buf, n);
+            } while (n > 0);
+        }
+
+        /// <summary>
+        /// Times, codes (to within their RTCM resolution) and phases against the generator's RINEX;
+        /// RTCM phase carries its own whole-cycle offset, so phase is compared across epochs.
+        /// </summary>
+        static void CheckEpochs(List<EpochObserv> epochs, double codeTol)
+        {
+            var rnx = new List<EpochObserv>();
+            var header = new RinexHeader();
+            Assert.True(RinexDecoder.Load_OFile(TestData.File("r3_BASE_GO.rnx"), rnx, ref header));
+            Assert.Equal(4, epochs.Count);
+            for (int k = 0; k < 4; k++)
+            {
+                Assert.Equal(2305, epochs[k].EpochTime.Week);
+                Assert.Equal(Tow0 + 15 * k, epochs[k].EpochTime.Second, 6);
+                Assert.Equal(8, epochs[k].Gps.obsnum);
+            }
+            for (int j = 0; j < 8; j++)
+            {
+                GpsObsev a = epochs[0].Gps.GpsObsevN[j], b = epochs[3].Gps.GpsObsevN[j];
+                GpsObsev ra = rnx[0].Gps.GpsObsevN[j], rb = rnx[3].Gps.GpsObsevN[j];
+                Assert.Equal(ra.Prn, a.Prn);
+                Assert.InRange(a.C1 - ra.C1, -codeTol, codeTol);
+                Assert.InRange(a.P2 - ra.P2, -codeTol, codeTol);
+                Assert.InRange((b.L1 - a.L1) - (rb.L1 - ra.L1), -0.01, 0.01);
+                Assert.InRange((b.L2 - a.L2) - (rb.L2 - ra.L2), -0.01, 0.01);
+            }
+        }
+    }
+}
