@@ -92,6 +92,35 @@ namespace PostProcess.Tests
             Assert.Single(dec.GetStationPosList());
         }
 
+        [Fact]
+        public void AllStarDecoder_keeps_a_position_and_drops_one_out_of_range()
+        {
+            var dec = new AllStarDecoder();
+            byte[] stream = new byte[80];
+            PosFrame(30.5 * Math.PI / 180, 114.3 * Math.PI / 180, 50f).CopyTo(stream, 0);
+            PosFrame(2.0, 1.0, 50f).CopyTo(stream, 40); // latitude past pi/2
+            dec.ParseByteArray(stream, 0, stream.Length);
+            Assert.True(dec._bIs_POSBLHFinished);
+            List<double[]> blh = dec.GetStationBLH();
+            Assert.Single(blh);
+            Assert.Equal(30.5 * Math.PI / 180, blh[0][0], 12);
+            Assert.Equal(50.0, blh[0][2], 6);
+        }
+
+        /// <summary>A 0x14 position frame as AllStarDecoder reads it: 0x01, 0x14, 0xEB, 34, body, 16-bit sum.</summary>
+        static byte[] PosFrame(double lat, double lon, float h)
+        {
+            byte[] f = new byte[4 + 34 + 2];
+            f[0] = 0x01; f[1] = 0x14; f[2] = 0xEB; f[3] = 34;
+            BitConverter.GetBytes(lat).CopyTo(f, 4 + 14);
+            BitConverter.GetBytes(lon).CopyTo(f, 4 + 22);
+            BitConverter.GetBytes(h).CopyTo(f, 4 + 30);
+            ushort sum = 0;
+            for (int i = 0; i < 4 + 34; i++) sum += f[i];
+            BitConverter.GetBytes(sum).CopyTo(f, 4 + 34);
+            return f;
+        }
+
         static CRTCM3Decode NewCRTCM3()
         {
             GPStime date = new GPStime(new DateTime(2024, 3, 15));
