@@ -1,21 +1,12 @@
 using System.Collections.Generic;
 
 using GPSData;
-using CoordLib;
-using Navigation;
-using GPSModel;
 using Position;
-using Filter;
-using ArrayExt;
-using CurveDataManager;
 
-using StaticBaselineSolve;
-using MathAligorithm;
 
 using HQC;
 
 using System.Windows.Forms;
-using Unclass;
 
 namespace PostProcess
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
-using CoordLib;
 using HQC;
 
 using GPSData;

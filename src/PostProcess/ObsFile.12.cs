@@ -4,12 +4,7 @@ using System.Collections.Generic;
 
 using GPSData;
 using Position;
-using CoordLib;
-using ArrayExt;
-using Navigation;
 
-using MathAligorithm;
-using Unclass;
 
 namespace PostProcess
 {

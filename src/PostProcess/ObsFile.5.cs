@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using BaseGPSData;
 using Code;
 using GPSData;
 using Position;

@@ -10,7 +10,7 @@ using System.Runtime.Serialization;
 using AntennaAndReceiver;
 using Position;
 using GPSData;
-using PostProcess.Code;
+using Code;
 
 namespace PostProcess
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Runtime.Serialization;
-using CoordLib;
 using GPSData;
 namespace PostProcess
 {

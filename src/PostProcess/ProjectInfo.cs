@@ -2,22 +2,9 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using QUADATIA.Satellite;
-using QUADATIA.Common;
-using QUADATIA.GlobalData;
-using MatrixTool;
-using HGO.Data;
-using CPT.ComponnetEngine;
-using QUADATIA.EphFile;
 using QUADATIA.CoordLib;
-using QUADATIA.Coordinates;
-using QUADATIA.Computer;
-using QUADATIA.CoordTrans;
-using QUADATIA.IO.KNLFiles;
-using QUADATIA.ObsDataProcess;
 using System.IO.Compression;
 using System.Windows.Forms;
-using GeoidHeight;
 
 namespace PostProcess
 {

@@ -4,9 +4,6 @@ using GPSData;
 using System.Collections.Generic;
 using Algorithm;
 using System.Windows.Forms;
-using CoordLib;
-using BaselineSolve;
-using CMathAligorithm;
 
 namespace PostProcess
 {

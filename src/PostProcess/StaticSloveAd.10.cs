@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GPSData;
-using CoordLib;
 using Position;
 
 namespace PostProcess

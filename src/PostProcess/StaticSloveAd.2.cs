@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GPSData;
-using CoordSetCE;
-using CMathAligorithm;
-using CoordLib;
 
 namespace PostProcess
 {

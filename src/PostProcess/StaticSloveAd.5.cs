@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using CoordLib;
 using GPSData;
-using CoordSetCE;
 
 namespace PostProcess
 {

@@ -3,7 +3,6 @@ using System.Resources;
 using System.Runtime.CompilerServices;
 using Algorithm;//lambda
 using System.Collections.Generic;
-using NweLib.Collections;
 using System.Windows.Forms;
 
 namespace PostProcess

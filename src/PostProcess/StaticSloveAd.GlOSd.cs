@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms.VisualStyles;
 using System.Linq;
 using GPSData;
-using CoordLib;
 using System.Runtime.CompilerServices;
 
 namespace PostProcess

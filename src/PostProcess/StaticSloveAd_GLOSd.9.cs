@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CMathAligorithm;
 using Position;
 using GPSData;
-using CoordLib;
 using System.Windows.Forms;
 
 namespace PostProcess

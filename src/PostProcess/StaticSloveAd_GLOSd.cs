@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using GPSData;
-using CMathAligorithm;
 using Algorithm;
 using TropAndIon;
 using Position;

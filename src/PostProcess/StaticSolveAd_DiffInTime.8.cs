@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PointLib;
 using Algorithm;
-using FaraSearch;
-using GnssDataSet;
 using LAMBDA;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;

@@ -4,11 +4,8 @@ using PostProcess.Properties;
 using System.IO;
 using Algorithm;
 using GPSData;
-using Globals;
-using CMathAligorithm;
 using Position;
 using TropAndIon;
-using DEInterface;
 
 namespace PostProcess
 {

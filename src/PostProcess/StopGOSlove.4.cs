@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GPSData;
 using Position;
-using CoordLib;
 
 namespace PostProcess
 {

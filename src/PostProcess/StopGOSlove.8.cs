@@ -1,6 +1,5 @@
 using System;
 using Algorithm;
-using CoordLib;
 using GPSData;
 
 namespace PostProcess

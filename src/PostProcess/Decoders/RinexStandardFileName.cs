@@ -1,4 +1,4 @@
-using PostProcess.Code;
+using Code;
 
 namespace PostProcess.Decoders
 {
