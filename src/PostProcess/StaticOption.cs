@@ -134,8 +134,8 @@ namespace PostProcess
             // is built and run.
             SolveResultManage = new StaticResultManage();
 
-            StaticBaselineSolve.StaticSolveAd_DiffInTimeAdNew staticSolve =
-               new StaticBaselineSolve.StaticSolveAd_DiffInTimeAdNew(this);
+            StaticSolveAd_DiffInTime staticSolve =
+               new StaticSolveAd_DiffInTime(this);
 
             try
             {
@@ -178,12 +178,12 @@ namespace PostProcess
 
             SolveResultManage = new StaticResultManage();
 
-            StaticSolveAd_DiffInTimeAd staticSolve =
-               new StaticSolveAd_DiffInTimeAd(this);
+            StaticSolveAd_DiffInTime staticSolve =
+               new StaticSolveAd_DiffInTime(this);
 
             try
             {
-                staticSolve.SolveStaticLineEx(false, null, null);
+                staticSolve.SolveStaticLine(false, null, null);
                 SolveResultManage.IsHaveSolved = true;
 
                 // Solve time is stamped only when the extended solve finishes without an

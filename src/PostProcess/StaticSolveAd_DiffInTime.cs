@@ -118,18 +118,18 @@ namespace PostProcess
         /// <param name="BObsList">移动站观测历元，与AObsList同时非空时直接使用，否则读取工程文件</param>
         public void SolveStaticLine(bool isQuickMode, List<EpochObserv> AObsList, List<EpochObserv> BObsList)
         {
-            OutPutMessage(Resources.StaticLineSolve + ":" + Staticline.LineName, ProInfoType.Content);
+            OutPutMessage(Resources.strStartProcessingBaseline + ":" + Staticline.LineName, ProInfoType.Content);
             this.HasFixedConstraint = isQuickMode;
             excludedPrns.Clear();
             Staticline.SolveResultManage.IsSolveCorrect = false;
             SelectSolveMode();
-            totalSteps = (int)StaticSolveAd.StepType.SolveDone;
+            totalSteps = (int)StaticSloveAd.StepType.SolveDone;
             if (solveMode == StaticSloveMode.Lc)
             {
-                totalSteps = (int)StaticSolveAd.StepType.SolveDoneL1L2Float;
+                totalSteps = (int)StaticSloveAd.StepType.SolveDoneL1L2Float;
             }
             
-            OutPutSolveStep((int)StaticSolveAd.StepType.InitAndSet, totalSteps, Resources.StaticLineSolve);
+            OutPutSolveStep((int)StaticSloveAd.StepType.InitAndSet, totalSteps, Resources.strStartProcessingBaseline);
             //获取用于解算的广播星历，电离层和对流层模型数据
             SetTrueBrodEphData();
             SetTrueIonAndTropParms();
@@ -140,12 +140,12 @@ namespace PostProcess
             //基线长超出120公里时发出警告
             if (SpatialPosition.Distance(basePosition, Staticline.RefObsfile.OFileHeader.ApproxPos) > 120)
             {
-                OutPutMessage(Staticline.RefObsfile.ObsStationName + ":" + Resources.LineTooLongWarning, ProInfoType.Alarm);
+                OutPutMessage(Staticline.RefObsfile.ObsStationName + ":" + Resources.strApproxPosDiff, ProInfoType.Alarm);
             }
             //读取观测值数据
             if (!GetComData(AObsList, BObsList))
             {
-                OutPutMessage(Resources.StaticLineSolveFailed + Resources.StaticLineSolveCompoDataError, ProInfoType.Error);
+                OutPutMessage(Resources.strSolveFailed + Resources.strFewComEpochData, ProInfoType.Error);
                 return;
             }
 
@@ -287,18 +287,18 @@ namespace PostProcess
             RoverPosition = new SpatialPosition(Staticline.MovObsfile.ObsStation.WGSSpatialPosition);
             //获取解算所用的观测历元段
             RestoreObsValues();
-            OutPutSolveStep((int)StaticSolveAd.StepType.GetSolvePeriod, totalSteps, Resources.StaticLineGetSloveSection);
+            OutPutSolveStep((int)StaticSloveAd.StepType.GetSolvePeriod, totalSteps, Resources.strStartSpllitSolvePeriod);
             //求每个观测历元所使用的卫星分割段
             if (!SplitSolvePeriod())
             {
-                OutPutMessage(Resources.StaticLineSolveFailed + Resources.StaticLineSloveSectionSplitError, ProInfoType.Error);
+                OutPutMessage(Resources.strSolveFailed + Resources.strSplitSessionFailed, ProInfoType.Error);
                 return false;
             }
-            OutPutSolveStep((int)StaticSolveAd.StepType.SelectRefSat_Sd, totalSteps, Resources.StaticLinePreSolve);
+            OutPutSolveStep((int)StaticSloveAd.StepType.SelectRefSat_Sd, totalSteps, Resources.strSelectingReferenceSatellite);
             //选择双差参考卫星
             if (!SelectRefSateAndPreProcess())
             {
-                OutPutMessage(Resources.StaticLineSolveFailed + Resources.StaticLinePreSolve, ProInfoType.Error);
+                OutPutMessage(Resources.strSolveFailed + Resources.strSelectingReferenceSatellite, ProInfoType.Error);
                 return false;
             }
             //采用DGPS增强预处理伪距（只有使用伪距直接求坐标才执行伪距定位）
@@ -306,18 +306,18 @@ namespace PostProcess
             {
                 if (!DGPSPos())
                 {
-                    OutPutMessage(Resources.StaticLineSolveFailed, ProInfoType.Error);
+                    OutPutMessage(Resources.strSolveFailed, ProInfoType.Error);
                     return false;
                 }
             }
-            OutPutSolveStep((int)StaticSolveAd.StepType.IntService, totalSteps, Resources.StaticLine + Resources.ExactResearch);
+            OutPutSolveStep((int)StaticSloveAd.StepType.IntService, totalSteps, Resources.strProcessing + Resources.strTriple);
             //求整周模糊度浮点解
             if (!iTripSolve())
             {
-                OutPutMessage(Resources.StaticLineSolveFailed + Resources.ExactResearch, ProInfoType.Error);
+                OutPutMessage(Resources.strSolveFailed + Resources.strTriple, ProInfoType.Error);
                 return false;
             }
-            OutPutSolveStep((int)StaticSolveAd.StepType.FixSlide, totalSteps, Resources.BanchiFix);
+            OutPutSolveStep((int)StaticSloveAd.StepType.FixSlide, totalSteps, Resources.strDetectingSlips);
             //重置最终确定的固定解模糊度
             ambiguities.Clear();
 			//GLO卫星修复
@@ -329,75 +329,75 @@ namespace PostProcess
             //如果解算模式为Lc模式，则需要求解Lw、Lc的浮点解和固定解
             if (solveMode == StaticSloveMode.Lc)
             {
-                OutPutSolveStep((int)StaticSolveAd.StepType.PhaseWidlaneFloatService, totalSteps, Resources.StaticLine + Resources.PhaseWidlaneFloatService);
+                OutPutSolveStep((int)StaticSloveAd.StepType.PhaseWidlaneFloatService, totalSteps, Resources.strProcessing + "Lw" + Resources.strFloat);
                 if (!iFloatSolve(StaticSloveMode.Lw))
                 {
-                    OutPutMessage(Resources.StaticLineSolveFailed + Resources.PhaseWidlaneFloatService, ProInfoType.Error);
+                    OutPutMessage(Resources.strSolveFailed + "Lw" + Resources.strFloat, ProInfoType.Error);
                     return false;
                 }
-                OutPutSolveStep((int)StaticSolveAd.StepType.PhaseWidlaneFixService, totalSteps, Resources.StaticLine + Resources.PhaseWidlaneFixService);
+                OutPutSolveStep((int)StaticSloveAd.StepType.PhaseWidlaneFixService, totalSteps, Resources.strProcessing + "Lw" + Resources.strFixed);
                 StaticSloveFixedResult LwFixedResult;
                 if (!iSolveAmbiguity(HasFixedConstraint, StaticSloveMode.Lw, out LwFixedResult))
                 {
-                    OutPutMessage(Resources.StaticLineSolveFailed + Resources.PhaseWidlaneAmbSolveFailed, ProInfoType.Error);
+                    OutPutMessage(Resources.strSolveFailed + "Lw" + Resources.strAmbiguityFixFailed, ProInfoType.Error);
                     return false;
                 }
                 if (!iFixSolve(StaticSloveMode.Lw, ref LwFixedResult))
                 {
-                    OutPutMessage(Resources.StaticLineSolveFailed + Resources.PhaseWidlaneFixService, ProInfoType.Error);
+                    OutPutMessage(Resources.strSolveFailed + "Lw" + Resources.strFixed, ProInfoType.Error);
                     return false;
                 }
                 //为了防止固定结果小于某阈值时，出现Lc组合后，分裂，阈值一般为0.3                
                 if (LwFixedResult.Ratio > Staticline.SolveConfig.MinRatio)
                 {
-                    OutPutSolveStep((int)StaticSolveAd.StepType.PhaseConventFloatService, totalSteps, Resources.StaticLine + Resources.PhaseConventFloatService);
+                    OutPutSolveStep((int)StaticSloveAd.StepType.PhaseConventFloatService, totalSteps, Resources.strProcessing + "Lc" + Resources.strFloat);
                     if (!iFloatSolve(StaticSloveMode.Lc))
                     {
-                        OutPutMessage(Resources.StaticLineSolveFailed + Resources.PhaseConventFloatService, ProInfoType.Error);
+                        OutPutMessage(Resources.strSolveFailed + "Lc" + Resources.strFloat, ProInfoType.Error);
                         return false;
                     }
-                    OutPutSolveStep((int)StaticSolveAd.StepType.PhaseConventFixService, totalSteps, Resources.StaticLine + Resources.PhaseConventFixService);
+                    OutPutSolveStep((int)StaticSloveAd.StepType.PhaseConventFixService, totalSteps, Resources.strProcessing + "Lc" + Resources.strFixed);
                     StaticSloveFixedResult LcFixedResult;
                     if (!iSolveAmbiguity(HasFixedConstraint, StaticSloveMode.Lc, out LcFixedResult))
                     {
-                        OutPutMessage(Resources.StaticLineSolveFailed + Resources.PhaseConventAmbSolveFailed, ProInfoType.Error);
+                        OutPutMessage(Resources.strSolveFailed + "Lc" + Resources.strAmbiguityFixFailed, ProInfoType.Error);
                         return false;
                     }
                     if (!iFixSolve(StaticSloveMode.Lc, ref LcFixedResult))
                     {
-                        OutPutMessage(Resources.StaticLineSolveFailed + Resources.PhaseConventFixService, ProInfoType.Error);
+                        OutPutMessage(Resources.strSolveFailed + "Lc" + Resources.strFixed, ProInfoType.Error);
                         return false;
                     }
                 }
 
-                OutPutSolveStep(totalSteps, totalSteps, Resources.SolvePeriodSolveDone);
+                OutPutSolveStep(totalSteps, totalSteps, Resources.strSolveFinished);
             }
             else//L1,L2或L5等模式
             {
-                OutPutSolveStep((int)StaticSolveAd.StepType.FloatService, totalSteps, Resources.StaticLine + solveMode.ToString() + Resources.FloatService);
+                OutPutSolveStep((int)StaticSloveAd.StepType.FloatService, totalSteps, Resources.strProcessing + solveMode.ToString() + Resources.strFloat);
                 if (!iFloatSolve(solveMode))
                 {
-                    OutPutMessage(Resources.StaticLineSolveFailed + solveMode.ToString() + Resources.FloatService, ProInfoType.Error);
+                    OutPutMessage(Resources.strSolveFailed + solveMode.ToString() + Resources.strFloat, ProInfoType.Error);
                     return false;
                 }
-                OutPutSolveStep((int)StaticSolveAd.StepType.FixService, totalSteps, Resources.StaticLine + solveMode.ToString() + Resources.FixService);
+                OutPutSolveStep((int)StaticSloveAd.StepType.FixService, totalSteps, Resources.strProcessing + solveMode.ToString() + Resources.strFixed);
                 if (!(solveMode == StaticSloveMode.L1 || solveMode == StaticSloveMode.L2) || Staticline.LineLength < Staticline.SolveConfig.L1FixedDistance)
                 {
                     StaticSloveFixedResult FixedResult;
                     if (!iSolveAmbiguity(HasFixedConstraint, solveMode, out FixedResult))
                     {
-                        OutPutMessage(Resources.StaticLineSolveFailed + solveMode.ToString() + Resources.AmbSolveFailed, ProInfoType.Error);
+                        OutPutMessage(Resources.strSolveFailed + solveMode.ToString() + Resources.strAmbiguityFixFailed, ProInfoType.Error);
                         return false;
                     }
                     if (!iFixSolve(solveMode, ref FixedResult))
                     {
-                        OutPutMessage(Resources.StaticLineSolveFailed + solveMode.ToString() + Resources.FixService, ProInfoType.Error);
+                        OutPutMessage(Resources.strSolveFailed + solveMode.ToString() + Resources.strFixed, ProInfoType.Error);
                         return false;
 
                     }
 
                 }
-                OutPutSolveStep(totalSteps, totalSteps, Resources.SolvePeriodSolveDone);
+                OutPutSolveStep(totalSteps, totalSteps, Resources.strSolveFinished);
             }
             Staticline.CheckSolveResult(out strCheckMsg);
             return true;
