@@ -95,5 +95,58 @@ namespace GPSData
         {
             return CLIGHT / GetGloL2Fre(channel);
         }
+
+        /// <summary>
+        /// The system of a PRN in the numbering the solvers use: GPS 1-35 (0), GLONASS 35 + slot (1),
+        /// BeiDou 67 + PRN (2), Galileo 131 + PRN (3), QZSS 171 + PRN (4); -1 for 0 or less.
+        /// </summary>
+        public static int GetSatSys(int prn)
+        {
+            int no = 0;
+            return GetSatSys(prn, ref no);
+        }
+
+        /// <summary>The system of a PRN as above; no gets the satellite's number within its system.</summary>
+        public static int GetSatSys(int prn, ref int no)
+        {
+            int[] offsets = { 0, 35, 67, 131, 171 };
+            for (int sys = offsets.Length - 1; sys >= 0; sys--)
+            {
+                if (prn > offsets[sys])
+                {
+                    no = prn - offsets[sys];
+                    return sys;
+                }
+            }
+            no = prn;
+            return -1;
+        }
+
+        /// <summary>The solvers' PRN of satellite no of system sys (0 GPS … 4 QZSS), the inverse of GetSatSys.</summary>
+        public static int GetSatNo(int sys, int no)
+        {
+            int[] offsets = { 0, 35, 67, 131, 171 };
+            return sys >= 0 && sys < offsets.Length ? offsets[sys] + no : no;
+        }
+
+        /// <summary>
+        /// Yang's IGG-III weight factor of a standardised residual v: 1 up to k0, 0 beyond k1, and
+        /// k0/|v|·((k1-|v|)/(k1-k0))² between.
+        /// </summary>
+        public static double CalPxishu_Yang(double v, double k0, double k1)
+        {
+            double a = Math.Abs(v);
+            if (a <= k0) return 1.0;
+            if (a > k1) return 0.0;
+            double r = (k1 - a) / (k1 - k0);
+            return k0 / a * r * r;
+        }
+
+        /// <summary>Azimuth (rad, 0…2π, clockwise from north) of a local north/east offset.</summary>
+        public static double GetAziRad(double n, double e)
+        {
+            double a = Math.Atan2(e, n);
+            return a < 0 ? a + 2 * Math.PI : a;
+        }
     }
 }

@@ -30,6 +30,27 @@ namespace GPSData
         STH_FORMAT
     }
 
+    /// <summary>Satellite system codes, as Constant.GetSatSys returns them.</summary>
+    public static class GNSS_SatSys
+    {
+        public const int CMP = 2;
+        public const int GAL = 3;
+    }
+
+    /// <summary>Observation bands, as the satellite track lists number them.</summary>
+    public static class GNSS_DATATYPE
+    {
+        public const int L1 = 1;
+        public const int L2 = 2;
+        public const int L5 = 5;
+    }
+
+    /// <summary>Antenna height kinds (ObsFileHeader.AntHType); HDZero: height to the reference point, no offsets.</summary>
+    public static class AntennaHType
+    {
+        public const int HDZero = 4;
+    }
+
     /// <summary>One occupation of a kinematic or stop-and-go file.</summary>
     [Serializable]
     public class OneKinematic : IComparable<OneKinematic>
