@@ -151,7 +151,7 @@ namespace GPSData
                     double sin = Math.Sin(el);
                     rows.Add(new[] { (r.x - s.x) / rho, (r.y - s.y) / rho, (r.z - s.z) / rho, sys, v, sin * sin });
                 }
-                if (rows.Count <= nx) return false;
+                if (rows.Count < nx) return false;
                 Matrix a = new Matrix(rows.Count, nx), pl = new Matrix(rows.Count, 1), w = new Matrix(rows.Count, rows.Count);
                 for (int i = 0; i < rows.Count; i++)
                 {
