@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GPSData;
+using PostProcess;
+
+namespace Example
+{
+    /// <summary>
+    /// The host's part of a post-processing session: creates a project, imports observation
+    /// files and prints what the project made of them.
+    /// Usage: Example.exe PROJECT_FOLDER [--moving] FILE [[--moving] FILE ...]
+    /// (a file after --moving is imported as a moving rover).
+    /// </summary>
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.WriteLine("usage: Example.exe PROJECT_FOLDER [--moving] FILE [[--moving] FILE ...]");
+                return 1;
+            }
+            string project = Path.GetFullPath(args[0]);
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProinfoMsg += (s, e) => Console.WriteLine("  [" + e.InfoType + "] " + e.Source + ": " + e.ProcessStr);
+            doc.ProInfo.SetProPath(Path.GetFileName(project), Path.GetDirectoryName(project));
+
+            List<loadfileArg> files = new List<loadfileArg>();
+            for (int i = 1; i < args.Length; i++)
+            {
+                int subType = 1;
+                if (args[i] == "--moving") { subType = 2; i++; }
+                string path = Path.GetFullPath(args[i]);
+                string ext = Path.GetExtension(path).ToUpper();
+                ObsFileType type = ext == ".GNS" || ext == ".SAT" || ext == ".QUADATIA" ? ObsFileType.QUADATIA_FORMAT : ObsFileType.RINEX_FORMAT;
+                files.Add(new loadfileArg(path, type, subType));
+            }
+            Console.WriteLine("Importing " + files.Count + " file(s) into " + project);
+            doc.LoadObsFile(files.ToArray());
+
+            Console.WriteLine("Files:");
+            foreach (ObsFile f in doc.ObsFileList)
+            {
+                ObsFileHeader h = f.OFileHeader;
+                Console.WriteLine(string.Format("  {0,-22} station {1,-8} {2} epochs {3} - {4} every {5} s{6}", f.ObsFileName, f.ObsStationName,
+                    h.EpochNum, h.startTime.datetime.ToString("yyyy-MM-dd HH:mm:ss"), h.endTime.datetime.ToString("HH:mm:ss"), h.Internal, f.IsDynamic ? " (moving)" : ""));
+                EpochPosResult spp = f.SinglePositionResult.AverageResult;
+                Console.WriteLine(string.Format("    single point: lat {0:F8} lon {1:F8} h {2:F3} ({3} epochs)", spp.b * 180 / Math.PI, spp.l * 180 / Math.PI, spp.h,
+                    f.SinglePositionResult.EpochPosResultList.Count));
+            }
+            Console.WriteLine("Stations:");
+            foreach (Station s in doc.StationList)
+            {
+                Position.SpatialPosition p = s.WGSSpatialPosition;
+                Console.WriteLine(string.Format("  {0,-8} X {1,14:F4} Y {2,14:F4} Z {3,14:F4}", s.StationName, p.x, p.y, p.z));
+            }
+            Console.WriteLine("Baselines:");
+            foreach (BaseLine b in doc.BaselineList)
+            {
+                Console.WriteLine(string.Format("  {0,-40} {1,10:F3} m  {2}", b.LineName, b.LineLength, b is DynamicLine ? "dynamic" : "static"));
+            }
+            return 0;
+        }
+    }
+}
