@@ -10,5 +10,6 @@ for c in stubs/native/*.c; do
 done
 export LD_LIBRARY_PATH="$PWD/stubs/native${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 dotnet build tests/PostProcess.Tests/PostProcess.Tests.csproj -c Release -v q -nologo
+dotnet build example/Example.csproj -c Release -v q -nologo
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 xvfb-run -a mono "$runner" tests/PostProcess.Tests/bin/Release/net48/PostProcess.Tests.dll -noappdomain -parallel none "$@"

@@ -60,6 +60,16 @@ namespace Example
             {
                 Console.WriteLine(string.Format("  {0,-40} {1,10:F3} m  {2}", b.LineName, b.LineLength, b is DynamicLine ? "dynamic" : "static"));
             }
+            foreach (BaseLine b in doc.BaselineList)
+            {
+                StaticLine line = b as StaticLine;
+                if (line == null) continue;
+                line.SloveStaticLine();
+                StaticSloveBaseResult r = line.SolveResultManage.GetLastResult();
+                Console.WriteLine(string.Format("  static {0}: {1}", line.LineName, r == null ? "no solution" :
+                    string.Format("{0} dX {1:F4} dY {2:F4} dZ {3:F4} length {4:F4} rms {5:F4}{6}", r.SolveMode, r.DX, r.DY, r.DZ, r.Linelength, r.Rms,
+                        r is StaticSloveFixedResult ? " fixed ratio " + ((StaticSloveFixedResult)r).Ratio.ToString("F1") : " float")));
+            }
             return 0;
         }
     }

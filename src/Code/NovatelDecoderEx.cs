@@ -1267,6 +1267,14 @@ namespace Code
 
         }
         
+        // The receivers of the same family that ObsFile.2/.3 decode with this class also send
+        // Galileo and QZSS ephemerides; this decoder reads neither, so those flags stay false.
+        public bool _bIs_1022Finished = false;
+        public bool _bIs_1023Finished = false;
+        public int V9iden;
+        public GALNav[] GetGALNdatas() { return new GALNav[0]; }
+        public NavData[] GetQZSNdatas() { return new NavData[0]; }
+
         public NavData[] GetGPSNdatas()
         {
             NavData[] res = GPSNavs.ToArray();

@@ -495,7 +495,7 @@ namespace PostProcess
 				obsfileheader.GPSObsType[7] = (byte)1;
 				obsfileheader.GPSObsType[8] = (byte)1;
 
-				NovatelDecoder tpDecoder = new NovatelDecoder();
+				NovatelDecoderEx tpDecoder = new NovatelDecoderEx();
 
 				do
 				{

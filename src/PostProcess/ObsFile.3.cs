@@ -874,7 +874,7 @@ namespace PostProcess
                 {
                     // Used for every version of 5399 or above other than 5600 and 5800. It is the
                     // only branch that also collects QZSS ephemerides.
-                    Code.NovatelDecoder decoder = new Code.NovatelDecoder();
+                    Code.NovatelDecoderEx decoder = new Code.NovatelDecoderEx();
                     // V9iden is set before any data is passed to DecodeStream.
                     decoder.V9iden = 1;
 

@@ -218,12 +218,12 @@ namespace PostProcess
             //依据控制器中的信息，更新基站头文件中的电离层参数
             if (this.obsfileheader.IsHaveIonParameters) // chang the ion parameters
             {
-                PostProcess.TropAndIon.IonDelay.SetIonParameter(
+                TropAndIon.IonDelay.SetIonParameter(
                     this.obsfileheader.IonoAlpha, this.obsfileheader.IonoBeta);
             }
             else
             {
-                PostProcess.TropAndIon.IonDelay.ReSetIonParameter();
+                TropAndIon.IonDelay.ReSetIonParameter();
             }
             // remove the result 
             //维护 计算位置结果存储LIST

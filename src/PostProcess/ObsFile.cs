@@ -673,7 +673,7 @@ namespace PostProcess
                     else if (ver > 12999 && ver < 13400)
                         result.AddRange(iScanSeptentrio(br, ref GNSSOdatas, ref broadcastEphemeris, ref GLOEphemeris, ref CMPEphemeris, ref GALEphemeris, ref QZSEphemeris));
                     else if (ver > 13499 && ver < 14000)
-                        result.AddRange(iScanHaiGe(br, ref GNSSOdatas, ref broadcastEphemeris, ref GLOEphemeris, ref CMPEphemeris, ref GALEphemeris));
+                        result.AddRange(iScanEvreNor(br, ref GNSSOdatas, ref broadcastEphemeris, ref GLOEphemeris, ref CMPEphemeris, ref GALEphemeris));
                     else
                         result.Add(-4);
                 }

@@ -149,6 +149,10 @@ namespace PostProcess
             TechnicalStandardForUrbanSurveyingUsingSatellitePositioningSystem2019 = 11,
             CodeForRailwayEngineeringSurvey2018 = 12,
             HLJ = 13,
+            com = 14,
+            ChinaGlobalSurveyStandard1992 = 15,
+            Hebei2006 = 16,
+            SH2009HYWanGaoChoukong = 17,
         };
         public string mBaselineImageFile = "BaselineImage.jpg";
         public int mBaselineImageWidth = 700;

@@ -144,7 +144,7 @@ namespace PostProcess
                         if (sdObsDatas[i].prnForSolve.Contains(refL1Index))
                         {
                             f = 1;
-                            sdObsDatas[i].GetPhaseModSdf(f, refL1Index, RefSite_Pos, adjustP, ref refGpsMod, ref refGpsOrg);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL1Index, RefSite_Pos, adjustP, out refGpsMod, out refGpsOrg);
                             // Model correction from the elevations at both receivers, subtracted
                             // from the computed term before differencing.
                             wetdiff = AntennaHeightCorrection(1, 0, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[refL1Index], sdObsDatas[i].BEle[refL1Index]);
@@ -160,7 +160,7 @@ namespace PostProcess
                             // GLONASS frequency-dependent scale: a constant divided by the squared
                             // channel frequency, so each FDMA channel gets its own factor.
                             f = gloFreFactor / (Constant.GetGloL1Fre(channel) * Constant.GetGloL1Fre(channel));
-                            sdObsDatas[i].GetPhaseModSdf(f, refL2Index, RefSite_Pos, adjustP, ref refGloMod, ref refGloOrg);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL2Index, RefSite_Pos, adjustP, out refGloMod, out refGloOrg);
                             wetdiff = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[refL2Index], sdObsDatas[i].BEle[refL2Index]);
                             refGloOrg -= wetdiff;
                             gloWaveL1 = Constant.GetGloL1B1(channel);
@@ -171,7 +171,7 @@ namespace PostProcess
                         if (sdObsDatas[i].prnForSolve.Contains(refL5Index))
                         {
                             f = 1.0184327918525378;
-                            sdObsDatas[i].GetPhaseModSdf(f, refL5Index, RefSite_Pos, adjustP, ref refCmpMod, ref refCmpOrg);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL5Index, RefSite_Pos, adjustP, out refCmpMod, out refCmpOrg);
                             wetdiff = AntennaHeightCorrection(1, 0, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[refL5Index], sdObsDatas[i].BEle[refL5Index]);
                             refCmpOrg -= wetdiff;
 
@@ -200,7 +200,7 @@ namespace PostProcess
                             if (curPrn < 35 && isRefGpsInPhaseOrgPrn)
                             {//GPS
                                 f = 1;
-                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, out PhaseMod, out PhaseOrg);
                                 wetdiff = AntennaHeightCorrection(1, 0, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
@@ -218,7 +218,7 @@ namespace PostProcess
                             {//Glonass
                                 int channel = (int)((BaseObsData)sdObsDatas[i]).channel[curPrn];
                                 f = gloFreFactor / (Constant.GetGloL1Fre(channel) * Constant.GetGloL1Fre(channel));
-                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, out PhaseMod, out PhaseOrg);
                                 wetdiff = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
@@ -234,7 +234,7 @@ namespace PostProcess
                             else if (curPrn > 67 && isRefCmpInPhaseOrgPrn)
                             {//CMP
                                 f = 1.0184327918525378;
-                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, out PhaseMod, out PhaseOrg);
                                 wetdiff = AntennaHeightCorrection(1, 0, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
@@ -327,7 +327,7 @@ namespace PostProcess
                         if (sdObsDatas[i].prnForSolve.Contains(refL1Index))
                         {
                             f = 1.6469444444444445;
-                            sdObsDatas[i].GetPhaseModSdf(f, refL1Index, RefSite_Pos, adjustP, ref refGpsMod, ref refGpsOrg);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL1Index, RefSite_Pos, adjustP, out refGpsMod, out refGpsOrg);
                             wetdiff = AntennaHeightCorrection(0, 1, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[refL1Index], sdObsDatas[i].BEle[refL1Index]);
                             refGpsOrg -= wetdiff;
 
@@ -338,7 +338,7 @@ namespace PostProcess
                         {
                             int channel = (int)((BaseObsData)sdObsDatas[i]).channel[refL2Index];
                             f = gloFreFactor / (Constant.GetGloL2Fre(channel) * Constant.GetGloL2Fre(channel));
-                            sdObsDatas[i].GetPhaseModSdf(f, refL2Index, RefSite_Pos, adjustP, ref refGloMod, ref refGloOrg);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL2Index, RefSite_Pos, adjustP, out refGloMod, out refGloOrg);
                             wetdiff = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[refL2Index], sdObsDatas[i].BEle[refL2Index]);
                             refGloOrg -= wetdiff;
                             gloWaveL2 = Constant.GetGloL2B2(channel);
@@ -349,7 +349,7 @@ namespace PostProcess
                         if (sdObsDatas[i].prnForSolve.Contains(refL5Index))
                         {
                             f = 1.7032461936225223;
-                            sdObsDatas[i].GetPhaseModSdf(f, refL5Index, RefSite_Pos, adjustP, ref refCmpMod, ref refCmpOrg);
+                            sdObsDatas[i].GetPhaseModSdf(f, refL5Index, RefSite_Pos, adjustP, out refCmpMod, out refCmpOrg);
                             wetdiff = AntennaHeightCorrection(0, 1, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[refL5Index], sdObsDatas[i].BEle[refL5Index]);
                             refCmpOrg -= wetdiff;
 
@@ -372,7 +372,7 @@ namespace PostProcess
                             if (curPrn < 35 && isRefGpsInPhaseOrgPrn)
                             {//GPS
                                 f = 1.6469444444444445;
-                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, out PhaseMod, out PhaseOrg);
                                 wetdiff = AntennaHeightCorrection(0, 1, gpsWaveL1, gpsWaveL2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
@@ -387,7 +387,7 @@ namespace PostProcess
                             {//Glonass
                                 int channel = (int)((BaseObsData)sdObsDatas[i]).channel[curPrn];
                                 f = gloFreFactor / (Constant.GetGloL2Fre(channel) * Constant.GetGloL2Fre(channel));
-                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, out PhaseMod, out PhaseOrg);
                                 wetdiff = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(channel), Constant.GetGloL2B2(channel), sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 
@@ -401,7 +401,7 @@ namespace PostProcess
                             else if (curPrn > 67 && isRefCmpInPhaseOrgPrn)
                             {//CMP
                                 f = 1.7032461936225223;
-                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, ref PhaseMod, ref PhaseOrg);
+                                sdObsDatas[i].GetPhaseModSdf(f, curPrn, RefSite_Pos, adjustP, out PhaseMod, out PhaseOrg);
                                 wetdiff = AntennaHeightCorrection(0, 1, cmpWaveB1, cmpWaveB2, sdObsDatas[i].AEle[curPrn], sdObsDatas[i].BEle[curPrn]);
                                 PhaseOrg -= wetdiff;
 

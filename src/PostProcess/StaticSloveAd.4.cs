@@ -199,7 +199,7 @@ namespace PostProcess
 
                         tempGPSl1 = 1;
 
-                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsat, RefSite_Pos, walk, ref gpsmodval1, ref gpsmod1);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsat, RefSite_Pos, walk, out gpsmodval1, out gpsmod1);
 
                         double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[refsat], sdObsDatas[k].BEle[refsat]);
 
@@ -207,7 +207,7 @@ namespace PostProcess
 
                         tempGPSl1 = 1.6469444444444445;
 
-                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsat, RefSite_Pos, walk, ref gpsmodval2, ref gpsmod2);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsat, RefSite_Pos, walk, out gpsmodval2, out gpsmod2);
 
                         gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[refsat], sdObsDatas[k].BEle[refsat]);
 
@@ -241,7 +241,7 @@ namespace PostProcess
                     {
                         tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL1Fre(sdObsDatas[k].channel[refsatglo]) * Constant.GetGloL1Fre(sdObsDatas[k].channel[refsatglo]));
 
-                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatglo, RefSite_Pos, walk, ref satmodval, ref sateleweight);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatglo, RefSite_Pos, walk, out satmodval, out sateleweight);
 
                         double gpsttpAnte = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(sdObsDatas[k].channel[refsatglo]), Constant.GetGloL2B2(sdObsDatas[k].channel[refsatglo]), sdObsDatas[k].AEle[refsatglo], sdObsDatas[k].BEle[refsatglo]);
 
@@ -251,7 +251,7 @@ namespace PostProcess
 
                         tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL2Fre(sdObsDatas[k].channel[refsatglo]) * Constant.GetGloL2Fre(sdObsDatas[k].channel[refsatglo]));
 
-                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatglo, RefSite_Pos, walk, ref satmodval2, ref sateleweight2);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatglo, RefSite_Pos, walk, out satmodval2, out sateleweight2);
 
                         gpsttpAnte = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(sdObsDatas[k].channel[refsatglo]), Constant.GetGloL2B2(sdObsDatas[k].channel[refsatglo]), sdObsDatas[k].AEle[refsatglo], sdObsDatas[k].BEle[refsatglo]);
                         sateleweight2 -= gpsttpAnte;
@@ -286,7 +286,7 @@ namespace PostProcess
 
                         tempGPSl1 = 1.018432791852537840000;
 
-                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatcmp, RefSite_Pos, walk, ref cmpmodval1, ref cmpmod1);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatcmp, RefSite_Pos, walk, out cmpmodval1, out cmpmod1);
 
                         double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[refsatcmp], sdObsDatas[k].BEle[refsatcmp]);
 
@@ -294,7 +294,7 @@ namespace PostProcess
 
                         tempGPSl1 = 1.703246193622522300000;
 
-                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatcmp, RefSite_Pos, walk, ref cmpmodval2, ref cmpmod2);
+                        sdObsDatas[k].GetPhaseModSdf(tempGPSl1, refsatcmp, RefSite_Pos, walk, out cmpmodval2, out cmpmod2);
 
                         gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[refsatcmp], sdObsDatas[k].BEle[refsatcmp]);
 
@@ -372,7 +372,7 @@ namespace PostProcess
                                     tempGPSl1 = 1;
                                     tempGPSl2 = 0.19029367279836487;
 
-                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, out modval1, out modval2);
                                     double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
@@ -392,7 +392,7 @@ namespace PostProcess
                                     tempGPSl1 = 2.48194817640e+18 / (Constant.GetGloL1Fre(sdObsDatas[k].channel[ipos]) * Constant.GetGloL1Fre(sdObsDatas[k].channel[ipos]));
 
                                     tempGPSl2 = Constant.GetGloL1B1(sdObsDatas[k].channel[ipos]);
-                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, out modval1, out modval2);
                                     double gpsttpAnte = AntennaHeightCorrection(1, 0, Constant.GetGloL1B1(sdObsDatas[k].channel[ipos]), Constant.GetGloL2B2(sdObsDatas[k].channel[ipos]), sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
@@ -412,7 +412,7 @@ namespace PostProcess
 
                                     tempGPSl2 = 0.19203948631027648;
 
-                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, out modval1, out modval2);
                                     double gpsttpAnte = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
@@ -446,7 +446,7 @@ namespace PostProcess
                                     tempGPSl1 = 1.6469444444444445;
                                     tempGPSl2 = 0.24421021342456825;
 
-                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, out modval1, out modval2);
                                     double gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
@@ -460,7 +460,7 @@ namespace PostProcess
                                     tempGPSl1 =  2.48194817640e+18 / (Constant.GetGloL2Fre(sdObsDatas[k].channel[ipos]) * Constant.GetGloL2Fre(sdObsDatas[k].channel[ipos]));
 
                                     tempGPSl2 = Constant.GetGloL2B2(sdObsDatas[k].channel[ipos]);
-                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, out modval1, out modval2);
                                     double gpsttpAnte = AntennaHeightCorrection(0, 1, Constant.GetGloL1B1(sdObsDatas[k].channel[ipos]), Constant.GetGloL2B2(sdObsDatas[k].channel[ipos]), sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 
                                     modval2 -= gpsttpAnte;
@@ -476,7 +476,7 @@ namespace PostProcess
 
                                     tempGPSl2 = 0.2483493695843067;
 
-                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, ref modval1, ref modval2);
+                                    sdObsDatas[k].GetPhaseModSdf(tempGPSl1, ipos, RefSite_Pos, walk, out modval1, out modval2);
 
                                     double gpsttpAnte = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067, sdObsDatas[k].AEle[ipos], sdObsDatas[k].BEle[ipos]);
 

@@ -931,8 +931,8 @@ namespace PostProcess
             PlanePosition a_dpend = new PlanePosition();
 
             GeoPosition givenPosstart = this.RefSite_Pos.ConvertToGeoPosition();
-            QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, givenPosstart.b, givenPosstart.l, givenPosstart.h, out a_dpstart.n, out a_dpstart.e, out a_dpstart.u);
-            QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, blh.b, blh.l, blh.h, out a_dpend.n, out a_dpend.e, out a_dpend.u);
+            QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, givenPosstart.b, givenPosstart.l, givenPosstart.h, ref a_dpstart.n, ref a_dpstart.e, ref a_dpstart.u);
+            QUADATIA.CoordLib.Coord.BLHtoxyh(Staticline.ProDoc.ProInfo.myDatumPar, Staticline.ProDoc.ProInfo.myTempPar, blh.b, blh.l, blh.h, ref a_dpend.n, ref a_dpend.e, ref a_dpend.u);
             // The horizontal length is taken as the slant length with the projected height
             // difference removed, by Pythagoras.
             result.Linelength_Hori = Math.Sqrt(result.Linelength * result.Linelength - (a_dpend.u - a_dpstart.u) * (a_dpend.u - a_dpstart.u));

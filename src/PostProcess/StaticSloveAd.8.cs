@@ -192,7 +192,7 @@ namespace PostProcess
                     // them.
                     if (sdObsDatas[i1].prnForSolve.Contains(irefPrn))
                     {
-                        sdObsDatas[i1].GetPhaseModSdf(ionCoef, irefPrn, RefSite_Pos, baseline, ref dPhaseMod_n, ref ext_n[1]);
+                        sdObsDatas[i1].GetPhaseModSdf(ionCoef, irefPrn, RefSite_Pos, baseline, out dPhaseMod_n, out ext_n[1]);
                         // GPS L1 and L2 wavelengths (c/f) in metres, passed with the elevations of
                         // both receivers.
                         double reltocorr = AntennaHeightCorrection(da1, db1, 0.19029367279836487, 0.24421021342456825,
@@ -215,7 +215,7 @@ namespace PostProcess
                         ionCoef_GLO = GetCombinedIoef(da1_GLO, db1_GLO, n_freqL_1, n_freqL_2);
 
 
-                        sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, RefSite_Pos, baseline, ref dPhaseMod_n_GLO, ref ext_n_GLO[1]);
+                        sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, RefSite_Pos, baseline, out dPhaseMod_n_GLO, out ext_n_GLO[1]);
                         double reltocorr = AntennaHeightCorrection(da1_GLO, db1_GLO, 2.99792458e+08 / n_freqL_1, 2.99792458e+08 / n_freqL_2,
                             sdObsDatas[i1].AEle[irefPrn_GLO], sdObsDatas[i1].BEle[irefPrn_GLO]);
                         ext_n_GLO[1] -= reltocorr;
@@ -227,7 +227,7 @@ namespace PostProcess
                     }
                     if (sdObsDatas[i1].prnForSolve.Contains(irefPrn_CMP))
                     {
-                        sdObsDatas[i1].GetPhaseModSdf(ionCoef_CMP, irefPrn_CMP, RefSite_Pos, baseline, ref dPhaseMod_n_CMP, ref ext_n_CMP[1]);
+                        sdObsDatas[i1].GetPhaseModSdf(ionCoef_CMP, irefPrn_CMP, RefSite_Pos, baseline, out dPhaseMod_n_CMP, out ext_n_CMP[1]);
                         double reltocorr = AntennaHeightCorrection(da2, db2, 0.19203948631027648, 0.2483493695843067,
                             sdObsDatas[i1].AEle[irefPrn_CMP], sdObsDatas[i1].BEle[irefPrn_CMP]);
                         ext_n_CMP[1] -= reltocorr;
@@ -310,7 +310,7 @@ namespace PostProcess
                         // skipped.
                         if (iPrn < 35 && flag_n)  //GPS
                         {
-                            sdObsDatas[i1].GetPhaseModSdf(ionCoef, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m, ref ext_p[1]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef, iPrn, RefSite_Pos, baseline, out dPhaseMod_m, out ext_p[1]);
                             double reltocorr = AntennaHeightCorrection(da1, db1, 0.19029367279836487, 0.24421021342456825,
                                 sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                             ext_p[1] -= reltocorr;
@@ -341,7 +341,7 @@ namespace PostProcess
                             GLOlamda = GetCombinedWavelength(da1_GLO, db1_GLO, freqL_1, freqL_2);
                             ionCoef_GLO = GetCombinedIoef(da1_GLO, db1_GLO, freqL_1, freqL_2);
 
-                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_GLO, ref ext_p[1]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, RefSite_Pos, baseline, out dPhaseMod_m_GLO, out ext_p[1]);
                             double reltocorr = AntennaHeightCorrection(da1_GLO, db1_GLO, 2.99792458e+08 / freqL_1, 2.99792458e+08 / freqL_2,
                                 sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                             ext_p[1] -= reltocorr;
@@ -366,7 +366,7 @@ namespace PostProcess
                         }
                         else if (iPrn > 67 && flag_n_CMP) //CMP
                         {
-                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_CMP, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_CMP, ref ext_p[1]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_CMP, iPrn, RefSite_Pos, baseline, out dPhaseMod_m_CMP, out ext_p[1]);
                             double reltocorr = AntennaHeightCorrection(da2, db2, 0.19203948631027648, 0.2483493695843067,
                                 sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                             ext_p[1] -= reltocorr;
@@ -443,7 +443,7 @@ namespace PostProcess
                             // L2 ionosphere coefficient (f1/f2)² = (1575.42/1227.6)² = 1.6469 for
                             // GPS. The BeiDou value below comes from its own frequency pair.
                             double m2 = 1.6469444444444445;
-                            sdObsDatas[i1].GetPhaseModSdf(m2, irefPrn, RefSite_Pos, baseline, ref dPhaseMod_n, ref ext_n[1]);
+                            sdObsDatas[i1].GetPhaseModSdf(m2, irefPrn, RefSite_Pos, baseline, out dPhaseMod_n, out ext_n[1]);
                             double reltocorr = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825,
                                 sdObsDatas[i1].AEle[irefPrn], sdObsDatas[i1].BEle[irefPrn]);
                             ext_n[1] -= reltocorr;
@@ -454,7 +454,7 @@ namespace PostProcess
                         {
                             double n_freqL_1 = GPSData.Constant.GetGloL1Fre((int)sdObsDatas[i1].channel[irefPrn_GLO]), n_freqL_2 = GPSData.Constant.GetGloL2Fre((int)sdObsDatas[i1].channel[irefPrn_GLO]);
                             ionCoef_GLO = GetCombinedIoef(0, 1, n_freqL_1, n_freqL_2);
-                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, RefSite_Pos, baseline, ref dPhaseMod_n_GLO, ref ext_n_GLO[1]);
+                            sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, irefPrn_GLO, RefSite_Pos, baseline, out dPhaseMod_n_GLO, out ext_n_GLO[1]);
                             double reltocorr = AntennaHeightCorrection(0, 1, 2.99792458e+08 / n_freqL_1, 2.99792458e+08 / n_freqL_2,
                                 sdObsDatas[i1].AEle[irefPrn_GLO], sdObsDatas[i1].BEle[irefPrn_GLO]);
                             ext_n_GLO[1] -= reltocorr;
@@ -465,7 +465,7 @@ namespace PostProcess
                         if (sdObsDatas[i1].prnForSolve.Contains(irefPrn_CMP))
                         {
                             double m2 = 1.7032461936225223;
-                            sdObsDatas[i1].GetPhaseModSdf(m2, irefPrn_CMP, RefSite_Pos, baseline, ref dPhaseMod_n_CMP, ref ext_n_CMP[1]);
+                            sdObsDatas[i1].GetPhaseModSdf(m2, irefPrn_CMP, RefSite_Pos, baseline, out dPhaseMod_n_CMP, out ext_n_CMP[1]);
                             double reltocorr = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067,
                                 sdObsDatas[i1].AEle[irefPrn_CMP], sdObsDatas[i1].BEle[irefPrn_CMP]);
                             ext_n_CMP[1] -= reltocorr;
@@ -488,7 +488,7 @@ namespace PostProcess
                             {
                                 double m2 = 1.6469444444444445;
                                 double GPSlamdaL2 = 0.24421021342456825;
-                                sdObsDatas[i1].GetPhaseModSdf(m2, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m, ref ext_p[1]);
+                                sdObsDatas[i1].GetPhaseModSdf(m2, iPrn, RefSite_Pos, baseline, out dPhaseMod_m, out ext_p[1]);
                                 double reltocorr = AntennaHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825,
                                     sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                                 ext_p[1] -= reltocorr;
@@ -508,7 +508,7 @@ namespace PostProcess
                                 ionCoef_GLO = GetCombinedIoef(0, 1, freqL_1, freqL_2);
 
                                 GLOlamda = GetCombinedWavelength(0, 1, freqL_1, freqL_2);
-                                sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_GLO, ref ext_p[1]);
+                                sdObsDatas[i1].GetPhaseModSdf(ionCoef_GLO, iPrn, RefSite_Pos, baseline, out dPhaseMod_m_GLO, out ext_p[1]);
                                 double reltocorr = AntennaHeightCorrection(0, 1, 2.99792458e+08 / freqL_1, 2.99792458e+08 / freqL_2,
                                     sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                                 ext_p[1] -= reltocorr;
@@ -528,7 +528,7 @@ namespace PostProcess
                             {
                                 double m2 = 1.7032461936225223;
                                 double CMPlamdaL2 = 0.2483493695843067;
-                                sdObsDatas[i1].GetPhaseModSdf(m2, iPrn, RefSite_Pos, baseline, ref dPhaseMod_m_CMP, ref ext_p[1]);
+                                sdObsDatas[i1].GetPhaseModSdf(m2, iPrn, RefSite_Pos, baseline, out dPhaseMod_m_CMP, out ext_p[1]);
                                 double reltocorr = AntennaHeightCorrection(0, 1, 0.19203948631027648, 0.2483493695843067,
                                     sdObsDatas[i1].AEle[iPrn], sdObsDatas[i1].BEle[iPrn]);
                                 ext_p[1] -= reltocorr;

@@ -98,12 +98,12 @@ namespace PostProcess
             // overwrite both for their own rows.
             double d = 0.5620437956204379;
             double num8 = 1.983683984542722;
-            double combinedWavelength = this.GetCombinedWavelength(num, num2, 1575420000.0, 1227600000.0);
+            double combinedWavelength = GetCombinedWavelength(num, num2, 1575420000.0, 1227600000.0);
             double num10 = 0.0;
-            double num11 = this.GetCombinedWavelength(num5, num6, 1561098000.0, 1207140000.0);
-            double combinedIoef = this.GetCombinedIoef(num, num2, 1575420000.0, 1227600000.0);
+            double num11 = GetCombinedWavelength(num5, num6, 1561098000.0, 1207140000.0);
+            double combinedIoef = GetCombinedIoef(num, num2, 1575420000.0, 1227600000.0);
             double num13 = 0.0;
-            double num14 = this.GetCombinedIoef(num5, num6, 1561098000.0, 1207140000.0);
+            double num14 = GetCombinedIoef(num5, num6, 1561098000.0, 1207140000.0);
             // Positions the phase model against a copy of the position, not the field itself.
             SpatialPosition position = this.MovSite_Pos.Clone();
             Matrix matrix = new Matrix(3, 3);
@@ -152,7 +152,7 @@ namespace PostProcess
                     double refWaveGlo = 0.0;
                     if (this.sdObsDatas[i].prnForSolve.Contains(refSate))
                     {
-                        this.sdObsDatas[i].GetPhaseModSdf(combinedIoef, refSate, this.RefSite_Pos, position, ref satPos, ref dion);
+                        this.sdObsDatas[i].GetPhaseModSdf(combinedIoef, refSate, this.RefSite_Pos, position, out satPos, out dion);
                         // The modelled term for the reference satellite is reduced by the value
                         // from AntennaHeightCorrection, using the same coefficients and L1/L2 wavelengths. The
                         // same reduction is applied to every other satellite, so the term matches
@@ -173,16 +173,16 @@ namespace PostProcess
                             num3 = (gloL1Fre * gloL1Fre) / ((gloL1Fre * gloL1Fre) - (gloL2Fre * gloL2Fre));
                             num4 = -(gloL1Fre * gloL2Fre) / ((gloL1Fre * gloL1Fre) - (gloL2Fre * gloL2Fre));
                         }
-                        num13 = this.GetCombinedIoef(num3, num4, gloL1Fre, gloL2Fre);
-                        this.sdObsDatas[i].GetPhaseModSdf(num13, refSateGlo, this.RefSite_Pos, position, ref vector2, ref num25);
+                        num13 = GetCombinedIoef(num3, num4, gloL1Fre, gloL2Fre);
+                        this.sdObsDatas[i].GetPhaseModSdf(num13, refSateGlo, this.RefSite_Pos, position, out vector2, out num25);
                         double num34 = this.AntennaHeightCorrection(num3, num4, 299792458.0 / gloL1Fre, 299792458.0 / gloL2Fre, this.sdObsDatas[i].AEle[refSateGlo], this.sdObsDatas[i].BEle[refSateGlo]);
                         num25 -= num34;
-                        refWaveGlo = this.GetCombinedWavelength(num3, num4, gloL1Fre, gloL2Fre);
+                        refWaveGlo = GetCombinedWavelength(num3, num4, gloL1Fre, gloL2Fre);
                         flag2 = true;
                     }
                     if (this.sdObsDatas[i].prnForSolve.Contains(refSateCmp))
                     {
-                        this.sdObsDatas[i].GetPhaseModSdf(num14, refSateCmp, this.RefSite_Pos, position, ref vector3, ref num27);
+                        this.sdObsDatas[i].GetPhaseModSdf(num14, refSateCmp, this.RefSite_Pos, position, out vector3, out num27);
                         double num35 = this.AntennaHeightCorrection(num5, num6, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[refSateCmp], this.sdObsDatas[i].BEle[refSateCmp]);
                         num27 -= num35;
                         flag3 = true;
@@ -268,7 +268,7 @@ namespace PostProcess
                             // its system's reference was set up above.
                             if ((key < 0x23) && flag)
                             {
-                                this.sdObsDatas[i].GetPhaseModSdf(combinedIoef, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                this.sdObsDatas[i].GetPhaseModSdf(combinedIoef, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
                                 double num48 = this.AntennaHeightCorrection(num, num2, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                 dionTmp -= num48;
                                 numArray5[0] = satPosTmp[0] - satPos[0];
@@ -299,9 +299,9 @@ namespace PostProcess
                                     num3 = (gloL1Fre * gloL1Fre) / ((gloL1Fre * gloL1Fre) - (gloL2Fre * gloL2Fre));
                                     num4 = -(gloL1Fre * gloL2Fre) / ((gloL1Fre * gloL1Fre) - (gloL2Fre * gloL2Fre));
                                 }
-                                num10 = this.GetCombinedWavelength(num3, num4, gloL1Fre, gloL2Fre);
-                                num13 = this.GetCombinedIoef(num3, num4, gloL1Fre, gloL2Fre);
-                                this.sdObsDatas[i].GetPhaseModSdf(num13, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                num10 = GetCombinedWavelength(num3, num4, gloL1Fre, gloL2Fre);
+                                num13 = GetCombinedIoef(num3, num4, gloL1Fre, gloL2Fre);
+                                this.sdObsDatas[i].GetPhaseModSdf(num13, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
                                 double num51 = this.AntennaHeightCorrection(num3, num4, 299792458.0 / gloL1Fre, 299792458.0 / gloL2Fre, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                 dionTmp -= num51;
                                 numArray5[0] = satPosTmp[0] - vector2[0];
@@ -326,7 +326,7 @@ namespace PostProcess
                             }
                             else if ((key > 0x43) && flag3)
                             {
-                                this.sdObsDatas[i].GetPhaseModSdf(num14, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                this.sdObsDatas[i].GetPhaseModSdf(num14, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
                                 double num53 = this.AntennaHeightCorrection(num5, num6, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                 dionTmp -= num53;
                                 numArray5[0] = satPosTmp[0] - vector3[0];
@@ -390,7 +390,7 @@ namespace PostProcess
                                 // 1.6469. The BeiDou block uses the same ratio for its own
                                 // frequencies, ≈ 1.7032.
                                 double num56 = 1.6469444444444445;
-                                this.sdObsDatas[i].GetPhaseModSdf(num56, refSate, this.RefSite_Pos, position, ref satPos, ref dion);
+                                this.sdObsDatas[i].GetPhaseModSdf(num56, refSate, this.RefSite_Pos, position, out satPos, out dion);
                                 double num57 = this.AntennaHeightCorrection(0.0, 1.0, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[refSate], this.sdObsDatas[i].BEle[refSate]);
                                 dion -= num57;
                                 flag = true;
@@ -399,17 +399,17 @@ namespace PostProcess
                             {
                                 double num58 = Constant.GetGloL1Fre((int) baseObs.channel[refSateGlo]);
                                 double num59 = Constant.GetGloL2Fre((int) baseObs.channel[refSateGlo]);
-                                double num60 = this.GetCombinedIoef(0.0, 1.0, num58, num59);
-                                this.sdObsDatas[i].GetPhaseModSdf(num60, refSateGlo, this.RefSite_Pos, position, ref vector2, ref num25);
+                                double num60 = GetCombinedIoef(0.0, 1.0, num58, num59);
+                                this.sdObsDatas[i].GetPhaseModSdf(num60, refSateGlo, this.RefSite_Pos, position, out vector2, out num25);
                                 double num61 = this.AntennaHeightCorrection(0.0, 1.0, 299792458.0 / num58, 299792458.0 / num59, this.sdObsDatas[i].AEle[refSateGlo], this.sdObsDatas[i].BEle[refSateGlo]);
                                 num25 -= num61;
-                                refWaveGlo = this.GetCombinedWavelength(0.0, 1.0, num58, num59);
+                                refWaveGlo = GetCombinedWavelength(0.0, 1.0, num58, num59);
                                 flag2 = true;
                             }
                             if (this.sdObsDatas[i].prnForSolve.Contains(refSateCmp))
                             {
                                 double num62 = 1.7032461936225223;
-                                this.sdObsDatas[i].GetPhaseModSdf(num62, refSateCmp, this.RefSite_Pos, position, ref vector3, ref num27);
+                                this.sdObsDatas[i].GetPhaseModSdf(num62, refSateCmp, this.RefSite_Pos, position, out vector3, out num27);
                                 double num63 = this.AntennaHeightCorrection(0.0, 1.0, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[refSateCmp], this.sdObsDatas[i].BEle[refSateCmp]);
                                 num27 -= num63;
                                 flag3 = true;
@@ -428,7 +428,7 @@ namespace PostProcess
                                     {
                                         double num66 = 1.6469444444444445;
                                         double num67 = 0.2442102134245683;
-                                        this.sdObsDatas[i].GetPhaseModSdf(num66, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                        this.sdObsDatas[i].GetPhaseModSdf(num66, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
                                         double num68 = this.AntennaHeightCorrection(num, num2, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num68;
                                         numArray5[0] = satPosTmp[0] - satPos[0];
@@ -444,9 +444,9 @@ namespace PostProcess
                                     {
                                         double num70 = Constant.GetGloL1Fre((int) baseObs.channel[key]);
                                         double num71 = Constant.GetGloL2Fre((int) baseObs.channel[key]);
-                                        double num72 = this.GetCombinedIoef(0.0, 1.0, num70, num71);
-                                        double num73 = this.GetCombinedWavelength(0.0, 1.0, num70, num71);
-                                        this.sdObsDatas[i].GetPhaseModSdf(num72, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                        double num72 = GetCombinedIoef(0.0, 1.0, num70, num71);
+                                        double num73 = GetCombinedWavelength(0.0, 1.0, num70, num71);
+                                        this.sdObsDatas[i].GetPhaseModSdf(num72, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
                                         double num74 = this.AntennaHeightCorrection(num3, num4, 299792458.0 / num70, 299792458.0 / num71, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num74;
                                         numArray5[0] = satPosTmp[0] - vector2[0];
@@ -461,7 +461,7 @@ namespace PostProcess
                                     {
                                         double num76 = 1.7032461936225223;
                                         double num77 = 0.2483493695843067;
-                                        this.sdObsDatas[i].GetPhaseModSdf(num76, key, this.RefSite_Pos, position, ref satPosTmp, ref dionTmp);
+                                        this.sdObsDatas[i].GetPhaseModSdf(num76, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
                                         double num78 = this.AntennaHeightCorrection(0.0, 1.0, 0.1920394863102765, 0.2483493695843067, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num78;
                                         numArray5[0] = satPosTmp[0] - vector3[0];

@@ -179,7 +179,7 @@ namespace PostProcess
             double f3 = 0.12408759124087591;
             int iRef=-1;
 
-            List<List<AmbiguityCandidate>> amArray = new List<List<AmbiguityCandidate>>();
+            List<List<DN>> amArray = new List<List<DN>>();
             sresult = new StaticSloveFixedResult();
             sresult.SolveMode = StaticSloveMode.Lw;
             for (int i = 0; i < ambiguityParams.Count; i++)
@@ -191,7 +191,7 @@ namespace PostProcess
                 ares.StartGpsTime = observations[ares.StartIndex].EpochTime.Clone();
                 ares.EndGpsTime = observations[ares.EndIndex].EpochTime.Clone();
                 sresult.AmFixedList.Add(ares);
-                amArray.Add(new List<AmbiguityCandidate>());
+                amArray.Add(new List<DN>());
             }
             int iStep = 0;
             const double L1WaveLenth = 0.19029367279836487, L2WaveLenth = 0.24421021342456825;    //载波L1 L2的波长
@@ -274,7 +274,7 @@ namespace PostProcess
                             double azr = Math.Round(sresult.AmFixedList[j].NCombinCalued, 0) - 2;
                             for (k = 0; k < 5; k++)
                             {
-                                AmbiguityCandidate ambd = new AmbiguityCandidate();
+                                DN ambd = new DN();
                                 ambd.N = azr + k;
                                 amArray[j].Add(ambd);
                             }
@@ -291,7 +291,7 @@ namespace PostProcess
                             // the first pass.
                             amArray[j][k].sNN = amArray[j][k].sNN / sresult.AmFixedList[j].RelatedCombinObsNum;
                         }
-                        // Sorting relies on AmbiguityCandidate ordering by sNN, so index 0 is the
+                        // Sorting relies on DN ordering by sNN, so index 0 is the
                         // best fit and index 1 the runner-up.
                         amArray[j].Sort();
                         double result1 = amArray[j][1].sNN;

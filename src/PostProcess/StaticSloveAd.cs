@@ -651,7 +651,7 @@ namespace PostProcess
                     if (SdObs.prnForSolve.Contains(ls))
                     {
                         j = ls;
-                        SdObs.GetPhaseModSdf(L1, j, RefSite_Pos, Dgpsxyz1, ref Mxyz, ref M_cm);
+                        SdObs.GetPhaseModSdf(L1, j, RefSite_Pos, Dgpsxyz1, out Mxyz, out M_cm);
                         double modpcL1 = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, SdObs.AEle[j], SdObs.BEle[j]);
                         M_cm = M_cm - modpcL1;
                         isGps = true;
@@ -667,7 +667,7 @@ namespace PostProcess
 
                         f2gl3 = Constant.GetGloL2Fre((int)((BaseObsData)SdObs).channel[j]);
 
-                        SdObs.GetPhaseModSdf(L2, j, RefSite_Pos, Dgpsxyz1, ref Mxyz1, ref M_cm1);
+                        SdObs.GetPhaseModSdf(L2, j, RefSite_Pos, Dgpsxyz1, out Mxyz1, out M_cm1);
                         double modpcL1 = AntennaHeightCorrection(1, 0, 2.99792458e+08 / f1gl3, 2.99792458e+08 / f2gl3, SdObs.AEle[j], SdObs.BEle[j]);
                         M_cm1 = M_cm1 - modpcL1;
 
@@ -676,7 +676,7 @@ namespace PostProcess
                     if (SdObs.prnForSolve.Contains(ls2))
                     {
                         j = ls2;
-                        SdObs.GetPhaseModSdf(L3, j, RefSite_Pos, Dgpsxyz1, ref Mxyz2, ref M_cm2);
+                        SdObs.GetPhaseModSdf(L3, j, RefSite_Pos, Dgpsxyz1, out Mxyz2, out M_cm2);
                         double modpcL1 = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, SdObs.AEle[j], SdObs.BEle[j]);
                         M_cm2 -= modpcL1;
                         isCmp = true;
@@ -692,7 +692,7 @@ namespace PostProcess
                         int s = temppprnd[p];
                         if (s < 35 && isGps)
                         {
-                            SdObs.GetPhaseModSdf(L1, s, RefSite_Pos, Dgpsxyz1, ref Mxyz3, ref M_cm3);
+                            SdObs.GetPhaseModSdf(L1, s, RefSite_Pos, Dgpsxyz1, out Mxyz3, out M_cm3);
 
                             double modpcL1 = AntennaHeightCorrection(1, 0, 0.19029367279836487, 0.24421021342456825, SdObs.AEle[s], SdObs.BEle[s]);
                             M_cm3 -= modpcL1;
@@ -709,7 +709,7 @@ namespace PostProcess
                             double f2gl3 = 0;
                             f1gl3 = Constant.GetGloL1Fre((int)((BaseObsData)SdObs).channel[s]);
                             f2gl3 = Constant.GetGloL2Fre((int)((BaseObsData)SdObs).channel[s]);
-                            SdObs.GetPhaseModSdf(L2, s, RefSite_Pos, Dgpsxyz1, ref Mxyz3, ref M_cm3);
+                            SdObs.GetPhaseModSdf(L2, s, RefSite_Pos, Dgpsxyz1, out Mxyz3, out M_cm3);
                             double modpcL1 = AntennaHeightCorrection(1, 0, 2.99792458e+08 / f1gl3, 2.99792458e+08 / f2gl3, SdObs.AEle[s], SdObs.BEle[s]);
                             M_cm3 -= modpcL1;
                             dMxyz[0] = Mxyz3[0] - Mxyz1[0];
@@ -720,7 +720,7 @@ namespace PostProcess
                         }
                         else if (s > 67 && isCmp)
                         {
-                            SdObs.GetPhaseModSdf(L3, s, RefSite_Pos, Dgpsxyz1, ref Mxyz3, ref M_cm3);
+                            SdObs.GetPhaseModSdf(L3, s, RefSite_Pos, Dgpsxyz1, out Mxyz3, out M_cm3);
 
                             double modpcL1 = AntennaHeightCorrection(1, 0, 0.19203948631027648, 0.2483493695843067, SdObs.AEle[s], SdObs.BEle[s]);
                             M_cm3 -= modpcL1;

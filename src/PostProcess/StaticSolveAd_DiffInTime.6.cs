@@ -25,7 +25,7 @@ namespace PostProcess
             double l1coef = 1;
             double l2coef = -1;
             int currentRefprn = -1;
-            List<List<AmbiguityCandidate>> als = new List<List<AmbiguityCandidate>>();
+            List<List<DN>> als = new List<List<DN>>();
             //修改宽巷模糊度列表的数据
             sresult = new StaticSloveFixedResult();
             //初始化输出结果
@@ -42,7 +42,7 @@ namespace PostProcess
                 item.StartGpsTime = obsEpochs[item.StartIndex].EpochTime.Clone();
                 item.EndGpsTime = obsEpochs[item.EndIndex].EpochTime.Clone();
                 sresult.AmFixedList.Add(item);
-                als.Add(new List<AmbiguityCandidate>());
+                als.Add(new List<DN>());
             }
 
             //相位观测值平均，得到浮点解结果
@@ -156,7 +156,7 @@ namespace PostProcess
                             double firstNw = Math.Round(sresult.AmFixedList[i].NCombinCalued, 0) - 2;
                             for (p = 0; p < 5; p++)
                             {
-                                AmbiguityCandidate item2 = new AmbiguityCandidate();
+                                DN item2 = new DN();
                                 item2.N = firstNw + p;
                                 als[i].Add(item2);
                             }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using GPSData;
 
 namespace PostProcess.Tests
 {
@@ -14,6 +17,40 @@ namespace PostProcess.Tests
         public static string File(string name)
         {
             return Path.Combine(Dir, name);
+        }
+
+        /// <summary>The true ECEF position of a station in truth.txt.</summary>
+        public static double[] Station(string name)
+        {
+            foreach (string l in System.IO.File.ReadAllLines(File("truth.txt")))
+            {
+                string[] w = l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length > 7 && w[0] == "STATION" && w[1] == name)
+                    return new[] { Parse(w[3]), Parse(w[5]), Parse(w[7]) };
+            }
+            throw new ArgumentException(name);
+        }
+
+        static double Parse(string s)
+        {
+            return double.Parse(s, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>A new project in a temporary folder with the given files of tests/data imported (1 static, 2 moving).</summary>
+        public static PostProjectDoc NewProject(List<string> messages, params string[] files)
+        {
+            PostProjectDoc doc = new PostProjectDoc();
+            if (messages != null) doc.ProinfoMsg += (s, e) => messages.Add(e.InfoType + " " + e.ProcessStr);
+            doc.ProInfo.SetProPath("p", NewTempDir());
+            List<loadfileArg> args = new List<loadfileArg>();
+            foreach (string f in files)
+            {
+                bool moving = f.StartsWith("~");
+                string path = moving ? f.Substring(1) : f;
+                args.Add(new loadfileArg(Path.IsPathRooted(path) ? path : File(path), ObsFileType.RINEX_FORMAT, moving ? 2 : 1));
+            }
+            doc.LoadObsFile(args.ToArray());
+            return doc;
         }
 
         public static string NewTempDir()

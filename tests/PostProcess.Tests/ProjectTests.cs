@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GPSData;
+using Position;
+using Xunit;
+
+namespace PostProcess.Tests
+{
+    public class ProjectTests
+    {
+        [Fact]
+        public void LoadObsFile_forms_stations_a_baseline_and_single_point_positions()
+        {
+            PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O", "ROV10750.24O");
+
+            Assert.Equal(2, doc.ObsFileList.Count);
+            Assert.Equal(new[] { "BASE", "ROV1" }, doc.StationList.ConvertAll(s => s.StationName).ToArray());
+            BaseLine line = Assert.Single(doc.BaselineList);
+            Assert.IsType<StaticLine>(line);
+            Assert.Equal("BASE0750_BASE.zsd-ROV10750_ROV1.zsd", line.LineName);
+            Assert.Equal(240, line.EpochNum);
+            // stations sit at the header positions (the rover's is off by about 2 m)
+            Assert.Equal(2720.32, line.LineLength, 0);
+            foreach (ObsFile f in doc.ObsFileList)
+            {
+                double[] truth = TestData.Station(f.ObsStationName);
+                EpochPosResult avg = f.SinglePositionResult.AverageResult;
+                SpatialPosition spp = new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition();
+                Assert.Equal(240, f.SinglePositionResult.EpochPosResultList.Count);
+                Assert.True(SpatialPosition.Distance(spp, new SpatialPosition(truth[0], truth[1], truth[2])) < 1.0);
+                Assert.True(File.Exists(f.FileProjectPath));
+            }
+        }
+
+        [Fact]
+        public void BeginQulityCheck_reports_use_ratio_and_multipath()
+        {
+            PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O");
+            ObsFile f = doc.ObsFileList[0];
+            f.BeginQulityCheck(new short[] { 1, 0, 0, 0 }, 10, 85, 0.5f, 0.65f, 5, 15);
+
+            HQC.SFileData qc = f.QcResult;
+            Assert.True(qc.useRatio > 99);
+            Assert.InRange(qc.MP1, 0.2, 0.6);
+            Assert.Equal(0, qc.slipNum);
+        }
+
+        [Fact]
+        public void LoadObsFile_reports_and_skips_a_file_that_is_not_RINEX()
+        {
+            string dir = TestData.NewTempDir();
+            string junk = Path.Combine(dir, "JUNK0750.24O");
+            File.WriteAllText(junk, "not a RINEX file\n");
+            File.Copy(TestData.File("BASE0750.24N"), Path.Combine(dir, "JUNK0750.24N"));
+            string txt = Path.Combine(dir, "BASE.txt");
+            File.Copy(TestData.File("BASE0750.24O"), txt);
+            var messages = new List<string>();
+
+            PostProjectDoc doc = TestData.NewProject(messages, junk, txt);
+
+            Assert.Empty(doc.ObsFileList);
+            Assert.Empty(doc.StationList);
+            Assert.Contains("Error -3", messages);
+            Assert.Contains("Error -5", messages);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+namespace PostProcess.Tests
+{
+    public class StaticBaselineTests
+    {
+        [Fact]
+        public void SloveStaticLine_fixes_the_baseline_vector()
+        {
+            PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O", "ROV10750.24O");
+            StaticLine line = (StaticLine)doc.BaselineList[0];
+
+            line.SloveStaticLine();
+
+            Assert.True(line.SolveResultManage.IsHaveSolved && line.SolveResultManage.IsSolveCorrect);
+            StaticSloveFixedResult r = Assert.IsType<StaticSloveFixedResult>(line.SolveResultManage.GetLastResult());
+            Assert.True(r.Ratio > line.SolveConfig.MinRatio);
+            double[] a = TestData.Station("BASE"), b = TestData.Station("ROV1");
+            Assert.Equal(b[0] - a[0], r.DX, 2);
+            Assert.Equal(b[1] - a[1], r.DY, 2);
+            Assert.Equal(b[2] - a[2], r.DZ, 2);
+            // the rover station moves to the solved position
+            Position.SpatialPosition rover = line.MovObsfile.ObsStation.WGSSpatialPosition;
+            Assert.True(Position.SpatialPosition.Distance(rover, new Position.SpatialPosition(b[0], b[1], b[2])) < 0.03);
+        }
+
+        [Fact]
+        public void SloveStaticLine_reports_too_few_common_epochs()
+        {
+            var messages = new List<string>();
+            PostProjectDoc doc = TestData.NewProject(messages, "BASE0750.24O", "ROV10750.24O");
+            StaticLine line = (StaticLine)doc.BaselineList[0];
+            line.SolveConfig.MinSloveEpoch = 1000;
+
+            line.SloveStaticLine();
+
+            Assert.False(line.SolveResultManage.IsSolveCorrect);
+            Assert.Null(line.SolveResultManage.GetLastResult());
+            Assert.Contains(messages, m => m.StartsWith("Error") && m.Contains(new System.Resources.ResourceManager("PostProcess.Properties.Resources", typeof(PostProjectDoc).Assembly).GetString("strFewComEpochData")));
+        }
+    }
+}
