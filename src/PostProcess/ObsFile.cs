@@ -608,7 +608,7 @@ namespace PostProcess
                 string head23 = Encoding.ASCII.GetString(buffer, 0, 23);
                 string head26 = Encoding.ASCII.GetString(buffer, 0, 26);
                 string verText = null;
-                if (head23.IndexOf("QUADATIA COLLECTED DATA FILE") >= 0)
+                if (Encoding.ASCII.GetString(buffer, 0, 28).IndexOf("QUADATIA COLLECTED DATA FILE") >= 0)
                     verText = Encoding.ASCII.GetString(buffer, 25, 28);
                 else if (head26.IndexOf("SATLAB COLLECTED DATA FILE") >= 0)
                     verText = Encoding.ASCII.GetString(buffer, 28, 31);
