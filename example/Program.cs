@@ -70,6 +70,22 @@ namespace Example
                     string.Format("{0} dX {1:F4} dY {2:F4} dZ {3:F4} length {4:F4} rms {5:F4}{6}", r.SolveMode, r.DX, r.DY, r.DZ, r.Linelength, r.Rms,
                         r is StaticSloveFixedResult ? " fixed ratio " + ((StaticSloveFixedResult)r).Ratio.ToString("F1") : " float")));
             }
+            foreach (BaseLine b in doc.BaselineList)
+            {
+                DynamicLine line = b as DynamicLine;
+                if (line == null) continue;
+                line.SloveDymLine();
+                Console.WriteLine("  dynamic " + line.LineName + ": " + line.SolveResultManage.SolveMode + (line.SolveResultManage.IsSolveCorrect ? "" : " failed"));
+                foreach (DynamicSloveBaseResult r in line.SolveResultManage.DynamicResultList)
+                {
+                    DynamicSlovePPKResult ppk = r as DynamicSlovePPKResult;
+                    if (ppk == null || ppk.GoResults.Count == 0) continue;
+                    OneRTKResult first = ppk.GoResults[0], last = ppk.GoResults[ppk.GoResults.Count - 1];
+                    Console.WriteLine(string.Format("    {0} epochs, {1} fixed; first lat {2:F9} lon {3:F9} h {4:F4}; last lat {5:F9} lon {6:F9} h {7:F4}",
+                        ppk.GoResults.Count, ppk.GoResults.FindAll(g => g.Status == 4).Count, first.b * 180 / Math.PI, first.l * 180 / Math.PI, first.h,
+                        last.b * 180 / Math.PI, last.l * 180 / Math.PI, last.h));
+                }
+            }
             return 0;
         }
     }

@@ -25,6 +25,17 @@ namespace PostProcess
             SolveResultManage = (DynamicResultManage)info.GetValue("SolveResultManage", typeof(DynamicResultManage));
         }
 
+        /// <summary>
+        /// Solves the line in the mode its configuration selects (see DynamicSlove.SelectSolveMode),
+        /// with the project folder for the solution files, into a fresh SolveResultManage.
+        /// </summary>
+        public void SloveDymLine()
+        {
+            SolveResultManage = new DynamicResultManage();
+            new DynamicSlove(this).SolveDynamicLineInter(null, null, ProDoc.ProInfo.ProMainDirect);
+            SolveResultManage.IsHaveSolved = true;
+        }
+
         protected override void WriteObjectData(SerializationInfo info, StreamingContext cxt)
         {
             info.AddValue("SolveConfig", SolveConfig);

@@ -6,7 +6,6 @@ using GPSData;
 using System.Windows.Forms;
 using Position;
 using QUADATIA.CoordLib;
-using QUADATIA.CMathLib;
 
 namespace PostProcess
 {
@@ -1670,8 +1669,8 @@ namespace PostProcess
             //按时间排序
             TempKinematicInfo.Sort();
 
-            PPKSlove PPK = new PPKSlove(Dynamicline);
-            PPK.SolvePPKLine(ComObsList, TempKinematicInfo);
+            StopGOSlove PPK = new StopGOSlove(Dynamicline);
+            PPK.SolveStopAndGoLine(ComObsList, TempKinematicInfo);
         }
         #endregion
 

@@ -172,12 +172,12 @@ namespace PostProcess
                     if (sdObsList[i].prnForSolve.Contains(nRefSatGps))
                     {
                         fre = 1.0;
-                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref vd2_satpos1, ref temper1);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, out vd2_satpos1, out temper1);
 
                         dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[nRefSatGps], sdObsList[i].BEle[nRefSatGps]);
                         temper1 = temper1 - dDiff;
                         fre = 1.6469444444444445;
-                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref vd2_satpos2, ref temper2);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, out vd2_satpos2, out temper2);
 
                         dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[nRefSatGps], sdObsList[i].BEle[nRefSatGps]);
                         temper2 = temper2 - dDiff;
@@ -202,13 +202,13 @@ namespace PostProcess
                         // wavelengths are looked up per satellite, and Nw/NwB keep the reference
                         // satellite's wavelengths for use as its cycle-to-metre factor.
                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[nRefSatGlo]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[nRefSatGlo]));
-                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref vd2_satpos3, ref temper3);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, out vd2_satpos3, out temper3);
 
                         dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[nRefSatGlo]), sdObsList[i].AEle[nRefSatGlo], sdObsList[i].BEle[nRefSatGlo]);
                         temper3 = temper3 - dDiff;
                         Nw = GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[nRefSatGlo]);
                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[nRefSatGlo]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[nRefSatGlo]));
-                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref vd2_satpos4, ref temper4);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, out vd2_satpos4, out temper4);
 
                         dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[nRefSatGlo]), sdObsList[i].AEle[nRefSatGlo], sdObsList[i].BEle[nRefSatGlo]);
                         temper4 = temper4 - dDiff;
@@ -231,12 +231,12 @@ namespace PostProcess
                     if (sdObsList[i].prnForSolve.Contains(nRefSatCmp))
                     {
                         fre = 1.0184327918525378;
-                        sdObsList[i].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref vd2_satpos5, ref temper5);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, out vd2_satpos5, out temper5);
 
                         dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[nRefSatCmp], sdObsList[i].BEle[nRefSatCmp]);
                         temper5 = temper5 - dDiff;
                         fre = 1.7032461936225223;
-                        sdObsList[i].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref vd2_satpos6, ref temper6);
+                        sdObsList[i].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, out vd2_satpos6, out temper6);
 
                         dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[nRefSatCmp], sdObsList[i].BEle[nRefSatCmp]);
                         temper6 = temper6 - dDiff;
@@ -283,7 +283,7 @@ namespace PostProcess
                                 {
                                     fre = 1.0;
                                     lambda = 0.19029367279836487;
-                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                     dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
@@ -296,7 +296,7 @@ namespace PostProcess
                                 {
                                     fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[k2]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[i].channel[k2]));
                                     lambda = GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[k2]);
-                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                     dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[k2]), sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
@@ -309,7 +309,7 @@ namespace PostProcess
                                 {
                                     fre = 1.0184327918525378;
                                     lambda = 0.19203948631027648;
-                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                     dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
@@ -336,11 +336,11 @@ namespace PostProcess
                                     {
                                         fre = 1.0;
                                         lambda = 0.19029367279836487;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref satpos1, ref temp11);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, out satpos1, out temp11);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[nRefSatGps], sdObsList[h].BEle[nRefSatGps]);
                                         temp11 = temp11 - dDiff;
@@ -350,12 +350,12 @@ namespace PostProcess
                                     {
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[k2]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[k2]));
                                         lambda = GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]);
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]), sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[nRefSatGlo]));
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref satpos2, ref temp22);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, out satpos2, out temp22);
 
                                         dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[nRefSatGlo]), sdObsList[h].AEle[nRefSatGlo], sdObsList[h].BEle[nRefSatGlo]);
                                         temp22 = temp22 - dDiff;
@@ -366,11 +366,11 @@ namespace PostProcess
                                     {
                                         fre = 1.0184327918525378;
                                         lambda = 0.19203948631027648;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref satpos3, ref temp33);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, out satpos3, out temp33);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[nRefSatCmp], sdObsList[h].BEle[nRefSatCmp]);
                                         temp33 = temp33 - dDiff;
@@ -396,7 +396,7 @@ namespace PostProcess
                                 {
                                     fre = 1.6469444444444445;
                                     lambda = 0.24421021342456825;
-                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                     dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
@@ -406,7 +406,7 @@ namespace PostProcess
                                 {
                                     fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[k2]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[i].channel[k2]));
                                     lambda = GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[k2]);
-                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                     dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[i].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[i].channel[k2]), sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
@@ -416,7 +416,7 @@ namespace PostProcess
                                 {
                                     fre = 1.7032461936225223;
                                     lambda = 0.2483493695843067;
-                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                    sdObsList[i].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                     dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[i].AEle[k2], sdObsList[i].BEle[k2]);
                                     dSatDist = dSatDist - dDiff;
@@ -442,11 +442,11 @@ namespace PostProcess
                                     {
                                         fre = 1.6469444444444445;
                                         lambda = 0.24421021342456825;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, ref satpos1, ref temp11);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, out satpos1, out temp11);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[nRefSatGps], sdObsList[h].BEle[nRefSatGps]);
                                         temp11 = temp11 - dDiff;
@@ -456,12 +456,12 @@ namespace PostProcess
                                     {
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[k2]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[k2]));
                                         lambda = GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]);
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]), sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[nRefSatGlo]));
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, ref satpos2, ref temp22);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, out satpos2, out temp22);
 
                                         dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[nRefSatGlo]), sdObsList[h].AEle[nRefSatGlo], sdObsList[h].BEle[nRefSatGlo]);
                                         temp22 = temp22 - dDiff;
@@ -472,11 +472,11 @@ namespace PostProcess
                                     {
                                         fre = 1.7032461936225223;
                                         lambda = 0.2483493695843067;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, ref satPos, ref dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, ref satpos3, ref temp33);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, out satpos3, out temp33);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[nRefSatCmp], sdObsList[h].BEle[nRefSatCmp]);
                                         temp33 = temp33 - dDiff;

@@ -233,7 +233,7 @@ namespace PostProcess
                     if (this.sdObsList[epn].prnForSolve.Contains(RefSat))
                     {
                         
-                        this.sdObsList[epn].GetPhaseModSdf(ioef1_Used, RefSat, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime1, ref Fl1_SD);
+                        this.sdObsList[epn].GetPhaseModSdf(ioef1_Used, RefSat, this.myApproximatePosition, oriGNSSPosition, out SdInPrime1, out Fl1_SD);
                         deltaTau1 = this.GetZpdInit(A0, B0, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[RefSat], this.sdObsList[epn].BEle[RefSat], HeightAPC);
                         Fl1_SD -= deltaTau1;
                         RefSodExit1 = true;
@@ -253,7 +253,7 @@ namespace PostProcess
                             D0 = -Wavelength1_Glo * Wavelength2_Glo / (Wavelength1_Glo * Wavelength1_Glo - Wavelength2_Glo * Wavelength2_Glo);
                         }
                         ioef2_Used = StaticSloveAd.GetCombinedIoef(C0, D0, Wavelength1_Glo, Wavelength2_Glo);
-                        this.sdObsList[epn].GetPhaseModSdf(ioef2_Used, RefSatGlo, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime2, ref Fl2_SD);
+                        this.sdObsList[epn].GetPhaseModSdf(ioef2_Used, RefSatGlo, this.myApproximatePosition, oriGNSSPosition, out SdInPrime2, out Fl2_SD);
                         deltaTau1 = this.GetZpdInit(C0, D0, 2.99792458E8 / Wavelength1_Glo, 2.99792458E8 / Wavelength2_Glo, this.sdObsList[epn].AEle[RefSatGlo], this.sdObsList[epn].BEle[RefSatGlo], HeightAPC);
                         Fl2_SD -= deltaTau1;
                         Wavelength2_Used = StaticSloveAd.GetCombinedWavelength(C0, D0, Wavelength1_Glo, Wavelength2_Glo);
@@ -261,7 +261,7 @@ namespace PostProcess
                     }
                     if (this.sdObsList[epn].prnForSolve.Contains(RefSatCmp))
                     {
-                        this.sdObsList[epn].GetPhaseModSdf(ioef3_Used, RefSatCmp, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime3, ref Fl3_SD);
+                        this.sdObsList[epn].GetPhaseModSdf(ioef3_Used, RefSatCmp, this.myApproximatePosition, oriGNSSPosition, out SdInPrime3, out Fl3_SD);
                         deltaTau1 = this.GetZpdInit(E0, F0, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[RefSatCmp], this.sdObsList[epn].BEle[RefSatCmp], HeightAPC);
                         Fl3_SD -= deltaTau1;
                         RefSodExit2 = true;
@@ -356,7 +356,7 @@ namespace PostProcess
                         // also skipped when its reference satellite is absent this epoch.
                         if ((PrN) < 35 && RefSodExit1)
                         {
-                            this.sdObsList[epn].GetPhaseModSdf(ioef1_Used, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                            this.sdObsList[epn].GetPhaseModSdf(ioef1_Used, PrN, this.myApproximatePosition, oriGNSSPosition, out SdInPrimeSat, out deltaTau_SD);
                             deltaTau1 = this.GetZpdInit(A0, B0, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                             deltaTau_SD -= deltaTau1;
                             SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime1[0];
@@ -415,7 +415,7 @@ namespace PostProcess
                             }
                             WavelengthGlo_Used = StaticSloveAd.GetCombinedWavelength(C0, D0, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
                             ioef2_Used = StaticSloveAd.GetCombinedIoef(C0, D0, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
-                            this.sdObsList[epn].GetPhaseModSdf(ioef2_Used, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                            this.sdObsList[epn].GetPhaseModSdf(ioef2_Used, PrN, this.myApproximatePosition, oriGNSSPosition, out SdInPrimeSat, out deltaTau_SD);
                             deltaTau1 = this.GetZpdInit(C0, D0, 2.99792458E8 / temp_observ_WaveLeng1, 2.99792458E8 / temp_observ_WaveLeng2, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                             deltaTau_SD -= deltaTau1;
                             SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime2[0];
@@ -452,7 +452,7 @@ namespace PostProcess
                         }
                         else if (((PrN) > 67) && RefSodExit2)
                         {
-                            this.sdObsList[epn].GetPhaseModSdf(ioef3_Used, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                            this.sdObsList[epn].GetPhaseModSdf(ioef3_Used, PrN, this.myApproximatePosition, oriGNSSPosition, out SdInPrimeSat, out deltaTau_SD);
                             deltaTau1 = this.GetZpdInit(E0, F0, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                             deltaTau_SD -= deltaTau1;
                             SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime3[0];
@@ -566,7 +566,7 @@ namespace PostProcess
                         if (this.sdObsList[epn].prnForSolve.Contains(RefSat))
                         {
                             ioefL2 = 1.6469444444444445;
-                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSat, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime1, ref Fl1_SD);
+                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSat, this.myApproximatePosition, oriGNSSPosition, out SdInPrime1, out Fl1_SD);
                             deltaTau1 = this.GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[RefSat], this.sdObsList[epn].BEle[RefSat], HeightAPC);
                             Fl1_SD -= deltaTau1;
                             RefSodExit1 = true;
@@ -578,7 +578,7 @@ namespace PostProcess
                             Wavelength1_Glo = GPSData.Constant.GetGloL1Fre((int)sdObsList[epn].channel[RefSatGlo]);
                             Wavelength2_Glo = GPSData.Constant.GetGloL2Fre((int)sdObsList[epn].channel[RefSatGlo]);
                             ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, Wavelength1_Glo, Wavelength2_Glo);
-                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSatGlo, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime2, ref Fl2_SD);
+                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSatGlo, this.myApproximatePosition, oriGNSSPosition, out SdInPrime2, out Fl2_SD);
                             deltaTau1 = GetZpdInit(0, 1, 2.99792458E8 / Wavelength1_Glo, 2.99792458E8 / Wavelength2_Glo, this.sdObsList[epn].AEle[RefSatGlo], this.sdObsList[epn].BEle[RefSatGlo], HeightAPC);
                             Fl2_SD -= deltaTau1;
                             Wavelength2_Used = StaticSloveAd.GetCombinedWavelength(0, 1, Wavelength1_Glo, Wavelength2_Glo);
@@ -587,7 +587,7 @@ namespace PostProcess
                         if (this.sdObsList[epn].prnForSolve.Contains(RefSatCmp))
                         {
                             ioefL2 = 1.7032461936225223;
-                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSatCmp, this.myApproximatePosition, oriGNSSPosition, ref SdInPrime3, ref Fl3_SD);
+                            this.sdObsList[epn].GetPhaseModSdf(ioefL2, RefSatCmp, this.myApproximatePosition, oriGNSSPosition, out SdInPrime3, out Fl3_SD);
                             deltaTau1 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[RefSatCmp], this.sdObsList[epn].BEle[RefSatCmp], HeightAPC);
                             Fl3_SD -= deltaTau1;
                             RefSodExit2 = true;
@@ -612,7 +612,7 @@ namespace PostProcess
                             {
                                 ioefL2 = 1.6469444444444445;
                                 WavelengthL2 = 0.24421021342456825;
-                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, out SdInPrimeSat, out deltaTau_SD);
                                 deltaTau1 = GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                                 deltaTau_SD -= deltaTau1;
                                 SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime1[0];
@@ -638,7 +638,7 @@ namespace PostProcess
 
                                 ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
                                 WavelengthL2 = StaticSloveAd.GetCombinedWavelength(0, 1, temp_observ_WaveLeng1, temp_observ_WaveLeng2);
-                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, out SdInPrimeSat, out deltaTau_SD);
                                 deltaTau1 = GetZpdInit(0, 1, 2.99792458E8 / temp_observ_WaveLeng1, 2.99792458E8 / temp_observ_WaveLeng2, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                                 deltaTau_SD -= deltaTau1;
                                 SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime2[0];
@@ -660,7 +660,7 @@ namespace PostProcess
                             {
                                 ioefL2 = 1.7032461936225223;
                                 WavelengthL2 = 0.2483493695843067;
-                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, ref SdInPrimeSat, ref deltaTau_SD);
+                                this.sdObsList[epn].GetPhaseModSdf(ioefL2, PrN, this.myApproximatePosition, oriGNSSPosition, out SdInPrimeSat, out deltaTau_SD);
                                 deltaTau1 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067, this.sdObsList[epn].AEle[PrN], this.sdObsList[epn].BEle[PrN], HeightAPC);
                                 deltaTau_SD -= deltaTau1;
                                 SdInPrimeOne1[0] = SdInPrimeSat[0] - SdInPrime3[0];

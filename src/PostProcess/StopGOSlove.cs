@@ -395,7 +395,7 @@ namespace PostProcess
                         }
                         // Epochs without a single-point solution are skipped, so sdObsList can
                         // hold fewer entries than ComObsList.
-                        if (!myRefUd.GetSinglePosition(Hh, ref ep))
+                        if (!myRefUd.GetSinglePosition(Hh, out ep))
                         {
                             continue;
                         }
@@ -548,7 +548,7 @@ namespace PostProcess
 
                 if (sdould.prnForSolve.Contains(prnI0))
                 {
-                    sdould.GetPhaseModSdf(loned, prnI0, this.myApproximatePosition, po, ref phm1, ref deh1);
+                    sdould.GetPhaseModSdf(loned, prnI0, this.myApproximatePosition, po, out phm1, out deh1);
                     stddeviation2 = GetZpdInit(1, 0, 0.19029367279836487, 0.24421021342456825, sdould.AEle[prnI0], sdould.BEle[prnI0], deltaH);
                     deh1 -= stddeviation2;
                     isL1 = true;
@@ -560,7 +560,7 @@ namespace PostProcess
                     // wavelength is worked out per satellite as light speed over frequency.
                     freL1 = GPSData.Constant.GetGloL1Fre((int)sdould.channel[prnIj0]);
                     freL2 = GPSData.Constant.GetGloL2Fre((int)sdould.channel[prnIj0]);
-                    sdould.GetPhaseModSdf(loned, prnIj0, this.myApproximatePosition, po, ref phm2, ref deh2);
+                    sdould.GetPhaseModSdf(loned, prnIj0, this.myApproximatePosition, po, out phm2, out deh2);
                     stddeviation2 = GetZpdInit(1, 0, 299792458.0 / freL1, 299792458.0 / freL2, sdould.AEle[prnIj0], sdould.BEle[prnIj0], deltaH);
                     deh2 -= stddeviation2;
                     isWL1 = true;
@@ -568,7 +568,7 @@ namespace PostProcess
 
                 if (sdould.prnForSolve.Contains(prnIk0))
                 {
-                    sdould.GetPhaseModSdf(loned, prnIk0, this.myApproximatePosition, po, ref phm3, ref deh3);
+                    sdould.GetPhaseModSdf(loned, prnIk0, this.myApproximatePosition, po, out phm3, out deh3);
                     stddeviation2 = GetZpdInit(1, 0, 0.19203948631027648, 0.2483493695843067, sdould.AEle[prnIk0], sdould.BEle[prnIk0], deltaH);
                     deh3 -= stddeviation2;
                     isWL2 = true;
@@ -585,7 +585,7 @@ namespace PostProcess
                     int pI = userlist[i0];
                     if (pI < 35 && isL1 == true)
                     {
-                        sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, ref DBH, ref xcczd1);
+                        sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, out DBH, out xcczd1);
                         stddeviation2 = GetZpdInit(1, 0, 0.19029367279836487, 0.24421021342456825, sdould.AEle[pI], sdould.BEle[pI], deltaH);
                         xcczd1 -= stddeviation2;
                         PhR[0] = DBH[0] - phm1[0];
@@ -597,7 +597,7 @@ namespace PostProcess
                     {
                         freL1 = GPSData.Constant.GetGloL1Fre((int)sdould.channel[pI]);
                         freL2 = GPSData.Constant.GetGloL2Fre((int)sdould.channel[pI]);
-                        sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, ref DBH, ref xcczd1);
+                        sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, out DBH, out xcczd1);
                         stddeviation2 = GetZpdInit(1, 0, 299792458.0 / freL1, 299792458.0 / freL2, sdould.AEle[pI], sdould.BEle[pI], deltaH);
                         xcczd1 -= stddeviation2;
                         PhR[0] = DBH[0] - phm2[0];
@@ -607,7 +607,7 @@ namespace PostProcess
                     }
                     else if (pI > 67 && isWL2 == true)
                     {
-                        sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, ref DBH, ref xcczd1);
+                        sdould.GetPhaseModSdf(loned, pI, this.myApproximatePosition, po, out DBH, out xcczd1);
                         stddeviation2 = GetZpdInit(1, 0, 0.19203948631027648, 0.2483493695843067, sdould.AEle[pI], sdould.BEle[pI], deltaH);
                         xcczd1 -= stddeviation2;
                         PhR[0] = DBH[0] - phm3[0];
@@ -723,7 +723,7 @@ namespace PostProcess
             Matrix QQQ = PositionTransform.GetXYZToxyHDiffMatrix(geore);
             Matrix norQB3 = (QQQ * Q) * QQQ.Transpose();
 
-            epochResult.gt = sdould.EpochTime.Clone();
+            epochResult.Gt = sdould.EpochTime.Clone();
             epochResult.SatNum = (ushort)tempmaxels;
             // Stored as ushort in units of 0.1 mm, so 0.0123 m becomes 123. Values above about 6.5
             // m do not fit the type.
@@ -735,7 +735,7 @@ namespace PostProcess
             Coord.BLHtoxyh(Dynamicline.ProDoc.ProInfo.myDatumPar, Dynamicline.ProDoc.ProInfo.myTempPar, geore.b, geore.l, geore.h, ref my_N, ref my_E, ref my_U);
             epochResult.b = geore.b;
             epochResult.l = geore.l;
-            epochResult.l = geore.h;
+            epochResult.h = geore.h;
             epochResult.N = (float)my_N;
             epochResult.E = (float)my_E;
             epochResult.U = (float)my_U;

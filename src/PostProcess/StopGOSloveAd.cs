@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using GPSData;
 using Algorithm;
 using Position;
-using GNSSAnalyse;
-using Dynamicline;
-using Dynamicline.MovObsfile;
 using QUADATIA.CoordLib;
 
 namespace PostProcess
@@ -213,7 +210,7 @@ namespace PostProcess
                         // difference cancels it against the other satellites.
                         if (sdObsList[epochIndex].prnForSolve.Contains(refSate))
                         {
-                            sdObsList[epochIndex].GetPhaseModSdf(ioef_L1L2, refSate, myApproximatePosition, myPosition, ref referenceGpsMod1SDF, ref referenceGpsMod1); //  求参考卫星距离方向余弦矩阵
+                            sdObsList[epochIndex].GetPhaseModSdf(ioef_L1L2, refSate, myApproximatePosition, myPosition, out referenceGpsMod1SDF, out referenceGpsMod1); //  求参考卫星距离方向余弦矩阵
                             thisGpsMod1 = GetZpdInit(coefL1, coefL2, 0.19029367279836487, 0.24421021342456825, sdObsList[epochIndex].AEle[refSate], sdObsList[epochIndex].BEle[refSate], curdeltaH);
                             referenceGpsMod1 -= thisGpsMod1;
                             haveGpsRef = true;
@@ -232,7 +229,7 @@ namespace PostProcess
                                 coefL2_Ln = -nlglo1 * nlglo2 / (nlglo1 * nlglo1 - nlglo2 * nlglo2);
                             }
                             ioefRef = StaticSloveAd.GetCombinedIoef(coefL1_Ln, coefL2_Ln, nlglo1, nlglo2);
-                            sdObsList[epochIndex].GetPhaseModSdf(ioefRef, refSateGlo, myApproximatePosition, myPosition, ref referenceGloMod1SDF, ref referenceGloMod1);
+                            sdObsList[epochIndex].GetPhaseModSdf(ioefRef, refSateGlo, myApproximatePosition, myPosition, out referenceGloMod1SDF, out referenceGloMod1);
                             thisGloMod1 = GetZpdInit(coefL1_Ln, coefL2_Ln, 2.99792458e8 / nlglo1,
                                                                        2.99792458e8 / nlglo2,
                                                                        sdObsList[epochIndex].AEle[refSateGlo],
@@ -245,7 +242,7 @@ namespace PostProcess
                         if (sdObsList[epochIndex].prnForSolve.Contains(refSateCmp))
                         {
                             sdObsList[epochIndex].GetPhaseModSdf(ioefCmp, refSateCmp, myApproximatePosition, myPosition,
-                                                                  ref referenceGloMod2SDF, ref referenceGloMod2);
+                                                                  out referenceGloMod2SDF, out referenceGloMod2);
                             thisGloMod2 = GetZpdInit(coefL1_Lc, coefL2_Lc, 0.19203948631027648, 0.2483493695843067,
                                                           sdObsList[epochIndex].AEle[refSateCmp],
                                                           sdObsList[epochIndex].BEle[refSateCmp], curdeltaH);
@@ -322,7 +319,7 @@ namespace PostProcess
                             // and 67 fall into no branch and are skipped.
                             if (tempprn < 35 && haveGpsRef)
                             {
-                                sdObsList[epochIndex].GetPhaseModSdf(ioef_L1L2, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                sdObsList[epochIndex].GetPhaseModSdf(ioef_L1L2, tempprn, myApproximatePosition, myPosition, out mod1SDF, out mod1);
                                 thisGpsMod1 = GetZpdInit(coefL1, coefL2, 0.19029367279836487, 0.24421021342456825,
                                                              sdObsList[epochIndex].AEle[tempprn],
                                                              sdObsList[epochIndex].BEle[tempprn], curdeltaH);
@@ -362,7 +359,7 @@ namespace PostProcess
                                 }
                                 wlenGlo = StaticSloveAd.GetCombinedWavelength(coefL1_Ln, coefL2_Ln, nlglo1, nlglo2);
                                 ioefRef = StaticSloveAd.GetCombinedIoef(coefL1_Ln, coefL2_Ln, nlglo1, nlglo2);
-                                sdObsList[epochIndex].GetPhaseModSdf(ioefRef, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                sdObsList[epochIndex].GetPhaseModSdf(ioefRef, tempprn, myApproximatePosition, myPosition, out mod1SDF, out mod1);
 
                                 thisGloMod1 = GetZpdInit(coefL1_Ln, coefL2_Ln, 2.99792458e8 / nlglo1,
                                                           2.99792458e8 / nlglo2,
@@ -396,7 +393,7 @@ namespace PostProcess
                             }
                             else if (tempprn > 67 && haveGloRef2)     //  北斗卫星处理
                             {
-                                sdObsList[epochIndex].GetPhaseModSdf(ioefCmp, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                sdObsList[epochIndex].GetPhaseModSdf(ioefCmp, tempprn, myApproximatePosition, myPosition, out mod1SDF, out mod1);
                                 thisGloMod2 = GetZpdInit(coefL1_Lc, coefL2_Lc, 0.19203948631027648, 0.2483493695843067,
                                                              sdObsList[epochIndex].AEle[tempprn],
                                                              sdObsList[epochIndex].BEle[tempprn], curdeltaH);
@@ -487,7 +484,7 @@ namespace PostProcess
                             if (sdObsList[epochIndex].prnForSolve.Contains(refSate))
                             {
                                 double nlglo = 1.6469444444444445;
-                                sdObsList[epochIndex].GetPhaseModSdf(nlglo, refSate, myApproximatePosition, myPosition, ref referenceGpsMod1SDF, ref referenceGpsMod1);
+                                sdObsList[epochIndex].GetPhaseModSdf(nlglo, refSate, myApproximatePosition, myPosition, out referenceGpsMod1SDF, out referenceGpsMod1);
                                 thisGpsMod1 = GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsList[epochIndex].AEle[refSate], sdObsList[epochIndex].BEle[refSate], curdeltaH);
                                 referenceGpsMod1 -= thisGpsMod1;
                                 haveGpsRef = true;
@@ -498,7 +495,7 @@ namespace PostProcess
                                 double nlglo1 = GPSData.Constant.GetGloL1Fre(sdObsList[epochIndex].channel[refSateGlo]);
                                 double nlglo2 = GPSData.Constant.GetGloL2Fre(sdObsList[epochIndex].channel[refSateGlo]);
                                 double ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, nlglo1, nlglo2);
-                                sdObsList[epochIndex].GetPhaseModSdf(ioefL2, refSateGlo, myApproximatePosition, myPosition, ref referenceGloMod1SDF, ref referenceGloMod1);
+                                sdObsList[epochIndex].GetPhaseModSdf(ioefL2, refSateGlo, myApproximatePosition, myPosition, out referenceGloMod1SDF, out referenceGloMod1);
                                 thisGloMod1 = GetZpdInit(0, 1, 2.99792458e8 / nlglo1,
                                                                            2.99792458e8 / nlglo2,
                                                                            sdObsList[epochIndex].AEle[refSateGlo],
@@ -512,7 +509,7 @@ namespace PostProcess
                             {
                                 double nlc = 1.7032461936225223;
                                 sdObsList[epochIndex].GetPhaseModSdf(nlc, refSateCmp, myApproximatePosition, myPosition,
-                                                                      ref referenceGloMod2SDF, ref referenceGloMod2);
+                                                                      out referenceGloMod2SDF, out referenceGloMod2);
                                 thisGloMod2 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067,
                                                               sdObsList[epochIndex].AEle[refSateCmp],
                                                               sdObsList[epochIndex].BEle[refSateCmp], curdeltaH);
@@ -537,7 +534,7 @@ namespace PostProcess
                                     double nl = 1.6469444444444445;
                                     double ionef = 0.24421021342456825;
 
-                                    sdObsList[epochIndex].GetPhaseModSdf(nl, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                    sdObsList[epochIndex].GetPhaseModSdf(nl, tempprn, myApproximatePosition, myPosition, out mod1SDF, out mod1);
                                     thisGpsMod1 = GetZpdInit(0, 1, 0.19029367279836487, 0.24421021342456825, sdObsList[epochIndex].AEle[tempprn], sdObsList[epochIndex].BEle[tempprn], curdeltaH);
                                     mod1 -= thisGpsMod1;
                                     diffSDF[0] = mod1SDF[0] - referenceGpsMod1SDF[0];
@@ -558,7 +555,7 @@ namespace PostProcess
                                     double nlglo2 = GPSData.Constant.GetGloL2Fre(sdObsList[epochIndex].channel[tempprn]);
                                     double ioefL2 = StaticSloveAd.GetCombinedIoef(0, 1, nlglo1, nlglo2);
                                     double nl = StaticSloveAd.GetCombinedWavelength(0, 1, nlglo1, nlglo2);
-                                    sdObsList[epochIndex].GetPhaseModSdf(ioefL2, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                    sdObsList[epochIndex].GetPhaseModSdf(ioefL2, tempprn, myApproximatePosition, myPosition, out mod1SDF, out mod1);
 
                                     double mod2 = GetZpdInit(0, 1, 2.99792458e8 / nlglo1,
                                                                        2.99792458e8 / nlglo2,
@@ -578,7 +575,7 @@ namespace PostProcess
                                 {
                                     double nlc = 1.7032461936225223;
                                     double ionef = 0.2483493695843067;
-                                    sdObsList[epochIndex].GetPhaseModSdf(nlc, tempprn, myApproximatePosition, myPosition, ref mod1SDF, ref mod1);
+                                    sdObsList[epochIndex].GetPhaseModSdf(nlc, tempprn, myApproximatePosition, myPosition, out mod1SDF, out mod1);
                                     thisGloMod2 = GetZpdInit(0, 1, 0.19203948631027648, 0.2483493695843067,
                                                                  sdObsList[epochIndex].AEle[tempprn],
                                                                  sdObsList[epochIndex].BEle[tempprn], curdeltaH);

@@ -1301,5 +1301,32 @@ namespace PostProcess.Properties {
                 return ResourceManager.GetString("strx2Testing", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The base and rover files have no common epoch..
+        /// </summary>
+        internal static string NoCommonEpochMsg {
+            get {
+                return ResourceManager.GetString("NoCommonEpochMsg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Line solution failed: .
+        /// </summary>
+        internal static string SolveLineErrorMsg {
+            get {
+                return ResourceManager.GetString("SolveLineErrorMsg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Solving line.
+        /// </summary>
+        internal static string SolveLineStartMsg {
+            get {
+                return ResourceManager.GetString("SolveLineStartMsg", resourceCulture);
+            }
+        }
     }
 }
