@@ -4,10 +4,9 @@ using System.Windows.Forms;
 using System.IO;
 using System.Runtime.CompilerServices;
 using QUADATIA.CoordLib;
-using QUADATIA.HQC;
-using QUADATIA.Position;
-using QUADATIA.BaseGPSData;
-using QUADATIA.Code;
+using HQC;
+using Position;
+using Code;
 
 namespace PostProcess
 {
@@ -89,24 +88,24 @@ namespace PostProcess
                     loadfileArg[] files = new loadfileArg[2];
                     // The same variable holds the type of both files. It is set again for the
                     // moving file, so each file's type comes only from its own extension.
-                    GPSData.ObsFileType SFileType = GPSData.ObsFileType.QUADATIA;
+                    GPSData.ObsFileType SFileType = GPSData.ObsFileType.QUADATIA_FORMAT;
                     //设置静态文件
                     if (SFile.Substring(SFile.Length - 3, 3).ToLower() == StringCatalog.StringLookup.Get(9684)
                         || SFile.Substring(SFile.Length - 3, 3).ToLower() == StringCatalog.StringLookup.Get(9694))
-                        SFileType = GPSData.ObsFileType.QUADATIA;
+                        SFileType = GPSData.ObsFileType.QUADATIA_FORMAT;
                     else if (SFile.Substring(SFile.Length - 1, 1).ToLower() == StringCatalog.StringLookup.Get(6966) ||
                         SFile.Substring(SFile.Length - 3, 3).ToLower() == StringCatalog.StringLookup.Get(9704))
-                        SFileType = GPSData.ObsFileType.RINEX;
+                        SFileType = GPSData.ObsFileType.RINEX_FORMAT;
                     else { return 0; }
                     files[0] = new loadfileArg(SFile, SFileType, 1);
 
                     //设置动态文件
                     if (DFile.Substring(DFile.Length - 3, 3).ToLower() == StringCatalog.StringLookup.Get(9684) ||
                         DFile.Substring(DFile.Length - 3, 3).ToLower() == StringCatalog.StringLookup.Get(9694))
-                        SFileType = GPSData.ObsFileType.QUADATIA;
+                        SFileType = GPSData.ObsFileType.QUADATIA_FORMAT;
                     else if (DFile.Substring(DFile.Length - 1, 1).ToLower() == StringCatalog.StringLookup.Get(6966) ||
                         DFile.Substring(DFile.Length - 3, 3).ToLower() == StringCatalog.StringLookup.Get(9704))
-                        SFileType = GPSData.ObsFileType.RINEX;
+                        SFileType = GPSData.ObsFileType.RINEX_FORMAT;
                     else { return 0; }
                     files[1] = new loadfileArg(DFile, SFileType, 2);
 
@@ -483,11 +482,11 @@ namespace PostProcess
             //得到rinex 文件头
             string filename = Path.GetDirectoryName(outPath) + StringCatalog.StringLookup.Get(6954) + orgFilename;
 
-            GPSData.ObsFileType ftype = GPSData.ObsFileType.QUADATIA;
+            GPSData.ObsFileType ftype = GPSData.ObsFileType.QUADATIA_FORMAT;
             // A new document is used here, so conversion never touches the shared PostProcessMain.
             PostProjectDoc ProFile = new PostProjectDoc();
 
-            ObsFile Ofile = new QUADATIA.BaseGPSData.ObsFile(filename, ftype, 0, ProFile);
+            ObsFile Ofile = new ObsFile(filename, ftype, 0, ProFile);
 
             // apxBLHPos needs at least three values in B, L, H order; they are turned into a
             // spatial position for the header.
