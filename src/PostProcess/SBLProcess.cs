@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SatTRAQ.Classes.Files;
 using System.Runtime.InteropServices;
-using SatTRAQ.Classes;
-using CommonTool;
 
 namespace PostProcess
 {
@@ -551,8 +548,9 @@ namespace PostProcess
         /// <param name="maxsize">缓存最大值</param>
         /// <param name="mode">缓存,16进制的模式ID</param>
         /// <returns>返回所有浮点解的数量</returns>
-        [DllImport("libALStaticSolve_cbb.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int GetFloatSolNum(int maxsize, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] int[] mode);
+        // the same native function as GetFloatSolNum() above, which the callers use
+        //[DllImport("libALStaticSolve_cbb.dll", CallingConvention = CallingConvention.Cdecl)]
+        //public static extern int GetFloatSolNum(int maxsize, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] int[] mode);
 
         /// <summary>
         /// 获取制定模式浮点解卫星数目
@@ -757,8 +755,9 @@ namespace PostProcess
         /// <param name="maxsize">缓存最大值</param>
         /// <param name="mode">缓存,16进制的模式ID</param>
         /// <returns>返回所有固定解的数量</returns>
-        [DllImport("libALStaticSolve_cbb.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int GetFixedSolNum(int maxsize, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] int[] mode);
+        // the same native function as GetFixedSolNum() above, which the callers use
+        //[DllImport("libALStaticSolve_cbb.dll", CallingConvention = CallingConvention.Cdecl)]
+        //public static extern int GetFixedSolNum(int maxsize, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] int[] mode);
 
         /// <summary>
         /// 获取制定模式固定解卫星数目

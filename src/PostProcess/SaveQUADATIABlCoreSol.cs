@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using GPSData;
 using Algorithm;
-using QUADATIA.TORLETO.Geom;
 using Position;
 using QUADATIA.CoordLib;
-using PostProcess.BlGui;
 using System.Windows.Forms;
-using QUADATIA.TORLETO.GPS;
 
 namespace PostProcess
 {
