@@ -917,7 +917,7 @@ namespace PostProcess
                             continue;
                         }
 
-                        obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, ref refSatPos, ref refSatMod);
+                        obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, out refSatPos, out refSatMod);
                         refSatMod -= GetAntennaCorrection(1, 0, obs.AEle[refPrn], obs.BEle[refPrn]);
 
                         for (t = 0; t < obs.prnForSolve.Count; t++)
@@ -928,7 +928,7 @@ namespace PostProcess
                                 continue;
                             }
 
-                            obs.GetPhaseModSdf(factor, prn, _Pos1, pos, ref satPos, ref satMod);
+                            obs.GetPhaseModSdf(factor, prn, _Pos1, pos, out satPos, out satMod);
                             satMod -= GetAntennaCorrection(1, 0, obs.AEle[prn], obs.BEle[prn]);
 
                             double[] direction = new double[3];
@@ -980,7 +980,7 @@ namespace PostProcess
                             continue;
                         }
 
-                        obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, ref refSatPos, ref refSatMod);
+                        obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, out refSatPos, out refSatMod);
                         refSatMod -= GetAntennaCorrection(0, 1, obs.AEle[refPrn], obs.BEle[refPrn]);
 
                         for (t = 0; t < obs.prnForSolve.Count; t++)
@@ -991,7 +991,7 @@ namespace PostProcess
                                 continue;
                             }
 
-                            obs.GetPhaseModSdf(factor, prn, _Pos1, pos, ref satPos, ref satMod);
+                            obs.GetPhaseModSdf(factor, prn, _Pos1, pos, out satPos, out satMod);
                             satMod -= GetAntennaCorrection(0, 1, obs.AEle[prn], obs.BEle[prn]);
 
                             double[] direction = new double[3];
@@ -1214,10 +1214,10 @@ namespace PostProcess
 
                     if (obs.prnForSolve.Contains(refPrn))
                     {
-                        obs.GetPhaseModSdf(1, refPrn, _Pos1, pos, ref refSatPos1, ref refSatMod1);
+                        obs.GetPhaseModSdf(1, refPrn, _Pos1, pos, out refSatPos1, out refSatMod1);
                         refSatMod1 -= GetAntennaCorrection(1, 0, obs.AEle[refPrn], obs.BEle[refPrn]);
 
-                        obs.GetPhaseModSdf(1.6469444444444445, refPrn, _Pos1, pos, ref refSatPos2, ref refSatMod2);
+                        obs.GetPhaseModSdf(1.6469444444444445, refPrn, _Pos1, pos, out refSatPos2, out refSatMod2);
                         refSatMod2 -= GetAntennaCorrection(0, 1, obs.AEle[refPrn], obs.BEle[refPrn]);
                     }
                     else
@@ -1261,7 +1261,7 @@ namespace PostProcess
                         {
                             const double wl = _Wavelen1;
 
-                            obs.GetPhaseModSdf(1, prn, _Pos1, pos, ref satPos, ref satMod);
+                            obs.GetPhaseModSdf(1, prn, _Pos1, pos, out satPos, out satMod);
                             satMod -= GetAntennaCorrection(1, 0, obs.AEle[prn], obs.BEle[prn]);
 
                             diL1 = ((BaseObsData)obs).L1[prn] - satMod / wl - (((BaseObsData)obs).L1[refPrn] - refSatMod1 / wl);
@@ -1276,7 +1276,7 @@ namespace PostProcess
                         {
                             const double wl2 = _Wavelen2;
 
-                            obs.GetPhaseModSdf(1.6469444444444445, prn, _Pos1, pos, ref satPos, ref satMod);
+                            obs.GetPhaseModSdf(1.6469444444444445, prn, _Pos1, pos, out satPos, out satMod);
                             satMod -= GetAntennaCorrection(0, 1, obs.AEle[prn], obs.BEle[prn]);
 
                             diL2 = ((BaseObsData)obs).L2[prn] - satMod / wl2 - (((BaseObsData)obs).L2[refPrn] - refSatMod2 / wl2);
@@ -1626,7 +1626,7 @@ namespace PostProcess
                         continue;
                     }
 
-                    obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, ref refSatPos, ref refSatMod);
+                    obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, out refSatPos, out refSatMod);
                     refSatMod -= GetAntennaCorrection(coefL1, coefL2, obs.AEle[refPrn], obs.BEle[refPrn]);
 
                     //卫星号及其对应的浮点模糊度序号和Lw固定模糊度序号
@@ -1684,7 +1684,7 @@ namespace PostProcess
                     for (t = 0; t < obsNum; t++)
                     {
                         int prn = prnIndexs.Keys[t];
-                        obs.GetPhaseModSdf(factor, prn, _Pos1, pos, ref satPos, ref satMod);
+                        obs.GetPhaseModSdf(factor, prn, _Pos1, pos, out satPos, out satMod);
                         satMod -= GetAntennaCorrection(coefL1, coefL2, obs.AEle[prn], obs.BEle[prn]);
 
                         double[] direction = new double[3];
@@ -1762,7 +1762,7 @@ namespace PostProcess
                         const double factor2 = 1.6469444444444445;
                         const double waveLen2 = _Wavelen2;
 
-                        obs.GetPhaseModSdf(factor2, refPrn, _Pos1, pos, ref refSatPos, ref refSatMod);
+                        obs.GetPhaseModSdf(factor2, refPrn, _Pos1, pos, out refSatPos, out refSatMod);
                         refSatMod -= GetAntennaCorrection(0, 1, obs.AEle[refPrn], obs.BEle[refPrn]);
 
                         B = new Matrix(obsNum, paramNum);
@@ -1772,7 +1772,7 @@ namespace PostProcess
                         for (t = 0; t < obsNum; t++)
                         {
                             int prn = prnIndexs.Keys[t];
-                            obs.GetPhaseModSdf(factor2, prn, _Pos1, pos, ref satPos, ref satMod);
+                            obs.GetPhaseModSdf(factor2, prn, _Pos1, pos, out satPos, out satMod);
                             satMod -= GetAntennaCorrection(0, 1, obs.AEle[prn], obs.BEle[prn]);
 
                             double[] direction = new double[3];
@@ -2289,7 +2289,7 @@ namespace PostProcess
                         continue;
                     }
 
-                    obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, ref refSatPos, ref refSatMod);
+                    obs.GetPhaseModSdf(factor, refPrn, _Pos1, pos, out refSatPos, out refSatMod);
                     refSatMod -= GetAntennaCorrection(coefL1, coefL2, obs.AEle[refPrn], obs.BEle[refPrn]);
 
                     SortedList<int, int[]> prnIndexs = new SortedList<int, int[]>();
@@ -2346,7 +2346,7 @@ namespace PostProcess
                     for (t = 0; t < obsNum; t++)
                     {
                         int prn = prnIndexs.Keys[t];
-                        obs.GetPhaseModSdf(factor, prn, _Pos1, pos, ref satPos, ref satMod);
+                        obs.GetPhaseModSdf(factor, prn, _Pos1, pos, out satPos, out satMod);
                         satMod -= GetAntennaCorrection(coefL1, coefL2, obs.AEle[prn], obs.BEle[prn]);
 
                         double[] direction = new double[3];
@@ -2403,7 +2403,7 @@ namespace PostProcess
                         const double factor2 = 1.6469444444444445;
                         const double waveLen2 = _Wavelen2;
 
-                        obs.GetPhaseModSdf(factor2, refPrn, _Pos1, pos, ref refSatPos, ref refSatMod);
+                        obs.GetPhaseModSdf(factor2, refPrn, _Pos1, pos, out refSatPos, out refSatMod);
                         refSatMod -= GetAntennaCorrection(0, 1, obs.AEle[refPrn], obs.BEle[refPrn]);
 
                         B = new Matrix(obsNum, paramNum);
@@ -2413,7 +2413,7 @@ namespace PostProcess
                         for (t = 0; t < obsNum; t++)
                         {
                             int prn = prnIndexs.Keys[t];
-                            obs.GetPhaseModSdf(factor2, prn, _Pos1, pos, ref satPos, ref satMod);
+                            obs.GetPhaseModSdf(factor2, prn, _Pos1, pos, out satPos, out satMod);
                             satMod -= GetAntennaCorrection(0, 1, obs.AEle[prn], obs.BEle[prn]);
 
                             double[] direction = new double[3];
