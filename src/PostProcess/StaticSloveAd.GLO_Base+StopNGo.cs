@@ -106,7 +106,7 @@ namespace PostProcess
             double CombinIonoGlo = 0;
             double CombinIonoCmp = StaticSloveAd.GetCombinedIoef(CorrL2IndexAmCoef, CorrL2IndexWlCoef, 1.561098e9, 1.20714e9);
 
-            SpatialPosition corPosition = CmtUnanGlx.Clone();
+            SpatialPosition corPosition = movStation.Clone();
             // Unit-weight scale shared by the constraint and prior weights. It grows with the
             // combined wavelength and the size of the coefficients.
             double combinL1StdFactor = Staticline.SolveConfig.PhaseStd * CombinwL * 2 * Math.Sqrt(CombinAm * CombinAm + CombinWl * CombinWl);
@@ -1366,9 +1366,9 @@ namespace PostProcess
 
             // The shared position is updated so that later solutions start from this float
             // baseline.
-            CmtUnanGlx.x = basePosition.x + FloatResult.DX;
-            CmtUnanGlx.y = basePosition.y + FloatResult.DY;
-            CmtUnanGlx.z = basePosition.z + FloatResult.DZ;
+            movStation.x = basePosition.x + FloatResult.DX;
+            movStation.y = basePosition.y + FloatResult.DY;
+            movStation.z = basePosition.z + FloatResult.DZ;
 
             return true;
         }

@@ -66,18 +66,18 @@ namespace PostProcess
         {
             // Both backups must cover exactly the same epochs as observations. Otherwise nothing
             // is restored, rather than writing misaligned values.
-            if (CiGUraiUmI.Count != observations.Count)
+            if (allCI.Count != observations.Count)
             {
                 return;
             }
 
-            for (int i = 0; i < CiGUraiUmI.Count; i++)
+            for (int i = 0; i < allCI.Count; i++)
             {
                 // The L1 backup's length per epoch sets the range for both frequencies, so the L2
                 // backup must be at least as long.
-                for (int j = 0; j < CiGUraiUmI[i].Length; j++)
+                for (int j = 0; j < allCI[i].Length; j++)
                 {
-                    observations[i].L1[j] = CiGUraiUmI[i][j];
+                    observations[i].L1[j] = allCI[i][j];
                     observations[i].L2[j] = l2Backup[i][j];
                 }
             }

@@ -17,9 +17,9 @@ namespace PostProcess
 			// A priori sigma for one observation: the configured phase std is scaled by the L1
 			// wavelength and by 2·√2.
 			double sigma0 = this.Staticline.SolveConfig.PhaseStd * 0.19029367279836487 * 2.0 * Math.Sqrt(2.0);
-			// Works on a clone so that a failed solve leaves CmtUnanGlx untouched; it is written
+			// Works on a clone so that a failed solve leaves movStation untouched; it is written
 			// back only after success.
-			Position.SpatialPosition position = this.CmtUnanGlx.Clone();
+			Position.SpatialPosition position = this.movStation.Clone();
 			Matrix covariance = new Matrix();
 			int refGps = -1;
 			int refGlo = -1;
@@ -450,9 +450,9 @@ namespace PostProcess
 			result.Rms = sumSquares;
 			this.Staticline.SolveResultManage.StaticResultList.Add(result);
 			// The refined rover position is written back only after the result has been stored.
-			this.CmtUnanGlx.x = this.basePosition.x + result.DX;
-			this.CmtUnanGlx.y = this.basePosition.y + result.DY;
-			this.CmtUnanGlx.z = this.basePosition.z + result.DZ;
+			this.movStation.x = this.basePosition.x + result.DX;
+			this.movStation.y = this.basePosition.y + result.DY;
+			this.movStation.z = this.basePosition.z + result.DZ;
 			return true;
 		}
 	}

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Position;
-using Time_;
 using System.Runtime.CompilerServices;
 
 namespace PostProcess
@@ -44,7 +43,7 @@ namespace PostProcess
             double cycleLimit = Staticline.SolveConfig.Cyclelimit;
             double grossErrorTolerance = Staticline.SolveConfig.GrossErrorTolerance;
 
-            SpatialPosition roverPosition = CmtUnanGlx.Clone();
+            SpatialPosition roverPosition = movStation.Clone();
             int gpsRefSat = -1, glonassRefSat = -1;
             // Arrays sized 135 are indexed directly by prn, so every prn used must be below 135.
             double[] tolerance = new double[135];

@@ -37,7 +37,7 @@ namespace PostProcess
             double dMaxClcelimit = Staticline.SolveConfig.Cyclelimit;
             double dMaxGrossError = Staticline.SolveConfig.GrossErrorTolerance;
 
-            SpatialPosition tmpPos = this.CmtUnanGlx.Clone();//GetPhaseModSdf中使用的是当前卫星的位置
+            SpatialPosition tmpPos = this.movStation.Clone();//GetPhaseModSdf中使用的是当前卫星的位置
             // Arrays are indexed directly by PRN. Only 35..67 is used for GLONASS.
             double[,] l1LastSdOc = new double[135, 2];//第一列存储历元索引，第二列存储OC值
             double[,] l2LastSdOc = new double[135, 2];

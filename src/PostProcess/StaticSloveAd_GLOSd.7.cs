@@ -122,7 +122,7 @@ namespace PostProcess
 				double ck6 = 0;
 				double k_w8 = StaticSloveAd.GetCombinedIoef(k4, l4, 1.561098e9, 1.20714e9);
 
-				Position.SpatialPosition np_new = roverPosition.Clone();
+				Position.SpatialPosition np_new = movStation.Clone();
 
 				Algorithm.Matrix CXX = new Algorithm.Matrix();
 				int GPSRefPrn = -1, GLORefPrn = -1, CmpRefPrn = -1;
@@ -958,9 +958,9 @@ namespace PostProcess
 				Staticline.SolveResultManage.StaticResultList.Add(sresult);
 				// The rover is moved to the solved position so later steps start from this fixed
 				// result.
-				roverPosition.x = basePosition.x + sresult.DX;
-				roverPosition.y = basePosition.y + sresult.DY;
-				roverPosition.z = basePosition.z + sresult.DZ;
+				movStation.x = basePosition.x + sresult.DX;
+				movStation.y = basePosition.y + sresult.DY;
+				movStation.z = basePosition.z + sresult.DZ;
 				result = true;
 			}
 			return result;

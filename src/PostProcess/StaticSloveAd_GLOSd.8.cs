@@ -84,7 +84,7 @@ namespace PostProcess
 
 
             // The same clone of the approximate position is used for every epoch's geometry.
-            SpatialPosition del = CmtUnanGlx.Clone();
+            SpatialPosition del = movStation.Clone();
             Matrix N = new Matrix();
             int RefprnGPS = -1, RefprnGLO = -1, RefprnCom = -1;
             double mindop = 35;

@@ -40,7 +40,7 @@ namespace PostProcess
                 {
                     continue;
                 }
-                Position.SpatialPosition SinglePointR = CmtUnanGlx.Clone();
+                Position.SpatialPosition SinglePointR = movStation.Clone();
 
                 int refPrn = solvePeriods[solveI].RefSate;
 
@@ -447,10 +447,11 @@ namespace PostProcess
             }
         }
 
-        private struct CandidateSample
-        {
-            public int Index;
-            public double Value;
-        }
+        // declared once, in StaticSloveAd_GLOSd.5.cs
+        //private struct CandidateSample
+        //{
+        //    public int Index;
+        //    public double Value;
+        //}
     }
 }

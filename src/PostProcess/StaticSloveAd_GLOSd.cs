@@ -7,7 +7,6 @@ using GPSData;
 using Algorithm;
 using TropAndIon;
 using Position;
-using Position.Geometry;
 using HQC;
 
 namespace PostProcess
