@@ -8,7 +8,8 @@ namespace Example
 {
     /// <summary>
     /// The host's part of a post-processing session: creates a project, imports observation
-    /// files and prints what the project made of them.
+    /// files and prints what the project made of them; solves the static lines, then checks
+    /// the loop closure of three stations and the repeated baselines.
     /// Usage: Example.exe PROJECT_FOLDER [--moving] FILE [[--moving] FILE ...]
     /// (a file after --moving is imported as a moving rover).
     /// </summary>
@@ -69,6 +70,47 @@ namespace Example
                 Console.WriteLine(string.Format("  static {0}: {1}", line.LineName, r == null ? "no solution" :
                     string.Format("{0} dX {1:F4} dY {2:F4} dZ {3:F4} length {4:F4} rms {5:F4}{6}", r.SolveMode, r.DX, r.DY, r.DZ, r.Linelength, r.Rms,
                         r is StaticSloveFixedResult ? " fixed ratio " + ((StaticSloveFixedResult)r).Ratio.ToString("F1") : " float")));
+            }
+
+            // Loop closures and repeated baselines: the solved static lines grouped by their two stations.
+            List<BaselineRepeat> pairs = new List<BaselineRepeat>();
+            foreach (BaseLine b in doc.BaselineList)
+            {
+                StaticLine line = b as StaticLine;
+                if (line == null || !line.SolveResultManage.IsHaveSolved || !line.SolveResultManage.IsSolveCorrect) continue;
+                string a = line.RefObsfile.ObsStationName, m = line.MovObsfile.ObsStationName;
+                BaselineRepeat pair = pairs.Find(p => p.IsHaveStations(a, m));
+                if (pair == null) pairs.Add(pair = new BaselineRepeat(a, m, doc));
+                pair.RepeateBSNameList.Add(line.LineName);
+            }
+            if (doc.StationList.Count == 3 && pairs.Count == 3)
+            {
+                // type 0: a loop of lines observed together. It runs along the first line of each pair,
+                // from station to station; a line run against its direction counts -1.
+                List<BaseLine> sides = pairs.ConvertAll(p => doc.GetBaseLine(p.RepeateBSNameList[0]));
+                Loop loop = new Loop(0, doc);
+                SingleCel cel = new SingleCel();
+                string at = sides[0].RefObsfile.ObsStationName;
+                for (int k = 0; k < 3; k++)
+                {
+                    BaseLine side = sides.Find(s => !cel.ThreeBSNames.Contains(s.LineName) && (s.RefObsfile.ObsStationName == at || s.MovObsfile.ObsStationName == at));
+                    loop.ThreeStations.Add(at);
+                    cel.ThreeBSNames.Add(side.LineName);
+                    cel.nFlag[k] = side.RefObsfile.ObsStationName == at ? 1 : -1;
+                    at = cel.nFlag[k] == 1 ? side.MovObsfile.ObsStationName : side.RefObsfile.ObsStationName;
+                }
+                loop.CelList.Add(cel);
+                doc.SynchLoopList.Add(loop);
+                loop.QualityCheck(doc.ProInfo.QcLevel);
+                Console.WriteLine(string.Format("  loop {0}: Wx {1:F5} Wy {2:F5} Wz {3:F5} (limit {4:F5}) Ws {5:F5} (limit {6:F5}) {7}", loop.LoopName,
+                    cel.Wx, cel.Wy, cel.Wz, cel.WxyzLimit, cel.Ws, cel.WsLimit, cel.IsOK ? "OK" : "failed"));
+            }
+            foreach (BaselineRepeat repeat in pairs.FindAll(p => p.RepeateBSNameList.Count > 1))
+            {
+                doc.BsRepeatList.Add(repeat);
+                repeat.QualityCheck();
+                Console.WriteLine(string.Format("  repeated {0} ({1} lines): dX {2:F4} dY {3:F4} dZ {4:F4} dLen {5:F4} (limit {6:F4}) {7:F2} ppm {8}", repeat.BaselineRepeatName,
+                    repeat.RepeateBSNameList.Count, repeat.dX, repeat.dY, repeat.dZ, repeat.dLen, repeat.Lenglimt, repeat.relativeError, repeat.IsOK ? "OK" : "failed"));
             }
             return 0;
         }
