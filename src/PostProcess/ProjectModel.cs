@@ -51,7 +51,8 @@ namespace PostProcess
     public class SingleCel
     {
         public List<string> ThreeBSNames = new List<string>();
-        /// <summary>The sign of each baseline in the closure (±1).</summary>
+        /// <summary>The sign of each baseline in the closure (±1). A 0 anywhere sends the cel down
+        /// Loop.QualityCheck's network-adjustment path, which takes the signs from the stations of its three lines.</summary>
         public int[] nFlag = new int[3];
         public double Wx, Wy, Wz, Ws;
         public double WxyzLimit, WsLimit, avgLength;
