@@ -10,8 +10,8 @@ namespace Example
     /// The host's part of a post-processing session: creates a project, imports observation
     /// files and prints what the project made of them; solves the static lines, then checks
     /// the loop closure of three stations and the repeated baselines.
-    /// Usage: Example.exe PROJECT_FOLDER [--moving] FILE [[--moving] FILE ...]
-    /// (a file after --moving is imported as a moving rover).
+    /// Usage: Example.exe PROJECT_FOLDER [--rinex OUT_FOLDER] [--moving] FILE [[--moving] FILE ...]
+    /// (a file after --moving is imported as a moving rover; --rinex converts each file back to RINEX).
     /// </summary>
     static class Program
     {
@@ -28,8 +28,10 @@ namespace Example
             doc.ProInfo.SetProPath(Path.GetFileName(project), Path.GetDirectoryName(project));
 
             List<loadfileArg> files = new List<loadfileArg>();
+            string convertDir = null;
             for (int i = 1; i < args.Length; i++)
             {
+                if (args[i] == "--rinex") { convertDir = Path.GetFullPath(args[++i]); continue; }
                 int subType = 1;
                 if (args[i] == "--moving") { subType = 2; i++; }
                 string path = Path.GetFullPath(args[i]);
@@ -126,6 +128,30 @@ namespace Example
                         ppk.GoResults.Count, ppk.GoResults.FindAll(g => g.Status == 4).Count, first.b * 180 / Math.PI, first.l * 180 / Math.PI, first.h,
                         last.b * 180 / Math.PI, last.l * 180 / Math.PI, last.h));
                 }
+            }
+            // The outside API: each imported file's epochs and ephemerides back to RINEX, and the
+            // static/dynamic pair through ProcessGISDymFile.
+            if (convertDir != null)
+            {
+                foreach (ObsFile f in doc.ObsFileList)
+                {
+                    List<EpochObserv> epochs = new List<EpochObserv>();
+                    Code.RinexHeader h = new Code.RinexHeader();
+                    Code.RinexDecoder.Load_OFile(f.FileFullPath, epochs, ref h);
+                    EpochPosResult p = f.SinglePositionResult.AverageResult;
+                    int ret = ExternalFun.ConvertRinex(f.ObsFileName, f.ObsStationName, f.OFileHeader.ant.TYPE, f.OFileHeader.rover.ReceiverType, f.OFileHeader.RoverID,
+                        f.OFileHeader.trueAntiHeight, f.OFileHeader.UTCLeap, new[] { p.b, p.l, p.h }, epochs.ToArray(), f.EphInfo.GPSEphemeris.ToArray(),
+                        f.EphInfo.GLOEphemeris.ToArray(), f.EphInfo.CMPEphemeris.ToArray(), f.EphInfo.GALEphemeris.ToArray(), convertDir);
+                    Console.WriteLine("  ConvertRinex " + f.ObsFileName + " -> " + convertDir + ": " + ret);
+                }
+            }
+            DynamicLine dyn = doc.BaselineList.Find(b => b is DynamicLine) as DynamicLine;
+            if (dyn != null)
+            {
+                string log;
+                int ret = ExternalFun.ProcessGISDymFile(dyn.RefObsfile.FileFullPath, dyn.MovObsfile.FileFullPath, null, null, true,
+                    Path.Combine(project, "gis.dat"), out log);
+                Console.WriteLine("  ProcessGISDymFile: " + ret + " " + log.Split('\n')[0]);
             }
             return 0;
         }
