@@ -34,6 +34,42 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void LoadObsFile_imports_a_collected_data_file_through_the_decoder_its_banner_names()
+        {
+            // A 512-byte header (banner, version 96.00 = RTCM 3, date, antenna height, receiver tag,
+            // serial number) followed by the RTCM 3 stream of the station BASE.
+            byte[] head = new byte[512];
+            for (int i = 0; i < head.Length; i++) head[i] = (byte)' ';
+            Action<int, string> put = (at, text) => System.Text.Encoding.ASCII.GetBytes(text).CopyTo(head, at);
+            put(0, "QUADATIA COLLECTED DATA FILE ver 96.00");
+            put(49, "Date:2024-03-15");
+            BitConverter.GetBytes((ushort)1500).CopyTo(head, 130);
+            put(160, "[TESTRX]");
+            put(179, "ID 1234567");
+            head[224] = head[232] = 0xFF;
+            string file = Path.Combine(TestData.NewTempDir(), "BASE0750.GNS");
+            using (FileStream fs = File.Create(file))
+            {
+                fs.Write(head, 0, head.Length);
+                byte[] rtcm = File.ReadAllBytes(TestData.File("r3_BASE.rtcm3"));
+                fs.Write(rtcm, 0, rtcm.Length);
+            }
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProInfo.SetProPath("p", TestData.NewTempDir());
+
+            doc.LoadObsFile(new[] { new loadfileArg(file, ObsFileType.QUADATIA_FORMAT, 1) });
+
+            ObsFile f = Assert.Single(doc.ObsFileList);
+            Assert.Equal(9600, f.OFileHeader.iObsVersion);
+            Assert.Equal(4, f.OFileHeader.EpochNum);
+            Assert.Equal("1234567", f.OFileHeader.RoverID);
+            Station s = Assert.Single(doc.StationList);
+            Assert.Equal("BASE", s.StationName);
+            double[] truth = TestData.Station("BASE");
+            Assert.True(SpatialPosition.Distance(s.WGSSpatialPosition, new SpatialPosition(truth[0], truth[1], truth[2])) < 0.01);
+        }
+
+        [Fact]
         public void BeginQulityCheck_reports_use_ratio_and_multipath()
         {
             PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O");
