@@ -27,6 +27,25 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void A_saved_project_opens_with_its_files_stations_and_solved_lines()
+        {
+            PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O", "ROV10750.24O");
+            StaticLine line = (StaticLine)doc.BaselineList[0];
+            line.SloveStaticLine();
+            doc.SaveProject();
+
+            PostProjectDoc opened = PostProjectDoc.OpenProject(doc.ProInfo.ProExeFullPath);
+
+            Assert.Equal(2, opened.ObsFileList.Count);
+            Assert.Equal(2, opened.StationList.Count);
+            StaticLine back = Assert.IsType<StaticLine>(opened.GetBaseLine(line.LineName));
+            Assert.Same(opened, back.RefObsfile.ProDoc);
+            Assert.Equal(line.SolveResultManage.GetLastResult().DX, back.SolveResultManage.GetLastResult().DX);
+            Assert.Equal(line.MovObsfile.ObsStation.WGSSpatialPosition.x, back.MovObsfile.ObsStation.WGSSpatialPosition.x, 6);
+            Assert.NotEmpty(opened.ProInfo.TotalBrodEphData.GPSEphemeris);
+        }
+
+        [Fact]
         public void SloveStaticLine_reports_too_few_common_epochs()
         {
             var messages = new List<string>();
