@@ -257,27 +257,10 @@ namespace HQC
                 if (k == null || Math.Abs(d) < Math.Abs(tk)) { k = c; tk = d; }
             }
             if (Math.Abs(tk) > 14400) return double.NaN;
-            double GM = sys == 0 ? 3.986005e14 : 3.986004418e14, we = sys == 2 ? 7.292115e-5 : 7.2921151467e-5;
-            double A = k[1] * k[1], M = k[5] + (Math.Sqrt(GM / (A * A * A)) + k[6]) * tk, E = M;
-            for (int i = 0; i < 20; i++) E = M + k[2] * Math.Sin(E);
-            double phi = Math.Atan2(Math.Sqrt(1 - k[2] * k[2]) * Math.Sin(E), Math.Cos(E) - k[2]) + k[9];
-            double s2 = Math.Sin(2 * phi), c2 = Math.Cos(2 * phi);
-            double u = phi + k[12] * s2 + k[13] * c2, r = A * (1 - k[2] * Math.Cos(E)) + k[10] * s2 + k[11] * c2;
-            double inc = k[3] + k[4] * tk + k[14] * s2 + k[15] * c2;
-            bool geo = sys == 2 && (prn <= 5 || prn >= 59);
-            double om = k[7] + (k[8] - (geo ? 0 : we)) * tk - we * k[0];
-            double x = r * Math.Cos(u), y = r * Math.Sin(u);
-            double X = x * Math.Cos(om) - y * Math.Cos(inc) * Math.Sin(om), Y = x * Math.Sin(om) + y * Math.Cos(inc) * Math.Cos(om), Z = y * Math.Sin(inc);
-            if (geo)
-            {
-                // BDS GEO: from the -5° inclined frame of the message to ECEF
-                double f = -5.0 * Math.PI / 180.0, wt = we * tk;
-                double Y5 = Y * Math.Cos(f) + Z * Math.Sin(f), Z5 = -Y * Math.Sin(f) + Z * Math.Cos(f);
-                double X1 = X * Math.Cos(wt) + Y5 * Math.Sin(wt);
-                Y = -X * Math.Sin(wt) + Y5 * Math.Cos(wt);
-                X = X1;
-                Z = Z5;
-            }
+            double GM = sys == 0 ? 3.986005e14 : 3.986004418e14, we = sys == 2 ? 7.292115e-5 : 7.2921151467e-5, ek;
+            SpatialPosition sp = Satellite.KeplerPosition(tk, GM, we, k[1], k[2], k[5], k[6], k[9], k[3], k[4], k[7], k[8], k[0],
+                k[13], k[12], k[11], k[10], k[15], k[14], sys == 2 && (prn <= 5 || prn >= 59), out ek);
+            double X = sp.x, Y = sp.y, Z = sp.z;
             double dx = X - pos.x, dy = Y - pos.y, dz = Z - pos.z;
             return Math.Asin((up[0] * dx + up[1] * dy + up[2] * dz) / Math.Sqrt(dx * dx + dy * dy + dz * dz)) * 180.0 / Math.PI;
         }
