@@ -42,20 +42,23 @@ namespace PostProcess
                 }
 
                 //删除流动站或参考站或动态基线中 电离层参数估计出问题的卫星
+                // Mended: isPrnDeleted answers 0 for a deleted satellite (RTKProcess.cs), so == 0
+                // drops it, as RTDSolve does; the first commit had != 0, which dropped every
+                // satellite that was not deleted.
                 for (k = sdObsList[n].prnForSolve.Count - 1; k >= 0; k--)
                 {
                     int Prn = sdObsList[n].prnForSolve[k];
-                    if (Dynamicline.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) != 0)
+                    if (Dynamicline.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) == 0)
                     {
                         sdObsList[n].prnForSolve.RemoveAt(k);
                         continue;
                     }
-                    if (Dynamicline.RefObsfile.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) != 0)
+                    if (Dynamicline.RefObsfile.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) == 0)
                     {
                         sdObsList[n].prnForSolve.RemoveAt(k);
                         continue;
                     }
-                    if (Dynamicline.MovObsfile.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) != 0)
+                    if (Dynamicline.MovObsfile.SatetrackList.isPrnDeleted(Prn, sdObsList[n].EpochTime) == 0)
                     {
                         sdObsList[n].prnForSolve.RemoveAt(k);
                         continue;
