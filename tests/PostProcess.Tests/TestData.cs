@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using GPSData;
 
 namespace PostProcess.Tests
@@ -51,6 +52,37 @@ namespace PostProcess.Tests
             }
             doc.LoadObsFile(args.ToArray());
             return doc;
+        }
+
+        /// <summary>
+        /// The host's pairing of a dynamic line's epochs, {base, rover} at the same time, read from
+        /// the project's observation files as DynamicSlove.GetComData reads them (its list is private).
+        /// </summary>
+        public static List<EpochObserv[]> CommonEpochs(DynamicLine line)
+        {
+            List<EpochObserv> a = Epochs(line.RefObsfile.FileProjectPath), b = Epochs(line.MovObsfile.FileProjectPath);
+            List<EpochObserv[]> pairs = new List<EpochObserv[]>();
+            for (int i = 0, j = 0; i < a.Count && j < b.Count; )
+            {
+                double dt = a[i].EpochTime - b[j].EpochTime;
+                if (dt <= -line.EpochInternal / 10) i++;
+                else if (dt >= line.EpochInternal / 10) j++;
+                else pairs.Add(new[] { a[i++], b[j++] });
+            }
+            return pairs;
+        }
+
+        static List<EpochObserv> Epochs(string path)
+        {
+            List<EpochObserv> list = new List<EpochObserv>();
+            using (FileStream fs = System.IO.File.Open(path, FileMode.Open))
+            {
+                BinaryFormatter bf = new BinaryFormatter();
+                bf.Deserialize(fs);
+                int n = (int)bf.Deserialize(fs);
+                for (int i = 0; i < n; i++) list.Add((EpochObserv)bf.Deserialize(fs));
+            }
+            return list;
         }
 
         public static string NewTempDir()
