@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using GPSData;
 using PostProcess;
 
@@ -9,8 +10,9 @@ namespace Example
     /// <summary>
     /// The host's part of a post-processing session: creates a project, imports observation
     /// files and prints what the project made of them.
-    /// Usage: Example.exe PROJECT_FOLDER [--moving] FILE [[--moving] FILE ...]
-    /// (a file after --moving is imported as a moving rover).
+    /// Usage: Example.exe PROJECT_FOLDER [--stops STOPFILE] [--moving] FILE [[--moving] FILE ...]
+    /// (a file after --moving is imported as a moving rover; the stops of a stop file are given to
+    /// the moving files and their lines solved stop-and-go, as ExternalFun does).
     /// </summary>
     static class Program
     {
@@ -18,7 +20,7 @@ namespace Example
         {
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Example.exe PROJECT_FOLDER [--moving] FILE [[--moving] FILE ...]");
+                Console.WriteLine("usage: Example.exe PROJECT_FOLDER [--stops STOPFILE] [--moving] FILE [[--moving] FILE ...]");
                 return 1;
             }
             string project = Path.GetFullPath(args[0]);
@@ -27,8 +29,10 @@ namespace Example
             doc.ProInfo.SetProPath(Path.GetFileName(project), Path.GetDirectoryName(project));
 
             List<loadfileArg> files = new List<loadfileArg>();
+            string stops = null;
             for (int i = 1; i < args.Length; i++)
             {
+                if (args[i] == "--stops") { stops = Path.GetFullPath(args[++i]); continue; }
                 int subType = 1;
                 if (args[i] == "--moving") { subType = 2; i++; }
                 string path = Path.GetFullPath(args[i]);
@@ -38,6 +42,19 @@ namespace Example
             }
             Console.WriteLine("Importing " + files.Count + " file(s) into " + project);
             doc.LoadObsFile(files.ToArray());
+            if (stops != null)
+            {
+                // as ExternalFun.ProcessGISDymFile: the stops go to every moving file, whose stations follow them
+                foreach (ObsFile f in doc.ObsFileList)
+                {
+                    if (!f.IsDynamic) continue;
+                    f.OFileHeader.KinematicInfo = Code.RinexDecoder.Load_RSPFile(stops, f.OFileHeader.startTime.datetime);
+                    doc.UpdateDynamicObsfileStationList(f);
+                    Console.WriteLine("Stops of " + f.ObsFileName + ": " + f.OFileHeader.KinematicInfo.Count);
+                }
+                foreach (BaseLine b in doc.BaselineList)
+                    if (b is DynamicLine) ((DynamicLine)b).SolveConfig.SloveMode = DynamicSloveMode.StopAndGO;
+            }
 
             Console.WriteLine("Files:");
             foreach (ObsFile f in doc.ObsFileList)
@@ -79,14 +96,62 @@ namespace Example
                 foreach (DynamicSloveBaseResult r in line.SolveResultManage.DynamicResultList)
                 {
                     DynamicSlovePPKResult ppk = r as DynamicSlovePPKResult;
-                    if (ppk == null || ppk.GoResults.Count == 0) continue;
-                    OneRTKResult first = ppk.GoResults[0], last = ppk.GoResults[ppk.GoResults.Count - 1];
+                    DynamicSloveStopAndGoResult sg = r as DynamicSloveStopAndGoResult;
+                    List<OneRTKResult> go = ppk != null ? ppk.GoResults : sg != null ? sg.GoResults : null;
+                    if (go == null || go.Count == 0) continue;
+                    OneRTKResult first = go[0], last = go[go.Count - 1];
                     Console.WriteLine(string.Format("    {0} epochs, {1} fixed; first lat {2:F9} lon {3:F9} h {4:F4}; last lat {5:F9} lon {6:F9} h {7:F4}",
-                        ppk.GoResults.Count, ppk.GoResults.FindAll(g => g.Status == 4).Count, first.b * 180 / Math.PI, first.l * 180 / Math.PI, first.h,
+                        go.Count, go.FindAll(g => g.Status == 4).Count, first.b * 180 / Math.PI, first.l * 180 / Math.PI, first.h,
                         last.b * 180 / Math.PI, last.l * 180 / Math.PI, last.h));
+                    if (sg != null) PrintStops(sg.PeriodResults);
                 }
+                // the code-differential (RTD) solution of the same line, appended to its results
+                new RTDSolve(line).SolveRTDLine(CommonEpochs(line), line.MovObsfile.OFileHeader.KinematicInfo);
+                DynamicSloveRTDResult rtd = line.SolveResultManage.GetLastResult() as DynamicSloveRTDResult;
+                if (rtd == null) continue;
+                Console.WriteLine("  RTD " + line.LineName + ": " + rtd.EpochResults.Count + " moving epochs" + (rtd.EpochResults.Count == 0 ? "" : string.Format(
+                    "; first lat {0:F9} lon {1:F9} h {2:F4}", rtd.EpochResults[0].b * 180 / Math.PI, rtd.EpochResults[0].l * 180 / Math.PI, rtd.EpochResults[0].h)));
+                PrintStops(rtd.PeriodResults);
             }
             return 0;
+        }
+
+        static void PrintStops(List<OnePeriodResult> stops)
+        {
+            foreach (OnePeriodResult p in stops)
+                Console.WriteLine(string.Format("    stop {0,-8} {1:HH:mm:ss}-{2:HH:mm:ss} lat {3:F9} lon {4:F9} h {5:F4} status {6} rms {7:F4}",
+                    p.PtName, p.StTime.datetime, p.EndTime.datetime, p.b * 180 / Math.PI, p.l * 180 / Math.PI, p.h, p.Status, p.Rms / 1e4));
+        }
+
+        /// <summary>
+        /// The {base, rover} epochs of a dynamic line at the same time, read from the project's
+        /// observation files (DynamicSlove.GetComData pairs them the same way, into a private list).
+        /// </summary>
+        static List<EpochObserv[]> CommonEpochs(DynamicLine line)
+        {
+            List<EpochObserv> a = Epochs(line.RefObsfile.FileProjectPath), b = Epochs(line.MovObsfile.FileProjectPath);
+            List<EpochObserv[]> pairs = new List<EpochObserv[]>();
+            for (int i = 0, j = 0; i < a.Count && j < b.Count; )
+            {
+                double dt = a[i].EpochTime - b[j].EpochTime;
+                if (dt <= -line.EpochInternal / 10) i++;
+                else if (dt >= line.EpochInternal / 10) j++;
+                else pairs.Add(new[] { a[i++], b[j++] });
+            }
+            return pairs;
+        }
+
+        static List<EpochObserv> Epochs(string path)
+        {
+            List<EpochObserv> list = new List<EpochObserv>();
+            using (FileStream fs = File.Open(path, FileMode.Open))
+            {
+                BinaryFormatter bf = new BinaryFormatter();
+                bf.Deserialize(fs);
+                int n = (int)bf.Deserialize(fs);
+                for (int i = 0; i < n; i++) list.Add((EpochObserv)bf.Deserialize(fs));
+            }
+            return list;
         }
     }
 }
