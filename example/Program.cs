@@ -10,8 +10,10 @@ namespace Example
     /// The host's part of a post-processing session: creates a project, imports observation
     /// files and prints what the project made of them; solves the static lines, then checks
     /// the loop closure of three stations and the repeated baselines.
-    /// Usage: Example.exe PROJECT_FOLDER [--rinex OUT_FOLDER] [--moving] FILE [[--moving] FILE ...]
-    /// (a file after --moving is imported as a moving rover; --rinex converts each file back to RINEX).
+    /// Usage: Example.exe PROJECT_FOLDER [--rinex OUT_FOLDER] [--stops STOPFILE] [--moving] FILE [[--moving] FILE ...]
+    /// (a file after --moving is imported as a moving rover; --rinex converts each file back to RINEX;
+    /// the stops of a stop file are given to the moving files and their lines solved stop-and-go, as
+    /// ExternalFun does).
     /// </summary>
     static class Program
     {
@@ -19,7 +21,7 @@ namespace Example
         {
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Example.exe PROJECT_FOLDER [--moving] FILE [[--moving] FILE ...]");
+                Console.WriteLine("usage: Example.exe PROJECT_FOLDER [--rinex OUT_FOLDER] [--stops STOPFILE] [--moving] FILE [[--moving] FILE ...]");
                 return 1;
             }
             string project = Path.GetFullPath(args[0]);
@@ -28,10 +30,11 @@ namespace Example
             doc.ProInfo.SetProPath(Path.GetFileName(project), Path.GetDirectoryName(project));
 
             List<loadfileArg> files = new List<loadfileArg>();
-            string convertDir = null;
+            string convertDir = null, stops = null;
             for (int i = 1; i < args.Length; i++)
             {
                 if (args[i] == "--rinex") { convertDir = Path.GetFullPath(args[++i]); continue; }
+                if (args[i] == "--stops") { stops = Path.GetFullPath(args[++i]); continue; }
                 int subType = 1;
                 if (args[i] == "--moving") { subType = 2; i++; }
                 string path = Path.GetFullPath(args[i]);
@@ -41,6 +44,19 @@ namespace Example
             }
             Console.WriteLine("Importing " + files.Count + " file(s) into " + project);
             doc.LoadObsFile(files.ToArray());
+            if (stops != null)
+            {
+                // as ExternalFun.ProcessGISDymFile: the stops go to every moving file, whose stations follow them
+                foreach (ObsFile f in doc.ObsFileList)
+                {
+                    if (!f.IsDynamic) continue;
+                    f.OFileHeader.KinematicInfo = Code.RinexDecoder.Load_RSPFile(stops, f.OFileHeader.startTime.datetime);
+                    doc.UpdateDynamicObsfileStationList(f);
+                    Console.WriteLine("Stops of " + f.ObsFileName + ": " + f.OFileHeader.KinematicInfo.Count);
+                }
+                foreach (BaseLine b in doc.BaselineList)
+                    if (b is DynamicLine) ((DynamicLine)b).SolveConfig.SloveMode = DynamicSloveMode.StopAndGO;
+            }
 
             Console.WriteLine("Files:");
             foreach (ObsFile f in doc.ObsFileList)
@@ -122,12 +138,23 @@ namespace Example
                 foreach (DynamicSloveBaseResult r in line.SolveResultManage.DynamicResultList)
                 {
                     DynamicSlovePPKResult ppk = r as DynamicSlovePPKResult;
-                    if (ppk == null || ppk.GoResults.Count == 0) continue;
-                    OneRTKResult first = ppk.GoResults[0], last = ppk.GoResults[ppk.GoResults.Count - 1];
+                    DynamicSloveStopAndGoResult sg = r as DynamicSloveStopAndGoResult;
+                    List<OneRTKResult> go = ppk != null ? ppk.GoResults : sg != null ? sg.GoResults : null;
+                    if (go == null || go.Count == 0) continue;
+                    OneRTKResult first = go[0], last = go[go.Count - 1];
                     Console.WriteLine(string.Format("    {0} epochs, {1} fixed; first lat {2:F9} lon {3:F9} h {4:F4}; last lat {5:F9} lon {6:F9} h {7:F4}",
-                        ppk.GoResults.Count, ppk.GoResults.FindAll(g => g.Status == 4).Count, first.b * 180 / Math.PI, first.l * 180 / Math.PI, first.h,
+                        go.Count, go.FindAll(g => g.Status == 4).Count, first.b * 180 / Math.PI, first.l * 180 / Math.PI, first.h,
                         last.b * 180 / Math.PI, last.l * 180 / Math.PI, last.h));
+                    if (sg != null) PrintStops(sg.PeriodResults);
                 }
+                // the code-differential (RTD) solution of the same line
+                line.SolveConfig.SloveMode = DynamicSloveMode.RTD;
+                line.SloveDymLine();
+                DynamicSloveRTDResult rtd = line.SolveResultManage.GetLastResult() as DynamicSloveRTDResult;
+                if (rtd == null) continue;
+                Console.WriteLine("  RTD " + line.LineName + ": " + rtd.EpochResults.Count + " moving epochs" + (rtd.EpochResults.Count == 0 ? "" : string.Format(
+                    "; first lat {0:F9} lon {1:F9} h {2:F4}", rtd.EpochResults[0].b * 180 / Math.PI, rtd.EpochResults[0].l * 180 / Math.PI, rtd.EpochResults[0].h)));
+                PrintStops(rtd.PeriodResults);
             }
             // The outside API: each imported file's epochs and ephemerides back to RINEX, and the
             // static/dynamic pair through ProcessGISDymFile.
@@ -154,6 +181,13 @@ namespace Example
                 Console.WriteLine("  ProcessGISDymFile: " + ret + " " + log.Split('\n')[0]);
             }
             return 0;
+        }
+
+        static void PrintStops(List<OnePeriodResult> stops)
+        {
+            foreach (OnePeriodResult p in stops)
+                Console.WriteLine(string.Format("    stop {0,-8} {1:HH:mm:ss}-{2:HH:mm:ss} lat {3:F9} lon {4:F9} h {5:F4} status {6} rms {7:F4}",
+                    p.PtName, p.StTime.datetime, p.EndTime.datetime, p.b * 180 / Math.PI, p.l * 180 / Math.PI, p.h, p.Status, p.Rms / 1e4));
         }
     }
 }

@@ -101,7 +101,7 @@ namespace PostProcess
                     OutPutMessage(Properties.Resources.strSolveFailed + Properties.Resources.strFewComEpochData, ProInfoType.Error);
                     return;
                 }
-                PPKSolveLineEx(null, null, path, DynamicSloveMode.RTK);
+                new RTDSolve(Dynamicline).SolveRTDLine(ComObsList, Dynamicline.MovObsfile.OFileHeader.KinematicInfo);
             }
             else if (SolvModeSelected == DynamicSloveMode.StopAndGO)
             {
