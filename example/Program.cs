@@ -147,6 +147,16 @@ namespace Example
                         last.b * 180 / Math.PI, last.l * 180 / Math.PI, last.h));
                     if (sg != null) PrintStops(sg.PeriodResults);
                 }
+                // the PPK epochs also as .pos, .gga, .kml and .csv files beside the solution
+                string solution = doc.ProInfo.RinexDirect + Path.GetFileNameWithoutExtension(line.MovObsfileName) + "_ppk_fb.txt";
+                if (File.Exists(solution))
+                {
+                    ResultPos res = dataFormat.ReadPosFile(solution, line.MovObsfile.OFileHeader.UTCLeap);
+                    string outName = Path.ChangeExtension(solution, ".txt");
+                    Console.WriteLine("    written: " + dataFormat.ConvertToPosfile(res, outName, line.MovObsfile.OFileHeader.UTCLeap) + " .pos, "
+                        + dataFormat.ConvertToGGAfile(res, outName) + " .gga, " + dataFormat.ConvertToKmlfile(res, outName) + " .kml, "
+                        + dataFormat.ConvertToCSVfile(res, outName, doc.ProInfo.TimeZone, 1) + " .csv");
+                }
                 // the code-differential (RTD) solution of the same line
                 line.SolveConfig.SloveMode = DynamicSloveMode.RTD;
                 line.SloveDymLine();
