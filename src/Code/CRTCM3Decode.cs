@@ -1124,10 +1124,12 @@ namespace Code
                             position = position + 24;
                             position = position + 12;
                             UInt64 PRN = GetBitUInt64(_data, position, 6);
-                            // The 10-bit week wraps at 1024. Adding 1024 assumes the second
-                            // rollover period; this value also sets the static GPSWeek shared by
-                            // all instances.
-                            UInt64 week = GetBitUInt64(_data, position + 6, 10) + 1024;
+                            // The 10-bit week wraps at 1024; it is taken in the 1024-week period
+                            // of the data's time (the clock for a real-time stream, utcDataTime for
+                            // a file). This value also sets the static GPSWeek shared by all
+                            // instances.
+                            UInt64 week = GetBitUInt64(_data, position + 6, 10);
+                            week += (UInt64)(1024 * ((new GPSData.GPStime(isReal ? DateTime.UtcNow : utcDataTime).Week - (int)week + 512) / 1024));
                             GPSWeek = (int)week;
                             // Angle fields are given in semicircles. Multiplying by π converts
                             // them to radians. Example: a raw IDOT of 2^43 gives π rad/s.

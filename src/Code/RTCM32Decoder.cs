@@ -598,7 +598,9 @@ namespace Code
             Array.Copy(this._data, this.index + 3, dst, 0, this._MsgLength);
             int num = 12;
             ulong bitUInt = this.GetBitUInt64(dst, num, 6);
-            ulong num3 = this.GetBitUInt64(dst, num + 6, 10) + 0x400UL;
+            // The 10-bit week is taken in the 1024-week period of the data's time.
+            ulong num3 = this.GetBitUInt64(dst, num + 6, 10);
+            num3 += (ulong)(1024 * ((new GPSData.GPStime(this.isReal ? DateTime.UtcNow : this.utcDataTime).Week - (int)num3 + 512) / 1024));
             double bitInt = this.GetBitInt64(dst, num + 0x16, 14) / Math.Pow(2.0, 43.0) * 3.1415926535897931;
             ulong num4 = this.GetBitUInt64(dst, num + 0x24, 8);
             double num5 = this.GetBitUInt64(dst, num + 0x2c, 0x10) * Math.Pow(2.0, 4.0);

@@ -42,6 +42,7 @@ namespace PostProcess.Tests
             Assert.True(RinexDecoder.Load_NAVFile(TestData.File("r3_BRDC_GN.rnx"), "", "", "", ref rnx, ref glo, ref cmp, ref gal, ref ion));
             NavData n13 = navs.Find(e => e.ulPRN == 13), r13 = rnx.Find(e => e.ulPRN == 13);
             Assert.Equal(r13.lToe, n13.lToe);
+            Assert.Equal(r13.referenceTime.Week, n13.referenceTime.Week);
             Assert.Equal(r13.dSqr_A, n13.dSqr_A, 6);
             Assert.Equal(r13.dE, n13.dE, 10);
             Assert.Equal(r13.dM0, n13.dM0, 9);

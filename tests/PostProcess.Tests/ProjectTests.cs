@@ -67,6 +67,10 @@ namespace PostProcess.Tests
             Assert.Equal("BASE", s.StationName);
             double[] truth = TestData.Station("BASE");
             Assert.True(SpatialPosition.Distance(s.WGSSpatialPosition, new SpatialPosition(truth[0], truth[1], truth[2])) < 0.01);
+            // the stream's own ephemerides give single-point positions
+            Assert.Equal(4, f.SinglePositionResult.EpochPosResultList.Count);
+            EpochPosResult avg = f.SinglePositionResult.AverageResult;
+            Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), s.WGSSpatialPosition) < 5);
         }
 
         [Fact]
