@@ -36,24 +36,9 @@ namespace PostProcess.Tests
         [Fact]
         public void LoadObsFile_imports_a_collected_data_file_through_the_decoder_its_banner_names()
         {
-            // A 512-byte header (banner, version 96.00 = RTCM 3, date, antenna height, receiver tag,
-            // serial number) followed by the RTCM 3 stream of the station BASE.
-            byte[] head = new byte[512];
-            for (int i = 0; i < head.Length; i++) head[i] = (byte)' ';
-            Action<int, string> put = (at, text) => System.Text.Encoding.ASCII.GetBytes(text).CopyTo(head, at);
-            put(0, "QUADATIA COLLECTED DATA FILE ver 96.00");
-            put(49, "Date:2024-03-15");
-            BitConverter.GetBytes((ushort)1500).CopyTo(head, 130);
-            put(160, "[TESTRX]");
-            put(179, "ID 1234567");
-            head[224] = head[232] = 0xFF;
-            string file = Path.Combine(TestData.NewTempDir(), "BASE0750.GNS");
-            using (FileStream fs = File.Create(file))
-            {
-                fs.Write(head, 0, head.Length);
-                byte[] rtcm = File.ReadAllBytes(TestData.File("r3_BASE.rtcm3"));
-                fs.Write(rtcm, 0, rtcm.Length);
-            }
+            // BASE0750.GNS: a 512-byte header (banner, version 96.00 = RTCM 3, date, antenna height,
+            // receiver tag, serial number) followed by the RTCM 3 stream of the station BASE.
+            string file = TestData.File("BASE0750.GNS");
             PostProjectDoc doc = new PostProjectDoc();
             doc.ProInfo.SetProPath("p", TestData.NewTempDir());
 
