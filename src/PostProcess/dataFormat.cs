@@ -614,8 +614,9 @@ namespace PostProcess
                 string str; //用于中间字符串转换
                 struse = ",";
 
-                // Minutes and seconds are recombined into decimal minutes. 15 min 7.2 s gives
-                // 15.12, written as "15.120000" after the degree digits.
+                // Minutes and seconds are recombined into decimal minutes. 5 min 7.2 s gives
+                // 5.12, written as "05.120000" after the degree digits, which are two for the
+                // latitude (ddmm.mmmmmm) and three for the longitude (dddmm.mmmmmm).
                 iGPSDataMin = posfile.Data[i].Lat_min + posfile.Data[i].Lat_sec / 60; //纬度（度）、分 到 分、秒
                 iPPKDataMin = posfile.Data[i].Lon_min + posfile.Data[i].Lon_sec / 60; //经度（度）、分 到 分、秒
                 // Seconds are rebuilt with milliseconds and padded to ss.sss. 7.5 s becomes
@@ -623,9 +624,9 @@ namespace PostProcess
                 iGPSDataSec = posfile.Data[i].Time.Second + posfile.Data[i].Time.Millisecond / 1000.0;//分的秒数 到小数部分的秒数
                 str = posfile.Data[i].Time.Hour.ToString("D2") + posfile.Data[i].Time.Minute.ToString("D2") + iGPSDataSec.ToString("f3").PadLeft(6, '0');//GGA秒数部分
                 str = str + struse + ((int)posfile.Data[i].Lat_du).ToString("D2");
-                str = str + iGPSDataMin.ToString("F06") + struse + northFlag + struse;
-                str = str + ((int)posfile.Data[i].Lon_du).ToString("D2");
-                str = str + iPPKDataMin.ToString("F06") + struse + eastFlag + struse + result_type + struse;
+                str = str + iGPSDataMin.ToString("00.000000") + struse + northFlag + struse;
+                str = str + ((int)posfile.Data[i].Lon_du).ToString("D3");
+                str = str + iPPKDataMin.ToString("00.000000") + struse + eastFlag + struse + result_type + struse;
                 // HDOP is written as a fixed 0.0, and the geoid separation as 0 with the height
                 // written as is.
                 str = "$GPGGA" + struse + str + ((int)posfile.Data[i].sateNumber).ToString("D2") + struse + "0.0" + struse;//解类型 可见卫星数

@@ -42,5 +42,21 @@ namespace PostProcess.Tests
             Assert.Empty(line.SolveResultManage.DynamicResultList);
             Assert.Contains(messages, m => m.StartsWith("Error"));
         }
+
+        [Fact]
+        public void GGA_file_writes_fixed_width_latitude_and_longitude_and_reads_them_back()
+        {
+            onePos p = new onePos { Time = new DateTime(2024, 3, 15, 10, 59, 42), Lat_du = 45, Lat_min = 6, Lat_sec = 58.3197, Lon_du = 7, Lon_min = 36, Lon_sec = 50.7598, H_Earth = 250.5, result_type = 4, sateNumber = 8 };
+            ResultPos pos = new ResultPos { Data = new List<onePos> { p } };
+            string path = Path.Combine(TestData.NewTempDir(), "line.pos");
+
+            Assert.True(dataFormat.ConvertToGGAfile(pos, path));
+
+            string gga = Path.ChangeExtension(path, ".gga");
+            Assert.StartsWith("$GPGGA,105942.000,4506.971995,N,00736.845997,E,4,08,", File.ReadAllLines(gga)[0]);
+            onePos back = Assert.Single(dataFormat.ReadGGAFile(gga, p.Time).Data);
+            Assert.Equal(45 + 6.971995 / 60, back.Lat, 9);
+            Assert.Equal(7 + 36.845997 / 60, back.Lon, 9);
+        }
     }
 }
