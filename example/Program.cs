@@ -8,8 +8,9 @@ namespace Example
 {
     /// <summary>
     /// The host's part of a post-processing session: creates a project, imports observation
-    /// files and prints what the project made of them; solves the static lines, then checks
-    /// the loop closure of three stations and the repeated baselines.
+    /// files, checks their quality and prints what the project made of them; solves the static
+    /// lines, then checks the loop closure of three stations and the repeated baselines; solves
+    /// the dynamic lines; saves the project and opens it again.
     /// Usage: Example.exe PROJECT_FOLDER [--rinex OUT_FOLDER] [--stops STOPFILE] [--moving] FILE [[--moving] FILE ...]
     /// (a file after --moving is imported as a moving rover; --rinex converts each file back to RINEX;
     /// the stops of a stop file are given to the moving files and their lines solved stop-and-go, as
@@ -67,6 +68,11 @@ namespace Example
                 EpochPosResult spp = f.SinglePositionResult.AverageResult;
                 Console.WriteLine(string.Format("    single point: lat {0:F8} lon {1:F8} h {2:F3} ({3} epochs)", spp.b * 180 / Math.PI, spp.l * 180 / Math.PI, spp.h,
                     f.SinglePositionResult.EpochPosResultList.Count));
+                // observation quality: GPS, 10° mask, use ratio 85 %, MP1 0.5 m, MP2 0.65 m, 5 slips per 1000 observations
+                f.BeginQulityCheck(new short[] { 1, 0, 0, 0 }, 10, 85, 0.5f, 0.65f, 5, (float)h.Internal);
+                HQC.SFileData qc = f.QcResult;
+                Console.WriteLine(string.Format("    quality: use ratio {0:F2} % MP1 {1:F3} m MP2 {2:F3} m slips {3} {4}", qc.useRatio, qc.MP1, qc.MP2, qc.slipNum,
+                    qc.isQualified ? "passed" : "failed"));
             }
             Console.WriteLine("Stations:");
             foreach (Station s in doc.StationList)
@@ -147,6 +153,20 @@ namespace Example
                         last.b * 180 / Math.PI, last.l * 180 / Math.PI, last.h));
                     if (sg != null) PrintStops(sg.PeriodResults);
                 }
+                if (stops != null)
+                {
+                    // the same stops through StopGOSlove, on the epochs GetComData pairs
+                    DynamicSlove ds = new DynamicSlove(line);
+                    ds.SelectSolveMode();
+                    if (ds.GetComData(null, null))
+                    {
+                        int solved = line.SolveResultManage.DynamicResultList.Count;
+                        ds.RTKSolveLine();
+                        DynamicSloveStopAndGoResult sg = line.SolveResultManage.DynamicResultList.Count > solved ? line.SolveResultManage.GetLastResult() as DynamicSloveStopAndGoResult : null;
+                        Console.WriteLine("  StopGOSlove " + line.LineName + ": " + (line.SolveResultManage.IsSolveCorrect && sg != null ? sg.PeriodResults.Count + " stops" : "failed"));
+                        if (sg != null) PrintStops(sg.PeriodResults);
+                    }
+                }
                 // the PPK epochs also as .pos, .gga, .kml and .csv files beside the solution
                 string solution = doc.ProInfo.RinexDirect + Path.GetFileNameWithoutExtension(line.MovObsfileName) + "_ppk_fb.txt";
                 if (File.Exists(solution))
@@ -190,6 +210,11 @@ namespace Example
                     Path.Combine(project, "gis.dat"), out log);
                 Console.WriteLine("  ProcessGISDymFile: " + ret + " " + log.Split('\n')[0]);
             }
+            // the project saved and opened again
+            doc.SaveProject();
+            PostProjectDoc reopened = PostProjectDoc.OpenProject(doc.ProInfo.ProExeFullPath);
+            Console.WriteLine(string.Format("Reopened {0}: {1} files, {2} stations, {3} lines ({4} solved)", Path.GetFileName(doc.ProInfo.ProExeFullPath),
+                reopened.ObsFileList.Count, reopened.StationList.Count, reopened.BaselineList.Count, reopened.BaselineList.FindAll(b => b is StaticLine ? ((StaticLine)b).SolveResultManage.IsHaveSolved : ((DynamicLine)b).SolveResultManage.IsHaveSolved).Count));
             return 0;
         }
 
