@@ -296,6 +296,54 @@ namespace PostProcess
                         }
                     }
                 }
+                // GPS and GLONASS ephemerides are checked after every chunk, outside that chain.
+                if (m_rtcm32._bIs_1019Finished)
+                {
+                    GPSData.NavData[] navs = m_rtcm32.GetGPSNdatas();
+                    for (i = 0; i < navs.Length; i++)
+                    {
+                        if (obsfileheader.NavStartWeek == 0)
+                        {
+                            obsfileheader.NavStartWeek = navs[i].referenceTime.Week;
+                        }
+                        obsfileheader.NavEndWeek = navs[i].referenceTime.Week;
+                        bool bFind = false;
+                        for (j = 0; j < broadcastEphemeris.Count; j++)
+                        {
+                            if (broadcastEphemeris[j].referenceTime.Equals(navs[i].referenceTime) && broadcastEphemeris[j].ulPRN == navs[i].ulPRN)
+                            {
+                                bFind = true;
+                                broadcastEphemeris[j] = navs[i];
+                                break;
+                            }
+                        }
+                        if (!bFind)
+                        {
+                            broadcastEphemeris.Add(navs[i]);
+                        }
+                    }
+                }
+                if (m_rtcm32._bIs_1020Finished)
+                {
+                    GPSData.GLONav[] glonavs = m_rtcm32.GetGLONdatas();
+                    for (i = 0; i < glonavs.Length; i++)
+                    {
+                        bool bFind = false;
+                        for (j = 0; j < GLOEphemeris.Count; j++)
+                        {
+                            if (GLOEphemeris[j].Tb.Equals(glonavs[i].Tb) && GLOEphemeris[j].prn == glonavs[i].prn)
+                            {
+                                bFind = true;
+                                GLOEphemeris[j] = glonavs[i];
+                                break;
+                            }
+                        }
+                        if (!bFind)
+                        {
+                            GLOEphemeris.Add(glonavs[i]);
+                        }
+                    }
+                }
             }
             while (readbytes > 0);
 

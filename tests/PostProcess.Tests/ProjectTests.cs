@@ -59,6 +59,42 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void LoadObsFile_takes_the_ephemerides_of_RTCM_MSM_files_for_single_point_positions_and_their_line()
+        {
+            // msm_BASE.GNS, msm_ROV1.GNS: the header of BASE0750.GNS with banner ver 111.00 (RTCM 3.2 MSM) and
+            // date 2025-06-20, then the 1074, 1005 and 1019 stream of the station, made in tests/data by
+            //   python3 /work/shared/tools/gnss_synth.py --start "2025-06-20 14:00:00" --duration 900 --interval 15 --seed 25 --rtcm BASE --msm --out s_
+            //   python3 /work/shared/tools/gnss_synth.py --start "2025-06-20 14:00:00" --duration 900 --interval 15 --seed 25 --rtcm ROV1 --msm --out s_
+            //   python3 -c "h=open('BASE0750.GNS','rb').read(512).replace(b'ver 96.00 ',b'ver 111.00').replace(b'2024-03-15',b'2025-06-20'); [open('msm_%s.GNS'%s,'wb').write(h+open('s_%s.rtcm3'%s,'rb').read()) for s in ('BASE','ROV1')]"
+            // They are imported under names whose first four letters are the stations'.
+            string dir = TestData.NewTempDir();
+            File.Copy(TestData.File("msm_BASE.GNS"), Path.Combine(dir, "BASE1710.GNS"));
+            File.Copy(TestData.File("msm_ROV1.GNS"), Path.Combine(dir, "ROV11710.GNS"));
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProInfo.SetProPath("p", TestData.NewTempDir());
+
+            doc.LoadObsFile(new[] { new loadfileArg(Path.Combine(dir, "BASE1710.GNS"), ObsFileType.QUADATIA_FORMAT, 1),
+                                    new loadfileArg(Path.Combine(dir, "ROV11710.GNS"), ObsFileType.QUADATIA_FORMAT, 1) });
+
+            Assert.Equal(2, doc.ObsFileList.Count);
+            foreach (ObsFile f in doc.ObsFileList)
+            {
+                Assert.Equal(new DateTime(2025, 6, 20, 14, 0, 0), f.OFileHeader.startTime.datetime);
+                Assert.Equal(60, f.SinglePositionResult.EpochPosResultList.Count);
+                double[] truth = TestData.Station(f.ObsStationName);
+                EpochPosResult avg = f.SinglePositionResult.AverageResult;
+                Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), new SpatialPosition(truth[0], truth[1], truth[2])) < 5);
+            }
+            StaticLine line = Assert.IsType<StaticLine>(Assert.Single(doc.BaselineList));
+            line.SloveStaticLine();
+            StaticSloveFixedResult r = Assert.IsType<StaticSloveFixedResult>(line.SolveResultManage.GetLastResult());
+            double[] a = TestData.Station("BASE"), b = TestData.Station("ROV1");
+            Assert.Equal(b[0] - a[0], r.DX, 2);
+            Assert.Equal(b[1] - a[1], r.DY, 2);
+            Assert.Equal(b[2] - a[2], r.DZ, 2);
+        }
+
+        [Fact]
         public void BeginQulityCheck_reports_use_ratio_and_multipath()
         {
             PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O");
