@@ -605,9 +605,9 @@ namespace PostProcess
                 }
                 else if (obsfileheader.iObsVersion == 5600)
                 {
-                    // This decoder's flags are checked for positions, epochs, and GPS, GLONASS and
-                    // CMP ephemerides only. The Galileo and QZSS lists are not filled in this
-                    // branch.
+                    // This decoder's flags are checked for positions, epochs, GPS, GLONASS and CMP
+                    // ephemerides and the ionosphere model only. The Galileo and QZSS lists are not
+                    // filled in this branch.
                     Code.NovatelDecoderEx decoder = new Code.NovatelDecoderEx();
 
                     int iNum = 0;
@@ -755,6 +755,27 @@ namespace PostProcess
                                         this.obsfileheader.NavStartWeek = tempdatas[i].referenceTime.Week;
                                     }
                                     this.obsfileheader.NavEndWeek = tempdatas[i].referenceTime.Week;
+                                }
+                            }
+                        }
+
+                        if (decoder._bIs_ION_Finished)
+                        {
+                            Code.NFileHeader[] ions = decoder.GetIONdatas();
+                            if (ions.Length > 0)
+                            {
+                                this.obsfileheader.IsHaveIonParameters = true;
+                                this.obsfileheader.IonoAlpha[0] = ions[0].A0;
+                                this.obsfileheader.IonoAlpha[1] = ions[0].A1;
+                                this.obsfileheader.IonoAlpha[2] = ions[0].A2;
+                                this.obsfileheader.IonoAlpha[3] = ions[0].A3;
+                                this.obsfileheader.IonoBeta[0] = ions[0].B0;
+                                this.obsfileheader.IonoBeta[1] = ions[0].B1;
+                                this.obsfileheader.IonoBeta[2] = ions[0].B2;
+                                this.obsfileheader.IonoBeta[3] = ions[0].B3;
+                                if (ions[0].LeapSeconds > 8)
+                                {
+                                    this.ProDoc.ProInfo.UTCLeap = (int)ions[0].LeapSeconds;
                                 }
                             }
                         }

@@ -95,6 +95,26 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void LoadObsFile_takes_the_ionosphere_model_of_a_NovAtel_file_for_its_single_point_positions()
+        {
+            // nov_BASE.GNS: banner ver 56.00, the RINEX of BASE of the session above as RAWEPHEM and RANGE
+            // logs, with an IONUTC log (the model of s_BRDC_GN.rnx, leap 18) after the header, made in tests/data by
+            //   python3 /work/shared/tools/raw/novatel.py s_BASE_GO.rnx s_BRDC_GN.rnx nov_BASE.GNS
+            //   python3 -c "import sys,struct; sys.path.insert(0,'/work/shared/tools/raw'); import novatel as n; d=open('nov_BASE.GNS','rb').read(); b=struct.pack('<8dIIddIIiiI',1.1176e-08,1.4901e-08,-5.9605e-08,-1.1921e-07,1.0445e+05,3.2768e+04,-1.9661e+05,-1.3107e+05,2371,0,0.0,0.0,2371,6,18,18,0); open('nov_BASE.GNS','wb').write(d[:512]+n.log(8,b,2371,482400000)+d[512:])"
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProInfo.SetProPath("p", TestData.NewTempDir());
+
+            doc.LoadObsFile(new[] { new loadfileArg(TestData.File("nov_BASE.GNS"), ObsFileType.QUADATIA_FORMAT, 1) });
+
+            ObsFile f = Assert.Single(doc.ObsFileList);
+            Assert.Equal(60, f.SinglePositionResult.EpochPosResultList.Count);
+            // without the model the heights are about 3 m high
+            double[] truth = TestData.Station("BASE");
+            EpochPosResult avg = f.SinglePositionResult.AverageResult;
+            Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), new SpatialPosition(truth[0], truth[1], truth[2])) < 1);
+        }
+
+        [Fact]
         public void BeginQulityCheck_reports_use_ratio_and_multipath()
         {
             PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O");
