@@ -59,6 +59,62 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void LoadObsFile_takes_the_ephemerides_of_RTCM_MSM_files_for_single_point_positions_and_their_line()
+        {
+            // msm_BASE.GNS, msm_ROV1.GNS: the header of BASE0750.GNS with banner ver 111.00 (RTCM 3.2 MSM) and
+            // date 2025-06-20, then the 1074, 1005 and 1019 stream of the station, made in tests/data by
+            //   python3 /work/shared/tools/gnss_synth.py --start "2025-06-20 14:00:00" --duration 900 --interval 15 --seed 25 --rtcm BASE --msm --out s_
+            //   python3 /work/shared/tools/gnss_synth.py --start "2025-06-20 14:00:00" --duration 900 --interval 15 --seed 25 --rtcm ROV1 --msm --out s_
+            //   python3 -c "h=open('BASE0750.GNS','rb').read(512).replace(b'ver 96.00 ',b'ver 111.00').replace(b'2024-03-15',b'2025-06-20'); [open('msm_%s.GNS'%s,'wb').write(h+open('s_%s.rtcm3'%s,'rb').read()) for s in ('BASE','ROV1')]"
+            // They are imported under names whose first four letters are the stations'.
+            string dir = TestData.NewTempDir();
+            File.Copy(TestData.File("msm_BASE.GNS"), Path.Combine(dir, "BASE1710.GNS"));
+            File.Copy(TestData.File("msm_ROV1.GNS"), Path.Combine(dir, "ROV11710.GNS"));
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProInfo.SetProPath("p", TestData.NewTempDir());
+
+            doc.LoadObsFile(new[] { new loadfileArg(Path.Combine(dir, "BASE1710.GNS"), ObsFileType.QUADATIA_FORMAT, 1),
+                                    new loadfileArg(Path.Combine(dir, "ROV11710.GNS"), ObsFileType.QUADATIA_FORMAT, 1) });
+
+            Assert.Equal(2, doc.ObsFileList.Count);
+            foreach (ObsFile f in doc.ObsFileList)
+            {
+                Assert.Equal(new DateTime(2025, 6, 20, 14, 0, 0), f.OFileHeader.startTime.datetime);
+                Assert.Equal(60, f.SinglePositionResult.EpochPosResultList.Count);
+                double[] truth = TestData.Station(f.ObsStationName);
+                EpochPosResult avg = f.SinglePositionResult.AverageResult;
+                Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), new SpatialPosition(truth[0], truth[1], truth[2])) < 5);
+            }
+            StaticLine line = Assert.IsType<StaticLine>(Assert.Single(doc.BaselineList));
+            line.SloveStaticLine();
+            StaticSloveFixedResult r = Assert.IsType<StaticSloveFixedResult>(line.SolveResultManage.GetLastResult());
+            double[] a = TestData.Station("BASE"), b = TestData.Station("ROV1");
+            Assert.Equal(b[0] - a[0], r.DX, 2);
+            Assert.Equal(b[1] - a[1], r.DY, 2);
+            Assert.Equal(b[2] - a[2], r.DZ, 2);
+        }
+
+        [Fact]
+        public void LoadObsFile_takes_the_ionosphere_model_of_a_NovAtel_file_for_its_single_point_positions()
+        {
+            // nov_BASE.GNS: banner ver 56.00, the RINEX of BASE of the session above as RAWEPHEM and RANGE
+            // logs, with an IONUTC log (the model of s_BRDC_GN.rnx, leap 18) after the header, made in tests/data by
+            //   python3 /work/shared/tools/raw/novatel.py s_BASE_GO.rnx s_BRDC_GN.rnx nov_BASE.GNS
+            //   python3 -c "import sys,struct; sys.path.insert(0,'/work/shared/tools/raw'); import novatel as n; d=open('nov_BASE.GNS','rb').read(); b=struct.pack('<8dIIddIIiiI',1.1176e-08,1.4901e-08,-5.9605e-08,-1.1921e-07,1.0445e+05,3.2768e+04,-1.9661e+05,-1.3107e+05,2371,0,0.0,0.0,2371,6,18,18,0); open('nov_BASE.GNS','wb').write(d[:512]+n.log(8,b,2371,482400000)+d[512:])"
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProInfo.SetProPath("p", TestData.NewTempDir());
+
+            doc.LoadObsFile(new[] { new loadfileArg(TestData.File("nov_BASE.GNS"), ObsFileType.QUADATIA_FORMAT, 1) });
+
+            ObsFile f = Assert.Single(doc.ObsFileList);
+            Assert.Equal(60, f.SinglePositionResult.EpochPosResultList.Count);
+            // without the model the heights are about 3 m high
+            double[] truth = TestData.Station("BASE");
+            EpochPosResult avg = f.SinglePositionResult.AverageResult;
+            Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), new SpatialPosition(truth[0], truth[1], truth[2])) < 1);
+        }
+
+        [Fact]
         public void BeginQulityCheck_reports_use_ratio_and_multipath()
         {
             PostProjectDoc doc = TestData.NewProject(null, "BASE0750.24O");
