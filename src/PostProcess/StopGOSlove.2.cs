@@ -42,9 +42,9 @@ namespace PostProcess
                 }
 
                 //删除流动站或参考站或动态基线中 电离层参数估计出问题的卫星
-                // Mended: isPrnDeleted answers 0 for a deleted satellite (RTKProcess.cs), so == 0
-                // drops it, as RTDSolve does; the first commit had != 0, which dropped every
-                // satellite that was not deleted.
+                // isPrnDeleted answers 0 for a satellite deleted at this epoch (RTKProcess.cs), so a
+                // satellite deleted on the line, in the reference file or in the moving file is
+                // dropped; one that is kept (1) or has no track (-1) stays.
                 for (k = sdObsList[n].prnForSolve.Count - 1; k >= 0; k--)
                 {
                     int Prn = sdObsList[n].prnForSolve[k];
