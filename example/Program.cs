@@ -155,15 +155,17 @@ namespace Example
                 }
                 if (stops != null)
                 {
-                    // the same stops through StopGOSlove, on the epochs GetComData pairs
+                    // the same stops through StopGOSlove, on the epochs GetComData pairs; at 1 s its arcs need
+                    // MinSloveEpoch epochs free of slip flags, and the default of 180 leaves too few on short
+                    // lines, so 60 is asked for as the tests do
+                    line.SolveConfig.MinSloveEpoch = 60;
                     DynamicSlove ds = new DynamicSlove(line);
                     ds.SelectSolveMode();
                     if (ds.GetComData(null, null))
                     {
-                        int solved = line.SolveResultManage.DynamicResultList.Count;
                         ds.RTKSolveLine();
-                        DynamicSloveStopAndGoResult sg = line.SolveResultManage.DynamicResultList.Count > solved ? line.SolveResultManage.GetLastResult() as DynamicSloveStopAndGoResult : null;
-                        Console.WriteLine("  StopGOSlove " + line.LineName + ": " + (line.SolveResultManage.IsSolveCorrect && sg != null ? sg.PeriodResults.Count + " stops" : "failed"));
+                        DynamicSloveStopAndGoResult sg = line.SolveResultManage.IsSolveCorrect ? line.SolveResultManage.GetLastResult() as DynamicSloveStopAndGoResult : null;
+                        Console.WriteLine("  StopGOSlove " + line.LineName + ": " + (sg != null ? sg.PeriodResults.Count + " stops" : "failed"));
                         if (sg != null) PrintStops(sg.PeriodResults);
                     }
                 }
