@@ -70,6 +70,7 @@ namespace Code
         public bool _bIs_1004Finished;
         public bool _bIs_1019Finished;
         public bool _bIs_POSBLHFinished;
+        public DateTime utcDataTime = System.DateTime.UtcNow;
         private byte[] _data = new byte[6000];
         private List<double[]> PosBLHlist = new List<double[]>();
         List<EpochObserv> GNSSObservs = new List<EpochObserv>();
@@ -449,12 +450,9 @@ namespace Code
                             double sqrtA = ((ulong)word1 << 16 | word2) * TWOM19;
                             MACRO_MAKE_EPH_WORD(ref word1, 0, 0, 0, 1, hexEphemeris);
                             int weekNum = word1 >> 6;
-                            // Week numbers below 1200 are lifted by 1024, which handles the 10-bit
-                            // week rollover.
-                            if (weekNum < 1200)
-                            {
-                                weekNum += 1024;
-                            }
+                            // The 10-bit week is taken in the 1024-week period of the data's time
+                            // (utcDataTime).
+                            weekNum += 1024 * ((new GPStime(utcDataTime).Week - weekNum + 512) / 1024);
                             int week = weekNum;
                             MACRO_MAKE_EPH_WORD(ref word1, 0, 1, 0, 2, hexEphemeris);
                             int health = word1 >> 3 & 63;

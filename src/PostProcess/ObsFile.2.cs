@@ -734,6 +734,7 @@ namespace PostProcess
 				}
 
 				AllStarDecoder tpDecoder = new AllStarDecoder();
+				tpDecoder.utcDataTime = obsfileheader.quadatiaTime.datetime;
 
 				do
 				{

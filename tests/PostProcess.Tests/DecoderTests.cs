@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Code;
 using GPSData;
+using Position;
 using Xunit;
 
 namespace PostProcess.Tests
@@ -106,6 +107,44 @@ namespace PostProcess.Tests
             Assert.Single(blh);
             Assert.Equal(30.5 * Math.PI / 180, blh[0][0], 12);
             Assert.Equal(50.0, blh[0][2], 6);
+        }
+
+        /// <summary>
+        /// ast_BASE.GNS: the station BASE of gnss_synth.py --out ast_ --start "2025-06-20 14:00:00"
+        /// --duration 900 --interval 15 --seed 25, written by raw/allstar.py ast_BASE_GO.rnx
+        /// ast_BRDC_GN.rnx ast_BASE.GNS; ast_ROV11710.25O/.25N are its ast_ROV1_GO.rnx and
+        /// ast_BRDC_GN.rnx renamed.
+        /// </summary>
+        [Fact]
+        public void An_AllStar_file_of_2025_keeps_its_date_and_fixes_a_line_with_its_session()
+        {
+            ObsFile f = ImportWithRov1AndSolve("ast_BASE.GNS");
+            Assert.Equal(new DateTime(2025, 6, 20, 14, 0, 0), f.OFileHeader.startTime.datetime);
+        }
+
+        /// <summary>
+        /// Imports a collected-data file of BASE with the RINEX file of ROV1 of its session, checks
+        /// the file's single-point position against the truth and solves their static line.
+        /// </summary>
+        static ObsFile ImportWithRov1AndSolve(string raw)
+        {
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProInfo.SetProPath("p", TestData.NewTempDir());
+            doc.LoadObsFile(new[] { new loadfileArg(TestData.File(raw), ObsFileType.QUADATIA_FORMAT, 1),
+                new loadfileArg(TestData.File("ast_ROV11710.25O"), ObsFileType.RINEX_FORMAT, 1) });
+
+            ObsFile f = doc.ObsFileList[0];
+            double[] a = TestData.Station("BASE"), b = TestData.Station("ROV1");
+            EpochPosResult avg = f.SinglePositionResult.AverageResult;
+            Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), new SpatialPosition(a[0], a[1], a[2])) < 5);
+            StaticLine line = (StaticLine)Assert.Single(doc.BaselineList);
+            line.SloveStaticLine();
+            StaticSloveFixedResult r = Assert.IsType<StaticSloveFixedResult>(line.SolveResultManage.GetLastResult());
+            double sign = line.RefObsfile == f ? 1 : -1;
+            Assert.Equal(sign * (b[0] - a[0]), r.DX, 2);
+            Assert.Equal(sign * (b[1] - a[1]), r.DY, 2);
+            Assert.Equal(sign * (b[2] - a[2]), r.DZ, 2);
+            return f;
         }
 
         /// <summary>A 0x14 position frame as AllStarDecoder reads it: 0x01, 0x14, 0xEB, 34, body, 16-bit sum.</summary>
