@@ -373,13 +373,14 @@ namespace Code
                                     if (blSIReaded && oneObserv.Gpstime.Second >= -0.5 && oneObserv.GpsObsevN.Length > 0)
                                     {
                                         EpochObserv epoch = new EpochObserv();
-                                        // The Observ instance is stored by reference, and
-                                        // oneObserv is reused afterwards. Its GpsObsevN array is
-                                        // replaced with a new one, not changed in place.
+                                        // The Observ instance is stored, and a new one, holding
+                                        // the same time, is filled for the next epoch.
                                         epoch.Gps = oneObserv;
                                         epoch.EpochTime = oneObserv.Gpstime;
                                         GNSSObservs.Add(epoch);
                                         _bIs_1004Finished = true;
+                                        oneObserv = new Observ();
+                                        oneObserv.Gpstime = epoch.EpochTime;
                                     }
                                     int satnum = _MsgLength - 1;
 

@@ -123,6 +123,17 @@ namespace PostProcess.Tests
         }
 
         /// <summary>
+        /// jav_BASE.GNS: raw/javad.py ast_BASE_GO.rnx ast_BRDC_GN.rnx jav_BASE.GNS, on the session of
+        /// ast_BASE.GNS above.
+        /// </summary>
+        [Fact]
+        public void A_Javad_file_keeps_each_epochs_satellites_and_fixes_a_line_with_its_session()
+        {
+            ObsFile f = ImportWithRov1AndSolve("jav_BASE.GNS");
+            Assert.Equal(60, f.SinglePositionResult.EpochPosResultList.Count);
+        }
+
+        /// <summary>
         /// Imports a collected-data file of BASE with the RINEX file of ROV1 of its session, checks
         /// the file's single-point position against the truth and solves their static line.
         /// </summary>
