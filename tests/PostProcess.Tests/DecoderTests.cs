@@ -145,16 +145,10 @@ namespace PostProcess.Tests
                 new loadfileArg(TestData.File("ast_ROV11710.25O"), ObsFileType.RINEX_FORMAT, 1) });
 
             ObsFile f = doc.ObsFileList[0];
-            double[] a = TestData.Station("BASE"), b = TestData.Station("ROV1");
+            double[] a = TestData.Station("BASE");
             EpochPosResult avg = f.SinglePositionResult.AverageResult;
             Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), new SpatialPosition(a[0], a[1], a[2])) < 5);
-            StaticLine line = (StaticLine)Assert.Single(doc.BaselineList);
-            line.SloveStaticLine();
-            StaticSloveFixedResult r = Assert.IsType<StaticSloveFixedResult>(line.SolveResultManage.GetLastResult());
-            double sign = line.RefObsfile == f ? 1 : -1;
-            Assert.Equal(sign * (b[0] - a[0]), r.DX, 2);
-            Assert.Equal(sign * (b[1] - a[1]), r.DY, 2);
-            Assert.Equal(sign * (b[2] - a[2]), r.DZ, 2);
+            TestData.AssertStaticLineFixesToTruth(doc);
             return f;
         }
 

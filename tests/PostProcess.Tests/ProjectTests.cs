@@ -85,13 +85,7 @@ namespace PostProcess.Tests
                 EpochPosResult avg = f.SinglePositionResult.AverageResult;
                 Assert.True(SpatialPosition.Distance(new GeoPosition(avg.b, avg.l, avg.h).ConvertToSpatialPosition(), new SpatialPosition(truth[0], truth[1], truth[2])) < 5);
             }
-            StaticLine line = Assert.IsType<StaticLine>(Assert.Single(doc.BaselineList));
-            line.SloveStaticLine();
-            StaticSloveFixedResult r = Assert.IsType<StaticSloveFixedResult>(line.SolveResultManage.GetLastResult());
-            double[] a = TestData.Station("BASE"), b = TestData.Station("ROV1");
-            Assert.Equal(b[0] - a[0], r.DX, 2);
-            Assert.Equal(b[1] - a[1], r.DY, 2);
-            Assert.Equal(b[2] - a[2], r.DZ, 2);
+            TestData.AssertStaticLineFixesToTruth(doc);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using GPSData;
+using Xunit;
 
 namespace PostProcess.Tests
 {
@@ -51,6 +52,19 @@ namespace PostProcess.Tests
             }
             doc.LoadObsFile(args.ToArray());
             return doc;
+        }
+
+        /// <summary>Solves the project's one static line, of BASE and ROV1 in either direction, and checks that it fixes to their true vector.</summary>
+        public static void AssertStaticLineFixesToTruth(PostProjectDoc doc)
+        {
+            StaticLine line = Assert.IsType<StaticLine>(Assert.Single(doc.BaselineList));
+            line.SloveStaticLine();
+            StaticSloveFixedResult r = Assert.IsType<StaticSloveFixedResult>(line.SolveResultManage.GetLastResult());
+            double[] a = Station("BASE"), b = Station("ROV1");
+            double sign = line.MovObsfile.ObsStationName == "ROV1" ? 1 : -1;
+            Assert.Equal(sign * (b[0] - a[0]), r.DX, 2);
+            Assert.Equal(sign * (b[1] - a[1]), r.DY, 2);
+            Assert.Equal(sign * (b[2] - a[2]), r.DZ, 2);
         }
 
         public static string NewTempDir()
