@@ -345,6 +345,13 @@ namespace Code
                                                 continue;
                                             }
                                         }
+                                        else
+                                        {
+                                            // No usable phase: keep the code range with L1 = 0 and
+                                            // leave this PRN's rollover state untouched.
+                                            obsList.Add(obs);
+                                            continue;
+                                        }
                                         int prn = obs.Prn;
                                         //相位溢出控制
                                         if (ppiEpo[prn] >= 0)
