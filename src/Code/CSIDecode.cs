@@ -100,6 +100,8 @@ namespace Code
                 // Same overflow handling as ParseByte, applied per byte so a large array cannot
                 // overrun _data before decode runs.
                 if (_datalength > 4800)
+                    decode();
+                if (_datalength > 4800)
                 {
                     for (int j = 0; j < 1000; j++)
                     {
