@@ -62,8 +62,10 @@ namespace Code
                 }
 
             }
-            // Adds 1024, so only weeks in the second 1024-week cycle come out correct.
-            int week = (int)(Bits.bitsToUInt(Bits.subset(bits, 8, 10))) + 1024;
+            // The 10-bit week is resolved to the 1024-week cycle nearest the current GPS week.
+            int week = (int)(Bits.bitsToUInt(Bits.subset(bits, 8, 10)));
+            int nowWeek = (int)((DateTime.UtcNow - new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc)).TotalDays / 7);
+            week += (nowWeek - week + 512) / 1024 * 1024;
 
             long l2code = Bits.bitsToUInt(Bits.subset(bits, 18, 2));
             int svacc = (int)Bits.bitsToUInt(Bits.subset(bits, 20, 4));
