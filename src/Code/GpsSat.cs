@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 
 namespace Code
 {
@@ -58,7 +59,7 @@ namespace Code
             if (tmp >= 100) tmp -= 100;
 
             // DateTime.Second is a whole number, so the seconds field always ends in .0.
-            string t1 = string.Format("{0,-02:d2} {1,-02:00} {2,02:d} {3,2:d} {4,2:d} {5,2:d} {6,4:0.0} {7,19:e11} {8,19:e11} {9,19:e11}",
+            string t1 = string.Format(CultureInfo.InvariantCulture, "{0,-02:d2} {1,-02:00} {2,02:d} {3,2:d} {4,2:d} {5,2:d} {6,4:0.0} {7,19:e11} {8,19:e11} {9,19:e11}",
                 this.Prn, tmp, this.TOC.Month, this.TOC.Day, this.TOC.Hour, this.TOC.Minute, (float)this.TOC.Second, this.Clockd, this.Clockv, this.Clocka);
 
             // The e11 format writes a three-digit exponent, such as 1.50000000000e+003. Dropping
@@ -68,39 +69,39 @@ namespace Code
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
 
-            t1 = string.Format("    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.IODE, this.Crs, this.deltan, this.M0);
+            t1 = string.Format(CultureInfo.InvariantCulture, "    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.IODE, this.Crs, this.deltan, this.M0);
             t1 = t1.Replace("e+0", "D+");
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
 
-            t1 = string.Format("    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.Cuc, this.E, this.Cus, this.sA);
+            t1 = string.Format(CultureInfo.InvariantCulture, "    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.Cuc, this.E, this.Cus, this.sA);
             t1 = t1.Replace("e+0", "D+");
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
 
-            t1 = string.Format("    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.TOE, this.Cic, this.Omega, this.Cis);
+            t1 = string.Format(CultureInfo.InvariantCulture, "    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.TOE, this.Cic, this.Omega, this.Cis);
             t1 = t1.Replace("e+0", "D+");
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
 
-            t1 = string.Format("    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.I0, this.Crc, this.W, this.Omegadot);
+            t1 = string.Format(CultureInfo.InvariantCulture, "    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.I0, this.Crc, this.W, this.Omegadot);
             t1 = t1.Replace("e+0", "D+");
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
 
-            t1 = string.Format("    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.Idot, this.L2, this.GpsWeek, this.L2P);
+            t1 = string.Format(CultureInfo.InvariantCulture, "    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.Idot, this.L2, this.GpsWeek, this.L2P);
             t1 = t1.Replace("e+0", "D+");
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
 
-            t1 = string.Format("    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.SateN, this.SateHealth, this.TGD, this.IODC);
+            t1 = string.Format(CultureInfo.InvariantCulture, "    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.SateN, this.SateHealth, this.TGD, this.IODC);
             t1 = t1.Replace("e+0", "D+");
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
 
             // Only the transmission time carries data on the last line; the other three fields are
             // written as zero.
-            t1 = string.Format("    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.Tom, 0, 0, 0);
+            t1 = string.Format(CultureInfo.InvariantCulture, "    {0,19:e11} {1,19:e11} {2,19:e11} {3,19:e11}", this.Tom, 0, 0, 0);
             t1 = t1.Replace("e+0", "D+");
             t1 = t1.Replace("e-0", "D-");
             fs.WriteLine(t1);
@@ -157,7 +158,7 @@ namespace Code
             tmp.tom = this.Tom;
 
             // The reference time is built from the week and TOE, not from TOC. FromNavData reads
-            // TOC back from this value, so a round trip leaves TOC at the TOE epoch.
+            // TOC back from lWeek and lToc instead.
             tmp.referenceTime = new GPSData.GPStime((int)tmp.ulRefWeek, tmp.lToe);
 
             return tmp;
@@ -166,7 +167,7 @@ namespace Code
         public void FromNavData(GPSData.NavData nav)
         {
             this.Prn = (Int16)nav.ulPRN;
-            this.TOC = nav.referenceTime.datetime;
+            this.TOC = new GPSData.GPStime((int)nav.lWeek, nav.lToc).datetime;
 
             this.Clocka = nav.dAf2;
             this.Clockv = nav.dAf1;
