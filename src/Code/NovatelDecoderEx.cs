@@ -128,6 +128,11 @@ namespace Code
                     {
                         UInt32 messageCrc = System.BitConverter.ToUInt32(Buffer, i + (int)messageLength);
                         ulong crcCalculated32 = CalculateBlockCRC32_2((uint)(i - headerLength), headerLength + messageLength, Buffer);
+                        if (messageCrc != crcCalculated32)
+                        {
+                            i -= (int)headerLength;
+                            continue;
+                        }
                         UInt32 SatID = System.BitConverter.ToUInt32(Buffer, i); i += 4;
                         UInt32 SatSys = System.BitConverter.ToUInt32(Buffer, i); i += 4;
                         double SatPrecison = System.BitConverter.ToDouble(Buffer, i); i += 8;
@@ -219,6 +224,11 @@ namespace Code
                     {
                         UInt32 messageCrc = System.BitConverter.ToUInt32(Buffer, i + (int)messageLength);
                         ulong crcCalculated32 = CalculateBlockCRC32_2((uint)(i - headerLength), headerLength + messageLength, Buffer);
+                        if (messageCrc != crcCalculated32)
+                        {
+                            i -= (int)headerLength;
+                            continue;
+                        }
                         int PrnCode = System.BitConverter.ToInt16(Buffer, i);
                         i += 12;
 
@@ -277,7 +287,7 @@ namespace Code
                         double SqrtA = ((ulong)ushortHigh << 16 | ushortLow) * TWOM19;
 
                         linkByteToUshot(ref ushortHigh, 0, 1, 0, 2, subframes);
-                        int SatHealth = (ushortHigh >> 3) & 63;
+                        int SatHealth = (ushortHigh >> 2) & 63;
                         if (SatHealth == 32)
                             SatHealth = -1;
 
@@ -400,6 +410,11 @@ namespace Code
                     {
                         UInt32 messageCrc = System.BitConverter.ToUInt32(Buffer, i + (int)messageLength);
                         ulong crcCalculated32 = CalculateBlockCRC32_2((uint)(i - headerLength), headerLength + messageLength, Buffer);
+                        if (messageCrc != crcCalculated32)
+                        {
+                            i -= (int)headerLength;
+                            continue;
+                        }
                         int PrnCode = System.BitConverter.ToInt16(Buffer, i);
                         int FreqChannel = System.BitConverter.ToInt16(Buffer, i + 2);
 
@@ -463,6 +478,11 @@ namespace Code
                     {
                         UInt32 messageCrc = System.BitConverter.ToUInt32(Buffer, i + (int)messageLength);
                         ulong crcCalculated32 = CalculateBlockCRC32_2((uint)(i - headerLength), headerLength + messageLength, Buffer);
+                        if (messageCrc != crcCalculated32)
+                        {
+                            i -= (int)headerLength;
+                            continue;
+                        }
                         double a0 = System.BitConverter.ToDouble(Buffer, i); i += 8;
                         double a1 = System.BitConverter.ToDouble(Buffer, i); i += 8;
                         double a2 = System.BitConverter.ToDouble(Buffer, i); i += 8;
@@ -507,6 +527,11 @@ namespace Code
                         ulong crcexpression = CalculateBlockCRC32(Buffer, (int)(i - headerLength), (int)(headerLength + messageLength));
 
                         crcCalculated32 += 10;
+                        if (messageCrc != crcexpression)
+                        {
+                            i -= (int)headerLength;
+                            continue;
+                        }
 
                         List<GpsObsev> gpsObsevs = new List<GpsObsev>();
                         gpsObsevs.Clear();
@@ -569,7 +594,7 @@ namespace Code
                                 //新号系统卫星编码从38开始，采用下列版本，防止卫星重复
                                 signaltype &= 0x3f;
 
-                                locktime = (Buffer[i + 18] << 13) + (Buffer[i + 19] << 5) + (Buffer[i + 20] & 0x1F);
+                                locktime = Buffer[i + 18] + (Buffer[i + 19] << 8) + ((Buffer[i + 20] & 0x1F) << 16);
                                 locktime /= 32;
 
                                 //read doppler data
@@ -689,6 +714,12 @@ namespace Code
                                     L1 -= 999999999;
                                 else if (L1 < -999999999)
                                     L1 += 999999999;
+                                // Unlocked phase and code are stored as missing, after the rollover
+                                // rebuild, which needs the raw code and ADR.
+                                if (tracktype_L1 == 0)
+                                    L1 = 0;
+                                if (tracktype_L2 == 0)
+                                    C1 = 0;
 
                                 IsNewest_SatSys = true;
                                 if (signaltype <= 0)
@@ -869,6 +900,11 @@ namespace Code
                         ulong crcCalculated32 = CalculateBlockCRC32_2((uint)(i - headerLength), headerLength + messageLength, Buffer);
 
                         ulong crcexpression = CalculateBlockCRC32(Buffer, (int)(i - headerLength), (int)(headerLength + messageLength));
+                        if (messageCrc != crcexpression)
+                        {
+                            i -= (int)headerLength;
+                            continue;
+                        }
 
                         List<GpsObsev> gpsObsevs = new List<GpsObsev>();
                         gpsObsevs.Clear();
@@ -916,7 +952,7 @@ namespace Code
                                 // Decode the trackstatus
                                 Int32 SignalInfo = System.BitConverter.ToInt32(Buffer, i);
                                 i += 4;
-                                byte triackstatus = (byte)(SignalInfo & 0x1F);
+                                byte triackstatus = (byte)((SignalInfo >> 21) & 0x1F);
                                 byte tracktype_L1 = (byte)((SignalInfo & 0x0400) >> 10);
                                 if (tracktype_L1 == 0)
                                     L1 = 0;
@@ -966,7 +1002,7 @@ namespace Code
 
                                 oneobserv.Prn = (short)positINFO;
 
-                                if (triackstatus == 4)
+                                if (triackstatus == 0 || triackstatus == 4)
                                 {
                                     oneobserv.L1 = -L1;
                                     oneobserv.C1 = C1;
@@ -974,7 +1010,7 @@ namespace Code
                                     oneobserv.D1 = D1;
                                     oneobserv.Locktime1 = (int)lockTime;
                                 }
-                                else if (triackstatus == 11)
+                                else if (triackstatus == 1 || triackstatus == 5 || triackstatus == 9 || triackstatus == 17)
                                 {
                                     oneobserv.L2 = -L1;
                                     oneobserv.P2 = C1;
