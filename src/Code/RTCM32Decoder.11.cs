@@ -306,7 +306,7 @@ namespace Code
                     // instead of 2^-29. Dividing by the band wavelength further down turns the
                     // result into cycles.
                     double nGloPhase = (nRough_3ms[i] + nExtendedsatelliteinfo[i] / Math.Pow(2, 10) + nFinephaserange[i, j] / Math.Pow(2, 31)) * 299792458.0 / 1000;
-                    double nGLOLockTimeIndicator = nCNR1ms[i, j];
+                    double nGLOLockTimeIndicator = nCNR1ms[i, j] * 0.0625;
                     // Rough rate plus fine rate in units of 0.0001 gives the rate in m/s. Example:
                     // rough -250 and fine 1234 give -249.8766 m/s. It is divided by the band
                     // wavelength before being stored in D1 or D2.
@@ -344,7 +344,7 @@ namespace Code
                                 glo.L1A = nGloPhase / WAVEGLO1;
                                 glo.S1A = nGLOLockTimeIndicator;
                                 glo.Ch1A = chTTT;
-                                glo.D1 = L / WAVEGLO1;
+                                glo.D1 = -L / WAVEGLO1;
                             }
                             else
                             {
@@ -352,7 +352,7 @@ namespace Code
                                 glo.L1 = nGloPhase / WAVEGLO1;
                                 glo.S1 = nGLOLockTimeIndicator;
                                 glo.Ch1 = chTTT;
-                                glo.D1 = L / WAVEGLO1;
+                                glo.D1 = -L / WAVEGLO1;
                             }
                         }
                         else if (gloSigMask[2] == lists[j] || gloSigMask[3] == lists[j])
@@ -375,7 +375,7 @@ namespace Code
                                 glo.L2A = nGloPhase / WAVEGLO2;
                                 glo.S2A = nGLOLockTimeIndicator;
                                 glo.Ch2A = chTTT;
-                                glo.D2 = L / WAVEGLO2;
+                                glo.D2 = -L / WAVEGLO2;
                             }
                             else
                             {
@@ -383,7 +383,7 @@ namespace Code
                                 glo.L2 = nGloPhase / WAVEGLO2;
                                 glo.S2 = nGLOLockTimeIndicator;
                                 glo.Ch2 = chTTT;
-                                glo.D2 = L / WAVEGLO2;
+                                glo.D2 = -L / WAVEGLO2;
                             }
                         }
                     }
