@@ -316,7 +316,7 @@ namespace Code {
                             _gnssSatelliteRoughRange = 0;
                         if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
                             _phaseRangeData = 0;
-                        Channel Ch = GetGPSCode(gnssSignalNumber[j]);
+                        Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C5 = _gnssSatelliteRoughRange;
                         GalGPS.L5 = _phaseRangeData / 0.25482804879085386;
                         GalGPS.Ch5 = Ch;
