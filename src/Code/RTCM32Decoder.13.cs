@@ -616,7 +616,7 @@ namespace Code
                             obs.S5 = signal_cno;
                             obs.Ch5 = code;
                         }
-                        else if (sigVcs[i] == gpsSigMask[10] || (sigVcs[i] == gpsSigMask[11]) || (sigVcs[i] == gpsSigMask[12]))
+                        else if (sigVcs[i] == galSigMask[10] || (sigVcs[i] == galSigMask[11]) || (sigVcs[i] == galSigMask[12]))
                         {
                             if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
                             {
@@ -632,7 +632,7 @@ namespace Code
                             obs.S7 = signal_cno;
                             obs.Ch7 = code;
                         }
-                        else if (sigVcs[i] == gpsSigMask[13] || (sigVcs[i] == gpsSigMask[14]) || (sigVcs[i] == gpsSigMask[15]))
+                        else if (sigVcs[i] == galSigMask[13] || (sigVcs[i] == galSigMask[14]) || (sigVcs[i] == galSigMask[15]))
                         {
                             if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
                             {
