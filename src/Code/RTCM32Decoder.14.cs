@@ -311,10 +311,10 @@ namespace Code
                    // Phase uses the same rough range but a 2^-31 ms fine scale. The result is also
                    // in metres before division by the wavelength.
                    tempPhas = ((u16PseuRangeInt[i] + u16ExGLOFrequency[i] / Math.Pow(2, 10) + u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) * 299792458d) / 1000;
-                   tempCNR = u16CNR[i, j];
+                   tempCNR = u16CNR[i, j] / 16.0;
                    // The rate adds the per-satellite integer rate and the per-cell fine rate in
                    // units of 1e-4.
-                   tempDop = ((double)u16PhaseRangeRate[i] + (double)u16PhaseRangeRateRate[i, j] * Math.Pow(10, -4));
+                   tempDop = -((double)u16PhaseRangeRate[i] + (double)u16PhaseRangeRateRate[i, j] * Math.Pow(10, -4));
                    // A cell with both fine parts at zero is skipped, so no observation slot is
                    // written for it.
                    if (u32RangeFinePart[i, j] != 0 || u32PhaseRangeFinePart[i, j] != 0)
