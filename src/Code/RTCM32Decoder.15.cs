@@ -24,7 +24,7 @@ namespace Code
 				int obsum = GNSSObservs[i].Gps.obsnum + GNSSObservs[i].Glo.obsnum + GNSSObservs[i].Cmp.obsnum + GNSSObservs[i].Gal.obsnum;
 				// Seconds use seven decimals. The "0" after the time is a fixed flag field,
 				// followed by the satellite count.
-				string head = "> " + GNSSObservs[i].EpochTime.datetime.Year.ToString() + " " + GNSSObservs[i].EpochTime.datetime.Month.ToString("D2") + " " + GNSSObservs[i].EpochTime.datetime.Day.ToString("D2") + " " + GNSSObservs[i].EpochTime.datetime.Hour.ToString("D2") + " " + GNSSObservs[i].EpochTime.datetime.Minute.ToString("D2") + " " + GNSSObservs[i].EpochTime.datetime.Second.ToString("F7") + "  0 " + obsum.ToString();
+				string head = "> " + GNSSObservs[i].EpochTime.datetime.Year.ToString() + " " + GNSSObservs[i].EpochTime.datetime.Month.ToString("D2") + " " + GNSSObservs[i].EpochTime.datetime.Day.ToString("D2") + " " + GNSSObservs[i].EpochTime.datetime.Hour.ToString("D2") + " " + GNSSObservs[i].EpochTime.datetime.Minute.ToString("D2") + " " + (GNSSObservs[i].EpochTime.datetime.Second + (GNSSObservs[i].EpochTime.datetime.Ticks % System.TimeSpan.TicksPerSecond) / (double)System.TimeSpan.TicksPerSecond).ToString("F7") + "  0 " + obsum.ToString();
 
 				sw.WriteLine("{0}", head);
 				for (int j = 0; j < GNSSObservs[i].Gps.obsnum; j++)
