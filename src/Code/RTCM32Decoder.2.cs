@@ -444,8 +444,11 @@ namespace Code
                                 obj.P1 = composedMs;
                                 obj.Ch1A = p1C;
                             }
-                            obj.C1 = composedMs;
-                            obj.Ch1 = p1C;
+                            else
+                            {
+                                obj.C1 = composedMs;
+                                obj.Ch1 = p1C;
+                            }
                         }
                         // 2 L2
                         else if (SignalMask_[i] == this.gpsSigMask[3] ||
@@ -467,8 +470,11 @@ namespace Code
                                 obj.C2A = composedMs;
                                 obj.Ch2A = p2Ch;
                             }
-                            obj.P2 = composedMs;
-                            obj.Ch2 = p2Ch;
+                            else
+                            {
+                                obj.P2 = composedMs;
+                                obj.Ch2 = p2Ch;
+                            }
                         }
                         // 5 L5
                         else if (SignalMask_[i] == this.gpsSigMask[9] ||
@@ -487,8 +493,11 @@ namespace Code
                                 obj.P5A = composedMs;
                                 obj.Ch5A = p5Ch;
                             }
-                            obj.P5 = composedMs;
-                            obj.Ch5 = p5Ch;
+                            else
+                            {
+                                obj.P5 = composedMs;
+                                obj.Ch5 = p5Ch;
+                            }
                         }
                     }
                 }
