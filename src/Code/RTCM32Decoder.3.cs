@@ -269,11 +269,16 @@ namespace Code
             // Milliseconds to seconds. For example, 345600000 becomes 345600.0 s of week.
             obstime.Second = timestap / 1000.0;
             // In real-time mode, a gap of more than half a week (302400 s) between the message
-            // time and the clock is taken to mean the epoch belongs to the previous week. For
-            // example, the clock at second 10 and a message at 604790 gives week-1.
-            if (isReal && Math.Abs(obstime.Second - castedtime.Second) > 302400)
+            // time and the clock is taken to mean the epoch belongs to the adjacent week. For
+            // example, the clock at second 10 and a message at 604790 gives week-1, and the
+            // clock at 604790 and a message at second 10 gives week+1.
+            if (isReal && obstime.Second - castedtime.Second > 302400)
             {
                 obstime.Week--;
+            }
+            else if (isReal && castedtime.Second - obstime.Second > 302400)
+            {
+                obstime.Week++;
             }
             // A new time of week starts a new epoch. GPS observations collected for an earlier
             // time that never got an end flag are discarded.
@@ -707,11 +712,15 @@ namespace Code
             }
             obstime.Week = castedtime.Week;
             obstime.Second = time_stap / 1000.0;
-            // More than 302400 s from the clock means the epoch belongs to the previous week, in
-            // real-time mode only.
-            if (isReal && Math.Abs(obstime.Second - castedtime.Second) > 302400)
+            // More than 302400 s from the clock means the epoch belongs to the previous or next
+            // week, in real-time mode only.
+            if (isReal && obstime.Second - castedtime.Second > 302400)
             {
                 obstime.Week--;
+            }
+            else if (isReal && castedtime.Second - obstime.Second > 302400)
+            {
+                obstime.Week++;
             }
             // A changed time of week discards MSM4 GPS observations from an unfinished earlier
             // epoch.
