@@ -300,10 +300,12 @@ namespace Code
                 curObsTime.Week = curUTC.Week;
                 curObsTime.Second = epochTime / 1000.0;
                 // If the message's time of week is more than half a week (302400 s) away from the
-                // clock, the epoch is taken to belong to the previous week. This only happens in
-                // real-time mode.
-                if (isReal && Math.Abs(curObsTime.Second - curUTC.Second) > 604800 / 2)
+                // clock, the epoch is taken to belong to the neighbouring week on that side. This
+                // only happens in real-time mode.
+                if (isReal && curObsTime.Second - curUTC.Second > 604800 / 2)
                     curObsTime.Week = curObsTime.Week - 1;
+                else if (isReal && curUTC.Second - curObsTime.Second > 604800 / 2)
+                    curObsTime.Week = curObsTime.Week + 1;
 
                 // When the time of week changes by 1 microsecond or more, a new epoch has started,
                 // so satellites gathered for the old one are dropped.
@@ -323,8 +325,9 @@ namespace Code
                         double fC = (DF397[i] + DF419[i] / Math.Pow(2.0, 10) + DF400[i, j] / (double)Math.Pow(2, 24)) * 299792458 / 1000;
                         double fP = (DF397[i] + DF419[i] / Math.Pow(2.0, 10) + DF398_2[i, j] / (double)Math.Pow(2, 29)) * 299792458 / 1000; ;
                         double tempCno = DF507[i, j];//载噪比
-                        // Rough rate plus fine rate, in m/s.
-                        double tempD = DF405[i, j] * 0.0001 + DF399[i];//相位距离变化率
+                        // Rough rate plus fine rate, in m/s, negated so that the Doppler below is
+                        // positive for an approaching satellite.
+                        double tempD = -(DF405[i, j] * 0.0001 + DF399[i]);//相位距离变化率
                         // A cell whose fine values are both zero, such as an empty cell, adds
                         // nothing to the observation.
                         if (DF400[i, j] != 0 || DF398_2[i, j] != 0)
@@ -697,9 +700,12 @@ namespace Code
                     curUTC = new GPSData.GPStime(utcDataTime.AddSeconds(leapSeconds));
                 curObsTime.Week = curUTC.Week;
                 curObsTime.Second = epochTime / 1000.0;
-                // The same half-week rollback as in MSM5, applied in real-time mode only.
-                if (isReal && Math.Abs(curObsTime.Second - curUTC.Second) > 604800 / 2)
+                // A gap of more than half a week puts the epoch in the neighbouring week on that
+                // side, in real-time mode only.
+                if (isReal && curObsTime.Second - curUTC.Second > 604800 / 2)
                     curObsTime.Week = curObsTime.Week - 1;
+                else if (isReal && curUTC.Second - curObsTime.Second > 604800 / 2)
+                    curObsTime.Week = curObsTime.Week + 1;
 
                 // MSM6 keeps its own last epoch time and lists, so MSM5 and MSM6 messages never
                 // merge into one epoch.
