@@ -308,7 +308,7 @@ namespace Code
                     // Phase range uses the same rough parts, but the fine phase is scaled by
                     // 2^-31.
                     double psedoPhaseRj = (roughRage[i] + roughPsedoCarrRanRng[i] / Math.Pow(2, 10) + carrRng[i, j] / Math.Pow(2, 31)) * 2.99792458e+8 / 1e3;
-                    double ssi = numSig[i, j];
+                    double ssi = numSig[i, j] / 16.0;
                     // Phase range rate is the rough value plus the fine value × 0.0001.
                     double CPhaseRateRange = roughPhaseRateRange[i] + phaseRange[i, j] * 0.0001;
                     // A cell where both fine values are 0 is skipped, so absent cells leave the
@@ -624,16 +624,18 @@ namespace Code
                                 phaseRj = 0;
                             }
                             Channel chl = GetBDSCode(sigList[j]);
-                            // Unlike the GPS path, the primary C1 is overwritten on every matching
-                            // signal. The earlier value is kept in P1 only when C1 was already
-                            // non-zero.
+                            // As in the GPS path, the first matching signal fills C1. A later one
+                            // goes to P1 only when C1 was already non-zero.
                             if (tmpCmpObsev.C1 != 0)
                             {
                                 tmpCmpObsev.P1 = phaseRj;
                                 tmpCmpObsev.Ch1A = chl;
                             }
-                            tmpCmpObsev.C1 = phaseRj;
-                            tmpCmpObsev.Ch1 = chl;
+                            else
+                            {
+                                tmpCmpObsev.C1 = phaseRj;
+                                tmpCmpObsev.Ch1 = chl;
+                            }
                         }
                         else if (sigList[j] == bdSigMask[3] ||
                             sigList[j] == bdSigMask[4] ||
@@ -649,8 +651,11 @@ namespace Code
                                 tmpCmpObsev.P5A = phaseRj;
                                 tmpCmpObsev.Ch5A = chl;
                             }
-                            tmpCmpObsev.P5 = phaseRj;
-                            tmpCmpObsev.Ch5 = chl;
+                            else
+                            {
+                                tmpCmpObsev.P5 = phaseRj;
+                                tmpCmpObsev.Ch5 = chl;
+                            }
                         }
                         else if (sigList[j] == bdSigMask[6] ||
                             sigList[j] == bdSigMask[7] ||
@@ -666,8 +671,11 @@ namespace Code
                                 tmpCmpObsev.C2A = phaseRj;
                                 tmpCmpObsev.Ch2A = chl;
                             }
-                            tmpCmpObsev.P2 = phaseRj;
-                            tmpCmpObsev.Ch2 = chl;
+                            else
+                            {
+                                tmpCmpObsev.P2 = phaseRj;
+                                tmpCmpObsev.Ch2 = chl;
+                            }
                         }
                     }
                 }
