@@ -313,7 +313,7 @@ namespace Code
                             // treated as the marker for an invalid fine pseudorange, and the range
                             // is zeroed. A 15-bit signed field reaches that magnitude only at
                             // -16384.
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
@@ -321,7 +321,7 @@ namespace Code
                             // A raw value of magnitude 2097152 (2^-8 ms at the 2^-29 scale) is the
                             // invalid marker for the 22-bit fine phase range, which reaches it
                             // only at -2097152. The phase is zeroed.
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
