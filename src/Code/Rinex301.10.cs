@@ -347,7 +347,7 @@ namespace Code
             // Second = 200000 gives day = 2, so Tk + 172800 is written.
             int day = (int)(one.referenceTime.Second / 86400);
             string text = "";
-            text = string.Format("R{0,2}", one.prn);
+            text = string.Format("R{0:00}", one.prn);
             text = text + theTime.ToString(" yyyy MM dd HH mm ss");
             text = text + GetEString(one.TauN);
             text = text + GetEString(one.GammaN);
