@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GPSData;
 
@@ -235,7 +236,7 @@ namespace Code
                 {
                     str = "C1" + code1[i];
                     str2 = "C2" + code1[i];
-                    if (obstype.Contains(str) || obstype.Contains(str2) && flag == 0)
+                    if ((obstype.Contains(str) || obstype.Contains(str2)) && flag == 0)
                     {
                         // The code numbered 2 is tried first. The one numbered 1 is used only when
                         // the 2 code is not listed, so if both are present the 2 value wins.
@@ -647,9 +648,9 @@ namespace Code
                     ind = obstype.IndexOf(str);
                     if (ind >= 0 && (!(val[ind] == 0.0)))
                     {
-                        // The channel is derived from the full observation code. GetChannel looks
-                        // at its first character, which is the observation type letter.
-                        ch = GetChannel(str);
+                        // The channel is derived from the attribute letter of the observation
+                        // code, passed first and followed by the band digit.
+                        ch = GetChannel(str.Substring(2) + str[1]);
                         return val[ind];
                     }
                 }
@@ -955,11 +956,11 @@ namespace Code
                 {
                     return false;
                 }
-                // The fields are parsed with the current culture, so the decimal separator in the
-                // seconds field follows the machine's locale.
+                // The seconds field is parsed with the invariant culture, so its decimal separator
+                // is always a dot whatever the machine's locale.
                 int year = int.Parse(temp[0]), month = int.Parse(temp[1]), day = int.Parse(temp[2]);
                 int hour = int.Parse(temp[3]), minute = int.Parse(temp[4]);
-                double second = double.Parse(temp[5]);
+                double second = double.Parse(temp[5], CultureInfo.InvariantCulture);
                 // time is replaced only after all six fields parse. On a false return it keeps its
                 // previous value, unless the GPStime constructor itself throws.
                 time = new GPStime(year, month, day, hour, minute, second);
