@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GPSData;
 
 /// <summary>
@@ -57,10 +58,10 @@ namespace Code
                         // 1.118E-08. The four 12-character fields are read at columns 6, 18, 30
                         // and 42. A short or malformed line throws out of the header loop to the
                         // outer catch, and the load returns false.
-                        nfileHeader.A0 = double.Parse(line.Substring(6, 12).Replace("D", "E"));
-                        nfileHeader.A1 = double.Parse(line.Substring(18, 12).Replace("D", "E"));
-                        nfileHeader.A2 = double.Parse(line.Substring(30, 12).Replace("D", "E"));
-                        nfileHeader.A3 = double.Parse(line.Substring(42, 12).Replace("D", "E"));
+                        nfileHeader.A0 = double.Parse(line.Substring(6, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A1 = double.Parse(line.Substring(18, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A2 = double.Parse(line.Substring(30, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A3 = double.Parse(line.Substring(42, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf("IONOSPHERIC CORR") != -1 && line.IndexOf("GPSB") != -1)
                     {
