@@ -249,8 +249,8 @@ namespace Code
                     }
                 }
                 // A segment with no epochs writes no site records and no trailing static data.
-                // Epochs between this segment and the next are then skipped for this index.
-                if (tempepoch.Count == 0) continue;
+                // Epochs between this segment and the next are still written below.
+                if (tempepoch.Count == 0) goto writeStatic302;
                 double sec1;
                 DateTime dt = info.starttime.ConvertToDatetime(out sec1);
                 // The event line follows the RINEX 3 epoch layout: "> yyyy mm dd hh mm" plus
@@ -304,6 +304,7 @@ namespace Code
                 tempepoch = new List<GPSData.EpochObserv>();
                 #endregion
                 #region 输出动态后面段静态段
+                writeStatic302:
                 if (nextinfo != null)
                 {
                     for (int j = 0; j < data.Length; j++)
@@ -437,7 +438,7 @@ namespace Code
                         tempepoch.Add(data[j]);
                     }
                 }
-                if (tempepoch.Count == 0) continue;
+                if (tempepoch.Count == 0) goto writeStatic304;
                 double sec1;
                 DateTime dt = info.starttime.ConvertToDatetime(out sec1);
                 string str = string.Format("> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
@@ -481,6 +482,7 @@ namespace Code
                 tempepoch = new List<GPSData.EpochObserv>();
                 #endregion
                 #region 输出动态后面段静态段
+                writeStatic304:
                 if (nextinfo != null)
                 {
                     for (int j = 0; j < data.Length; j++)
