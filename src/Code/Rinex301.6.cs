@@ -59,7 +59,9 @@ namespace Code
             // The 20-character labels depend on their trailing spaces. Labels shorter than 20
             // characters carry explicit padding so that each line has the same length.
             sw.WriteLine("RINEX VERSION / TYPE");
-            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS, M = MIXED".PadRight(60)); //Clarity
+            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL,".PadRight(60)); //Clarity
+            sw.WriteLine("COMMENT             ");
+            sw.Write("J = QZSS, M = MIXED".PadRight(60));
             sw.WriteLine("COMMENT             ");
 
             // Program name, agency and date are each padded to 20 columns. Values longer than 20
@@ -216,11 +218,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.glo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.glo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.glo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.glo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -244,11 +259,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.geo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.geo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.geo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.geo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -315,11 +343,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.qzs_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.qzs_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.qzs_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.qzs_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -536,11 +577,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.glo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.glo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.glo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.glo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -606,11 +660,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.geo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.geo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.geo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.geo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -632,11 +699,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.qzs_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.qzs_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.qzs_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.qzs_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
