@@ -66,7 +66,9 @@ namespace Code
             sw.Write(header.defaultSatelliteSystem.PadRight(20));
             sw.WriteLine("RINEX VERSION / TYPE");
 
-            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS, M = MIXED".PadRight(60));
+            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS,".PadRight(60));
+            sw.WriteLine("COMMENT             ");
+            sw.Write("M = MIXED".PadRight(60));
             sw.WriteLine("COMMENT             ");
 
             //行2：PGM/RUN BY/DATE
@@ -167,12 +169,13 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.gps_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
                     }
                     // Continuation line: 6 blank columns plus 4 columns per type, padded so the
                     // label starts at column 61. With 15 GPS types, 2 remain, giving 8 columns and
                     // 46 spaces of padding.
-                    sw.WriteLine("".PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.gps_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -196,9 +199,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.glo_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.glo_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -220,9 +224,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.geo_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.geo_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -241,10 +246,8 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write("".PadLeft(6));
-                    // This system alone may need a third line, so the second line stops at 26
-                    // types. Lists longer than 26 go on to the next line; the other systems only
-                    // allow two lines, and more than 26 types there would make the padding width
-                    // negative.
+                    // The second line stops at 26 types. Lists longer than 26 go on to the next
+                    // line.
                     for (; i < System.Math.Min(26, header.cmp_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.cmp_obstypelist[i].PadRight(3));
@@ -285,9 +288,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.qzs_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.qzs_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
