@@ -971,14 +971,14 @@ namespace Code
                         
                         if ((k = header.cmp_obstypelist.IndexOf("C2I")) >= 0)
                             aa[k] = data.Cmp.CmpObsevN[i].C1;
-                        // In the BeiDou fallback, the code for field 1 is looked up as C2I while
-                        // its phase, SNR and Doppler are looked up as L1I, S1I and D1I. Only codes
+                        // In the BeiDou fallback, the code for field 1 is looked up as C2I and
+                        // its phase, SNR and Doppler as L2I, S2I and D2I. Only codes
                         // the header lists receive values.
-                        if ((k = header.cmp_obstypelist.IndexOf("L1I")) >= 0)
+                        if ((k = header.cmp_obstypelist.IndexOf("L2I")) >= 0)
                             aa[k] = data.Cmp.CmpObsevN[i].L1;
-                        if ((k = header.cmp_obstypelist.IndexOf("S1I")) >= 0)
+                        if ((k = header.cmp_obstypelist.IndexOf("S2I")) >= 0)
                             aa[k] = data.Cmp.CmpObsevN[i].S1;
-                        if ((k = header.cmp_obstypelist.IndexOf("D1I")) >= 0)
+                        if ((k = header.cmp_obstypelist.IndexOf("D2I")) >= 0)
                             aa[k] = data.Cmp.CmpObsevN[i].D1;
                         if ((k = header.cmp_obstypelist.IndexOf("L7I")) >= 0)  //是2
                             aa[k] = data.Cmp.CmpObsevN[i].L2;
