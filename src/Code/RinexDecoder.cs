@@ -888,10 +888,10 @@ namespace Code
                                         {
                                             double tempres = 0.0;
                                             string resstr = "0";   //与初始化接收机钟差Clock0为同一类型变量double
-                                            // Here the whole 16-column slot must be present before
-                                            // a value is read. A last value on a line without the
-                                            // two indicator columns reads as 0.
-                                            if (STRING.Length >= (k + 1) * 16)//判断是否超出字符串的范围
+                                            // Each value slot is 16 columns: 14 for the value,
+                                            // then two indicator columns that are not read. A
+                                            // short or blank slot becomes 0.
+                                            if (STRING.Length >= k * 16 + 14)//判断是否超出字符串的范围
                                             {
                                                 resstr = STRING.Substring(k * 16, 14);
                                             }
@@ -974,7 +974,7 @@ namespace Code
                                         {
                                             double tempres = 0.0;//观测值
                                             string resstr = "0";   //与初始化接收机钟差Clock0为同一类型变量double
-                                            if (STRING.Length >= (k + 1) * 16)//判断是否超出字符串的范围
+                                            if (STRING.Length >= k * 16 + 14)//判断是否超出字符串的范围
                                             {
                                                 resstr = STRING.Substring(k * 16, 14);
                                             }
@@ -1345,7 +1345,7 @@ namespace Code
                 {
                     tempsat = new GpsSat();
                     STRING = sr.ReadLine();
-                    // Only this loader skips blank lines here.
+                    // Blank lines are skipped here.
                     if (STRING.Length == 0) continue;
 
                     // A record starts where columns 0-1 parse as a number. Orbit lines begin with
@@ -1550,6 +1550,7 @@ namespace Code
                     // Can be set per record because the whole header is read first.
                     tempsat.leapseconds = (int)LeapSeconds;
                     STRING = sr.ReadLine();
+                    if (STRING.Length < 2) continue;
                     // Orbit lines begin with spaces and fail this test, so only epoch lines start
                     // a record.
                     if (TryParse(STRING.Substring(0, 2), out tempsat.prn))
@@ -1666,6 +1667,7 @@ namespace Code
                 {
                     tempsat = new GpsSat();
                     STRING = sr.ReadLine();
+                    if (STRING.Length < 2) continue;
                     if (TryParse(STRING.Substring(0, 2), out tempsat.Prn))
                     {
                         int year = int.Parse(STRING.Substring(2, 3));
@@ -1839,6 +1841,7 @@ namespace Code
                     //Read GL.n 
                     GALNav tempsat = new GALNav();
                     STRING = sr.ReadLine();
+                    if (STRING.Length < 2) continue;
                     double prn0 = 0.0;
                     if (TryParse(STRING.Substring(0, 2), out prn0))
                     {
