@@ -151,6 +151,11 @@ namespace Code
                     // A UBX frame is sync (2 bytes) + class/id (2) + little-endian length (2) +
                     // payload + checksum (2), which is 8 bytes plus the payload.
                     int MsgLength = BitConverter.ToUInt16(Buffer, i + 4);
+                    if (type1 == (byte)0x02 && (type2 == (byte)0x10 || type2 == (byte)0x31) && Buffer.Length - i <= MsgLength + 8)
+                    {
+                        // Frame not fully buffered yet: stop here so its header is kept for the next call.
+                        break;
+                    }
 
                     if (type1 == (byte)0x02 && type2 == (byte)0x10 && Buffer.Length - i > MsgLength + 8)
                     {
