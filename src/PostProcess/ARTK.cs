@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 namespace PostProcess
@@ -159,7 +160,7 @@ namespace PostProcess
             // "0.00", so a missing value still takes a field.
             if (oneSatObserv.C1 > 0)
             {
-                oneSatOberstring += oneSatObserv.C1.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.C1.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -167,7 +168,7 @@ namespace PostProcess
             }
             if (oneSatObserv.C2A > 0)
             {
-                oneSatOberstring += oneSatObserv.C2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.C2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -175,7 +176,7 @@ namespace PostProcess
             }
             if (oneSatObserv.L1A > 0)
             {
-                oneSatOberstring += oneSatObserv.L1A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.L1A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -183,7 +184,7 @@ namespace PostProcess
             }
             if (oneSatObserv.L2A > 0)
             {
-                oneSatOberstring += oneSatObserv.L2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.L2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -192,7 +193,7 @@ namespace PostProcess
             // Doppler may be negative, so only an exact zero counts as missing here.
             if (Math.Abs(oneSatObserv.D1A) > 0.0)
             {
-                oneSatOberstring += oneSatObserv.D1A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.D1A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -200,7 +201,7 @@ namespace PostProcess
             }
             if (Math.Abs(oneSatObserv.D2A) > 0.0)
             {
-                oneSatOberstring += oneSatObserv.D2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.D2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -208,7 +209,7 @@ namespace PostProcess
             }
             if (oneSatObserv.S1A > 0)
             {
-                oneSatOberstring += oneSatObserv.S1A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.S1A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -216,7 +217,7 @@ namespace PostProcess
             }
             if (oneSatObserv.S2A > 0)
             {
-                oneSatOberstring += oneSatObserv.S2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.S2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -224,7 +225,7 @@ namespace PostProcess
             }
             if (oneSatObserv.Locktime1 > 0)
             {
-                oneSatOberstring += oneSatObserv.Locktime1.ToString() + ",";
+                oneSatOberstring += oneSatObserv.Locktime1.ToString(CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -232,7 +233,7 @@ namespace PostProcess
             }
             if (oneSatObserv.Locktime2 > 0)
             {
-                oneSatOberstring += oneSatObserv.Locktime2.ToString() + ",";
+                oneSatOberstring += oneSatObserv.Locktime2.ToString(CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -279,7 +280,7 @@ namespace PostProcess
             oneSatOberstring += "R,";
             if (oneSatObserv.C1 > 0)
             {
-                oneSatOberstring += oneSatObserv.C1.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.C1.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -287,7 +288,7 @@ namespace PostProcess
             }
             if (oneSatObserv.P2 > 0)
             {
-                oneSatOberstring += oneSatObserv.P2.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.P2.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -295,7 +296,7 @@ namespace PostProcess
             }
             if (oneSatObserv.L1 > 0)
             {
-                oneSatOberstring += oneSatObserv.L1.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.L1.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -303,7 +304,7 @@ namespace PostProcess
             }
             if (oneSatObserv.L2 > 0)
             {
-                oneSatOberstring += oneSatObserv.L2.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.L2.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -311,7 +312,7 @@ namespace PostProcess
             }
             if (Math.Abs(oneSatObserv.D1) > 0.0)
             {
-                oneSatOberstring += oneSatObserv.D1.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.D1.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -319,7 +320,7 @@ namespace PostProcess
             }
             if (Math.Abs(oneSatObserv.D2) > 0)
             {
-                oneSatOberstring += oneSatObserv.D2.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.D2.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -327,7 +328,7 @@ namespace PostProcess
             }
             if (oneSatObserv.S1 > 0)
             {
-                oneSatOberstring += oneSatObserv.S1.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.S1.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -335,7 +336,7 @@ namespace PostProcess
             }
             if (oneSatObserv.S2 > 0)
             {
-                oneSatOberstring += oneSatObserv.S2.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.S2.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -343,7 +344,7 @@ namespace PostProcess
             }
             if (oneSatObserv.Locktime1 > 0)
             {
-                oneSatOberstring += oneSatObserv.Locktime1.ToString() + ",";
+                oneSatOberstring += oneSatObserv.Locktime1.ToString(CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -351,7 +352,7 @@ namespace PostProcess
             }
             if (oneSatObserv.Locktime2 > 0)
             {
-                oneSatOberstring += oneSatObserv.Locktime2.ToString() + ",";
+                oneSatOberstring += oneSatObserv.Locktime2.ToString(CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -394,7 +395,7 @@ namespace PostProcess
             oneSatOberstring += "C,";
             if (oneSatObserv.C1 > 0)
             {
-                oneSatOberstring += oneSatObserv.C1.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.C1.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -402,7 +403,7 @@ namespace PostProcess
             }
             if (oneSatObserv.C2A > 0)
             {
-                oneSatOberstring += oneSatObserv.C2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.C2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -410,7 +411,7 @@ namespace PostProcess
             }
             if (oneSatObserv.L1A > 0)
             {
-                oneSatOberstring += oneSatObserv.L1A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.L1A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -418,7 +419,7 @@ namespace PostProcess
             }
             if (oneSatObserv.L2A > 0)
             {
-                oneSatOberstring += oneSatObserv.L2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.L2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -426,7 +427,7 @@ namespace PostProcess
             }
             if (Math.Abs(oneSatObserv.D1A) > 0)
             {
-                oneSatOberstring += oneSatObserv.D1A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.D1A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -434,7 +435,7 @@ namespace PostProcess
             }
             if (Math.Abs(oneSatObserv.D2A) > 0)
             {
-                oneSatOberstring += oneSatObserv.D2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.D2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -442,7 +443,7 @@ namespace PostProcess
             }
             if (oneSatObserv.S1A > 0)
             {
-                oneSatOberstring += oneSatObserv.S1A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.S1A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -450,7 +451,7 @@ namespace PostProcess
             }
             if (oneSatObserv.S2A > 0)
             {
-                oneSatOberstring += oneSatObserv.S2A.ToString("f3") + ",";
+                oneSatOberstring += oneSatObserv.S2A.ToString("f3", CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -458,7 +459,7 @@ namespace PostProcess
             }
             if (oneSatObserv.Locktime1 > 0)
             {
-                oneSatOberstring += oneSatObserv.Locktime1.ToString() + ",";
+                oneSatOberstring += oneSatObserv.Locktime1.ToString(CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -466,7 +467,7 @@ namespace PostProcess
             }
             if (oneSatObserv.Locktime2 > 0)
             {
-                oneSatOberstring += oneSatObserv.Locktime2.ToString() + ",";
+                oneSatOberstring += oneSatObserv.Locktime2.ToString(CultureInfo.InvariantCulture) + ",";
             }
             else
             {
@@ -491,7 +492,7 @@ namespace PostProcess
         static public string BaseObservationString(GPSData.EpochObserv oneEpochObservation)
         {
             string onEpochString = String.Empty;
-            onEpochString = oneEpochObservation.EpochTime.TotalSecond.ToString("f3") + "," + (oneEpochObservation.Gps.obsnum + oneEpochObservation.Glo.obsnum + oneEpochObservation.Cmp.obsnum).ToString("D2");
+            onEpochString = oneEpochObservation.EpochTime.TotalSecond.ToString("f3", CultureInfo.InvariantCulture) + "," + (oneEpochObservation.Gps.obsnum + oneEpochObservation.Glo.obsnum + oneEpochObservation.Cmp.obsnum).ToString("D2");
             onEpochString += ("#");
             // A system with obsnum 0 adds nothing, not even its '#'. The number of '#' sections
             // therefore depends on which systems have data.
@@ -752,42 +753,42 @@ namespace PostProcess
             String oneSatNavString = String.Empty;
             // Plain ToString() can produce exponent notation for small coefficients, for example
             // 1.2E-09, so the reader must accept that form.
-            if (Math.Abs(oneSatNavData.dAf0) > 0.0) { oneSatNavString += oneSatNavData.dAf0.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dAf1) > 0.0) { oneSatNavString += oneSatNavData.dAf1.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dAf2) > 0.0) { oneSatNavString += oneSatNavData.dAf2.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dCic) > 0.0) { oneSatNavString += oneSatNavData.dCic.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dCis) > 0.0) { oneSatNavString += oneSatNavData.dCis.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dCrc) > 0.0) { oneSatNavString += oneSatNavData.dCrc.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dCrs) > 0.0) { oneSatNavString += oneSatNavData.dCrs.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dCuc) > 0.0) { oneSatNavString += oneSatNavData.dCuc.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dCus) > 0.0) { oneSatNavString += oneSatNavData.dCus.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dDlta_N) > 0.0) { oneSatNavString += oneSatNavData.dDlta_N.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dE) > 0.0) { oneSatNavString += oneSatNavData.dE.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dI) > 0.0) { oneSatNavString += oneSatNavData.dI.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dIdot) > 0.0) { oneSatNavString += oneSatNavData.dIdot.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dIODC) > 0.0) { oneSatNavString += oneSatNavData.dIODC.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dM0) > 0.0) { oneSatNavString += oneSatNavData.dM0.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dOmega) > 0.0) { oneSatNavString += oneSatNavData.dOmega.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dOmegaDot) > 0.0) { oneSatNavString += oneSatNavData.dOmegaDot.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dSatPrec) > 0.0) { oneSatNavString += oneSatNavData.dSatPrec.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dSqr_A) > 0.0) { oneSatNavString += oneSatNavData.dSqr_A.ToString() + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dAf0) > 0.0) { oneSatNavString += oneSatNavData.dAf0.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dAf1) > 0.0) { oneSatNavString += oneSatNavData.dAf1.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dAf2) > 0.0) { oneSatNavString += oneSatNavData.dAf2.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dCic) > 0.0) { oneSatNavString += oneSatNavData.dCic.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dCis) > 0.0) { oneSatNavString += oneSatNavData.dCis.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dCrc) > 0.0) { oneSatNavString += oneSatNavData.dCrc.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dCrs) > 0.0) { oneSatNavString += oneSatNavData.dCrs.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dCuc) > 0.0) { oneSatNavString += oneSatNavData.dCuc.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dCus) > 0.0) { oneSatNavString += oneSatNavData.dCus.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dDlta_N) > 0.0) { oneSatNavString += oneSatNavData.dDlta_N.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dE) > 0.0) { oneSatNavString += oneSatNavData.dE.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dI) > 0.0) { oneSatNavString += oneSatNavData.dI.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dIdot) > 0.0) { oneSatNavString += oneSatNavData.dIdot.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dIODC) > 0.0) { oneSatNavString += oneSatNavData.dIODC.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dM0) > 0.0) { oneSatNavString += oneSatNavData.dM0.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dOmega) > 0.0) { oneSatNavString += oneSatNavData.dOmega.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dOmegaDot) > 0.0) { oneSatNavString += oneSatNavData.dOmegaDot.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dSatPrec) > 0.0) { oneSatNavString += oneSatNavData.dSatPrec.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dSqr_A) > 0.0) { oneSatNavString += oneSatNavData.dSqr_A.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
             // The group delay is kept only if it is under 10 m when expressed as a range. For
             // example, 5e-9 s is about 1.5 m and is kept, while 5e-8 s is about 15 m and becomes
             // "0.00". A zero TGD passes this test and is written as "0".
-            if (Math.Abs(oneSatNavData.dTGD) * 299792458.0 < 10.0) { oneSatNavString += oneSatNavData.dTGD.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.dW) > 0.0) { oneSatNavString += oneSatNavData.dW.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.Fit_Interval) > 0.0) { oneSatNavString += oneSatNavData.Fit_Interval.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatNavData.iIODE) > 0.0) { oneSatNavString += oneSatNavData.iIODE.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatNavData.iL2) > 0.0) { oneSatNavString += oneSatNavData.iL2.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatNavData.iL2p) > 0.0) { oneSatNavString += oneSatNavData.iL2p.ToString() + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatNavData.dTGD) * 299792458.0 < 10.0) { oneSatNavString += oneSatNavData.dTGD.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.dW) > 0.0) { oneSatNavString += oneSatNavData.dW.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.Fit_Interval) > 0.0) { oneSatNavString += oneSatNavData.Fit_Interval.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatNavData.iIODE) > 0.0) { oneSatNavString += oneSatNavData.iIODE.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatNavData.iL2) > 0.0) { oneSatNavString += oneSatNavData.iL2.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatNavData.iL2p) > 0.0) { oneSatNavString += oneSatNavData.iL2p.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
             // Negative health values are written as "0", the same as healthy.
-            if (oneSatNavData.iSatHealth > 0.0) { oneSatNavString += oneSatNavData.iSatHealth.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatNavData.lToc) > 0.0) { oneSatNavString += oneSatNavData.lToc.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatNavData.lToe) > 0.0) { oneSatNavString += oneSatNavData.lToe.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (oneSatNavData.lWeek > 0.0) { oneSatNavString += oneSatNavData.lWeek.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (oneSatNavData.referenceTime.Week > 0.0) { oneSatNavString += oneSatNavData.referenceTime.Week.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (oneSatNavData.referenceTime.Second > 0.0) { oneSatNavString += oneSatNavData.referenceTime.Second.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatNavData.tom) > 0.0) { oneSatNavString += oneSatNavData.tom.ToString() + ","; } else { oneSatNavString += "0.00,"; }
+            if (oneSatNavData.iSatHealth > 0.0) { oneSatNavString += oneSatNavData.iSatHealth.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatNavData.lToc) > 0.0) { oneSatNavString += oneSatNavData.lToc.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatNavData.lToe) > 0.0) { oneSatNavString += oneSatNavData.lToe.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (oneSatNavData.lWeek > 0.0) { oneSatNavString += oneSatNavData.lWeek.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (oneSatNavData.referenceTime.Week > 0.0) { oneSatNavString += oneSatNavData.referenceTime.Week.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (oneSatNavData.referenceTime.Second > 0.0) { oneSatNavString += oneSatNavData.referenceTime.Second.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatNavData.tom) > 0.0) { oneSatNavString += oneSatNavData.tom.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
             if (oneSatNavData.ulPRN > 0.0) { oneSatNavString += oneSatNavData.ulPRN.ToString("D2"); } else { oneSatNavString += "0"; }
             return oneSatNavString;
         }
@@ -800,27 +801,27 @@ namespace PostProcess
         {
 
             String oneSatGLONavString = String.Empty;
-            if (Math.Abs(oneSatGLONav.channel) > 0.0) { oneSatGLONavString += oneSatGLONav.channel.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.GammaN) > 0.0) { oneSatGLONavString += oneSatGLONav.GammaN.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.leapseconds) > 0.0) { oneSatGLONavString += oneSatGLONav.leapseconds.ToString() + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.channel) > 0.0) { oneSatGLONavString += oneSatGLONav.channel.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.GammaN) > 0.0) { oneSatGLONavString += oneSatGLONav.GammaN.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.leapseconds) > 0.0) { oneSatGLONavString += oneSatGLONav.leapseconds.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
             if (oneSatGLONav.prn > 0.0) { oneSatGLONavString += oneSatGLONav.prn.ToString("D2") + ","; } else { oneSatGLONavString += "0,"; }
-            if (oneSatGLONav.referenceTime.Week > 0.0) { oneSatGLONavString += oneSatGLONav.referenceTime.Week.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (oneSatGLONav.referenceTime.Second > 0.0) { oneSatGLONavString += oneSatGLONav.referenceTime.Second.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (oneSatGLONav.rundays > 0.0) { oneSatGLONavString += oneSatGLONav.rundays.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (oneSatGLONav.status > 0.0) { oneSatGLONavString += oneSatGLONav.status.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.TauC) > 0.0) { oneSatGLONavString += oneSatGLONav.TauC.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.TauN) > 0.0) { oneSatGLONavString += oneSatGLONav.TauN.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (oneSatGLONav.Tb > 0.0) { oneSatGLONavString += oneSatGLONav.Tb.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (oneSatGLONav.Tk > 0.0) { oneSatGLONavString += oneSatGLONav.Tk.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.u) > 0.0) { oneSatGLONavString += oneSatGLONav.u.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.v) > 0.0) { oneSatGLONavString += oneSatGLONav.v.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.w) > 0.0) { oneSatGLONavString += oneSatGLONav.w.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.x) > 0.0) { oneSatGLONavString += oneSatGLONav.x.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.xls) > 0.0) { oneSatGLONavString += oneSatGLONav.xls.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.y) > 0.0) { oneSatGLONavString += oneSatGLONav.y.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.yls) > 0.0) { oneSatGLONavString += oneSatGLONav.yls.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.z) > 0.0) { oneSatGLONavString += oneSatGLONav.z.ToString() + ","; } else { oneSatGLONavString += "0,"; }
-            if (Math.Abs(oneSatGLONav.zls) > 0.0) { oneSatGLONavString += oneSatGLONav.zls.ToString(); } else { oneSatGLONavString += "0"; }
+            if (oneSatGLONav.referenceTime.Week > 0.0) { oneSatGLONavString += oneSatGLONav.referenceTime.Week.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (oneSatGLONav.referenceTime.Second > 0.0) { oneSatGLONavString += oneSatGLONav.referenceTime.Second.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (oneSatGLONav.rundays > 0.0) { oneSatGLONavString += oneSatGLONav.rundays.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (oneSatGLONav.status > 0.0) { oneSatGLONavString += oneSatGLONav.status.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.TauC) > 0.0) { oneSatGLONavString += oneSatGLONav.TauC.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.TauN) > 0.0) { oneSatGLONavString += oneSatGLONav.TauN.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (oneSatGLONav.Tb > 0.0) { oneSatGLONavString += oneSatGLONav.Tb.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (oneSatGLONav.Tk > 0.0) { oneSatGLONavString += oneSatGLONav.Tk.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.u) > 0.0) { oneSatGLONavString += oneSatGLONav.u.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.v) > 0.0) { oneSatGLONavString += oneSatGLONav.v.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.w) > 0.0) { oneSatGLONavString += oneSatGLONav.w.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.x) > 0.0) { oneSatGLONavString += oneSatGLONav.x.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.xls) > 0.0) { oneSatGLONavString += oneSatGLONav.xls.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.y) > 0.0) { oneSatGLONavString += oneSatGLONav.y.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.yls) > 0.0) { oneSatGLONavString += oneSatGLONav.yls.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.z) > 0.0) { oneSatGLONavString += oneSatGLONav.z.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatGLONavString += "0,"; }
+            if (Math.Abs(oneSatGLONav.zls) > 0.0) { oneSatGLONavString += oneSatGLONav.zls.ToString(CultureInfo.InvariantCulture); } else { oneSatGLONavString += "0"; }
             return oneSatGLONavString;
         }
 
@@ -832,39 +833,39 @@ namespace PostProcess
         static public string oneCompassSatOberservationString(GPSData.CMPNav oneSatCMPNav)
         {
             String oneSatNavString = String.Empty;
-            if (Math.Abs(oneSatCMPNav.dAf0) > 0.0) { oneSatNavString += oneSatCMPNav.dAf0.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dAf1) > 0.0) { oneSatNavString += oneSatCMPNav.dAf1.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dAf2) > 0.0) { oneSatNavString += oneSatCMPNav.dAf2.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dCic) > 0.0) { oneSatNavString += oneSatCMPNav.dCic.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dCis) > 0.0) { oneSatNavString += oneSatCMPNav.dCis.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dCrc) > 0.0) { oneSatNavString += oneSatCMPNav.dCrc.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dCrs) > 0.0) { oneSatNavString += oneSatCMPNav.dCrs.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dCuc) > 0.0) { oneSatNavString += oneSatCMPNav.dCuc.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dCus) > 0.0) { oneSatNavString += oneSatCMPNav.dCus.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dDlta_N) > 0.0) { oneSatNavString += oneSatCMPNav.dDlta_N.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dE) > 0.0) { oneSatNavString += oneSatCMPNav.dE.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dI) > 0.0) { oneSatNavString += oneSatCMPNav.dI.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dIdot) > 0.0) { oneSatNavString += oneSatCMPNav.dIdot.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dIODC) > 0.0) { oneSatNavString += oneSatCMPNav.dIODC.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dM0) > 0.0) { oneSatNavString += oneSatCMPNav.dM0.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dOmega) > 0.0) { oneSatNavString += oneSatCMPNav.dOmega.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dOmegaDot) > 0.0) { oneSatNavString += oneSatCMPNav.dOmegaDot.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dSatPrec) > 0.0) { oneSatNavString += oneSatCMPNav.dSatPrec.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dSqr_A) > 0.0) { oneSatNavString += oneSatCMPNav.dSqr_A.ToString() + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dAf0) > 0.0) { oneSatNavString += oneSatCMPNav.dAf0.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dAf1) > 0.0) { oneSatNavString += oneSatCMPNav.dAf1.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dAf2) > 0.0) { oneSatNavString += oneSatCMPNav.dAf2.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dCic) > 0.0) { oneSatNavString += oneSatCMPNav.dCic.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dCis) > 0.0) { oneSatNavString += oneSatCMPNav.dCis.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dCrc) > 0.0) { oneSatNavString += oneSatCMPNav.dCrc.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dCrs) > 0.0) { oneSatNavString += oneSatCMPNav.dCrs.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dCuc) > 0.0) { oneSatNavString += oneSatCMPNav.dCuc.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dCus) > 0.0) { oneSatNavString += oneSatCMPNav.dCus.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dDlta_N) > 0.0) { oneSatNavString += oneSatCMPNav.dDlta_N.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dE) > 0.0) { oneSatNavString += oneSatCMPNav.dE.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dI) > 0.0) { oneSatNavString += oneSatCMPNav.dI.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dIdot) > 0.0) { oneSatNavString += oneSatCMPNav.dIdot.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dIODC) > 0.0) { oneSatNavString += oneSatCMPNav.dIODC.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dM0) > 0.0) { oneSatNavString += oneSatCMPNav.dM0.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dOmega) > 0.0) { oneSatNavString += oneSatCMPNav.dOmega.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dOmegaDot) > 0.0) { oneSatNavString += oneSatCMPNav.dOmegaDot.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dSatPrec) > 0.0) { oneSatNavString += oneSatCMPNav.dSatPrec.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dSqr_A) > 0.0) { oneSatNavString += oneSatCMPNav.dSqr_A.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
             // Both BeiDou group delays use the same 10 m range cutoff as the GPS TGD.
-            if (Math.Abs(oneSatCMPNav.dTGD) * 299792458.0 < 10.0) { oneSatNavString += oneSatCMPNav.dTGD.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dTGD2) * 299792458.0 < 10.0) { oneSatNavString += oneSatCMPNav.dTGD2.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.tom) > 0.0) { oneSatNavString += oneSatCMPNav.tom.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.dW) > 0.0) { oneSatNavString += oneSatCMPNav.dW.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.iIODE) > 0.0) { oneSatNavString += oneSatCMPNav.iIODE.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatCMPNav.iL2) > 0.0) { oneSatNavString += oneSatCMPNav.iL2.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatCMPNav.iL2p) > 0.0) { oneSatNavString += oneSatCMPNav.iL2p.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (oneSatCMPNav.iSatHealth > 0.0) { oneSatNavString += oneSatCMPNav.iSatHealth.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (Math.Abs(oneSatCMPNav.lToc) > 0.0) { oneSatNavString += oneSatCMPNav.lToc.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (Math.Abs(oneSatCMPNav.lToe) > 0.0) { oneSatNavString += oneSatCMPNav.lToe.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (oneSatCMPNav.lWeek > 0.0) { oneSatNavString += oneSatCMPNav.lWeek.ToString() + ","; } else { oneSatNavString += "0,"; }
-            if (oneSatCMPNav.referenceTime.Week > 0.0) { oneSatNavString += oneSatCMPNav.referenceTime.Week.ToString() + ","; } else { oneSatNavString += "0.00,"; }
-            if (oneSatCMPNav.referenceTime.Second > 0.0) { oneSatNavString += oneSatCMPNav.referenceTime.Second.ToString() + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dTGD) * 299792458.0 < 10.0) { oneSatNavString += oneSatCMPNav.dTGD.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dTGD2) * 299792458.0 < 10.0) { oneSatNavString += oneSatCMPNav.dTGD2.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.tom) > 0.0) { oneSatNavString += oneSatCMPNav.tom.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.dW) > 0.0) { oneSatNavString += oneSatCMPNav.dW.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.iIODE) > 0.0) { oneSatNavString += oneSatCMPNav.iIODE.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatCMPNav.iL2) > 0.0) { oneSatNavString += oneSatCMPNav.iL2.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatCMPNav.iL2p) > 0.0) { oneSatNavString += oneSatCMPNav.iL2p.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (oneSatCMPNav.iSatHealth > 0.0) { oneSatNavString += oneSatCMPNav.iSatHealth.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (Math.Abs(oneSatCMPNav.lToc) > 0.0) { oneSatNavString += oneSatCMPNav.lToc.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (Math.Abs(oneSatCMPNav.lToe) > 0.0) { oneSatNavString += oneSatCMPNav.lToe.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (oneSatCMPNav.lWeek > 0.0) { oneSatNavString += oneSatCMPNav.lWeek.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0,"; }
+            if (oneSatCMPNav.referenceTime.Week > 0.0) { oneSatNavString += oneSatCMPNav.referenceTime.Week.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
+            if (oneSatCMPNav.referenceTime.Second > 0.0) { oneSatNavString += oneSatCMPNav.referenceTime.Second.ToString(CultureInfo.InvariantCulture) + ","; } else { oneSatNavString += "0.00,"; }
             if (oneSatCMPNav.ulPRN > 0.0) { oneSatNavString += oneSatCMPNav.ulPRN.ToString("D2"); } else { oneSatNavString += "0"; }
             return oneSatNavString;
         }
@@ -1167,8 +1168,8 @@ namespace PostProcess
                 roverstringnoEphe = String.Empty;
 
                 //基站和流动站一历元的字符串
-                basedstring = BaseGNSSOdata.EpochTime.Week.ToString() + "," + BaseGNSSOdata.EpochTime.Second.ToString() + "," + baseobsnum.ToString("D2") + "#" + basedstring;
-                roverstring = RoverGNSSOdata.EpochTime.Week.ToString() + "," + RoverGNSSOdata.EpochTime.Second.ToString() + "," + roverobsnum.ToString("D2") + "#" + roverstring;
+                basedstring = BaseGNSSOdata.EpochTime.Week.ToString() + "," + BaseGNSSOdata.EpochTime.Second.ToString(CultureInfo.InvariantCulture) + "," + baseobsnum.ToString("D2") + "#" + basedstring;
+                roverstring = RoverGNSSOdata.EpochTime.Week.ToString() + "," + RoverGNSSOdata.EpochTime.Second.ToString(CultureInfo.InvariantCulture) + "," + roverobsnum.ToString("D2") + "#" + roverstring;
 
                 //多系统星历的字符串
                 if (isIMU == 0)
