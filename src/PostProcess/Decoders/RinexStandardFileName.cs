@@ -174,7 +174,7 @@ namespace PostProcess.Decoders
             }
             else
             {
-                interval = string.Format("{0, D2}U", 0);
+                interval = string.Format("{0:D2}U", 0);
             }
             return interval;
         }
