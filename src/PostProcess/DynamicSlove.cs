@@ -510,7 +510,7 @@ namespace PostProcess
                     if (TimeInttervals > 0.005)
                     {
 
-                        if ((TimeinttervalsPre < 0) && (TimeinttervalsPre >= -30))
+                        if ((TimeinttervalsPre <= 0.005) && (TimeinttervalsPre >= -30))
                         {
                             fj--;
                             Timeinterval = TimeinttervalsPre;
@@ -518,7 +518,7 @@ namespace PostProcess
                         }
                         else
                         {
-                            Timeinterval = 0;
+                            Timeinterval = 60;
                             break;
                         }
                     }
@@ -536,7 +536,7 @@ namespace PostProcess
                 {
                     fj = BUsedObsData.Count - 1;
                 }
-                BaseList.Add(fj);
+                BaseList.Add(Timeinterval < 30 ? fj : -1);
                 RovrList.Add(i);
                 if (Timeinterval < 30)
                 {
@@ -652,7 +652,7 @@ namespace PostProcess
                 string str_Robs = string.Empty; //移动站观测数据
 
                 //数据转换为字符串
-                ARTK.ConstructString(BUsedObsData[BaseList[i]],
+                ARTK.ConstructString(BaseList[i] >= 0 ? BUsedObsData[BaseList[i]] : new EpochObserv(),
                     Leapsecond,
                     BasebroadcastEphemeris, BaseGLOEphemeris, BaseCMPEphemeris,
                     RoverGNSSOdata[RovrList[i]],
@@ -1365,6 +1365,7 @@ namespace PostProcess
                     FloatSolutionCount = DoRobustStep(0, 5, ref tempResult);
                     FloatSolutionCount = DoRobustStep(1, 5, ref tempResult);
                     FloatSolutionCount = DoRobustStep(2, 5, ref tempResult);
+                    tempStopResult.Status = 5;
 
                     for (int i = 0; i < tempResult.Count; i++)
                     {
