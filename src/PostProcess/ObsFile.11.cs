@@ -141,7 +141,8 @@ namespace PostProcess
             for (int i = 1; i < GNSSOdatas.Count; i++)
             {
 
-                if ((Math.Round(GNSSOdatas[i].EpochTime.Second, 2) - Math.Round(GNSSOdatas[0].EpochTime.Second, 2)) % itval == 0)
+                double epochRatio = (Math.Round(GNSSOdatas[i].EpochTime.Second, 2) - Math.Round(GNSSOdatas[0].EpochTime.Second, 2)) / itval;
+                if (Math.Abs(epochRatio - Math.Round(epochRatio)) < 1e-3)
                 {
                     dataepoclist.Add(GNSSOdatas[i]);
                 }
@@ -627,6 +628,7 @@ namespace PostProcess
             }
             if (isValid == false)
             {
+                isValid = true;
                 if ((Math.Abs(Bh) > Math.PI / 2) || (Math.Abs(Lh) > Math.PI) || (Math.Abs(Hh) > 20000))
                 {
                     //如果点位在文件中不正确，则提示
