@@ -245,6 +245,12 @@ namespace PostProcess
 				}
 			}
 
+			if (GNSSOdatas.Count > 0)
+			{
+				obsfileheader.startTime = GNSSOdatas[0].EpochTime.Clone();
+				obsfileheader.endTime = GNSSOdatas[GNSSOdatas.Count - 1].EpochTime.Clone();
+			}
+
 			for (int i = 0; i < GNSSOdatas.Count; i++)
 			{
 				double secondt = GNSSOdatas[i].EpochTime.Second;
