@@ -948,7 +948,7 @@ namespace PostProcess
           if (GNSSOdatas[i].Glo.tk != 0.0)
           {
             double tempLeap = Constant.GetUTCSecond(GNSSOdatas[i].Gps.Gpstime, GNSSOdatas[i].Glo.tk);
-            if (ProDoc.ProInfo.UTCLeap != tempLeap)
+            if (Math.Abs(ProDoc.ProInfo.UTCLeap - tempLeap) > 0.05)
             {
               // Step the index back after RemoveAt so the element that moved into slot i is not
               // skipped.
