@@ -203,7 +203,7 @@ namespace PostProcess
                 // Population standard deviation (divided by n, not n - 1); latitude and longitude
                 // spreads are scaled by 6378137 to combine with the height spread.
                 sdB = Math.Sqrt(bv / tempNum) * 6378137;
-                sdL = Math.Sqrt(lv / tempNum) * 6378137 * Math.Sin(meanGeo.b);
+                sdL = Math.Sqrt(lv / tempNum) * 6378137 * Math.Cos(meanGeo.b);
                 sdH = Math.Sqrt(hv / tempNum);
                 // Precision fields are stored as UInt16 in tenths of a millimetre when the inputs
                 // are in metres: 0.0123 becomes 123; anything above 6.5535 cannot fit.
@@ -225,15 +225,16 @@ namespace PostProcess
 
             OutPutSolveStep(epochNum, epochNum, "");
 
-            // Only entry 0 of DynamicResultList is copied to stations, so results appended after
-            // an earlier solve are not the ones written back.
+            // Only the last entry of DynamicResultList, the result just appended, is copied to
+            // stations.
             Dynamicline.SolveResultManage.DynamicResultList.Add(DYResult);
             if (Dynamicline.SolveResultManage.DynamicResultList.Count >0)
             {  
-                if (Dynamicline.SolveResultManage.DynamicResultList[0] is DynamicSloveRTDResult)
+                int lastIdx = Dynamicline.SolveResultManage.DynamicResultList.Count - 1;
+                if (Dynamicline.SolveResultManage.DynamicResultList[lastIdx] is DynamicSloveRTDResult)
                 {
                     //获取结果保存到固定数据单元
-                    DynamicSloveRTDResult dyResult = Dynamicline.SolveResultManage.DynamicResultList[0]as DynamicSloveRTDResult;
+                    DynamicSloveRTDResult dyResult = Dynamicline.SolveResultManage.DynamicResultList[lastIdx]as DynamicSloveRTDResult;
                     for ( int i = 0; i < dyResult.PeriodResults.Count; i++)
                     {
                         Station curSt = Dynamicline.ProDoc.GetStation(dyResult.PeriodResults[i].PtName);
