@@ -28,7 +28,9 @@ namespace PostProcess
                     moulue = moulue + Math.Pow(CombinResValueList[gt],2);
                 }
                 // The root is truncated toward zero, so values 3 and 4 give sqrt((9+16)/2) = 3.54,
-                // returned as 3. An empty list divides 0 by 0, giving NaN before the int cast.
+                // returned as 3. An empty list returns 0.
+                if (CombinResValueList.Count == 0)
+                    return 0;
                 int rms = (int)Math.Sqrt(moulue / CombinResValueList.Count);
                 return rms;
             }
