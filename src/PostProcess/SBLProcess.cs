@@ -1016,10 +1016,10 @@ namespace PostProcess
                 {
                     sys[kk] = 4;
                 }
-                else if (itype == 4)
+                else if (itype == 3)
                 {
-                    // This mapping tests code 4 for the value 8, while the track and precise-orbit
-                    // mappings test code 3. A code of 3 falls to 0 here.
+                    // This mapping tests code 3 for the value 8, as the track and precise-orbit
+                    // mappings do.
                     sys[kk] = 8;
                 }
                 else
@@ -1471,6 +1471,7 @@ namespace PostProcess
             List<int> exclude_satR = new List<int>();
             List<int> exclude_satC = new List<int>();
             List<int> exclude_satE = new List<int>();
+            bool IsFirstCreate = (PeriodRefsatList.Count == 0);
             for (iP = 0; iP < PeriodList.Count; iP++)
             {
                 exclude_satG.Clear();
@@ -1481,7 +1482,7 @@ namespace PostProcess
                 // The four reference satellites are passed as -1.
                 exclude_satC.Add( PeriodList[iP].RefSateCmp );
                 //首次创建
-                if (PeriodRefsatList.Count == 0)
+                if (IsFirstCreate)
                 {
                     ProcessPeriodRefsat PeriodRefsat = new ProcessPeriodRefsat();
                     PeriodRefsat.Update(PeriodList[iP].StartTime, PeriodList[iP].EndTime, -1, -1, -1, -1, exclude_satG, exclude_satR, exclude_satC, exclude_satE );
