@@ -195,6 +195,7 @@ namespace PostProcess
 
                 staticSolve.OutPutMessage(Resources.strSolveFailed + "  " + LineName, ProInfoType.Error);
                 SolveResultManage = OldSloveResult;
+                return false;
             }
 
 
@@ -798,9 +799,12 @@ namespace PostProcess
             DZ = data.DZ;
             Linelength = data.Linelength;
             Linelength_Hori = data.Linelength_Hori;
+            LineH = data.LineH;
             nFree = data.nFree;
             FCB = data.FCB;
             DXYZ = data.DXYZ;
+            StdPos = data.StdPos;
+            StdLength = data.StdLength;
             DxyH = data.DxyH;
 
             RalitiveError = data.RalitiveError;
