@@ -2102,7 +2102,7 @@ namespace PostProcess
                         }
                         amList.RemoveAt(maxIndex);
                         dAm = dAm.Submatrix(maxIndex, maxIndex);
-                        dAm = dAm.Submatrix(maxIndex + amNum / 2, maxIndex + amNum / 2);
+                        dAm = dAm.Submatrix(maxIndex + amList.Count, maxIndex + amList.Count);
                     }
                     else
                     {
@@ -2128,7 +2128,7 @@ namespace PostProcess
                                 }
                                 amList.RemoveAt(removeIndex);
                                 dAm = dAm.Submatrix(removeIndex, removeIndex);
-                                dAm = dAm.Submatrix(removeIndex + amNum / 2, removeIndex + amNum / 2);
+                                dAm = dAm.Submatrix(removeIndex + amList.Count, removeIndex + amList.Count);
                             }
                             else
                             {
