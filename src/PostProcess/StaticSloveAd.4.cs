@@ -709,7 +709,7 @@ namespace PostProcess
                                 nres[ipos]++;
                             }
 
-                            if (nfreq == 2 && Math.Abs(l2lab) != 0)
+                            if ((nfreq == 2 || usedsolvemode == StaticSloveMode.L2) && Math.Abs(l2lab) != 0)
                             {
                                 nres[ipos]++;
                             }
@@ -742,7 +742,7 @@ namespace PostProcess
                 for (k = 0; k < sumres.Length; k++) /* set new limits based
 				      * on current computations */
                 {
-                    if (nres[k] != 0)
+                    if (nres[k] > 0)
                     {
                         // The new limit is the RMS of the epoch-to-epoch residuals; with no
                         // residuals counted, the previous limit is carried over unchanged.
