@@ -1290,6 +1290,10 @@ namespace PostProcess
                         }
                     }
 
+                    // Without an overlapping reference ambiguity the difference cannot be formed.
+                    if (otherrefindex == -1)
+                        return false;
+
                     Ambiguities[i].refSdAmComValue = Ambiguities[otherrefindex].NCombinCalued;
                     Ambiguities[i].refSdAmN2Value = Ambiguities[otherrefindex].N2Calued;
                     S[3 + combinDegNum + iredent, 3 + combinDegNum + i] = 1;
