@@ -444,7 +444,7 @@ namespace PostProcess
                         double WCombinedLoef = StaticSloveAd.GetCombinedIoef(0, 1, dblGLOL1Fre, dblGLOL2Fre);
 
                         observations[Dindex].GetPhaseModSdf(WCombinedLoef, RefprnGLO, basePosition, del, out startRefGLO, out WideStartRefGLO);
-                        cdelay = ComputeAntennaCorrection(0, 1, 2.99792458e8 / dblGLOL1Fre, 2.99792458e8 / dblGLOL1Fre, observations[Dindex].AEle[RefprnGLO], observations[Dindex].BEle[RefprnGLO]);
+                        cdelay = ComputeAntennaCorrection(0, 1, 2.99792458e8 / dblGLOL1Fre, 2.99792458e8 / dblGLOL2Fre, observations[Dindex].AEle[RefprnGLO], observations[Dindex].BEle[RefprnGLO]);
                         WideStartRefGLO -= cdelay;
                         GLOOBSexit = true;
                     }
@@ -481,7 +481,7 @@ namespace PostProcess
                             // 0.24421021342456825 m equals c / 1.2276e9, the GPS L2 wavelength.
                             double fixwavelength = 0.24421021342456825;
                             observations[Dindex].GetPhaseModSdf(WCombinedLoef, Prn, basePosition, del, out startsd, out wide);
-                            double fix_w_delay = ComputeAntennaCorrection(NewaG1, NewaG2, GL1Waveleth, GL2Waveleth, observations[Dindex].AEle[Prn], observations[Dindex].BEle[Prn]);
+                            double fix_w_delay = ComputeAntennaCorrection(0, 1, GL1Waveleth, GL2Waveleth, observations[Dindex].AEle[Prn], observations[Dindex].BEle[Prn]);
                             wide -= fix_w_delay;
                             d_ik[0] = startsd[0] - startRef[0];
                             d_ik[1] = startsd[1] - startRef[1];
@@ -502,7 +502,7 @@ namespace PostProcess
                             double WCombinedLoef = StaticSloveAd.GetCombinedIoef(0, 1, dblGLOL1Fre, dblGLOL2Fre);
                             double fixwavelength = StaticSloveAd.GetCombinedWavelength(0, 1, dblGLOL1Fre, dblGLOL2Fre);
                             observations[Dindex].GetPhaseModSdf(WCombinedLoef, Prn, basePosition, del, out startsd, out wide);
-                            double fix_w_delay = ComputeAntennaCorrection(NewaC1, NewaC2, 2.99792458e8 / dblGLOL1Fre, 2.99792458e8 / dblGLOL2Fre, observations[Dindex].AEle[Prn], observations[Dindex].BEle[Prn]);
+                            double fix_w_delay = ComputeAntennaCorrection(0, 1, 2.99792458e8 / dblGLOL1Fre, 2.99792458e8 / dblGLOL2Fre, observations[Dindex].AEle[Prn], observations[Dindex].BEle[Prn]);
                             wide -= fix_w_delay;
                             d_ik[0] = startsd[0] - startRefGLO[0];
                             d_ik[1] = startsd[1] - startRefGLO[1];
