@@ -245,6 +245,7 @@ namespace PostProcess
                                             }
                                         }
                                     }
+                                    aLsatModulus[prnCur] = (index - rnSpNzMax[prnCur]) - 1;
                                     rnSpNzMax[prnCur] = 1;
                                     arnSl_Pb[prnCur] = 0;
                                     arn_PN_smpltime_WW[prnCur, 0] = index;
@@ -255,7 +256,6 @@ namespace PostProcess
                                     dDiffL2 = 0.0;
                                     // The previous interval ends just before the removed run. The
                                     // current epoch then starts a new ambiguity interval.
-                                    aLsatModulus[prnCur] = (index - rnSpNzMax[prnCur]) - 1;
                                     // The interval is kept only if it spans at least minEpoch
                                     // epochs inclusive. For example, with minEpoch 20, first 0 and
                                     // last 19 qualifies.
@@ -280,6 +280,7 @@ namespace PostProcess
                                             if (modefrequency == 2) arnPrnSepNum[prnCur] += 1;
                                         }
                                     }
+                                    aLsatModulus[prnCur] = (index - arnSl_Pb[prnCur]) - 1;
                                     rnSpNzMax[prnCur] = 1;
                                     arnSl_Pb[prnCur] = 0;
                                     arn_PN_smpltime_WW[prnCur, 0] = index;
@@ -288,7 +289,6 @@ namespace PostProcess
                                     arn_PN_smpltime_LW[prnCur, 4] = dSP1Max;
                                     dDiffL1 = 0.0;
                                     dDiffL2 = 0.0;
-                                    aLsatModulus[prnCur] = (index - rnSpNzMax[prnCur]) - 1;
                                     if ((aLsatModulus[prnCur] - aiFirstModulus[prnCur]) >= (minEpoch - 1))
                                     {
                                         AmbiguityParm singleModulus = new AmbiguityParm(prnCur, aiFirstModulus[prnCur], aLsatModulus[prnCur]);
