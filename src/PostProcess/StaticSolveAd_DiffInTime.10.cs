@@ -487,10 +487,9 @@ namespace PostProcess
                             de4 = 0.24421021342456825;
                             obsEpochs[epochnum].GetPhaseModSdf(ef2_strich, temprn,
                                 basePosition, RovStationClone, out al_ion, out ion_rover);
-                         // The height correction here is computed with the first-pass coefficients
-                         // (ef1, ef2), not the pure-L2 pair (0, 1) used for the reference
-                         // satellite in this pass.
-                         double n_temp=ComputeHeightCorrection(ef1, ef2, 0.19029367279836487, 0.24421021342456825,
+                         // The height correction here uses the pure-L2 pair (0, 1), as for the
+                         // reference satellite in this pass.
+                         double n_temp=ComputeHeightCorrection(0, 1, 0.19029367279836487, 0.24421021342456825,
                         obsEpochs[epochnum].AEle[temprn], obsEpochs[epochnum].BEle[temprn]);
                         ion_rover=ion_rover-n_temp;
                             refsdipformlist[0] = al_ion[0] - ref_p_ip1[0];
@@ -509,9 +508,9 @@ namespace PostProcess
                             de5 = StaticSloveAd.GetCombinedWavelength(0, 1, nn1, nn2);
                             obsEpochs[epochnum].GetPhaseModSdf(ef2_strich, temprn,
                                 basePosition, RovStationClone, out al_ion, out ion_rover);
-                        // The GLONASS height correction here uses ef3 and ef4 as left by the first
-                        // pass, rather than the L2-only pair used for the reference satellite.
-                        double n_temp=ComputeHeightCorrection(ef3, ef4, 2.99792458e8 / nn1, 2.99792458e8 / nn2,
+                        // The GLONASS height correction here uses the L2-only pair, as for the
+                        // reference satellite.
+                        double n_temp=ComputeHeightCorrection(0, 1, 2.99792458e8 / nn1, 2.99792458e8 / nn2,
                         obsEpochs[epochnum].AEle[temprn], obsEpochs[epochnum].BEle[temprn]);
                         ion_rover=ion_rover-n_temp;
                             refsdipformlist[0] = al_ion[0] - ref_p_ip5[0];
