@@ -201,6 +201,8 @@ namespace PostProcess
                                             }
                                         }
                                     }
+                                    // Computed before nL1 is reset, so the segment ends just before the removed run.
+                                    cycle_end[prn] = i - nL1[prn] - 1;
                                     nL1[prn] = 1;
                                     nL2[prn] = 0;
                                     prev1[prn, 0] = i;
@@ -209,8 +211,6 @@ namespace PostProcess
                                     prev2[prn, 4]= dif2;
                                     dif11 = 0.0;
                                     dif22 = 0.0;
-                                    // nL1 was just set to 1, so this evaluates to i - 2.
-                                    cycle_end[prn] = i - nL1[prn] - 1;
                                     // A segment is kept only if it spans at least timeTol epochs.
                                     // For example, with timeTol = 20, beg = 5 and end = 24 gives
                                     // 19 ≥ 19, so it is kept.
@@ -234,6 +234,7 @@ namespace PostProcess
                                                 delN1[prn]++;
                                         }
                                     }
+                                    cycle_end[prn] = i - nL2[prn] - 1;
                                     nL1[prn] = 1;
                                     nL2[prn] = 0;
                                     prev1[prn, 0] = i;
@@ -242,7 +243,6 @@ namespace PostProcess
                                     prev2[prn, 4] = dif2;
                                     dif11 = 0.0;
                                     dif22 = 0.0;
-                                    cycle_end[prn] = i - nL1[prn] - 1;
                                     if (cycle_end[prn] - cycle_beg[prn] >= timeTol - 1)
                                     {
                                         AmbiguityParm ambtemp = new AmbiguityParm(prn, cycle_beg[prn], cycle_end[prn]);
