@@ -143,15 +143,15 @@ namespace PostProcess
                         EpochNum = epochNum + 1
                     };
                     this.solvePeriods.Add(item);
-                    // On the last epoch, no new period is opened. Control falls through to
-                    // epochNum++, which leaves epochNum at 1 for the tail check after the loop.
+                    // On the last epoch, no new period is opened. epochNum is reset to 0, so the
+                    // tail check after the loop adds nothing.
                     if (index != (this.obsEpochs.Count - 1))
                     {
                         clone = this.obsEpochs[index + 1].EpochTime.Clone();
                         startIndex = index + 1;
-                        epochNum = 0;
-                        continue;
                     }
+                    epochNum = 0;
+                    continue;
                 }
                 epochNum++;
             }
@@ -353,6 +353,11 @@ namespace PostProcess
                 {
                     epochNum = (int) (maxGloCount / 1.5);
                 }
+                // The reference must itself survive the MinSloveEpoch rejection below.
+                if (epochNum < this.Staticline.SolveConfig.MinSloveEpoch)
+                {
+                    epochNum = this.Staticline.SolveConfig.MinSloveEpoch;
+                }
                 bestEle = 0.0;
                 // With an even count, the two middle entries are compared first, then pairs
                 // further out. When both qualify, the one with the higher mean elevation is
@@ -435,8 +440,8 @@ namespace PostProcess
                         }
                     }
                 }
-                // GLONASS rejection still uses MinSloveEpoch, unlike the reference threshold. The
-                // reference itself can therefore end up in the rejected list.
+                // GLONASS rejection uses MinSloveEpoch, the floor of the reference threshold, so
+                // the reference itself is never put in the rejected list.
                 for (index = 0; index < gloPrns.Count; index++)
                 {
                     if (gloCounts[index] < this.Staticline.SolveConfig.MinSloveEpoch)
