@@ -410,6 +410,7 @@ namespace PostProcess
                     range_rms = range_rms - ((w.Transpose() * x)[0, 0]);
                     // Three coordinate unknowns, so the redundancy is nEpoch - 3. Constraint rows
                     // are not counted.
+                    if (nEpoch <= 3) return false;
                     range_rms = Math.Sqrt(range_rms / (nEpoch - 3));
                     //基线坐标矩阵;
                     Dxyz = T * range_rms * range_rms;
