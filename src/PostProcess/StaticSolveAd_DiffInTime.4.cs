@@ -581,7 +581,7 @@ namespace PostProcess
                         {
                             epochCouts[prn]++;
                         }
-                        if (sovelemode == 2)
+                        if (sovelemode == 2 || this.solveMode == StaticSloveMode.L2)
                         {
                             if (Math.Abs(differInterval2) != 0)
                             {
