@@ -480,12 +480,12 @@ namespace PostProcess
                     if (numBeginIndex[prn] == -1)
                         numBeginIndex[prn] = i;
                     numEndIndex[prn] = i;
-                    // The detection quantities are stored before the correction is applied, so the
-                    // next epoch compares raw values plus the same total.
+                    // The detection quantities are stored with this epoch's correction applied, so
+                    // the next epoch compares values corrected by the same total.
                     LMW[prn, 0] = i;
-                    LMW[prn, 1] = L1Mput[prn];
+                    LMW[prn, 1] = L1Mput[prn] - Constant.GetGloL1B1(this.obsEpochs[i].channel[prn]) * numCor[prn];
                     LMWib[prn, 0] = i;
-                    LMWib[prn, 1] = L2Mput[prn];
+                    LMWib[prn, 1] = L2Mput[prn] - Constant.GetGloL2B2(this.obsEpochs[i].channel[prn]) * numCorWL[prn];
                     //用修复的周跳改正当前历元的载波观测值
                     this.obsEpochs[i].L1[prn] -= numCor[prn];
                     this.obsEpochs[i].L2[prn] -= numCorWL[prn];
