@@ -225,15 +225,14 @@ namespace PostProcess
         /// <returns></returns>
         public override bool Equals(object obj)
         {
-            // Stations are equal by name alone; a non-Station argument throws instead of returning
-            // false.
+            // Stations are equal by name alone; a non-Station argument returns false.
             if (obj is Station)
             {
                 return this.stationname.Equals(((Station)obj).stationname);
             }
             else
             {
-                throw new ArgumentOutOfRangeException("obj is not Station!");
+                return false;
             }
         }
 
