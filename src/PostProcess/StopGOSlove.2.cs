@@ -100,7 +100,7 @@ namespace PostProcess
                     }
                     else
                     {
-                        numTemp++;
+                        numTemp = 1;
                     }
                 }
                 else
