@@ -337,9 +337,11 @@ namespace PostProcess
                                     delta1 = 0.0;
                                     delta2 = 0.0;
                                     delta3 = 0.0;
-                                    // goodCount was just set to 1, so the arc closes two epochs
-                                    // before the current one, at epoch − 2.
-                                    arcEnd[prn] = epoch - goodCount[prn] - 1;
+                                    // The arc closes at the last earlier epoch that still keeps
+                                    // this PRN in prnForSolve.
+                                    arcEnd[prn] = epoch - 1;
+                                    while (arcEnd[prn] > arcStart[prn] && !this.sdObsList[arcEnd[prn]].prnForSolve.Contains(prn))
+                                        arcEnd[prn]--;
                                     if (arcEnd[prn] - arcStart[prn] >= minEpochs - 1.0 && arcEnd[prn] > -1 && arcStart[prn] > -1)
                                     {
                                         AmbiguityParm ambiguity = new AmbiguityParm(prn, arcStart[prn], arcEnd[prn]);
@@ -373,7 +375,9 @@ namespace PostProcess
                                         delta1 = 0.0;
                                         delta2 = 0.0;
                                         delta3 = 0.0;
-                                        arcEnd[prn] = epoch - goodCount[prn] - 1;
+                                        arcEnd[prn] = epoch - 1;
+                                        while (arcEnd[prn] > arcStart[prn] && !this.sdObsList[arcEnd[prn]].prnForSolve.Contains(prn))
+                                            arcEnd[prn]--;
                                         if (arcEnd[prn] - arcStart[prn] >= minEpochs - 1.0 && arcEnd[prn] > -1 && arcStart[prn] > -1)
                                         {
                                             AmbiguityParm ambiguity = new AmbiguityParm(prn, arcStart[prn], arcEnd[prn]);
