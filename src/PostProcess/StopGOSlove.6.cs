@@ -74,7 +74,7 @@ namespace PostProcess
                 // reduction subtract the Lw ambiguity from AmFixedList.
                 if (fixedResultLw != null)
                 {
-                    A0 = 2.54572778016316; B0 = -1.983683984542722; C0 = 0; D0 = 0; E0 = 2.4871683136169254; F0 = -1.955833536264948; 
+                    A0 = 2.54572778016316; B0 = -1.983683984542722; C0 = 0; D0 = 0; E0 = 2.4871683136169254; F0 = -1.9232363106605321; 
                 }
                 else
                 {
@@ -726,7 +726,7 @@ namespace PostProcess
                     // eliminates the 3 position unknowns and adds what remains to the
                     // ambiguity-only system ZAm/ZMTotal. Stop epochs instead accumulate into
                     // DAm/MB/MTotal. A whole stop therefore shares one position, and is reduced
-                    // only when the first moving epoch after it arrives.
+                    // only when the first moving epoch after it arrives, or when the data ends.
                     if (stopIndex < 0)
                     {
                         Algorithm.Matrix tempDet = null;
@@ -782,6 +782,23 @@ namespace PostProcess
                     // This is updated for every epoch that reaches this point. Epochs skipped
                     // earlier by a continue leave it unchanged.
                     stopIndex_saved = stopIndex;
+                }
+                if (stopIndex_saved > -1)
+                {
+                    Algorithm.Matrix tempDet = null;
+                    Algorithm.Matrix tempDet2 = null;
+                    Algorithm.Matrix ZAmTemp = null;
+                    Algorithm.Matrix ZMTotalTemp = null;
+                    try
+                    {
+                        this.FANMatrix(DAm, MB, 3, out tempDet, out tempDet2, out ZAmTemp, out ZMTotalTemp);
+                        ZAm += tempDet;
+                        ZMTotal += tempDet2;
+                        saLinear.Add(stopIndex_saved, new Algorithm.Matrix[3] { ZAmTemp, ZMTotalTemp, MTotal });
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
                 #endregion
                 #region 得到位置后计算模糊度
