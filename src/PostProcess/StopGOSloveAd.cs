@@ -121,8 +121,8 @@ namespace PostProcess
                     //  SSQ   求解法方程系数矩阵
                     int ssqIndex = 3;
                     // ssqMat1, ssqMat2 and ssqMat3 accumulate the normal equations over all epochs
-                    // of the current stop point. They are solved when the first go epoch after the
-                    // stop is reached.
+                    // of the current stop point. They are solved when the stop ends at a go epoch
+                    // or at another stop.
                     Matrix ssqMat1 = new Matrix(ssqIndex, ssqIndex);
                     Matrix ssqMat2 = new Matrix(ssqIndex, 1);
                     Matrix ssqMat3 = new Matrix(ssqIndex, 1);
@@ -130,7 +130,7 @@ namespace PostProcess
                     String mkname = Dynamicline.MovObsfile.OFileHeader.MarkerName;
                     int index = 0;
                     // Stop index of the previous epoch, or -1 if it was a go epoch. A change from
-                    // a stop index to -1 marks the end of a stop period.
+                    // a stop index to -1 or to another stop index marks the end of a stop period.
                     int preindexObsXX = -1;
                     for (int epochIndex = 0; epochIndex < sdObsList.Count; epochIndex++)
                     {
@@ -641,13 +641,20 @@ namespace PostProcess
                             ssqTemp3 += (matA.Transpose() * matL);
                         }
 
-                        // A go epoch ends any stop period in progress, so that period is solved
-                        // before this epoch.
-                        if (inindex < 0)
+                        // A go epoch or a different stop ends any stop period in progress, so
+                        // that period is solved before this epoch.
                         {
                             //  STOP STOP STOP 
-                            if (preindexObsXX > -1)
+                            if (preindexObsXX > -1 && preindexObsXX != inindex)
                             {
+                                // On a change straight to another stop this epoch's residuals are
+                                // already in the stop sums; they belong to the new stop.
+                                if (inindex > -1)
+                                {
+                                    pEpoch -= sumvP;
+                                    pEpoch_Div -= sumvP_Div;
+                                    countn_Div -= countnReal;
+                                }
                                 OnePeriodResult onePdRes = new OnePeriodResult();
                                 Matrix dx = new Matrix();
                                 try
@@ -743,7 +750,16 @@ namespace PostProcess
                                 pEpoch = 0;
                                 pEpoch_Div = 0;
                                 countn_Div = 0;
+                                if (inindex > -1)
+                                {
+                                    pEpoch = sumvP;
+                                    pEpoch_Div = sumvP_Div;
+                                    countn_Div = countnReal;
+                                }
                             }
+                        }
+                        if (inindex < 0)
+                        {
                             //  GO GO GO GO GO
                             OneRTKResult rtkRes = new OneRTKResult();
                             Matrix invN = null;
@@ -819,7 +835,7 @@ namespace PostProcess
                         else
                         {
                             // A stop epoch only accumulates; its point is solved when the stop
-                            // ends at a go epoch. A stop still open when the data ends is never
+                            // ends. A stop still open when the data ends is never
                             // solved into a period result.
                             ssqMat1 += ssqTemp1;
                             ssqMat2 += ssqTemp2;
