@@ -29,26 +29,26 @@ namespace PostProcess
             if (GNSSOdatas == null || GNSSOdatas.Count == 0) return;
             int num = GNSSOdatas.Count;
 
-            // All satellite systems share one index space of 180 slots per array. GPS PRNs use
+            // All satellite systems share one index space of 181 slots per array. GPS PRNs use
             // indices 0 to 35, GLONASS adds 35, BeiDou adds 35+32, Galileo adds 35+32+64, and QZSS
             // adds 35+32+64+40. The tt2 arrays hold the start of the arc that is currently open,
             // and the tt1 arrays hold the last epoch at which that signal was seen.
-            GPStime[] l1tt1 = new GPStime[180];
-            GPStime[] l2tt1 = new GPStime[180];
-            GPStime[] l5tt1 = new GPStime[180];
-            GPStime[] l7tt1 = new GPStime[180];
-            GPStime[] l8tt1 = new GPStime[180];
-            GPStime[] l1tt2 = new GPStime[180];
-            GPStime[] l2tt2 = new GPStime[180];
-            GPStime[] l5tt2 = new GPStime[180];
-            GPStime[] l7tt2 = new GPStime[180];
-            GPStime[] l8tt2 = new GPStime[180];
+            GPStime[] l1tt1 = new GPStime[181];
+            GPStime[] l2tt1 = new GPStime[181];
+            GPStime[] l5tt1 = new GPStime[181];
+            GPStime[] l7tt1 = new GPStime[181];
+            GPStime[] l8tt1 = new GPStime[181];
+            GPStime[] l1tt2 = new GPStime[181];
+            GPStime[] l2tt2 = new GPStime[181];
+            GPStime[] l5tt2 = new GPStime[181];
+            GPStime[] l7tt2 = new GPStime[181];
+            GPStime[] l8tt2 = new GPStime[181];
             // l9tt1 and l10tt1 are the last-seen times that pair with the arc starts in l9tt3 and
             // l10tt3. These four arrays are used only for BeiDou.
-            GPStime[] l9tt1 = new GPStime[180];
-            GPStime[] l10tt1 = new GPStime[180];
-            GPStime[] l9tt3 = new GPStime[180];
-            GPStime[] l10tt3 = new GPStime[180];
+            GPStime[] l9tt1 = new GPStime[181];
+            GPStime[] l10tt1 = new GPStime[181];
+            GPStime[] l9tt3 = new GPStime[181];
+            GPStime[] l10tt3 = new GPStime[181];
 
             // Every slot gets a default GPStime. Week 0 with second 0 means no arc has started
             // yet, and the checks below test for exactly that pair.
