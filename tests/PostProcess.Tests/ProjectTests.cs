@@ -122,6 +122,18 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void BeginQulityCheck_takes_every_epoch_of_5_Hz_data()
+        {
+            // 12 s at 0.2 s: gnss_synth.py --out h_ --interval 0.2 --duration 12 (BASE)
+            PostProjectDoc doc = TestData.NewProject(null, "HZ5B0750.24O");
+            ObsFile f = doc.ObsFileList[0];
+            f.BeginQulityCheck(new short[] { 1, 0, 0, 0 }, 10, 85, 0.5f, 0.65f, 5, 0.2f);
+
+            Assert.Equal(60, f.QcResult.epochNum);
+            Assert.True(f.QcResult.useRatio > 99);
+        }
+
+        [Fact]
         public void LoadObsFile_reports_and_skips_a_file_that_is_not_RINEX()
         {
             string dir = TestData.NewTempDir();
