@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Position;
 using Xunit;
 
@@ -8,13 +10,25 @@ namespace PostProcess.Tests
 {
     public class DynamicTests
     {
-        [Fact]
-        public void SloveDymLine_solves_the_moving_rover_epoch_by_epoch()
+        [Theory]
+        [InlineData("")]
+        [InlineData("de-DE")] // a decimal comma must not reach the solver's text records
+        public void SloveDymLine_solves_the_moving_rover_epoch_by_epoch(string culture)
         {
             PostProjectDoc doc = TestData.NewProject(null, "KBAS0750.24O", "~KROV0750.24O");
             DynamicLine line = Assert.IsType<DynamicLine>(Assert.Single(doc.BaselineList));
 
-            line.SloveDymLine();
+            CultureInfo before = Thread.CurrentThread.CurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
+            try
+            {
+                line.SloveDymLine();
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+                Thread.CurrentThread.CurrentCulture = before;
+            }
 
             Assert.True(line.SolveResultManage.IsHaveSolved && line.SolveResultManage.IsSolveCorrect);
             DynamicSlovePPKResult ppk = Assert.IsType<DynamicSlovePPKResult>(Assert.Single(line.SolveResultManage.DynamicResultList));
