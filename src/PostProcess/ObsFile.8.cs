@@ -453,7 +453,7 @@ namespace PostProcess
                 if (GNSSOdatas[i].Gps.obsnum > 0 && GNSSOdatas[i].Glo.obsnum > 0)
                 {
                     double dutcsec = GPSData.Constant.GetUTCSecond(GNSSOdatas[i].Gps.Gpstime, GNSSOdatas[i].Glo.tk);
-                    if (ProDoc.ProInfo.UTCLeap != dutcsec)
+                    if (Math.Abs(ProDoc.ProInfo.UTCLeap - dutcsec) > 0.05)
                     {
                         Trace.WriteLine(this.ObsFileName + GNSSOdatas[i].Gps.Gpstime.datetime.ToBinary() + "GPS时间与GLO时间不对应");   
                         GNSSOdatas.RemoveAt(i);
