@@ -30,9 +30,12 @@ namespace PostProcess
             this.DZ = data.DZ;
             this.Linelength = data.Linelength;
             this.Linelength_Hori = data.Linelength_Hori;
+            this.LineH = data.LineH;
             this.nFree = data.nFree;
             this.FCB = data.FCB;
             this.DXYZ = data.DXYZ;
+            this.StdPos = data.StdPos;
+            this.StdLength = data.StdLength;
             this.DxyH = data.DxyH;
             this.RalitiveError = data.RalitiveError;
             this.Rms = data.Rms;
