@@ -194,7 +194,7 @@ namespace PostProcess
         /// <summary>
         /// Two baselines are equal when their LineName strings match, and LineName is built as
         /// "ref-mov". A-B and B-A are therefore different baselines. Any object that is not a
-        /// BaseLine, null included, throws instead of returning false.
+        /// BaseLine, null included, returns false.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -205,7 +205,7 @@ namespace PostProcess
             }
             else
             {
-                throw new ArgumentOutOfRangeException("obj is not BaseLine!");
+                return false;
             }
         }
         public BaseLine(ObsFile refObsfile, ObsFile movObsfile, PostProjectDoc ProDoc)

@@ -266,7 +266,7 @@ namespace PostProcess
         public override bool Equals(Object obj)
         {
             if (obj is ObsFile) return ObsBinName.Equals(((ObsFile)obj).ObsBinName);
-            else throw new ArgumentOutOfRangeException("obj is not ObsFile!");
+            else return false;
         }
 
         /// <summary>

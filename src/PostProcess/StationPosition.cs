@@ -70,8 +70,7 @@ namespace PostProcess
             }
             else
             {
-                // Comparing with any other type throws, rather than returning false.
-                throw new ArgumentOutOfRangeException("obj is not StationPosion!");
+                return false;
             }
         }
 
