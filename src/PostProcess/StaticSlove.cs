@@ -1313,6 +1313,7 @@ namespace PostProcess
                                     }
                                 }
 
+                                ambEnd[prn] = epochnum - continuousNum[prn] - 1;
                                 continuousNum[prn] = 1;
                                 brokenNum[prn] = 0;
                                 lastL1[prn, 0] = epochnum;
@@ -1322,7 +1323,6 @@ namespace PostProcess
                                 dDiL1 = 0;
                                 dDiL2 = 0;
 
-                                ambEnd[prn] = epochnum - continuousNum[prn] - 1;
                                 if (ambEnd[prn] - ambStart[prn] >= interval - 1 && ambEnd[prn] > -1 && ambStart[prn] > -1)
                                 {
                                     AmbiguityParm temp = new AmbiguityParm(prn, ambStart[prn], ambEnd[prn]);
@@ -1342,6 +1342,7 @@ namespace PostProcess
                                     }
                                 }
 
+                                ambEnd[prn] = epochnum - brokenNum[prn] - 1;
                                 continuousNum[prn] = 1;
                                 brokenNum[prn] = 0;
                                 lastL1[prn, 0] = epochnum;
@@ -1351,7 +1352,6 @@ namespace PostProcess
                                 dDiL1 = 0;
                                 dDiL2 = 0;
 
-                                ambEnd[prn] = epochnum - continuousNum[prn] - 1;
                                 if (ambEnd[prn] - ambStart[prn] >= interval - 1 && ambEnd[prn] > -1 && ambStart[prn] > -1)
                                 {
                                     AmbiguityParm temp = new AmbiguityParm(prn, ambStart[prn], ambEnd[prn]);

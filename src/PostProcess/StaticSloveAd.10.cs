@@ -198,6 +198,8 @@ namespace PostProcess
                                         backindex++;
                                     }
 
+                                    // The interval ends one epoch before the removed run began.
+                                    amEnd[i] = j - hsg[i] - 1;
                                     hsg[i] = 1;
                                     cycle_current[i] = 0;	
                                     sigsum[i, 0] = j;
@@ -205,9 +207,6 @@ namespace PostProcess
                                     rtsum[i, 0] = j;
                                     rtsum[i, 4] = delta_L2;
                                     delta_N1 = delta_N2 = 0;
-                                    // hsg was just set to 1, so this is j - 2, not the end of the
-                                    // run that was removed.
-                                    amEnd[i] = j - hsg[i] - 1;
                                     if (amEnd[i] - amStart[i] >= el - 1)
                                     {
                                         AmbiguityParm ambipar = new AmbiguityParm(i, amStart[i], amEnd[i]);
@@ -238,6 +237,7 @@ namespace PostProcess
                                             backindex++;
                                         }
 
+                                        amEnd[i] = j - cycle_current[i] - 1;
                                         hsg[i] = 1;
                                         cycle_current[i] = 0;
                                         sigsum[i, 0] = j;
@@ -245,7 +245,6 @@ namespace PostProcess
                                         rtsum[i, 0] = j;
                                         rtsum[i, 4] = delta_L2;
                                         delta_N1 = delta_N2 = 0;
-                                        amEnd[i] = j - hsg[i] - 1;
                                         if (amEnd[i] - amStart[i] >= el - 1)
                                         {
                                             AmbiguityParm ambipar = new AmbiguityParm(i, amStart[i], amEnd[i]);

@@ -534,6 +534,8 @@ namespace PostProcess
                                         }
                                     }
 
+                                    // The old segment ends one epoch before the dropped run began.
+                                    refepochforlocalcompute[ipos] = k - n[ipos] - 1;
                                     n[ipos] = 1;
                                     nsdrift1[ipos] = 0;
                                     refsatres[ipos, 0] = k;
@@ -543,10 +545,6 @@ namespace PostProcess
                                     l2lab = 0;
                                     l1lab = 0;
 
-                                    // Since n is already 1 here, the end becomes k - 2, one epoch
-                                    // before the dropped run began is not kept; the old segment
-                                    // ends there.
-                                    refepochforlocalcompute[ipos] = k - n[ipos] - 1;
                                     if (refepochforlocalcompute[ipos] - startepoch[ipos] >= Staticline.SolveConfig.MinSloveEpoch - 1 && refepochforlocalcompute[ipos] > -1 && startepoch[ipos] > -1)
                                     {
                                         AmbiguityParm ambiguityparm2 = new AmbiguityParm(ipos, startepoch[ipos], refepochforlocalcompute[ipos]);
@@ -571,6 +569,7 @@ namespace PostProcess
 										}
 
 									n[ipos] = 1;
+                                    refepochforlocalcompute[ipos] = k - nsdrift1[ipos] - 1;
                                     nsdrift1[ipos] = 0;
                                     refsatres[ipos, 0] = k;
                                     refsatres[ipos, 4] = sinelab1;
@@ -579,7 +578,6 @@ namespace PostProcess
                                     l2lab = 0;
                                     l1lab = 0;
 
-                                    refepochforlocalcompute[ipos] = k - n[ipos] - 1;
                                     if (refepochforlocalcompute[ipos] - startepoch[ipos] >= Staticline.SolveConfig.MinSloveEpoch - 1 && refepochforlocalcompute[ipos] > -1 && startepoch[ipos] > -1)
                                     {
                                         AmbiguityParm ambiguityparm2 = new AmbiguityParm(ipos, startepoch[ipos], refepochforlocalcompute[ipos]);

@@ -527,7 +527,9 @@ namespace PostProcess
                                     dMwB = 0;
 
                                     //生成波动范围
-                                    nFixedEpochB[k2] = i - nContinueEpoch[k2] - 1;
+                                    nFixedEpochB[k2] = i - 1;
+                                    while (nFixedEpochB[k2] > nFixedEpochA[k2] && !sdObsList[nFixedEpochB[k2]].prnForSolve.Contains(k2))
+                                        nFixedEpochB[k2]--;
                                     if (nFixedEpochB[k2] - nFixedEpochA[k2] >= dSloveEpochTime - 1.0 && nFixedEpochB[k2] > -1 && nFixedEpochA[k2] > -1)
                                     {
                                         AmbiguityParm parm = new AmbiguityParm(k2, nFixedEpochA[k2], nFixedEpochB[k2]);
@@ -564,7 +566,9 @@ namespace PostProcess
                                     dMwB = 0;
 
                                     //生成波动范围
-                                    nFixedEpochB[k2] = i - nContinueEpoch[k2] - 1;
+                                    nFixedEpochB[k2] = i - 1;
+                                    while (nFixedEpochB[k2] > nFixedEpochA[k2] && !sdObsList[nFixedEpochB[k2]].prnForSolve.Contains(k2))
+                                        nFixedEpochB[k2]--;
                                     if (nFixedEpochB[k2] - nFixedEpochA[k2] >= dSloveEpochTime - 1.0 && nFixedEpochB[k2] > -1 && nFixedEpochA[k2] > -1)
                                     {
                                         AmbiguityParm parm = new AmbiguityParm(k2, nFixedEpochA[k2], nFixedEpochB[k2]);
