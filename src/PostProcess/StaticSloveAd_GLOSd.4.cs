@@ -33,7 +33,7 @@ namespace PostProcess
             int satIndex;
             int frequencyCount = 1;
             // Every mode other than L1-only or L2-only uses both frequencies. residualCount counts
-            // L2 residuals only in that case.
+            // L2 residuals in that case and in L2-only mode.
             if (solveMode != StaticSloveMode.L1 &&
                 solveMode != StaticSloveMode.L2)
             {
@@ -460,7 +460,7 @@ namespace PostProcess
                         {
                             residualCount[prnt] += 1;
                         }
-                        if (frequencyCount == 2 && Math.Abs(l2Change) != 0)
+                        if ((frequencyCount == 2 || solveMode == StaticSloveMode.L2) && Math.Abs(l2Change) != 0)
                         {
                             residualCount[prnt] += 1;
                         }
