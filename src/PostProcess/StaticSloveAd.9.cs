@@ -429,7 +429,7 @@ namespace PostProcess
                                         double num66 = 1.6469444444444445;
                                         double num67 = 0.2442102134245683;
                                         this.sdObsDatas[i].GetPhaseModSdf(num66, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
-                                        double num68 = this.AntennaHeightCorrection(num, num2, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
+                                        double num68 = this.AntennaHeightCorrection(0.0, 1.0, 0.1902936727983649, 0.2442102134245683, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num68;
                                         numArray5[0] = satPosTmp[0] - satPos[0];
                                         numArray5[1] = satPosTmp[1] - satPos[1];
@@ -447,7 +447,7 @@ namespace PostProcess
                                         double num72 = GetCombinedIoef(0.0, 1.0, num70, num71);
                                         double num73 = GetCombinedWavelength(0.0, 1.0, num70, num71);
                                         this.sdObsDatas[i].GetPhaseModSdf(num72, key, this.RefSite_Pos, position, out satPosTmp, out dionTmp);
-                                        double num74 = this.AntennaHeightCorrection(num3, num4, 299792458.0 / num70, 299792458.0 / num71, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
+                                        double num74 = this.AntennaHeightCorrection(0.0, 1.0, 299792458.0 / num70, 299792458.0 / num71, this.sdObsDatas[i].AEle[key], this.sdObsDatas[i].BEle[key]);
                                         dionTmp -= num74;
                                         numArray5[0] = satPosTmp[0] - vector2[0];
                                         numArray5[1] = satPosTmp[1] - vector2[1];
