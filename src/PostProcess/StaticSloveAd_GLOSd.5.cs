@@ -645,10 +645,10 @@ namespace PostProcess
                     // This epoch's O-C is stored as the baseline for the next epoch's difference.
                     // An epoch index of -1 marks that no baseline exists yet.
                     l1LastSdOc[nprn, 0] = i;
-                    l1LastSdOc[nprn, 1] = dOCXL1[nprn];
+                    l1LastSdOc[nprn, 1] = dOCXL1[nprn] - GPSData.Constant.GetGloL1B1((int)observations[i].channel[nprn]) * dStateMarkFromZeroToOneSdfL1[nprn];
 
                     l2LastSdOc[nprn, 0] = i;
-                    l2LastSdOc[nprn, 1] = dOCXL2[nprn];
+                    l2LastSdOc[nprn, 1] = dOCXL2[nprn] - GPSData.Constant.GetGloL2B2((int)observations[i].channel[nprn]) * dStateMarkFromZeroToOneSdfL2[nprn];
 
 
                     // This epoch's integer shift is applied here and added to the running total,
