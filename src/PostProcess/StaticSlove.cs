@@ -617,9 +617,9 @@ namespace PostProcess
                     {
                         startTime = ((BaseObsData)this._UsedData[i + 1]).EpochTime.Clone();
                         startIndex = i + 1;
-                        num = 0;
-                        continue;
                     }
+                    num = 0;
+                    continue;
                 }
                 num++;
             }

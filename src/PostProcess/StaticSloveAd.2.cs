@@ -98,12 +98,12 @@ namespace PostProcess
                     {
                         // The next period starts at the following epoch. The continue skips the
                         // increment below, so the new count starts at 0. On the last epoch there
-                        // is no next one, so it falls through and the count is increased.
+                        // is no next one, and the 0 count leaves no tail period.
                         startTime = sdObsDatas[i + 1].EpochTime.Clone();
                         startIndex = i + 1;
-                        epochCount = 0;
-                        continue;
                     }
+                    epochCount = 0;
+                    continue;
 
                 }
                 epochCount += 1;

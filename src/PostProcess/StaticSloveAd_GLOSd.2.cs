@@ -169,15 +169,14 @@ namespace PostProcess
                     solvePeriods.Add(period);
 
                     // The next period starts on the following epoch. On the final epoch there is
-                    // no following epoch, so the count is not reset and the code falls through to
-                    // the increment.
+                    // no following epoch, and the count reset to 0 leaves no tail period.
                     if (i != observations.Count - 1)
                     {
                         StartTime = observations[i + 1].EpochTime.Clone();
                         StartIndex = i + 1;
-                        epochNumInPeriod = 0;
-                        continue;
                     }
+                    epochNumInPeriod = 0;
+                    continue;
                 }
                 epochNumInPeriod++;
 
