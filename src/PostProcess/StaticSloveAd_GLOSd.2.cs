@@ -406,6 +406,11 @@ namespace PostProcess
                 {
                     refnum = (int)(numold / 1.5);
                 }
+                // The reference must itself survive the MinSloveEpoch rejection below.
+                if (refnum < Staticline.SolveConfig.MinSloveEpoch)
+                {
+                    refnum = Staticline.SolveConfig.MinSloveEpoch;
+                }
                 refsateele = 0.0;
                 // The candidates are ordered by channel, and the search moves outward from the
                 // middle of that order. Within each symmetric pair, a satellite meeting the epoch
