@@ -1045,6 +1045,7 @@ namespace PostProcess
 
                     //单位权中误差
                     pvv -= (U.Transpose() * dx)[0, 0];
+                    if (usedNum <= 3) return false;
                     pvv = Math.Sqrt(pvv / (usedNum - 3));
 
                     dxyz = NInv * pvv * pvv;
@@ -2495,6 +2496,7 @@ namespace PostProcess
                     double dxNorm = Math.Sqrt(dx[0, 0] * dx[0, 0] + dx[1, 0] * dx[1, 0] + dx[2, 0] * dx[2, 0]);
 
                     pvv -= (U.Transpose() * dx)[0, 0];
+                    if (usedNum <= 3) return false;
                     pvv = Math.Sqrt(pvv / (usedNum - 3));
 
                     dxyz = NInv * pvv * pvv;

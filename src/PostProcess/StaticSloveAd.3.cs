@@ -484,8 +484,9 @@ namespace PostProcess
 
                     // Weighted residual sum v'Pv = L'PL − W'x, turned into the unit-weight error
                     // with v − 3 degrees of freedom. This needs more than 3 accepted observations,
-                    // otherwise the result is infinite or NaN.
+                    // otherwise the solve fails.
                     u -= (W.Transpose() * vi)[0, 0];
+                    if (v <= 3) return false;
                     u = Math.Sqrt(u / (v - 3));
                     Qx = NNi * u * u;
 

@@ -394,8 +394,9 @@ namespace PostProcess
 					// Subtracting bᵀ·dx from the sum of squares gives the post-fit residual sum
 					// without recomputing the residuals.
 					weightedSumSquares -= (weightedRhs.Transpose() * update)[0, 0];
-					// Redundancy is usedCount − 3. With three or fewer accepted observations this
-					// yields NaN or infinity rather than throwing.
+					// Redundancy is usedCount − 3. With three or fewer accepted observations the
+					// solve fails.
+					if (usedCount <= 3) return false;
 					weightedSumSquares = Math.Sqrt(weightedSumSquares / (double)(usedCount - 3));
 					// Covariance of the coordinates is the inverse normal matrix scaled by the a
 					// posteriori variance of unit weight.
