@@ -91,7 +91,7 @@ namespace PostProcess
                 num3 = 0.0;
                 num4 = 0.0;
                 num5 = 2.4871683136169254;
-                num6 = -1.955833536264948;
+                num6 = -1.9232363106605321;
             }
             // Defaults for the Lc scaling. d = f1/(f1+f2) = 1575.42/2803.02 ≈ 0.56204, and num8 is
             // the magnitude of the GPS L2 ionosphere-free weight. The GLONASS and BeiDou branches

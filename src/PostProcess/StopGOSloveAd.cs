@@ -65,7 +65,7 @@ namespace PostProcess
                     // In Lc mode the GLONASS pair starts at zero because it is recomputed per
                     // satellite from that satellite's channel frequencies.
                     coefL1_Ln = 0; coefL2_Ln = 0;
-                    coefL1_Lc = 2.4871683136169254; coefL2_Lc = -1.955833536264948;
+                    coefL1_Lc = 2.4871683136169254; coefL2_Lc = -1.9232363106605321;
                 }
 
                 // f1 and f2 scale the fixed ambiguities into the GPS Lc ambiguity term. Other
