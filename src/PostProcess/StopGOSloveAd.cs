@@ -835,8 +835,7 @@ namespace PostProcess
                         else
                         {
                             // A stop epoch only accumulates; its point is solved when the stop
-                            // ends. A stop still open when the data ends is never
-                            // solved into a period result.
+                            // ends, or after the loop when the data end inside it.
                             ssqMat1 += ssqTemp1;
                             ssqMat2 += ssqTemp2;
                             ssqMat3 += ssqTemp3;
@@ -844,6 +843,72 @@ namespace PostProcess
                         // Recorded after each processed epoch so the next epoch can tell whether a
                         // stop just ended.
                         preindexObsXX = inindex;
+                    }
+                    // A stop still open when the data end is solved here, as a stop is above.
+                    if (preindexObsXX > -1)
+                    {
+                        OnePeriodResult onePdRes = new OnePeriodResult();
+                        Matrix dx = new Matrix();
+                        try
+                        {
+                            Matrix invM = ssqMat1.InvertGaussJordan();
+                            dx = invM * ssqMat2;
+                            Parkpos[preindexObsXX].x += dx[0, 0];
+                            Parkpos[preindexObsXX].y += dx[1, 0];
+                            Parkpos[preindexObsXX].z += dx[2, 0];
+
+                            pEpoch_Div -= (ssqMat2.Transpose() * dx)[0, 0];
+                            pEpoch_Div = Math.Sqrt(pEpoch_Div / (countn_Div - ssqIndex));
+                            Qx = invM * pEpoch_Div * pEpoch_Div;
+
+                            pEpoch -= (ssqMat3.Transpose() * dx)[0, 0];
+                            pEpoch = Math.Sqrt(pEpoch / countn_Div);
+                            sump -= (ssqMat3.Transpose() * dx)[0, 0];
+                        }
+                        catch (Exception)
+                        {
+                            onePdRes.ResultCk = 1;
+                        }
+
+                        if (onePdRes.ResultCk != 1)
+                        {
+                            double aprioriRms = Dynamicline.SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
+                            double x2 = pEpoch_Div * pEpoch_Div / (aprioriRms * aprioriRms);
+                            if (sresult.Ratio > Dynamicline.SolveConfig.MinRatio && x2 < Dynamicline.SolveConfig.X2CheckCoef)
+                            {
+                                onePdRes.ResultCk = 3;
+                            }
+                            else
+                            {
+                                onePdRes.ResultCk = 2;
+                            }
+
+                            GeoPosition gpstest = Parkpos[preindexObsXX].ConvertToGeoPosition();
+                            Matrix invA = PositionTransform.GetXYZToxyHDiffMatrix(gpstest);
+                            sresult.DxyH = invA * Qx * invA.Transpose();
+
+                            onePdRes.StTime = stopAndGolist[preindexObsXX].starttime;
+                            onePdRes.EndTime = stopAndGolist[preindexObsXX].endtime;
+                            onePdRes.PtName = stopAndGolist[preindexObsXX].markername;
+                            onePdRes.SolveMode = SolvModeUsed;
+                            onePdRes.Status = 3;
+                            onePdRes.Ratio = (ushort)(sresult.Ratio * 10);
+                            onePdRes.Rms = (ushort)(pEpoch * 1000 * 10);
+                            onePdRes.Std_Hori = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[0, 0] + sresult.DxyH[1, 1])) * 1000 * 10);
+                            onePdRes.Std_Ver = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[2, 2])) * 1000 * 10);
+                            double nx = 0;
+                            double ny = 0;
+                            double nz = 0;
+                            Coord.BLHtoxyh(Dynamicline.ProDoc.ProInfo.myDatumPar,
+                                           Dynamicline.ProDoc.ProInfo.myTempPar, gpstest.b, gpstest.l, gpstest.h, ref nx, ref ny, ref nz);
+                            onePdRes.b = gpstest.b;
+                            onePdRes.l = gpstest.l;
+                            onePdRes.h = gpstest.h;
+                            onePdRes.N = (float)nx;
+                            onePdRes.E = (float)ny;
+                            onePdRes.U = (float)nz;
+                        }
+                        dres.PeriodResults.Add(onePdRes);
                     }
 
                     // The pass-wide RMS becomes the next estimate. The loop ends when it changes
