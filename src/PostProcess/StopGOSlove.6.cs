@@ -726,7 +726,8 @@ namespace PostProcess
                     // eliminates the 3 position unknowns and adds what remains to the
                     // ambiguity-only system ZAm/ZMTotal. Stop epochs instead accumulate into
                     // DAm/MB/MTotal. A whole stop therefore shares one position, and is reduced
-                    // only when the first moving epoch after it arrives, or when the data ends.
+                    // only when the first moving epoch or another stop after it arrives, or when
+                    // the data ends.
                     if (stopIndex < 0)
                     {
                         Algorithm.Matrix tempDet = null;
@@ -775,6 +776,28 @@ namespace PostProcess
                     }
                     else
                     {
+                        // A stop that follows another stop directly ends the earlier stop, so its
+                        // block is flushed first, as at a moving epoch.
+                        if (stopIndex_saved > -1 && stopIndex_saved != stopIndex)
+                        {
+                            Algorithm.Matrix tempDet = null;
+                            Algorithm.Matrix tempDet2 = null;
+                            Algorithm.Matrix ZAmTemp = null;
+                            Algorithm.Matrix ZMTotalTemp = null;
+                            try
+                            {
+                                this.FANMatrix(DAm, MB, 3, out tempDet, out tempDet2, out ZAmTemp, out ZMTotalTemp);
+                                ZAm += tempDet;
+                                ZMTotal += tempDet2;
+                                saLinear.Add(stopIndex_saved, new Algorithm.Matrix[3] { ZAmTemp, ZMTotalTemp, MTotal });
+                            }
+                            catch (Exception)
+                            {
+                            }
+                            DAm = new Algorithm.Matrix(Numers, Numers);
+                            MB = new Algorithm.Matrix(Numers, 1);
+                            MTotal = new Algorithm.Matrix(Numers, 1);
+                        }
                         DAm = DAm + DAmOneEpoch;
                         MB = MB + MBOneEpoch;
                         MTotal = MTotal + MTotalOneEpoch;
