@@ -157,6 +157,8 @@ namespace Code
             // Past 4800 buffered bytes, the 1000 bytes starting at offset 3800 are moved to the
             // front, which bounds the amount of unmatched data kept.
             if (_datalength > 4800)
+                decode();
+            if (_datalength > 4800)
             {
                 for (int i = 0; i < 1000; i++)
                 {

@@ -445,6 +445,8 @@ namespace Code
             // The same compaction as in ParseByte, applied after the whole input block has been
             // copied in.
             if (_datalength > 4800)
+                decode();
+            if (_datalength > 4800)
             {
                 for (int i = 0; i < 1000; i++)
                 {

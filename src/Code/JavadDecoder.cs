@@ -96,6 +96,8 @@ namespace Code
             // Above 4800 bytes, the 1000 bytes from offset 3800 are moved to the front. Bytes past
             // 4800 are dropped even though they are newer.
             if (_datalength > 4800)
+                decode();
+            if (_datalength > 4800)
             {
                 for (int i = 0; i < 1000; i++)
                 {
