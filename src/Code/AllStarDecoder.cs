@@ -464,7 +464,7 @@ namespace Code
                             weekNum += 1024 * ((new GPStime(utcDataTime).Week - weekNum + 512) / 1024);
                             int week = weekNum;
                             MACRO_MAKE_EPH_WORD(ref word1, 0, 1, 0, 2, hexEphemeris);
-                            int health = word1 >> 3 & 63;
+                            int health = word1 >> 2 & 63;
                             // A health code of 32 is stored as -1.
                             if (health == 32)
                             {
