@@ -451,7 +451,8 @@ namespace Code
             int strPos = 12;
             ulong ulPRN = GetBitUInt64(tempdata, strPos, 6); strPos = strPos + 6;
             //导航数据参考时间 //GPS week count
-            ulong lWeek = GetBitUInt64(tempdata, strPos, 10) + 1024; strPos = strPos + 10;
+            ulong lWeek = GetBitUInt64(tempdata, strPos, 10); strPos = strPos + 10;
+            lWeek += (ulong)(1024 * ((new GPSData.GPStime(this.isReal ? DateTime.UtcNow : this.utcDataTime).Week - (int)lWeek + 512) / 1024));
             // 6 bits not used
             strPos = strPos + 6;
             // Angle fields are in semicircles. Multiplying by pi gives radians.
@@ -538,8 +539,9 @@ namespace Code
 
             ulong prn = GetBitUInt64(tempdata, strPos, 6); strPos = strPos + 6;
 
-            // 1024 is added to the week here as well.
-            ulong ulWeek = GetBitUInt64(tempdata, strPos, 10) + 1024; strPos = strPos + 10;
+            // The 10-bit week is taken in the 1024-week period of the data's time.
+            ulong ulWeek = GetBitUInt64(tempdata, strPos, 10); strPos = strPos + 10;
+            ulWeek += (ulong)(1024 * ((new GPSData.GPStime(this.isReal ? DateTime.UtcNow : this.utcDataTime).Week - (int)ulWeek + 512) / 1024));
             double lToc = GetBitUInt64(tempdata, strPos, 16) * Math.Pow(2, 4); strPos = strPos + 16;
 
             double dAf2 = GetBitInt64(tempdata, strPos, 8) / Math.Pow(2, 55); strPos = strPos + 8;
