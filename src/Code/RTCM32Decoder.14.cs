@@ -363,7 +363,7 @@ namespace Code
                            oneOBEV.Ch5 = code;
                            oneOBEV.D5 = tempDop / 0.25482804879085386;
                        }
-                       else if (listSig[j] == gpsSigMask[10] || listSig[j] == gpsSigMask[11] || listSig[j] == gpsSigMask[12])
+                       else if (listSig[j] == galSigMask[10] || listSig[j] == galSigMask[11] || listSig[j] == galSigMask[12])
                        {
                            if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
                            {
@@ -382,7 +382,7 @@ namespace Code
                            oneOBEV.Ch7 = code;
                            oneOBEV.D7 = tempDop / 0.2483493695843067;
                        }
-                       else if (listSig[j] == gpsSigMask[13] || listSig[j] == gpsSigMask[14] || listSig[j] == gpsSigMask[15])
+                       else if (listSig[j] == galSigMask[13] || listSig[j] == galSigMask[14] || listSig[j] == galSigMask[15])
                        {
                            if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
                            {
