@@ -246,11 +246,15 @@ namespace Code
             gnsstime += leapSeconds;
             tempgpstime += leapSeconds;
             // A gap of more than half a week (302400 s) means the message time belongs to the
-            // previous week relative to the reference. This correction is applied only when
-            // decoding live.
-            if (isReal && Math.Abs(gnsstime.Second - tempgpstime.Second) > 302400)
+            // neighbouring week on that side of the reference. This correction is applied only
+            // when decoding live.
+            if (isReal && gnsstime - tempgpstime > 302400)
             {
                 gnsstime.Week--;
+            }
+            else if (isReal && tempgpstime - gnsstime > 302400)
+            {
+                gnsstime.Week++;
             }
             // A new epoch time starts a fresh GLONASS list. Differences under 1 µs count as the
             // same epoch.
@@ -569,9 +573,13 @@ namespace Code
             tempgpstime -= 10800;
             gnsstime += leapSeconds;
             tempgpstime += leapSeconds;
-            if (isReal && Math.Abs(gnsstime.Second - tempgpstime.Second) > 302400)
+            if (isReal && gnsstime - tempgpstime > 302400)
             {
                 gnsstime.Week--;
+            }
+            else if (isReal && tempgpstime - gnsstime > 302400)
+            {
+                gnsstime.Week++;
             }
             if (Math.Abs(lastMsgTime_MSM6.Second - gnsstime.Second) >= 1.0e-6)
             {

@@ -276,11 +276,13 @@ namespace Code
             timeTrans_Utc += leapSeconds;
             timeTrans_Utc_Rx += leapSeconds;
 
-            // The week is taken from the reference clock. If the decoded second differs from it by
-            // more than half a week (302400 s), the epoch is taken to belong to the previous week.
-            // This check runs only in real-time mode.
-            if (isReal &&Math.Abs(timeTrans_Utc.Second - timeTrans_Utc_Rx.Second) > 302400)
+            // The week is taken from the reference clock. If the decoded time differs from it by
+            // more than half a week (302400 s), the epoch is taken to belong to the neighbouring
+            // week on that side. This check runs only in real-time mode.
+            if (isReal &&timeTrans_Utc - timeTrans_Utc_Rx > 302400)
                 timeTrans_Utc.Week -= 1;
+            else if (isReal &&timeTrans_Utc_Rx - timeTrans_Utc > 302400)
+                timeTrans_Utc.Week += 1;
 
             // A time differing by at least 1e-6 s starts a new epoch, so leftover GLONASS
             // observations from the previous one are discarded. Continuation messages carrying the
@@ -543,8 +545,10 @@ namespace Code
                 timeTrans_Utc_Rx = new GPSData.GPStime(utcDataTime.AddSeconds(leapSeconds));//GalileoSystemTime与GPS
             timeTrans_Utc.Week = timeTrans_Utc_Rx.Week;
             timeTrans_Utc.Second = nGPSWeekNumber / 1000.0;
-            if (isReal && Math.Abs(timeTrans_Utc.Second - timeTrans_Utc_Rx.Second) > 302400)
+            if (isReal && timeTrans_Utc.Second - timeTrans_Utc_Rx.Second > 302400)
                 timeTrans_Utc.Week -= 1;
+            else if (isReal && timeTrans_Utc_Rx.Second - timeTrans_Utc.Second > 302400)
+                timeTrans_Utc.Week += 1;
 
             // A new epoch time discards Galileo observations left from the previous epoch under
             // the MSM1 state.
@@ -799,9 +803,11 @@ namespace Code
             timeTrans_Utc.Second = nGPSWeekNumber / 1000.0;
 
             // In real-time mode only, a difference of more than half a week means the epoch
-            // belongs to the previous week.
-            if (isReal && Math.Abs(timeTrans_Utc.Second - timeTrans_Utc_Rx.Second) > 302400)//大于半周
+            // belongs to the neighbouring week on that side.
+            if (isReal && timeTrans_Utc.Second - timeTrans_Utc_Rx.Second > 302400)//大于半周
                 timeTrans_Utc.Week -= 1;
+            else if (isReal && timeTrans_Utc_Rx.Second - timeTrans_Utc.Second > 302400)
+                timeTrans_Utc.Week += 1;
 
             // A new epoch time clears the Galileo list collected under the MSM2 state.
             if (Math.Abs(lastMsgTime_MSM2.Second - timeTrans_Utc.Second) >= 1e-6)

@@ -256,11 +256,13 @@ namespace Code {
             gpsTime.Second = (double)gnssEpochTime / 1000;
 
             // In live mode, a gap of more than half a week (302400 s) between the message time and
-            // the clock is taken to mean the epoch belongs to the previous week. Replayed data is
-            // never adjusted.
+            // the clock is taken to mean the epoch belongs to the neighbouring week on that side.
+            // Replayed data is never adjusted.
             if (isReal)
-                if (Math.Abs(gpsTime.Second - gpsTime1.Second) > 3600 * 24 * 3.5)
+                if (gpsTime.Second - gpsTime1.Second > 3600 * 24 * 3.5)
                     gpsTime.Week--;
+                else if (gpsTime1.Second - gpsTime.Second > 3600 * 24 * 3.5)
+                    gpsTime.Week++;
 
             // A change in epoch time drops Galileo observations gathered for an earlier,
             // unfinished epoch. This stops satellites from two epochs being mixed in one list.
@@ -633,8 +635,10 @@ namespace Code {
             gpsTime.Second = (double)gnssEpochTime / 1000;
 
             if (isReal)
-                if (Math.Abs(gpsTime.Second - gpsTime1.Second) > 3600 * 24 * 3.5)
+                if (gpsTime.Second - gpsTime1.Second > 3600 * 24 * 3.5)
                     gpsTime.Week--;
+                else if (gpsTime1.Second - gpsTime.Second > 3600 * 24 * 3.5)
+                    gpsTime.Week++;
 
             // This works as in the compact variant: a new epoch time discards Galileo observations
             // left over from an unfinished MSM4 epoch.

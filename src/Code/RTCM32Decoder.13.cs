@@ -229,8 +229,10 @@ namespace Code
                 // becomes 345600.0 s.
                 gpstime.Second = epochTime / 1000.0;
                 // A gap of more than half a week (302400 s) between the message second and the
-                // clock second is taken to mean the epoch belongs to the previous week.
-                if (isReal && Math.Abs(gpstime.Second - rcTime.Second) > 302400) { gpstime.Week--; }
+                // clock second is taken to mean the epoch belongs to the neighbouring week on that
+                // side.
+                if (isReal && gpstime.Second - rcTime.Second > 302400) { gpstime.Week--; }
+                else if (isReal && rcTime.Second - gpstime.Second > 302400) { gpstime.Week++; }
 
                 // A change of epoch second drops any Galileo entries left over from an epoch that
                 // never got its final message. This way one epoch's satellites are not mixed into
@@ -555,7 +557,8 @@ namespace Code
             }
             gpstime.Week = rcTime.Week;
             gpstime.Second = epochTime / 1000.0;
-            if (isReal && Math.Abs(gpstime.Second - rcTime.Second) > 302400) { gpstime.Week--; }
+            if (isReal && gpstime.Second - rcTime.Second > 302400) { gpstime.Week--; }
+            else if (isReal && rcTime.Second - gpstime.Second > 302400) { gpstime.Week++; }
 
             if (Math.Abs(lastMsgTime_MSM6.Second - gpstime.Second) >= 1e-6)
             {

@@ -278,11 +278,15 @@ namespace Code
            // GPSTOW is in milliseconds. Example: 345600000 becomes 345600.0 s.
            ts0.Second = (double)GPSTOW / 1000;
            // In real-time mode, a TOW more than half a week (302400 s) away from the clock means
-           // the week already rolled over. The message then belongs to the previous week. In
-           // replay mode the week is taken as is.
-           if (isReal&&((Math.Abs(ts0.Second - timeNow.Second) > 604800/2)))
+           // the message belongs to the neighbouring week on that side. In replay mode the week
+           // is taken as is.
+           if (isReal&&((ts0.Second - timeNow.Second > 604800/2)))
            {
                ts0.Week -= 1;
+           }
+           else if (isReal&&((timeNow.Second - ts0.Second > 604800/2)))
+           {
+               ts0.Week += 1;
            }
 
            // A different TOW starts a new epoch, and only the Galileo list is discarded here.

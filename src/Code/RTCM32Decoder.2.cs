@@ -388,11 +388,15 @@ namespace Code
             rectime.Week = recTimeTemp.Week;
             rectime.Second = TOW / 1000.0;
             // A gap of more than half a week (302400 s) between the message TOW and the clock
-            // means the message belongs to the previous week. This correction is applied only in
-            // real time.
-            if ((isReal) && (Math.Abs(rectime.Second - recTimeTemp.Second) > 302400.0))
+            // means the message belongs to the neighbouring week on that side. This correction is
+            // applied only in real time.
+            if ((isReal) && (rectime.Second - recTimeTemp.Second > 302400.0))
             {
                 rectime.Week--;
+            }
+            else if ((isReal) && (recTimeTemp.Second - rectime.Second > 302400.0))
+            {
+                rectime.Week++;
             }
 
             // A new TOW discards any GPS observations left from an unfinished earlier epoch, so
@@ -707,9 +711,13 @@ namespace Code
             }
             rectime.Week = recTimeTemp.Week;
             rectime.Second = TOW / 1000.0;
-            if ((isReal) && (Math.Abs(rectime.Second - recTimeTemp.Second) > 302400.0))
+            if ((isReal) && (rectime.Second - recTimeTemp.Second > 302400.0))
             {
                 rectime.Week--;
+            }
+            else if ((isReal) && (recTimeTemp.Second - rectime.Second > 302400.0))
+            {
+                rectime.Week++;
             }
 
             // A new TOW drops any leftover GPS phase observations from an unfinished epoch, kept

@@ -281,10 +281,15 @@ namespace Code
             if (isReal)
             {
                 // If the message second differs from the clock by more than half a week, it is
-                // taken to belong to the previous week. This is checked only in real-time mode.
-                if (Math.Abs(MsgTime.Second - curTime.Second) > 604800.0 / 2.0)
+                // taken to belong to the neighbouring week on that side. This is checked only in
+                // real-time mode.
+                if (MsgTime.Second - curTime.Second > 604800.0 / 2.0)
                 {
                     MsgTime.Week--;
+                }
+                else if (curTime.Second - MsgTime.Second > 604800.0 / 2.0)
+                {
+                    MsgTime.Week++;
                 }
             }
 
@@ -587,9 +592,13 @@ namespace Code
             MsgTime += 14.0;
             if (isReal)
             {
-                if (Math.Abs(MsgTime.Second - curTime.Second) > 604800.0 / 2.0)
+                if (MsgTime - curTime > 604800.0 / 2.0)
                 {
                     MsgTime.Week--;
+                }
+                else if (curTime - MsgTime > 604800.0 / 2.0)
+                {
+                    MsgTime.Week++;
                 }
             }
 
@@ -878,9 +887,13 @@ namespace Code
             MsgTime += 14.0;
             if (isReal)
             {
-                if (Math.Abs(MsgTime.Second - curTime.Second) > 604800.0 / 2.0)
+                if (MsgTime - curTime > 604800.0 / 2.0)
                 {
                     MsgTime.Week--;
+                }
+                else if (curTime - MsgTime > 604800.0 / 2.0)
+                {
+                    MsgTime.Week++;
                 }
             }
 

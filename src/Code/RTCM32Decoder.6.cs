@@ -269,12 +269,16 @@ namespace Code
             gpstime.Second = EpochTime / 1000.0;
             gpstime += 14;
 
-            // If the decoded second of week lies more than half a week (302400 s) from the
-            // reference, the message is taken to belong to the previous week. This is done only in
-            // real-time mode.
-            if (isReal && Math.Abs(gpstime.Second - starttime.Second) > 604800 / 2)
+            // If the decoded time lies more than half a week (302400 s) from the reference, the
+            // message is taken to belong to the neighbouring week on that side. This is done only
+            // in real-time mode.
+            if (isReal && gpstime - starttime > 604800 / 2)
             {
                 gpstime.Week--;
+            }
+            else if (isReal && starttime - gpstime > 604800 / 2)
+            {
+                gpstime.Week++;
             }
 
             // A time that differs from the last message's time starts a new epoch. BeiDou
@@ -698,9 +702,13 @@ namespace Code
             gpstime.Second = EpochTime / 1000.0;
             gpstime += 14;
 
-            if (isReal && Math.Abs(gpstime.Second - starttime.Second) > 604800 / 2)
+            if (isReal && gpstime - starttime > 604800 / 2)
             {
                 gpstime.Week--;
+            }
+            else if (isReal && starttime - gpstime > 604800 / 2)
+            {
+                gpstime.Week++;
             }
 
             // A new time resets only the MSM4 BeiDou list. The other system lists are cleared only

@@ -309,12 +309,16 @@ namespace Code
             // DF004 counts milliseconds in the week, so 345600500 becomes 345600.5 s.
             nowtime.Second = DF004/1000.0;//周内秒
             nowtime += 14.0;//从北斗时算过来，要加14秒
-            // If the message second and the clock second differ by more than half a week (302400
-            // s), the clock has already rolled into a new week while the epoch belongs to the old
-            // one. This is corrected only in real-time mode.
-            if (isReal && Math.Abs((nowtime.Second - nowtime_tmp.Second))> 302400.0)
+            // If the message time and the clock differ by more than half a week (302400 s), the
+            // epoch belongs to the neighbouring week on that side. This is corrected only in
+            // real-time mode.
+            if (isReal && nowtime - nowtime_tmp > 302400.0)
             {
                 nowtime.Week = nowtime.Week-1;
+            }
+            else if (isReal && nowtime_tmp - nowtime > 302400.0)
+            {
+                nowtime.Week = nowtime.Week+1;
             }
             //说明已经解算过来上一历元
             if (Math.Abs(lastMsgTime_MSM5.Second - nowtime.Second) >= 0.000001)
@@ -750,9 +754,13 @@ namespace Code
             // BDS time runs 14 s behind GPS time. Adding 14 can carry past the end of the week,
             // and that is left to the GPStime operator.
             nowtime += 14.0;//从北斗时算过来，要加14秒
-            if (isReal && Math.Abs((nowtime.Second - nowtime_tmp.Second))>302400.0)
+            if (isReal && nowtime - nowtime_tmp > 302400.0)
             {
                 nowtime.Week = nowtime.Week-1;
+            }
+            else if (isReal && nowtime_tmp - nowtime > 302400.0)
+            {
+                nowtime.Week = nowtime.Week+1;
             }
 
             //说明已经解算过来上一历元

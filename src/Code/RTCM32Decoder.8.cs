@@ -320,9 +320,13 @@ namespace Code
             // This adds 14 s to move BeiDou time onto the GPS time scale used by the epochs.
             tAtomicTime = tAtomicTime + 14;
             //以下判断实时消警秒跨越
-            if (isReal && Math.Abs(tAtomicTime.Second - utcTime.Second) > 604800 * 0.5)
+            if (isReal && tAtomicTime - utcTime > 604800 * 0.5)
             {
                 tAtomicTime.Week = tAtomicTime.Week - 1;
+            }
+            else if (isReal && utcTime - tAtomicTime > 604800 * 0.5)
+            {
+                tAtomicTime.Week = tAtomicTime.Week + 1;
             }
 
             //计算时间与上一个时刻时间是否相同
@@ -670,9 +674,13 @@ namespace Code
             tAtomicTime = tAtomicTime + leapSeconds;
             utcTime = utcTime + leapSeconds;
             //以下判断实时消警秒跨越
-            if (isReal && Math.Abs(tAtomicTime.Second - utcTime.Second) > 604800 * 0.5)
+            if (isReal && tAtomicTime - utcTime > 604800 * 0.5)
             {
                 tAtomicTime.Week = tAtomicTime.Week - 1;
+            }
+            else if (isReal && utcTime - tAtomicTime > 604800 * 0.5)
+            {
+                tAtomicTime.Week = tAtomicTime.Week + 1;
             }
 
             //计算时间与上一个时刻时间是否相同
@@ -978,9 +986,13 @@ namespace Code
             tAtomicTime = tAtomicTime + leapSeconds;
             utcTime = utcTime + leapSeconds;
             //以下判断实时消警秒跨越
-            if (isReal && Math.Abs(tAtomicTime.Second - utcTime.Second) > 604800 * 0.5)
+            if (isReal && tAtomicTime - utcTime > 604800 * 0.5)
             {
                 tAtomicTime.Week = tAtomicTime.Week - 1;
+            }
+            else if (isReal && utcTime - tAtomicTime > 604800 * 0.5)
+            {
+                tAtomicTime.Week = tAtomicTime.Week + 1;
             }
 
 

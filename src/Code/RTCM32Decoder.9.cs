@@ -238,9 +238,13 @@ namespace Code
             observationTime += leapSeconds;
             nowTime += leapSeconds;
             // handle week end
-            if (isReal&&Math.Abs(observationTime.Second - nowTime.Second) > 302400)
+            if (isReal&&observationTime - nowTime > 302400)
             {
                 observationTime.Week--;
+            }
+            else if (isReal&&nowTime - observationTime > 302400)
+            {
+                observationTime.Week++;
             }
 
             // A new epoch time throws away any GLONASS cells left from an unfinished earlier
@@ -635,9 +639,13 @@ namespace Code
             observationTime += leapSeconds;
             nowTime += leapSeconds;
             // handle week end
-            if (isReal && Math.Abs(observationTime.Second - nowTime.Second) > 302400)
+            if (isReal && observationTime - nowTime > 302400)
             {
                 observationTime.Week--;
+            }
+            else if (isReal && nowTime - observationTime > 302400)
+            {
+                observationTime.Week++;
             }
             // A change of epoch time drops the partial MSM4 GLONASS list. This mirrors the MSM3
             // path, but with its own time and list.
