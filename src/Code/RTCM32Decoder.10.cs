@@ -276,8 +276,8 @@ namespace Code
                     double L = (GLOSatInformation_GLOsatellitesatelliteRangeModulo[i] + GLOsatellitesderivedConstraintsGLORSRangemodulo[i] / (double)Math.Pow(2, 10) + GLOCellphaserangeData[i, j] / (double)Math.Pow(2, 29)) * 299792458.0 / 1000.0;
                     double L_SNR = GLOCellCNR[i, j];
                     // Doppler in units of the 14-bit satellite value plus the fine rate at 0.0001
-                    // per unit. It is divided by the wavelength below.
-                    double D = (GLOsatellitesrelatedConstraintsGLOfrequencyID[i] + GLOCellPhaserangerateData[i, j] * 0.0001);
+                    // per unit, negated. It is divided by the wavelength below.
+                    double D = -(GLOsatellitesrelatedConstraintsGLOfrequencyID[i] + GLOCellPhaserangerateData[i, j] * 0.0001);
                     // A cell whose fine pseudorange and fine phase are both zero adds nothing.
                     // This includes cells with no flag set.
                     if (GLOCellPseudorangeData[i, j] != 0 || GLOCellphaserangeData[i, j] != 0)

@@ -259,7 +259,7 @@ namespace Code
                         double adr = (double)(DF_397[k] + (double)DF_399[k] / Math.Pow(2, 10) + (double)DF_396[k, i] / Math.Pow(2, 29)) * 299792458.0 / 1000.0;
 
                         double signal_cno = (double)DF_404[k, i];
-                        double doppler = (double)DF_394[k] + (double)DF_405[k, i] * 0.0001;
+                        double doppler = -((double)DF_394[k] + (double)DF_405[k, i] * 0.0001);
 
                         // A cell with both fine values at zero is treated as having no data, and
                         // no frequency slot is written for it.

@@ -314,8 +314,9 @@ namespace Code
                     // 2^-31.
                     double psedoPhaseRj = (roughRage[i] + roughPsedoCarrRanRng[i] / Math.Pow(2, 10) + carrRng[i, j] / Math.Pow(2, 31)) * 2.99792458e+8 / 1e3;
                     double ssi = numSig[i, j] / 16.0;
-                    // Phase range rate is the rough value plus the fine value × 0.0001.
-                    double CPhaseRateRange = roughPhaseRateRange[i] + phaseRange[i, j] * 0.0001;
+                    // Phase range rate is the rough value plus the fine value × 0.0001, negated so
+                    // that the Doppler below is positive for an approaching satellite.
+                    double CPhaseRateRange = -(roughPhaseRateRange[i] + phaseRange[i, j] * 0.0001);
                     // A cell where both fine values are 0 is skipped, so absent cells leave the
                     // observation fields at 0.
                     if (fineRage[i, j] != 0 || carrRng[i, j] != 0)

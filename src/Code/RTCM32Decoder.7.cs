@@ -345,9 +345,9 @@ namespace Code
                     // 2^-29 ms.
                     double L1_0 = (DF398[j] + DF399[j] / Math.Pow(2, 10) + DF401[j, k1] / Math.Pow(2, 29)) * BaseData.C / 1000.0;
                     double rsig_val_1 = DF402[j, k1];
-                    // Doppler is the 14-bit rough rate plus the 15-bit fine rate in steps of
+                    // Doppler is the negated 14-bit rough rate plus 15-bit fine rate in steps of
                     // 0.0001. Both the rough and fine values are signed.
-                    double rdop = DF397[j] + DF406[j, k1] * 0.0001;
+                    double rdop = -(DF397[j] + DF406[j, k1] * 0.0001);
 
                     //如果相位和伪距是不为0的时候再赋值
                     if (DF400[j, k1] != 0 || DF401[j, k1] != 0)

@@ -354,9 +354,10 @@ namespace Code
 
                     double iSnr = Carrier_Noise_Ratio[X, Y];
 
-                    // The rough rate in m/s is combined with the fine rate × 0.0001 m/s. Dividing
-                    // by the carrier wavelength below turns it into Doppler in cycles per second.
-                    double radialVelocity = Rough_PhaseRangeRate_Vaule[X] + Finephaserate_Value[X, Y] * 0.0001;
+                    // The rough rate in m/s is combined with the fine rate × 0.0001 m/s and negated.
+                    // Dividing by the carrier wavelength below turns it into Doppler in cycles per
+                    // second.
+                    double radialVelocity = -(Rough_PhaseRangeRate_Vaule[X] + Finephaserate_Value[X, Y] * 0.0001);
 
                     //剔除模糊伪距值很大和模糊的相位值都为0
                     if (Fine_Pseudorange_Vaule[X, Y] != 0 || Fine_PhaseRange_Vaule[X, Y] != 0)
