@@ -352,7 +352,7 @@ namespace Code
 
                     double phaseRange = (Rough_Range_Int_ms_Vaule[X] + Rough_Range_Mudulo_ms[X] / Math.Pow(2, 10) + Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) * 2.99792458e8 / 1000.0;
 
-                    double iSnr = Carrier_Noise_Ratio[X, Y];
+                    double iSnr = Carrier_Noise_Ratio[X, Y] / 16.0;
 
                     // The rough rate in m/s is combined with the fine rate × 0.0001 m/s and negated.
                     // Dividing by the carrier wavelength below turns it into Doppler in cycles per
