@@ -289,11 +289,11 @@ namespace Code
                             // A fine pseudorange whose magnitude equals 2^-10 ms (raw 16384 here)
                             // marks no valid value, so P is zeroed. The same check with 2^-8 ms
                             // (raw 2^21) applies to phase.
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)GLOCellPseudorangeData[i, j]) == 16384)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 2097152)
                             {
                                 L = 0;
                             }
@@ -324,11 +324,11 @@ namespace Code
                         }
                         else if (list_cell[j] == gloSigMask[2] || list_cell[j] == gloSigMask[3])//L2
                         {
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)GLOCellPseudorangeData[i, j]) == 16384)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 2097152)
                             {
                                 L = 0;
                             }
@@ -600,11 +600,11 @@ namespace Code
                     {
                         if (list_cell[j] == gloSigMask[0] || list_cell[j] == gloSigMask[1])//L1
                         {
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(GLOCellPseudorangeData[i, j]) == 524288)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 8388608)
                             {
                                 L = 0;
                             }
@@ -627,11 +627,11 @@ namespace Code
                         }
                         else if (list_cell[j] == gloSigMask[2] || list_cell[j] == gloSigMask[3])//l2
                         {
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(GLOCellPseudorangeData[i, j]) == 524288)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 8388608)
                             {
                                 L = 0;
                             }

@@ -322,12 +322,12 @@ namespace Code
                         {
                             // A fine pseudorange whose magnitude equals 2^-10 ms is treated as a
                             // marker value, and the range is zeroed rather than kept.
-                            if (Math.Abs(Math.Abs(nFinePsuedorange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(nFinePsuedorange[i, j]) == 524288)
                             {
                                 nGloTime = 0;
                             }
                             // Likewise, a fine phase range of magnitude 2^-8 ms zeroes the phase.
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 8388608)
                             {
                                 nGloPhase = 0;
                             }
@@ -359,11 +359,11 @@ namespace Code
                         }
                         else if (gloSigMask[2] == lists[j] || gloSigMask[3] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePsuedorange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(nFinePsuedorange[i, j]) == 524288)
                             {
                                 nGloTime = 0;
                             }
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 8388608)
                             {
                                 nGloPhase = 0;
                             }
@@ -580,7 +580,7 @@ namespace Code
                         {
                             // A fine value of magnitude 2^-10 ms is treated as a marker value, and
                             // the range is zeroed.
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换
 
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
@@ -590,7 +590,7 @@ namespace Code
                         else if (galSigMask[16] == lists[j] || galSigMask[17] == lists[j]
                             || galSigMask[18] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换
 
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
@@ -600,7 +600,7 @@ namespace Code
                         else if (galSigMask[10] == lists[j] || galSigMask[11] == lists[j]
                             || galSigMask[12] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换                             
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             gal.C7 = GALTime9;
@@ -609,7 +609,7 @@ namespace Code
                         else if (galSigMask[13] == lists[j] || galSigMask[14] == lists[j]
                             || galSigMask[15] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换                   
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             gal.C7 = GALTime9;
@@ -831,7 +831,7 @@ namespace Code
                             || galSigMask[4] == lists[j])
                         {
                             // A fine phase range of magnitude 2^-8 ms zeroes the range.
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换
 
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
@@ -844,7 +844,7 @@ namespace Code
                         else if (galSigMask[16] == lists[j] || galSigMask[17] == lists[j]
                             || galSigMask[18] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             double GALTime25L = GALTimes / 0.25482804879085386;
@@ -854,7 +854,7 @@ namespace Code
                         else if (galSigMask[10] == lists[j] || galSigMask[11] == lists[j]
                             || galSigMask[12] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换                             
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             double GALTime27L = GALTimes / 0.2483493695843067;
@@ -864,7 +864,7 @@ namespace Code
                         else if (galSigMask[13] == lists[j] || galSigMask[14] == lists[j]
                             || galSigMask[15] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换                   
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             double GALTime29L = GALTimes / 0.251547000952345;

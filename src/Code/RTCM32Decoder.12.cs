@@ -301,9 +301,9 @@ namespace Code {
                         // A fine pseudorange of magnitude 2^-10 ms (raw ±16384) is taken as no
                         // measurement, and the code is zeroed. The same applies to phase at 2^-8
                         // ms (raw ±2097152) on the next check.
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
                         Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C1 = _gnssSatelliteRoughRange;
@@ -314,9 +314,9 @@ namespace Code {
                     }
                     else if (gnssSignalNumber[j] == galSigMask[16] || gnssSignalNumber[j] == galSigMask[17] || gnssSignalNumber[j] == galSigMask[18])
                     {
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
                         Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C5 = _gnssSatelliteRoughRange;
@@ -325,9 +325,9 @@ namespace Code {
                     }
                     else if (gnssSignalNumber[j] == galSigMask[10] || gnssSignalNumber[j] == galSigMask[11] || gnssSignalNumber[j] == galSigMask[12])
                     {
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
                         Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C7 = _gnssSatelliteRoughRange;
@@ -336,9 +336,9 @@ namespace Code {
                     }
                     else if (gnssSignalNumber[j] == galSigMask[13] || gnssSignalNumber[j] == galSigMask[14] || gnssSignalNumber[j] == galSigMask[15])
                     {
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
                         Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C8 = _gnssSatelliteRoughRange;
@@ -671,9 +671,9 @@ namespace Code {
                     {
                         if (gnssSignalNumber[j] == galSigMask[0] || gnssSignalNumber[j] == galSigMask[1] || gnssSignalNumber[j] == galSigMask[2] || gnssSignalNumber[j] == galSigMask[3] || gnssSignalNumber[j] == galSigMask[4])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C1 = _gnssSatelliteRoughRange;
@@ -683,9 +683,9 @@ namespace Code {
                         }
                         else if (gnssSignalNumber[j] == galSigMask[16] || gnssSignalNumber[j] == galSigMask[17] || gnssSignalNumber[j] == galSigMask[18])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C5 = _gnssSatelliteRoughRange;
@@ -695,9 +695,9 @@ namespace Code {
                         }
                         else if (gnssSignalNumber[j] == galSigMask[10] || gnssSignalNumber[j] == galSigMask[11] || gnssSignalNumber[j] == galSigMask[12])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C7 = _gnssSatelliteRoughRange;
@@ -707,9 +707,9 @@ namespace Code {
                         }
                         else if (gnssSignalNumber[j] == galSigMask[13] || gnssSignalNumber[j] == galSigMask[14] || gnssSignalNumber[j] == galSigMask[15])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C8 = _gnssSatelliteRoughRange;

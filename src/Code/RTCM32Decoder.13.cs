@@ -273,13 +273,13 @@ namespace Code
                                 // For 15 bits at 2^-24, the most negative value equals exactly
                                 // -2^-10 ms. A value that matches this magnitude zeroes the range
                                 // instead of using it.
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
                                 // For 22 bits at 2^-29, the most negative value equals -2^-8 ms.
                                 // Matching this magnitude zeroes the phase.
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -296,11 +296,11 @@ namespace Code
                             }
                             else if (sigVcs[i] == galSigMask[16] || (sigVcs[i] == galSigMask[17]) || (sigVcs[i] == galSigMask[18]))
                             {
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -314,11 +314,11 @@ namespace Code
                             }
                             else if (sigVcs[i] == galSigMask[10] || (sigVcs[i] == galSigMask[11]) || (sigVcs[i] == galSigMask[12]))
                             {
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -332,11 +332,11 @@ namespace Code
                             }
                             else if (sigVcs[i] == galSigMask[13] || (sigVcs[i] == galSigMask[14]) || (sigVcs[i] == galSigMask[15]))
                             {
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -588,12 +588,12 @@ namespace Code
                         {
                             // For 20 bits at 2^-29, the most negative value is -2^-10 ms. This
                             // matches the invalid-range check used in 1095.
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
                             // For 24 bits at 2^-31, the most negative value is -2^-8 ms.
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }
@@ -605,11 +605,11 @@ namespace Code
                         }
                         else if (sigVcs[i] == galSigMask[16] || (sigVcs[i] == galSigMask[17]) || (sigVcs[i] == galSigMask[18]))
                         {
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }
@@ -621,11 +621,11 @@ namespace Code
                         }
                         else if (sigVcs[i] == galSigMask[10] || (sigVcs[i] == galSigMask[11]) || (sigVcs[i] == galSigMask[12]))
                         {
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }
@@ -637,11 +637,11 @@ namespace Code
                         }
                         else if (sigVcs[i] == galSigMask[13] || (sigVcs[i] == galSigMask[14]) || (sigVcs[i] == galSigMask[15]))
                         {
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }

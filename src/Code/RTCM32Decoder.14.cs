@@ -328,13 +328,13 @@ namespace Code
                        {
                            // A fine range whose magnitude is exactly 2^-10 ms marks an undefined
                            // pseudorange. It is stored as 0.
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
                            // A fine phase whose magnitude is exactly 2^-8 ms marks an undefined
                            // phase. It is stored as 0.
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }
@@ -350,11 +350,11 @@ namespace Code
                        }
                        else if (listSig[j] == galSigMask[16] || listSig[j] == galSigMask[17] || listSig[j] == galSigMask[18])
                        {
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }
@@ -369,11 +369,11 @@ namespace Code
                        }
                        else if (listSig[j] == galSigMask[10] || listSig[j] == galSigMask[11] || listSig[j] == galSigMask[12])
                        {
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }
@@ -388,11 +388,11 @@ namespace Code
                        }
                        else if (listSig[j] == galSigMask[13] || listSig[j] == galSigMask[14] || listSig[j] == galSigMask[15])
                        {
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }

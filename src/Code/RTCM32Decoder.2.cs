@@ -437,7 +437,7 @@ namespace Code
                             // The 15-bit field can reach magnitude 2^-10 ms (raw value -16384)
                             // only at its most negative value. That value marks an invalid range,
                             // so the range is stored as 0.
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2,24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)Pseudorange_Fine[j, i]) == 16384)
                             {
 
                                 composedMs = 0;
@@ -462,7 +462,7 @@ namespace Code
                             SignalMask_[i] == this.gpsSigMask[7] ||
                             SignalMask_[i] == this.gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)Pseudorange_Fine[j, i]) == 16384)
                             {
 
                                 composedMs = 0;
@@ -485,7 +485,7 @@ namespace Code
                             SignalMask_[i] == this.gpsSigMask[10] ||
                             SignalMask_[i] == this.gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)Pseudorange_Fine[j, i]) == 16384)
                             {
 
                                 composedMs = 0;
@@ -755,7 +755,7 @@ namespace Code
                             // The 22-bit fine phase reaches magnitude 2^-8 ms (raw -2097152) only
                             // at its most negative value. That value marks an invalid phase, so it
                             // is stored as 0.
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(Pseudorange_Fine[j, i]) == 2097152)
                             {
 
                                 composedMs = 0;
@@ -786,7 +786,7 @@ namespace Code
                              SignalMask_[i] == this.gpsSigMask[7] ||
                              SignalMask_[i] == this.gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(Pseudorange_Fine[j, i]) == 2097152)
                             {
 
                                 composedMs = 0;
@@ -811,7 +811,7 @@ namespace Code
                             SignalMask_[i] == this.gpsSigMask[10] ||
                             SignalMask_[i] == this.gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(Pseudorange_Fine[j, i]) == 2097152)
                             {
 
                                 composedMs = 0;

@@ -324,11 +324,11 @@ namespace Code
                         {
                             // Only the most negative 15-bit value, -16384, gives exactly 2^-10
                             // after scaling by 2^-24, so that reading sets the range to 0.
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
                             // Likewise, only -2097152, the most negative 22-bit value, gives 2^-8
                             // after scaling by 2^-29, and it sets the phase to 0.
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // The first L1 signal of a satellite fills C1/L1/Ch1, and a later one
@@ -358,9 +358,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[7] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // For L2 the primary slot is P2, and a second L2 signal goes to
@@ -385,9 +385,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[10] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // For L5 a second signal goes to the P5A/L5A/Ch5A slots.
@@ -758,11 +758,11 @@ namespace Code
                         {
                             // The most negative 15-bit value, -16384, scales to exactly 2^-10 and
                             // sets the range to 0.
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
                             // The most negative 22-bit value, -2097152, scales to exactly 2^-8 and
                             // sets the phase to 0.
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // A second L1 signal on the same satellite goes to the alternate
@@ -792,9 +792,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[7] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // A second L2 signal fills C2A/L2A/S2A/Ch2A.
@@ -820,9 +820,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[10] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // A second L5 signal fills the P5A/L5A/S5A/Ch5A slots.

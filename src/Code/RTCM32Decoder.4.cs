@@ -340,9 +340,9 @@ namespace Code
                                 // marker: the 15-bit minimum, -16384, times 2^-24 gives exactly
                                 // 2^-10. The code then zeroes the range. Likewise 2^-8 for the
                                 // 22-bit phase (-2^21 * 2^-29).
-                                if (Math.Abs(Math.Abs(DF400[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs((int)DF400[i, j]) == 16384)
                                     fC = 0;
-                                if (Math.Abs(Math.Abs(DF398_2[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(DF398_2[i, j]) == 2097152)
                                     fP = 0;
                                 GPSData.Channel L1Code = GetGPSCode(sig[j]);
                                 // The first L1 signal fills the primary slots. A second one, found
@@ -369,9 +369,9 @@ namespace Code
                             }
                             else if (sig[j] == gpsSigMask[3] || sig[j] == gpsSigMask[4] || sig[j] == gpsSigMask[5] || sig[j] == gpsSigMask[6] || sig[j] == gpsSigMask[7] || sig[j] == gpsSigMask[8])
                             {
-                                if (Math.Abs(Math.Abs(DF400[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs((int)DF400[i, j]) == 16384)
                                     fC = 0;
-                                if (Math.Abs(Math.Abs(DF398_2[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(DF398_2[i, j]) == 2097152)
                                     fP = 0;
                                 GPSData.Channel L2Code = GetGPSCode(sig[j]);
                                 if (tempgps.P2 != 0.0)
@@ -395,9 +395,9 @@ namespace Code
                             }
                             else if (sig[j] == gpsSigMask[9] || sig[j] == gpsSigMask[10] || sig[j] == gpsSigMask[11])
                             {
-                                if (Math.Abs(Math.Abs(DF400[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs((int)DF400[i, j]) == 16384)
                                     fC = 0;
-                                if (Math.Abs(Math.Abs(DF398_2[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(DF398_2[i, j]) == 2097152)
                                     fP = 0;
                                 GPSData.Channel L5Code = GetGPSCode(sig[j]);
                                 if (tempgps.P5 != 0.0)
@@ -730,9 +730,9 @@ namespace Code
                         {
                             if (sig[j] == gpsSigMask[0] || sig[j] == gpsSigMask[1] || sig[j] == gpsSigMask[2] || sig[j] == gpsSigMask[12] || sig[j] == gpsSigMask[13] || sig[j] == gpsSigMask[14])
                             {
-                                if (Math.Abs(Math.Abs(DF406[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs(DF406[i, j]) == 524288)
                                     fC = 0;
-                                if (Math.Abs(Math.Abs(DF407[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(DF407[i, j]) == 8388608)
                                     fP = 0;
                                 GPSData.Channel L1Code = GetGPSCode(sig[j]);
                                 // No Doppler is set for MSM6, so the D fields keep their default
@@ -754,9 +754,9 @@ namespace Code
                             }
                             else if (sig[j] == gpsSigMask[3] || sig[j] == gpsSigMask[4] || sig[j] == gpsSigMask[5] || sig[j] == gpsSigMask[6] || sig[j] == gpsSigMask[7] || sig[j] == gpsSigMask[8])
                             {
-                                if (Math.Abs(Math.Abs(DF406[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs(DF406[i, j]) == 524288)
                                     fC = 0;
-                                if (Math.Abs(Math.Abs(DF407[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(DF407[i, j]) == 8388608)
                                     fP = 0;
                                 GPSData.Channel L2Code = GetGPSCode(sig[j]);
                                 if (tempgps.P2 != 0.0)
@@ -776,9 +776,9 @@ namespace Code
                             }
                             else if (sig[j] == gpsSigMask[9] || sig[j] == gpsSigMask[10] || sig[j] == gpsSigMask[11])
                             {
-                                if (Math.Abs(Math.Abs(DF406[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs(DF406[i, j]) == 524288)
                                     fC = 0;
-                                if (Math.Abs(Math.Abs(DF407[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(DF407[i, j]) == 8388608)
                                     fP = 0;
                                 GPSData.Channel L5Code = GetGPSCode(sig[j]);
                                 if (tempgps.P5 != 0.0)

@@ -330,11 +330,11 @@ namespace Code
                         {
                             // A fine value whose magnitude is exactly 2^-10 ms is treated as an
                             // invalid marker, and the range is zeroed.
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 524288)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
-                            if (Math.Abs(Math.Abs(carrRng[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(carrRng[i, j]) == 8388608)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 psedoPhaseRj = 0;
                             }
@@ -368,11 +368,11 @@ namespace Code
                             sigList[j] == gpsSigMask[7] ||
                             sigList[j] == gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 524288)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
-                            if (Math.Abs(Math.Abs(carrRng[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(carrRng[i, j]) == 8388608)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 psedoPhaseRj = 0;
                             }
@@ -400,11 +400,11 @@ namespace Code
                             sigList[j] == gpsSigMask[10] ||
                             sigList[j] == gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 524288)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
-                            if (Math.Abs(Math.Abs(carrRng[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(carrRng[i, j]) == 8388608)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 psedoPhaseRj = 0;
                             }
@@ -629,7 +629,7 @@ namespace Code
                         {
                             // A fine value that equals 2^-10 ms in magnitude is treated as a
                             // marker, and the range is zeroed.
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)fineRage[i, j]) == 16384)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -651,7 +651,7 @@ namespace Code
                             sigList[j] == bdSigMask[4] ||
                             sigList[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)fineRage[i, j]) == 16384)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -671,7 +671,7 @@ namespace Code
                             sigList[j] == bdSigMask[7] ||
                             sigList[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)fineRage[i, j]) == 16384)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -920,7 +920,7 @@ namespace Code
                             sigList[j] == bdSigMask[2])
                         {
                             // For 1122 the marker value checked is 2^-8 ms rather than 2^-10.
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 2097152)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -942,7 +942,7 @@ namespace Code
                             sigList[j] == bdSigMask[4] ||
                             sigList[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 2097152)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -963,7 +963,7 @@ namespace Code
                             sigList[j] == bdSigMask[7] ||
                             sigList[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 2097152)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }

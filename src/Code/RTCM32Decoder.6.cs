@@ -349,12 +349,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[3] || frequencyNo[j] == bdSigMask[4] || frequencyNo[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -374,12 +374,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[6] || frequencyNo[j] == bdSigMask[7] || frequencyNo[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -737,12 +737,12 @@ namespace Code
 
                         if (frequencyNo[j] == bdSigMask[0] || frequencyNo[j] == bdSigMask[1] || frequencyNo[j] == bdSigMask[2])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -765,12 +765,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[3] || frequencyNo[j] == bdSigMask[4] || frequencyNo[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -793,12 +793,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[6] || frequencyNo[j] == bdSigMask[7] || frequencyNo[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }

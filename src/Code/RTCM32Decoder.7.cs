@@ -357,12 +357,12 @@ namespace Code
                         if (listsignalindex[k1] == bdSigMask[0] || listsignalindex[k1] == bdSigMask[1] || listsignalindex[k1] == bdSigMask[2])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF400[j, k1] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)DF400[j, k1]) == 16384)
                             {
                                 rrom_dm = 0.0;
                             }
                             // Likewise, a fine phase of -2^21/2^29 = 2^-8 ms zeroes the phase.
-                            if (Math.Abs(Math.Abs(DF401[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF401[j, k1]) == 2097152)
                             {
                                 L1_0 = 0.0;
                             }
@@ -390,11 +390,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[3] || listsignalindex[k1] == bdSigMask[4] || listsignalindex[k1] == bdSigMask[5])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF400[j, k1] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)DF400[j, k1]) == 16384)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF401[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF401[j, k1]) == 2097152)
                             {
                                 L1_0 = 0.0;
                             }
@@ -423,11 +423,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[6] || listsignalindex[k1] == bdSigMask[7] || listsignalindex[k1] == bdSigMask[8])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF400[j, k1] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)DF400[j, k1]) == 16384)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF401[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF401[j, k1]) == 2097152)
                             {
                                 L1_0 = 0.0;
                             }
@@ -796,13 +796,13 @@ namespace Code
                         if (listsignalindex[k1] == bdSigMask[0] || listsignalindex[k1] == bdSigMask[1] || listsignalindex[k1] == bdSigMask[2])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF408[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(DF408[j, k1]) == 524288)
                             {
                                 rrom_dm = 0.0;
                             }
                             // The marker for no valid phase is the most negative 24-bit value,
                             // -2^23/2^31 = 2^-8 ms.
-                            if (Math.Abs(Math.Abs(DF407[j, k1] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF407[j, k1]) == 8388608)
                             {
                                 L1_0 = 0.0;
                             }
@@ -828,11 +828,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[3] || listsignalindex[k1] == bdSigMask[4] || listsignalindex[k1] == bdSigMask[5])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF408[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(DF408[j, k1]) == 524288)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF407[j, k1] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF407[j, k1]) == 8388608)
                             {
                                 L1_0 = 0.0;
                             }
@@ -857,11 +857,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[6] || listsignalindex[k1] == bdSigMask[7] || listsignalindex[k1] == bdSigMask[8])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF408[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(DF408[j, k1]) == 524288)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF407[j, k1] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF407[j, k1]) == 8388608)
                             {
                                 L1_0 = 0.0;
                             }

@@ -369,12 +369,12 @@ namespace Code
                         {
 
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(Fine_Pseudorange_Vaule[X, Y]) == 524288)
                             {
                                 pseudoRange = 0;
                             }
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 8388608)
                             {
                                 phaseRange = 0;
                             }
@@ -406,12 +406,12 @@ namespace Code
                         else if (sig[Y] == bdSigMask[3] || sig[Y] == bdSigMask[4] || sig[Y] == bdSigMask[5])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(Fine_Pseudorange_Vaule[X, Y]) == 524288)
                             {
                                 pseudoRange = 0;
                             }
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 8388608)
                             {
                                 phaseRange = 0;
                             }
@@ -443,12 +443,12 @@ namespace Code
                         else if (sig[Y] == bdSigMask[6] || sig[Y] == bdSigMask[7] || sig[Y] == bdSigMask[8])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(Fine_Pseudorange_Vaule[X, Y]) == 524288)
                             {
                                 pseudoRange = 0;
                             }
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 8388608)
                             {
                                 phaseRange = 0;
                             }
@@ -710,7 +710,7 @@ namespace Code
                         if (sig[Y] == gloSigMask[0] || sig[Y] == gloSigMask[1])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)Fine_Pseudorange_Vaule[X, Y]) == 16384)
                             {
                                 pseudoRange = 0;
                             }
@@ -731,7 +731,7 @@ namespace Code
                         else if (sig[Y] == gloSigMask[2] || sig[Y] == gloSigMask[3])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)Fine_Pseudorange_Vaule[X, Y]) == 16384)
                             {
                                 pseudoRange = 0;
                             }
@@ -1024,7 +1024,7 @@ namespace Code
                         if (sig[Y] == gloSigMask[0] || sig[Y] == gloSigMask[1])
                         {
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 2097152)
                             {
                                 phaseRange = 0;
                             }
@@ -1054,7 +1054,7 @@ namespace Code
                         else if (sig[Y] == gloSigMask[2] || sig[Y] == gloSigMask[3])
                         {
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 2097152)
                             {
 
                                 phaseRange = 0;

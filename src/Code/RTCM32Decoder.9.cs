@@ -283,13 +283,13 @@ namespace Code
                             // A cell whose magnitude equals exactly 2^-10 ms, 16384 counts at
                             // 2^-24, is zeroed here. Downstream code then sees C as 0, not as a
                             // real range.
-                            if (Math.Abs(Math.Abs((double)(SatelliteRange_Milliseconde[i, j]) / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)SatelliteRange_Milliseconde[i, j]) == 16384)
                             {
                                 C = 0;
                             }
                             // The same rule for the carrier cell: a magnitude of exactly 2^-8 ms,
                             // 2^21 counts at 2^-29, sets L to 0.
-                            if (Math.Abs(Math.Abs(((double)Satellite_PseudoRange[i, j]) / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Satellite_PseudoRange[i, j]) == 2097152)
                             {
                                 L = 0;
                             }
@@ -314,11 +314,11 @@ namespace Code
                         }
                         else if (signalMaskList[j] == gloSigMask[2] || signalMaskList[j] == gloSigMask[3])
                         {
-                            if (Math.Abs(Math.Abs((double)(SatelliteRange_Milliseconde[i, j]) / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)SatelliteRange_Milliseconde[i, j]) == 16384)
                             {
                                 C = 0;
                             }
-                            if (Math.Abs(Math.Abs(((double)Satellite_PseudoRange[i, j]) / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Satellite_PseudoRange[i, j]) == 2097152)
                             {
                                 L = 0;
                             }
@@ -672,11 +672,11 @@ namespace Code
                         {
                             if (signalMaskList[j] == gloSigMask[0] || signalMaskList[j] == gloSigMask[1])
                             {
-                                if (Math.Abs(Math.Abs((double)(SatelliteRange_MillisecondeDelta[i, j]) / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs((int)SatelliteRange_MillisecondeDelta[i, j]) == 16384)
                                 {
                                     C = 0;
                                 }
-                                if (Math.Abs(Math.Abs(((double)Satellite_PseudoRange_DeltaRange[i, j]) / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(Satellite_PseudoRange_DeltaRange[i, j]) == 2097152)
                                 {
                                     L = 0;
                                 }
@@ -701,11 +701,11 @@ namespace Code
                             }
                             else if (signalMaskList[j] == gloSigMask[2] || signalMaskList[j] == gloSigMask[3])
                             {
-                                if (Math.Abs(Math.Abs((double)(SatelliteRange_MillisecondeDelta[i, j]) / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                                if (Math.Abs((int)SatelliteRange_MillisecondeDelta[i, j]) == 16384)
                                 {
                                     C = 0;
                                 }
-                                if (Math.Abs(Math.Abs(((double)Satellite_PseudoRange_DeltaRange[i, j]) / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                                if (Math.Abs(Satellite_PseudoRange_DeltaRange[i, j]) == 2097152)
                                 {
                                     L = 0;
                                 }
