@@ -57,10 +57,12 @@ namespace PostProcess.Tests
             }
         }
 
-        [Fact]
-        public void RTKSolveLine_solves_the_stops_with_StopGOSlove()
+        [Theory]
+        [InlineData("KROV0750.RSP", "S1,S2")]
+        [InlineData("KROV0750C.RSP", "S1,S2,S3")] // S2 starts as S1 ends; S3 runs to the end of the data
+        public void RTKSolveLine_solves_the_stops_with_StopGOSlove(string stopFile, string names)
         {
-            DynamicLine line = LineWithStops("KROV0750.RSP");
+            DynamicLine line = LineWithStops(stopFile);
             line.SolveConfig.MinSloveEpoch = 60; // 120 epochs of 1 s; the default asks for 180
             DynamicSlove ds = new DynamicSlove(line);
             ds.SelectSolveMode();
@@ -70,7 +72,7 @@ namespace PostProcess.Tests
 
             Assert.True(line.SolveResultManage.IsSolveCorrect);
             DynamicSloveStopAndGoResult sg = Assert.IsType<DynamicSloveStopAndGoResult>(Assert.Single(line.SolveResultManage.DynamicResultList));
-            Assert.Equal(new[] { "S1", "S2" }, sg.PeriodResults.Select(p => p.PtName));
+            Assert.Equal(names.Split(','), sg.PeriodResults.Select(p => p.PtName));
             foreach (OnePeriodResult p in sg.PeriodResults)
             {
                 Assert.Equal(3, p.ResultCk);
