@@ -573,7 +573,9 @@ namespace Code
             sw.WriteLine("RINEX VERSION / TYPE");
 
             //添加星座提示
-            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS, M = MIXED".PadRight(60));
+            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL,".PadRight(60));
+            sw.WriteLine("COMMENT             ");
+            sw.Write("J = QZSS, M = MIXED".PadRight(60));
             sw.WriteLine("COMMENT             ");
 
             sw.Write(header.nameOfPGM.PadRight(20));

@@ -455,7 +455,9 @@ namespace Code
             }
             sw.Write(header.defaultSatelliteSystem.PadRight(20)); //41-60: A20, Satellite System
             sw.WriteLine("RINEX VERSION / TYPE");
-            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS, M = MIXED".PadRight(60)); //Clarity
+            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL,".PadRight(60)); //Clarity
+            sw.WriteLine("COMMENT             ");
+            sw.Write("J = QZSS, M = MIXED".PadRight(60));
             sw.WriteLine("COMMENT             ");
 
             sw.Write(header.nameOfPGM.PadRight(20));// 1-20: A20, Program name
