@@ -667,12 +667,12 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; j < header.gps_obstypelist.Count; j++)
                     {
+                        if (j > 13 && j % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.gps_obstypelist[j].PadRight(3));
                     }
                     // The padding brings the label to column 61. For 15 types, 2 remain, so 54 - 8
-                    // = 46 blanks are written. More than 26 types would make the count negative
-                    // and throw.
-                    sw.WriteLine("".PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    // = 46 blanks are written.
+                    sw.WriteLine("".PadLeft(54 - ((header.gps_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -695,9 +695,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; j < header.glo_obstypelist.Count; j++)
                     {
+                        if (j > 13 && j % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.glo_obstypelist[j].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.glo_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -718,9 +719,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; j < header.cmp_obstypelist.Count; j++)
                     {
+                        if (j > 13 && j % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.cmp_obstypelist[j].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.cmp_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.cmp_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -741,9 +743,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; j < header.geo_obstypelist.Count; j++)
                     {
+                        if (j > 13 && j % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.geo_obstypelist[j].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.geo_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -764,9 +767,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; j < header.qzs_obstypelist.Count; j++)
                     {
+                        if (j > 13 && j % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.qzs_obstypelist[j].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.qzs_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {

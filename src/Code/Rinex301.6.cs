@@ -187,14 +187,27 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.gps_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.gps_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
                     }
                     // Continuation lines start with 6 blanks, so n types use 6 + 4n columns and 54
                     // - 4n blanks fill up to 60. For 21 GPS types, 8 go on this line and 54 - 32 =
                     // 22 blanks are added.
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.gps_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.gps_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -299,8 +312,8 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    // BDS is the only system here that can spill onto a third line, at types 27 to
-                    // 39. The first two lines hold 13 types each.
+                    // Types 27 to 39 spill onto a third line. The first two lines hold 13 types
+                    // each.
                     for (; i < Math.Min(26, header.cmp_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.cmp_obstypelist[i].PadRight(3));
@@ -553,11 +566,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.gps_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.gps_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.gps_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.gps_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
