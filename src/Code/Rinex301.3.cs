@@ -705,7 +705,7 @@ namespace Code
                     ind = obstype.IndexOf(str);
                     if (ind >= 0 && (!(val[ind] == 0.0)))
                     {
-                        ch = GetChannel(str);
+                        ch = GetCMPChannel(code1[k]);
                         return val[ind];
                     }
                     else if (orgtype[1] == '1')
@@ -713,7 +713,7 @@ namespace Code
                         ind = obstype.IndexOf(str2);
                         if (ind >= 0 && (!(val[ind] == 0.0)))
                         {
-                            ch = GetChannel(str2);
+                            ch = GetCMPChannel(code1[k]);
                             return val[ind];
                         }
                     }
@@ -778,7 +778,7 @@ namespace Code
                     ind = obstype.IndexOf(str);
                     if (ind >= 0 && (!(val[ind] == 0.0)))
                     {
-                        ch = GetChannel(str);
+                        ch = GetChannel(str.Substring(2) + str[1]);
                         return val[ind];
                     }
                 }
@@ -831,9 +831,7 @@ namespace Code
         }
         /// <summary>
         /// Maps a code to a channel by its first character. The second character is consulted only
-        /// for S, L and X, and must then be present. Callers that pass an attribute first ("C1")
-        /// and those that pass a full observation code ("C1P") both end up keyed on the first
-        /// character only.
+        /// for S, L and X, and must then be present. Callers pass the attribute first, as in "P1".
         /// </summary>
         public static Channel GetChannel(string obstype)
         {
