@@ -1345,8 +1345,8 @@ namespace Code
                 {
                     tempsat = new GpsSat();
                     STRING = sr.ReadLine();
-                    // Blank lines are skipped here.
-                    if (STRING.Length == 0) continue;
+                    // Lines too short to hold a PRN are skipped here.
+                    if (STRING.Length < 2) continue;
 
                     // A record starts where columns 0-1 parse as a number. Orbit lines begin with
                     // spaces and fail this test, so after a broken record lines are skipped one by
