@@ -67,10 +67,10 @@ namespace Code
                     {
                         // These are read at the same columns as the GPSA line; the same failure
                         // rule applies.
-                        nfileHeader.B0 = double.Parse(line.Substring(6, 12).Replace("D", "E"));
-                        nfileHeader.B1 = double.Parse(line.Substring(18, 12).Replace("D", "E"));
-                        nfileHeader.B2 = double.Parse(line.Substring(30, 12).Replace("D", "E"));
-                        nfileHeader.B3 = double.Parse(line.Substring(42, 12).Replace("D", "E"));
+                        nfileHeader.B0 = double.Parse(line.Substring(6, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B1 = double.Parse(line.Substring(18, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B2 = double.Parse(line.Substring(30, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B3 = double.Parse(line.Substring(42, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf("LEAP SECONDS") != -1)
                     {
@@ -137,9 +137,9 @@ namespace Code
                                     // and skips them until the next satellite letter.
                                     try
                                     {
-                                        tempNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        tempNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        tempNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        tempNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         // Each continuation line has a 4-character indent followed
                                         // by four 19-character fields at columns 4, 23, 42 and 61.
@@ -149,45 +149,45 @@ namespace Code
                                         // Integer-valued fields are written in floating notation,
                                         // so they go through double.Parse and the cast truncates
                                         // toward zero. For example, "1.000000000000D+01" gives 10.
-                                        tempNav.iIODE = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        tempNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        tempNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        tempNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        tempNav.iIODE = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        tempNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        tempNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        tempNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        tempNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        tempNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        tempNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        tempNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        tempNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        tempNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        tempNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        tempNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        tempNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        tempNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        tempNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        tempNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        tempNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        tempNav.iL2 = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        tempNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        tempNav.iL2p = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        tempNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.iL2 = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.iL2p = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        tempNav.dSatPrec = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        tempNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        tempNav.dTGD = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        tempNav.dIODC = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        tempNav.dSatPrec = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dTGD = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        tempNav.dIODC = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
                                         // The first field of the last line is the transmission
                                         // time; the fit interval follows at column 23.
-                                        tempNav.tom = double.Parse(line.Substring(4, 19).Replace("D", "E"));//Transmission of message
+                                        tempNav.tom = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//Transmission of message
                                         // A blank fit-interval field is stored as 0. double.Parse
                                         // would throw on whitespace and drop the whole record.
                                         if (line.Substring(23, 19).Trim() == null || line.Substring(23, 19).Trim() == "")
@@ -196,7 +196,7 @@ namespace Code
                                         }
                                         else
                                         {
-                                            tempNav.Fit_Interval = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
+                                            tempNav.Fit_Interval = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         }
 
                                         // The reference time pairs the week from the sixth line
@@ -235,31 +235,31 @@ namespace Code
                                     gloNav.Tb = GPSData.Constant.GetTKFromUTC(time);
                                     try
                                     {
-                                        gloNav.TauN = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.GammaN = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.Tk = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.TauN = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.GammaN = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.Tk = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // The frame time is folded into one day, so 90000 becomes
                                         // 3600. C# % keeps the sign of the dividend, so a negative
                                         // value stays negative: -10 remains -10.
                                         gloNav.Tk = gloNav.Tk % 86400.0;
 
                                         line = sr.ReadLine();
-                                        gloNav.x = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        gloNav.u = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.xls = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.status = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.x = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.u = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.xls = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.status = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        gloNav.y = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        gloNav.v = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.yls = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.channel = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.y = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.v = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.yls = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.channel = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        gloNav.z = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        gloNav.w = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.zls = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.rundays = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.z = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.w = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.zls = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.rundays = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         glonavs.Add(gloNav);
                                     }
@@ -285,36 +285,36 @@ namespace Code
                                     cmpNav.lWeek = bdTime.Week;
                                     try
                                     {
-                                        cmpNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.iIODE = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.iIODE = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"));
+                                        cmpNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // A blank field is stored as 0 rather than parsed, since a
                                         // throw here would drop the whole record.
                                         if (line.Substring(23, 19).Trim() == null || line.Substring(23, 19).Trim() == "")
@@ -323,10 +323,10 @@ namespace Code
                                         }
                                         else
                                         {
-                                            cmpNav.iL2 = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
+                                            cmpNav.iL2 = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         }
 
-                                        cmpNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"));
+                                        cmpNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // Weeks below 1356 are shifted up by 1356, and weeks at or
                                         // above it are kept, so both forms end up on one scale.
                                         // For example, 700 becomes 2056 while 2056 stays 2056.
@@ -343,22 +343,22 @@ namespace Code
                                         }
                                         else
                                         {
-                                            cmpNav.iL2p = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                            cmpNav.iL2p = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         }
 
                                         line = sr.ReadLine();
-                                        cmpNav.dSatPrec = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dTGD = double.Parse(line.Substring(42, 19).Replace("D", "E"));
+                                        cmpNav.dSatPrec = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dTGD = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // On this line BeiDou carries two group delays, at columns
                                         // 42 and 61, where GPS has TGD and IODC. IODC is read from
                                         // the next line instead.
-                                        cmpNav.dTGD2 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dTGD2 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.tom = double.Parse(line.Substring(4, 19).Replace("D", "E"));//Transmission of message
+                                        cmpNav.tom = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//Transmission of message
                                         // IODC sits in the second field of the last line.
-                                        cmpNav.dIODC = double.Parse(line.Substring(23, 19).Replace("D", "E"));
+                                        cmpNav.dIODC = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         cmpNav.referenceTime = new GPSData.GPStime((int)cmpNav.ulRefWeek, cmpNav.lToe);
 
@@ -386,50 +386,50 @@ namespace Code
                                     galNav.lWeek = galTime.Week;
                                     try
                                     {
-                                        galNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.IODnav = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.IODnav = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"));
+                                        galNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // Only three fields are read from this line; column 61 is
                                         // not used.
-                                        galNav.DataSources = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"));
+                                        galNav.DataSources = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dSISA = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.BGD2 = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.BGD1 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dSISA = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.BGD2 = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.BGD1 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
                                         // Only the transmission time is taken from the last line.
-                                        galNav.TransTimeofMessage = double.Parse(line.Substring(4, 19).Replace("D", "E"));//Transmission of message
+                                        galNav.TransTimeofMessage = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//Transmission of message
 
                                         galNav.referenceTime = new GPSData.GPStime((int)galNav.ulRefWeek, galNav.lToe);
 
@@ -526,17 +526,17 @@ namespace Code
                         // The four 12-character fields are read at columns 5, 17, 29 and 41. A
                         // line too short for them throws to the outer catch, and the load returns
                         // false.
-                        nfileHeader.A0 = double.Parse(line.Substring(5, 12).Replace("D", "E"));
-                        nfileHeader.A1 = double.Parse(line.Substring(17, 12).Replace("D", "E"));
-                        nfileHeader.A2 = double.Parse(line.Substring(29, 12).Replace("D", "E"));
-                        nfileHeader.A3 = double.Parse(line.Substring(41, 12).Replace("D", "E"));
+                        nfileHeader.A0 = double.Parse(line.Substring(5, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A1 = double.Parse(line.Substring(17, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A2 = double.Parse(line.Substring(29, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A3 = double.Parse(line.Substring(41, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf("IONOSPHERIC CORR") != -1 && line.IndexOf("GPSB") != -1)
                     {
-                        nfileHeader.B0 = double.Parse(line.Substring(5, 12).Replace("D", "E"));
-                        nfileHeader.B1 = double.Parse(line.Substring(17, 12).Replace("D", "E"));
-                        nfileHeader.B2 = double.Parse(line.Substring(29, 12).Replace("D", "E"));
-                        nfileHeader.B3 = double.Parse(line.Substring(41, 12).Replace("D", "E"));
+                        nfileHeader.B0 = double.Parse(line.Substring(5, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B1 = double.Parse(line.Substring(17, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B2 = double.Parse(line.Substring(29, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B3 = double.Parse(line.Substring(41, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf("LEAP SECONDS") != -1)
                     {
@@ -580,30 +580,30 @@ namespace Code
                                     gloNav.Tb = GPSData.Constant.GetTKFromUTC(time);
                                     try
                                     {
-                                        gloNav.TauN = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.GammaN = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.Tk = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.TauN = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.GammaN = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.Tk = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // The frame time is folded into one day (90000 becomes
                                         // 3600); a negative value keeps its sign.
                                         gloNav.Tk = gloNav.Tk % 86400.0;
 
                                         line = sr.ReadLine();
-                                        gloNav.x = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        gloNav.u = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.xls = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.status = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.x = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.u = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.xls = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.status = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        gloNav.y = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        gloNav.v = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.yls = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.channel = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.y = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.v = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.yls = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.channel = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        gloNav.z = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        gloNav.w = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        gloNav.zls = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        gloNav.rundays = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        gloNav.z = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.w = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.zls = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        gloNav.rundays = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         glonavs.Add(gloNav);
                                     }
@@ -659,17 +659,17 @@ namespace Code
                         // The four 12-character fields are read at columns 5, 17, 29 and 41. A
                         // line too short for them throws to the outer catch, and the load returns
                         // false.
-                        nfileHeader.A0 = double.Parse(line.Substring(5, 12).Replace("D", "E"));
-                        nfileHeader.A1 = double.Parse(line.Substring(17, 12).Replace("D", "E"));
-                        nfileHeader.A2 = double.Parse(line.Substring(29, 12).Replace("D", "E"));
-                        nfileHeader.A3 = double.Parse(line.Substring(41, 12).Replace("D", "E"));
+                        nfileHeader.A0 = double.Parse(line.Substring(5, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A1 = double.Parse(line.Substring(17, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A2 = double.Parse(line.Substring(29, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.A3 = double.Parse(line.Substring(41, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf("IONOSPHERIC CORR") != -1 && line.IndexOf("GPSB") != -1)
                     {
-                        nfileHeader.B0 = double.Parse(line.Substring(5, 12).Replace("D", "E"));
-                        nfileHeader.B1 = double.Parse(line.Substring(17, 12).Replace("D", "E"));
-                        nfileHeader.B2 = double.Parse(line.Substring(29, 12).Replace("D", "E"));
-                        nfileHeader.B3 = double.Parse(line.Substring(41, 12).Replace("D", "E"));
+                        nfileHeader.B0 = double.Parse(line.Substring(5, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B1 = double.Parse(line.Substring(17, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B2 = double.Parse(line.Substring(29, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.B3 = double.Parse(line.Substring(41, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (line.IndexOf("LEAP SECONDS") != -1)
                     {
@@ -713,39 +713,39 @@ namespace Code
                                     cmpNav.lWeek = time.Week;
                                     try
                                     {
-                                        cmpNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         // Continuation lines have a 4-character indent and four
                                         // 19-character fields at columns 4, 23, 42 and 61, read
                                         // strictly in order.
                                         line = sr.ReadLine();
-                                        cmpNav.iIODE = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.iIODE = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"));
+                                        cmpNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // A blank field becomes 0; parsing whitespace would throw
                                         // and lose the record.
                                         if (line.Substring(23, 19).Trim() == null || line.Substring(23, 19).Trim() == "")
@@ -754,10 +754,10 @@ namespace Code
                                         }
                                         else
                                         {
-                                            cmpNav.iL2 = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
+                                            cmpNav.iL2 = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         }
 
-                                        cmpNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"));
+                                        cmpNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         // Weeks below 1356 are raised by 1356 and larger ones are
                                         // kept, so 700 becomes 2056 and 2056 stays 2056;
                                         // referenceTime below uses the adjusted week.
@@ -773,18 +773,18 @@ namespace Code
                                         }
                                         else
                                         {
-                                            cmpNav.iL2p = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                            cmpNav.iL2p = (int)double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                                         }
 
                                         line = sr.ReadLine();
-                                        cmpNav.dSatPrec = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        cmpNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        cmpNav.dTGD = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        cmpNav.dTGD2 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        cmpNav.dSatPrec = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dTGD = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        cmpNav.dTGD2 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        cmpNav.tom = double.Parse(line.Substring(4, 19).Replace("D", "E"));//Transmission of message
-                                        cmpNav.dIODC = double.Parse(line.Substring(23, 19).Replace("D", "E"));
+                                        cmpNav.tom = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//Transmission of message
+                                        cmpNav.dIODC = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         // The reference time uses the adjusted week from the sixth
                                         // line with toe, not lWeek from the epoch.
@@ -844,9 +844,9 @@ namespace Code
                     {
                         // Three 12-character coefficients are read at columns 5, 17 and 29. A
                         // matching line too short for them throws to the outer catch.
-                        nfileHeader.EAI0 = double.Parse(line.Substring(5, 12).Replace("D", "E"));
-                        nfileHeader.EAI1 = double.Parse(line.Substring(17, 12).Replace("D", "E"));
-                        nfileHeader.EAI2 = double.Parse(line.Substring(29, 12).Replace("D", "E"));
+                        nfileHeader.EAI0 = double.Parse(line.Substring(5, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.EAI1 = double.Parse(line.Substring(17, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        nfileHeader.EAI2 = double.Parse(line.Substring(29, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -885,47 +885,47 @@ namespace Code
                                     // switch.
                                     try
                                     {
-                                        galNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dAf0 = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dAf1 = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dAf2 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.IODnav = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.IODnav = (int)double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCrs = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dDlta_N = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dM0 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dCuc = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dE = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCus = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dSqr_A = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.lToe = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCic = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dOmega = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCis = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dI = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dCrc = double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dW = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.dOmegaDot = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.DataSources = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"));
+                                        galNav.dIdot = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.DataSources = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.ulRefWeek = (ulong)double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.dSISA = double.Parse(line.Substring(4, 19).Replace("D", "E"));
-                                        galNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"));
-                                        galNav.BGD2 = double.Parse(line.Substring(42, 19).Replace("D", "E"));
-                                        galNav.BGD1 = double.Parse(line.Substring(61, 19).Replace("D", "E"));
+                                        galNav.dSISA = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.iSatHealth = (int)double.Parse(line.Substring(23, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.BGD2 = double.Parse(line.Substring(42, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                                        galNav.BGD1 = double.Parse(line.Substring(61, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                                         line = sr.ReadLine();
-                                        galNav.TransTimeofMessage = double.Parse(line.Substring(4, 19).Replace("D", "E"));//Transmission of message
+                                        galNav.TransTimeofMessage = double.Parse(line.Substring(4, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//Transmission of message
 
                                         // The reference time pairs the week read from the sixth
                                         // line with toe, not lWeek from the epoch.
