@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Globalization;
 using QUADATIA.CoordLib;
 
 namespace PostProcess
@@ -128,35 +129,35 @@ namespace PostProcess
                     {
                         // Parse throws on an unreadable time and aborts the whole read. The
                         // numeric fields below use TryParse and leave 0 on failure.
-                        onepos.Time = DateTime.Parse(strarr0[pos[0]]);
+                        onepos.Time = DateTime.Parse(strarr0[pos[0]], CultureInfo.InvariantCulture);
                     }
                     if (pos[1] != -1)
                     {
-                        double.TryParse(strarr0[pos[1]], out (onepos.X));
+                        double.TryParse(strarr0[pos[1]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.X));
                     }
                     if (pos[2] != -1)
                     {
-                        double.TryParse(strarr0[pos[2]], out (onepos.Y));
+                        double.TryParse(strarr0[pos[2]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.Y));
                     }
                     if (pos[3] != -1)
                     {
-                        double.TryParse(strarr0[pos[3]], out (onepos.H));
+                        double.TryParse(strarr0[pos[3]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.H));
                     }
                     if (pos[4] != -1)
                     {
-                        double.TryParse(strarr0[pos[4]], out (onepos.X_RMS));
+                        double.TryParse(strarr0[pos[4]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.X_RMS));
                     }
                     if (pos[5] != -1)
                     {
-                        double.TryParse(strarr0[pos[5]], out (onepos.Y_RMS));
+                        double.TryParse(strarr0[pos[5]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.Y_RMS));
                     }
                     if (pos[6] != -1)
                     {
-                        double.TryParse(strarr0[pos[6]], out (onepos.H_RMS));
+                        double.TryParse(strarr0[pos[6]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.H_RMS));
                     }
                     if (pos[7] != -1)
                     {
-                        double.TryParse(strarr0[pos[7]], out (onepos.DiAg));
+                        double.TryParse(strarr0[pos[7]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.DiAg));
                     }
                     if (pos[8] != -1)
                     {
@@ -189,7 +190,7 @@ namespace PostProcess
                         Ellipsoidal = strarr0[pos[9]].Trim(new char[] { '"' }).Split(new char[] { ':' });
                         double.TryParse(Ellipsoidal[0], out (onepos.Lat_du));
                         double.TryParse(Ellipsoidal[1], out (onepos.Lat_min));
-                        double.TryParse(Ellipsoidal[2], out (onepos.Lat_sec));
+                        double.TryParse(Ellipsoidal[2], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.Lat_sec));
                         onepos.Lat = onepos.Lat_du + onepos.Lat_min / 60 + onepos.Lat_sec / 3600;
                     }
                     if (pos[10] != -1)
@@ -197,12 +198,12 @@ namespace PostProcess
                         Ellipsoidal = strarr0[pos[10]].Trim(new char[] { '"' }).Split(new char[] { ':' });
                         double.TryParse(Ellipsoidal[0], out (onepos.Lon_du));
                         double.TryParse(Ellipsoidal[1], out (onepos.Lon_min));
-                        double.TryParse(Ellipsoidal[2], out (onepos.Lon_sec));
+                        double.TryParse(Ellipsoidal[2], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.Lon_sec));
                         onepos.Lon = onepos.Lon_du + onepos.Lon_min / 60 + onepos.Lon_sec / 3600;
                     }
                     if (pos[11] != -1)
                     {
-                        double.TryParse(strarr0[pos[11]], out (onepos.H_Earth));
+                        double.TryParse(strarr0[pos[11]], NumberStyles.Float, CultureInfo.InvariantCulture, out (onepos.H_Earth));
                     }
                     if (pos[12] != -1)
                     {
@@ -264,13 +265,13 @@ namespace PostProcess
                 // Fields are split on runs of spaces. Date and time are the first two tokens and
                 // are joined back for parsing.
                 if (strarr[0] != null && strarr[1] != null)
-                { onepos.Time = DateTime.Parse(strarr[0] + " " + strarr[1]).AddSeconds(-LeapSecond); }
+                { onepos.Time = DateTime.Parse(strarr[0] + " " + strarr[1], CultureInfo.InvariantCulture).AddSeconds(-LeapSecond); }
                 if (strarr[2] != null)
-                { double.TryParse(strarr[2].Trim(), out onepos.ecef_X); }
+                { double.TryParse(strarr[2].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.ecef_X); }
                 if (strarr[3] != null)
-                { double.TryParse(strarr[3].Trim(), out onepos.ecef_Y); }
+                { double.TryParse(strarr[3].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.ecef_Y); }
                 if (strarr[4] != null)
-                { double.TryParse(strarr[4].Trim(), out onepos.ecef_Z); }
+                { double.TryParse(strarr[4].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.ecef_Z); }
                 // XtoB returns radians, which are converted to degrees below.
                 Coord.XtoB(6378137.0, 298.2572236, onepos.ecef_X, onepos.ecef_Y, onepos.ecef_Z, ref latDgree, ref LongDgree, ref onepos.H_Earth);
                 latDgree = latDgree * 180 / Math.PI;
@@ -306,17 +307,17 @@ namespace PostProcess
                 if (strarr[6] != null)
                 { double.TryParse(strarr[6].Trim(), out onepos.sateNumber); }
                 if (strarr[7] != null)
-                { double.TryParse(strarr[7].Trim(), out onepos.sdx); }
+                { double.TryParse(strarr[7].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdx); }
                 if (strarr[8] != null)
-                { double.TryParse(strarr[8].Trim(), out onepos.sdy); }
+                { double.TryParse(strarr[8].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdy); }
                 if (strarr[9] != null)
-                { double.TryParse(strarr[9].Trim(), out onepos.sdz); }
+                { double.TryParse(strarr[9].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdz); }
                 if (strarr[10] != null)
-                { double.TryParse(strarr[10].Trim(), out onepos.sdxy); }
+                { double.TryParse(strarr[10].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdxy); }
                 if (strarr[11] != null)
-                { double.TryParse(strarr[11].Trim(), out onepos.sdyz); }
+                { double.TryParse(strarr[11].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdyz); }
                 if (strarr[12] != null)
-                { double.TryParse(strarr[12].Trim(), out onepos.sdzx); }
+                { double.TryParse(strarr[12].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdzx); }
                 posfile.Data.Add(onepos);
                 if (sr.EndOfStream == true)
                 {
@@ -354,13 +355,13 @@ namespace PostProcess
                 double latDgree = 0, LongDgree = 0;
                 strarr = onestr.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToArray();
                 if (strarr[0] != null && strarr[1] != null)
-                { onepos.Time = DateTime.Parse(strarr[0] + " " + strarr[1]).AddSeconds(-LeapSecond); }
+                { onepos.Time = DateTime.Parse(strarr[0] + " " + strarr[1], CultureInfo.InvariantCulture).AddSeconds(-LeapSecond); }
                 if (strarr[2] != null)
-                { double.TryParse(strarr[2].Trim(), out onepos.ecef_X); }
+                { double.TryParse(strarr[2].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.ecef_X); }
                 if (strarr[3] != null)
-                { double.TryParse(strarr[3].Trim(), out onepos.ecef_Y); }
+                { double.TryParse(strarr[3].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.ecef_Y); }
                 if (strarr[4] != null)
-                { double.TryParse(strarr[4].Trim(), out onepos.ecef_Z); }
+                { double.TryParse(strarr[4].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.ecef_Z); }
                 Coord.XtoB(6378137.0, 298.2572236, onepos.ecef_X, onepos.ecef_Y, onepos.ecef_Z, ref latDgree, ref LongDgree, ref onepos.H_Earth);
                 latDgree = latDgree * 180 / Math.PI;
                 LongDgree = LongDgree * 180 / Math.PI;
@@ -373,11 +374,11 @@ namespace PostProcess
                 onepos.Lon_min = (int)((LongDgree - onepos.Lon_du) * 60);
                 onepos.Lon_sec = ((LongDgree - onepos.Lon_du) * 60 - onepos.Lon_min) * 60;
                 if (strarr[8] != null)
-                { double.TryParse(strarr[8].Trim(), out onepos.IMU_H); }
+                { double.TryParse(strarr[8].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.IMU_H); }
                 if (strarr[9] != null)
-                { double.TryParse(strarr[9].Trim(), out onepos.IMU_P); }
+                { double.TryParse(strarr[9].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.IMU_P); }
                 if (strarr[10] != null)
-                { double.TryParse(strarr[10].Trim(), out onepos.IMU_R); }
+                { double.TryParse(strarr[10].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.IMU_R); }
                 // The quality in column 14 is mapped like the .pos Q code, but the assignment
                 // after the standard deviations replaces it.
                 if (strarr[14] != null)
@@ -396,11 +397,11 @@ namespace PostProcess
                 if (strarr[15] != null)
                 { double.TryParse(strarr[15].Trim(), out onepos.sateNumber); }
                 if (strarr[17] != null)
-                { double.TryParse(strarr[17].Trim(), out onepos.sdx); }
+                { double.TryParse(strarr[17].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdx); }
                 if (strarr[18] != null)
-                { double.TryParse(strarr[18].Trim(), out onepos.sdy); }
+                { double.TryParse(strarr[18].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdy); }
                 if (strarr[19] != null)
-                { double.TryParse(strarr[19].Trim(), out onepos.sdz); }
+                { double.TryParse(strarr[19].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.sdz); }
                 // Every point from this reader ends up with result_type 4, whatever column 14
                 // held.
                 onepos.result_type = 4;//默认PPK+IMU固定解
@@ -461,7 +462,7 @@ namespace PostProcess
                             // The time field is hhmmss.sss. "235959.500" gives 23, 59 and 59.5.
                             int.TryParse(strarr[1].Substring(0, 2), out ii);
                             int.TryParse(strarr[1].Substring(2, 2), out jj);
-                            double.TryParse(strarr[1].Substring(4, strarr[1].Length - 4), out i);
+                            double.TryParse(strarr[1].Substring(4, strarr[1].Length - 4), NumberStyles.Float, CultureInfo.InvariantCulture, out i);
                             string strd;
                             string strt;
 
@@ -476,8 +477,8 @@ namespace PostProcess
                                 Time = Time.AddDays(1);
                                 strd = Time.ToString("yyyy-MM-dd");
                             }
-                            strt = ii.ToString("D2") + ":" + jj.ToString("D2") + ":" + i.ToString("f3").PadLeft(6, '0');
-                            onepos.Time = DateTime.Parse(strd + " " + strt);
+                            strt = ii.ToString("D2") + ":" + jj.ToString("D2") + ":" + i.ToString("f3", CultureInfo.InvariantCulture).PadLeft(6, '0');
+                            onepos.Time = DateTime.Parse(strd + " " + strt, CultureInfo.InvariantCulture);
                         }
                         if (strarr[2] != null)
                         {
@@ -485,7 +486,7 @@ namespace PostProcess
                             // 30.252057. The minutes are split into whole minutes and seconds for
                             // the DMS fields.
                             double.TryParse(strarr[2].Substring(0, 2), out j1);
-                            double.TryParse(strarr[2].Substring(2, strarr[2].Length - 2), out j2);
+                            double.TryParse(strarr[2].Substring(2, strarr[2].Length - 2), NumberStyles.Float, CultureInfo.InvariantCulture, out j2);
                             onepos.Lat = j1 + j2 / 60;
                             onepos.Lat_du = j1;
                             onepos.Lat_min = Math.Floor(j2);
@@ -505,7 +506,7 @@ namespace PostProcess
                         {
                             // Longitude has three degree digits: dddmm.mmmm.
                             double.TryParse(strarr[4].Substring(0, 3), out j1);
-                            double.TryParse(strarr[4].Substring(3, strarr[4].Length - 3), out j2);
+                            double.TryParse(strarr[4].Substring(3, strarr[4].Length - 3), NumberStyles.Float, CultureInfo.InvariantCulture, out j2);
                             onepos.Lon = j1 + j2 / 60;
                             onepos.Lon_du = j1;
                             onepos.Lon_min = Math.Floor(j2);
@@ -526,14 +527,14 @@ namespace PostProcess
                         if (strarr[7] != null)
                         { double.TryParse(strarr[7], out onepos.sateNumber); }
                         if (strarr[9] != null)
-                        { double.TryParse(strarr[9], out onepos.H_Earth); }
+                        { double.TryParse(strarr[9], NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.H_Earth); }
                         // Field 11 is the geoid separation. Adding it to the altitude in field 9
                         // gives the ellipsoidal height used for ECEF.
                         if (strarr[11] != null)
-                        { double.TryParse(strarr[11], out j0); }
+                        { double.TryParse(strarr[11], NumberStyles.Float, CultureInfo.InvariantCulture, out j0); }
                         onepos.H_Earth = onepos.H_Earth + j0;
                         if (strarr[13] != null)
-                        { double.TryParse(strarr[13], out onepos.chafen); }
+                        { double.TryParse(strarr[13], NumberStyles.Float, CultureInfo.InvariantCulture, out onepos.chafen); }
                         // Points with any of latitude, longitude or height at zero are not added
                         // to the list at all.
                         if (onepos.Lon != 0 && onepos.Lat != 0 && onepos.H_Earth != 0)
@@ -622,15 +623,15 @@ namespace PostProcess
                 // Seconds are rebuilt with milliseconds and padded to ss.sss. 7.5 s becomes
                 // "07.500".
                 iGPSDataSec = posfile.Data[i].Time.Second + posfile.Data[i].Time.Millisecond / 1000.0;//分的秒数 到小数部分的秒数
-                str = posfile.Data[i].Time.Hour.ToString("D2") + posfile.Data[i].Time.Minute.ToString("D2") + iGPSDataSec.ToString("f3").PadLeft(6, '0');//GGA秒数部分
+                str = posfile.Data[i].Time.Hour.ToString("D2") + posfile.Data[i].Time.Minute.ToString("D2") + iGPSDataSec.ToString("f3", CultureInfo.InvariantCulture).PadLeft(6, '0');//GGA秒数部分
                 str = str + struse + ((int)posfile.Data[i].Lat_du).ToString("D2");
-                str = str + iGPSDataMin.ToString("00.000000") + struse + northFlag + struse;
+                str = str + iGPSDataMin.ToString("00.000000", CultureInfo.InvariantCulture) + struse + northFlag + struse;
                 str = str + ((int)posfile.Data[i].Lon_du).ToString("D3");
-                str = str + iPPKDataMin.ToString("00.000000") + struse + eastFlag + struse + result_type + struse;
+                str = str + iPPKDataMin.ToString("00.000000", CultureInfo.InvariantCulture) + struse + eastFlag + struse + result_type + struse;
                 // HDOP is written as a fixed 0.0, and the geoid separation as 0 with the height
                 // written as is.
                 str = "$GPGGA" + struse + str + ((int)posfile.Data[i].sateNumber).ToString("D2") + struse + "0.0" + struse;//解类型 可见卫星数
-                str = str + posfile.Data[i].H_Earth.ToString("F03") + struse + "M,0,M,2,*";
+                str = str + posfile.Data[i].H_Earth.ToString("F03", CultureInfo.InvariantCulture) + struse + "M,0,M,2,*";
                 char[] by;
                 by = str.ToCharArray();
                 // This is the NMEA checksum: XOR of every character between '$' and '*'. It is
@@ -846,13 +847,13 @@ namespace PostProcess
                 // back.
                 strb.Append("pt" + i.ToString());
                 strb.Append(",");
-                strb.Append(posfile.Data[i].X.ToString("f4"));
+                strb.Append(posfile.Data[i].X.ToString("f4", CultureInfo.InvariantCulture));
                 strb.Append(",");
-                strb.Append(posfile.Data[i].Y.ToString("f4"));
+                strb.Append(posfile.Data[i].Y.ToString("f4", CultureInfo.InvariantCulture));
                 strb.Append(",");
-                strb.Append(posfile.Data[i].H.ToString("f4"));
+                strb.Append(posfile.Data[i].H.ToString("f4", CultureInfo.InvariantCulture));
                 strb.Append(",");
-                strb.Append(posfile.Data[i].Antiheight.ToString("f4"));
+                strb.Append(posfile.Data[i].Antiheight.ToString("f4", CultureInfo.InvariantCulture));
                 strb.Append(",");
                 // B and L are written quoted as ddd:mmm:ss.sssss. The quotes and colons are what
                 // ReadCSVFile strips and splits on.
@@ -861,7 +862,7 @@ namespace PostProcess
                 strb.Append(":");
                 strb.Append(((int)posfile.Data[i].Lat_min).ToString("D3"));
                 strb.Append(":");
-                strb.Append(posfile.Data[i].Lat_sec.ToString("f5").PadLeft(8, '0'));
+                strb.Append(posfile.Data[i].Lat_sec.ToString("f5", CultureInfo.InvariantCulture).PadLeft(8, '0'));
                 strb.Append("\"");
                 strb.Append(",");
                 strb.Append("\"");
@@ -869,10 +870,10 @@ namespace PostProcess
                 strb.Append(":");
                 strb.Append(((int)posfile.Data[i].Lon_min).ToString("D3"));
                 strb.Append(":");
-                strb.Append(posfile.Data[i].Lon_sec.ToString("f5").PadLeft(8, '0'));
+                strb.Append(posfile.Data[i].Lon_sec.ToString("f5", CultureInfo.InvariantCulture).PadLeft(8, '0'));
                 strb.Append("\"");
                 strb.Append(",");
-                strb.Append(posfile.Data[i].H_Earth.ToString("f3"));
+                strb.Append(posfile.Data[i].H_Earth.ToString("f3", CultureInfo.InvariantCulture));
                 strb.Append(",");
                 // Codes outside the four known ones get no status text and no separator. That
                 // shifts the remaining cells of that row one column left.
@@ -931,8 +932,8 @@ namespace PostProcess
                 DateTime dt;
                 // The time is rebuilt from its parts and reparsed, and only whole seconds are
                 // written.
-                dt = Convert.ToDateTime(iGPSDataTime + " " + posfile.Data[i].Time.AddHours(timezone).Hour.ToString("D2") + ":" + posfile.Data[i].Time.AddHours(timezone).Minute.ToString("D2") + ":" + iGPSDataSec.ToString("f3").PadLeft(6, '0'));
-                strb.Append(dt.ToString("yyyy-MM-dd HH:mm:ss"));
+                dt = Convert.ToDateTime(iGPSDataTime + " " + posfile.Data[i].Time.AddHours(timezone).Hour.ToString("D2") + ":" + posfile.Data[i].Time.AddHours(timezone).Minute.ToString("D2") + ":" + iGPSDataSec.ToString("f3", CultureInfo.InvariantCulture).PadLeft(6, '0'), CultureInfo.InvariantCulture);
+                strb.Append(dt.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                 strb.Append("\r\n");
                 sw1.Write(strb.ToString());
             }
@@ -974,7 +975,7 @@ namespace PostProcess
             {
                 double iGPSDataSec;//秒
                 string iGPSDataTime;
-                iGPSDataTime = posfile.Data[i].Time.AddSeconds(leapsec).ToString("yyyy/MM/dd");
+                iGPSDataTime = posfile.Data[i].Time.AddSeconds(leapsec).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
                 iGPSDataSec = posfile.Data[i].Time.AddSeconds(leapsec).Second + posfile.Data[i].Time.AddSeconds(leapsec).Millisecond / 1000.0;
                 // This is the inverse of the mapping in ReadPosFile: 5 becomes 2, 1 becomes 5, 4
                 // becomes 1 and 2 becomes 4.
@@ -996,11 +997,11 @@ namespace PostProcess
                 }
                 // Columns are padded to line up under the header written above. age and ratio fill
                 // the last two columns.
-                sw1.WriteLine("{0} {1,2:D2}:{2,2:D2}:{3} {4,14:f4} {5,14:f4} {6,14:f4} {7,3:D} {8,3:D} {9,8:F4} {10,8:F4} {11,8:F4} {12,8:F4} {13,8:F4} {14,8:F4} {15,6:F2} {16,6:F1}",
+                sw1.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1,2:D2}:{2,2:D2}:{3} {4,14:f4} {5,14:f4} {6,14:f4} {7,3:D} {8,3:D} {9,8:F4} {10,8:F4} {11,8:F4} {12,8:F4} {13,8:F4} {14,8:F4} {15,6:F2} {16,6:F1}",
                                                    iGPSDataTime,
                                                    posfile.Data[i].Time.AddSeconds(leapsec).Hour,
                                                    posfile.Data[i].Time.AddSeconds(leapsec).Minute,
-                                                   iGPSDataSec.ToString("f3").PadLeft(6, '0'),
+                                                   iGPSDataSec.ToString("f3", CultureInfo.InvariantCulture).PadLeft(6, '0'),
                                                    posfile.Data[i].ecef_X,
                                                    posfile.Data[i].ecef_Y,
                                                    posfile.Data[i].ecef_Z,
@@ -1013,7 +1014,7 @@ namespace PostProcess
                                                    posfile.Data[i].sdyz,
                                                    posfile.Data[i].sdzx,
                                                    posfile.Data[i].age,
-                                                   posfile.Data[i].ratio);
+                                                   posfile.Data[i].ratio));
             }
             sw1.Flush();
             sw1.Close();
@@ -1084,7 +1085,7 @@ namespace PostProcess
                 // The accuracy field is the 3D length of the standard deviations. sdx 0.03, sdy
                 // 0.04, sdz 0 gives "0.05".
                 accdistance = Math.Sqrt(Math.Pow(posfile.Data[i].sdx, 2) + Math.Pow(posfile.Data[i].sdy, 2) + Math.Pow(posfile.Data[i].sdz, 2));
-                string accur = accdistance.ToString("F2");
+                string accur = accdistance.ToString("F2", CultureInfo.InvariantCulture);
 
                 string struse;//用于流传递
                 struse = ",";
@@ -1094,10 +1095,10 @@ namespace PostProcess
                 // s becomes "05.25".
                 GGADataTime = ""; if (GGADataSec < 10)
                     GGADataTime = posfile.Data[i].Time.Hour.ToString("D2") + posfile.Data[i].Time.Minute.ToString("D2")
-                        + "0" + GGADataSec.ToString("F2");
+                        + "0" + GGADataSec.ToString("F2", CultureInfo.InvariantCulture);
                 else
                     GGADataTime = posfile.Data[i].Time.Hour.ToString("D2") + posfile.Data[i].Time.Minute.ToString("D2")
-                        + GGADataSec.ToString("F2");
+                        + GGADataSec.ToString("F2", CultureInfo.InvariantCulture);
                 string ens = "";
                 // The date is ddmmyy. Only the last two digits of the year are kept.
                 ens = posfile.Data[i].Time.Day.ToString("D2") + posfile.Data[i].Time.Month.ToString("D2")
@@ -1106,11 +1107,11 @@ namespace PostProcess
 
                 // Y is written before X, and the height H comes after the satellite count and
                 // accuracy.
-                strLLQ += posfile.Data[i].Y.ToString("F3") + struse + "M" + struse     //change to GK
-                        + posfile.Data[i].X.ToString("F3") + struse + "M" + struse     //change to GK
+                strLLQ += posfile.Data[i].Y.ToString("F3", CultureInfo.InvariantCulture) + struse + "M" + struse     //change to GK
+                        + posfile.Data[i].X.ToString("F3", CultureInfo.InvariantCulture) + struse + "M" + struse     //change to GK
                         + result_type + struse;
                 strLLQ += ((int)posfile.Data[i].sateNumber).ToString("D2") + struse + accur + struse;
-                strLLQ += posfile.Data[i].H.ToString("F03") + struse + "M*";
+                strLLQ += posfile.Data[i].H.ToString("F03", CultureInfo.InvariantCulture) + struse + "M*";
 
                 char[] by = strLLQ.ToCharArray();
                 // Same NMEA XOR checksum as the GGA writer, taken between '$' and '*'.
