@@ -736,7 +736,7 @@ namespace PostProcess
             {
                 // KML coordinates are ordered longitude, latitude, altitude. Altitude is always
                 // written as 0, so points are clamped to the ground.
-                sw1.WriteLine("{0,13:F9},{1,12:F9},{2,5:F3}", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d);
+                sw1.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0,13:F9},{1,12:F9},{2,5:F3}", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d));
             }
             sw1.WriteLine("</coordinates>");
             sw1.WriteLine("</LineString>");
@@ -751,7 +751,7 @@ namespace PostProcess
                     sw1.WriteLine("<Placemark>");
                     sw1.WriteLine("<styleUrl>#P0</styleUrl>");
                     sw1.WriteLine("<Point>");
-                    sw1.WriteLine("<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d);
+                    sw1.WriteLine(string.Format(CultureInfo.InvariantCulture, "<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d));
                     sw1.WriteLine("</Point>");
                     sw1.WriteLine("</Placemark>");
                 }
@@ -760,7 +760,7 @@ namespace PostProcess
                     sw1.WriteLine("<Placemark>");
                     sw1.WriteLine("<styleUrl>#P1</styleUrl>");
                     sw1.WriteLine("<Point>");
-                    sw1.WriteLine("<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d);
+                    sw1.WriteLine(string.Format(CultureInfo.InvariantCulture, "<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d));
                     sw1.WriteLine("</Point>");
                     sw1.WriteLine("</Placemark>");
                 }
@@ -769,7 +769,7 @@ namespace PostProcess
                     sw1.WriteLine("<Placemark>");
                     sw1.WriteLine("<styleUrl>#P2</styleUrl>");
                     sw1.WriteLine("<Point>");
-                    sw1.WriteLine("<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d);
+                    sw1.WriteLine(string.Format(CultureInfo.InvariantCulture, "<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d));
                     sw1.WriteLine("</Point>");
                     sw1.WriteLine("</Placemark>");
                 }
@@ -778,7 +778,7 @@ namespace PostProcess
                     sw1.WriteLine("<Placemark>");
                     sw1.WriteLine("<styleUrl>#P3</styleUrl>");
                     sw1.WriteLine("<Point>");
-                    sw1.WriteLine("<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d);
+                    sw1.WriteLine(string.Format(CultureInfo.InvariantCulture, "<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d));
                     sw1.WriteLine("</Point>");
                     sw1.WriteLine("</Placemark>");
                 }
@@ -787,7 +787,7 @@ namespace PostProcess
                     sw1.WriteLine("<Placemark>");
                     sw1.WriteLine("<styleUrl>#P4</styleUrl>");
                     sw1.WriteLine("<Point>");
-                    sw1.WriteLine("<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d);
+                    sw1.WriteLine(string.Format(CultureInfo.InvariantCulture, "<coordinates>{0,13:F9},{1,12:F9},{2,5:F3}</coordinates>", posfile.Data[i].Lon, posfile.Data[i].Lat, 0d));
                     sw1.WriteLine("</Point>");
                     sw1.WriteLine("</Placemark>");
                 }
