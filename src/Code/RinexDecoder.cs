@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using System.Globalization;
 using System.Windows.Forms;
 using GPSData;
 
@@ -70,7 +71,7 @@ namespace Code
                             // Seconds are the five characters after HHmm. "093012.50" gives
                             // 09:30:12 and (12.50 - 12) * 1000 = 500 ms. Digits beyond those five
                             // are ignored.
-                            double sec = double.Parse(strArr[4].Substring(4, 5));
+                            double sec = double.Parse(strArr[4].Substring(4, 5), CultureInfo.InvariantCulture);
                             oldtime = new DateTime(year, month, day, hour, min, (int)sec,
                                        (int)((sec - (int)sec) * 1000));
 
@@ -97,11 +98,11 @@ namespace Code
                                 // [5..7] and the height at [8]. OutputRSPFile writes them in this
                                 // order.
                                 name = strArr[2].Trim();
-                                dh = double.Parse(strArr[8]);
+                                dh = double.Parse(strArr[8], CultureInfo.InvariantCulture);
                                 newstarttime = new GPStime(oldtime);
-                                x = double.Parse(strArr[5]);
-                                y = double.Parse(strArr[6]);
-                                z = double.Parse(strArr[7]);
+                                x = double.Parse(strArr[5], CultureInfo.InvariantCulture);
+                                y = double.Parse(strArr[6], CultureInfo.InvariantCulture);
+                                z = double.Parse(strArr[7], CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -118,7 +119,7 @@ namespace Code
                         int number = int.Parse(strArr[0]);
                         int hour = int.Parse(strArr[3].Substring(0, 2));
                         int min = int.Parse(strArr[3].Substring(2, 2));
-                        double sec = double.Parse(strArr[3].Substring(4, 5));
+                        double sec = double.Parse(strArr[3].Substring(4, 5), CultureInfo.InvariantCulture);
                         // Only the time of day is in field 3. Year, month and day come from
                         // oldtime, which starts as firstepochtime and keeps that date for the
                         // whole file.
@@ -143,11 +144,11 @@ namespace Code
                             // The older S record has no date field, so X/Y/Z move to [4..6] and
                             // the height to [7].
                             name = strArr[2].Trim();
-                            dh = double.Parse(strArr[7]);
+                            dh = double.Parse(strArr[7], CultureInfo.InvariantCulture);
                             newstarttime = new GPStime(oldtime);
-                            x = double.Parse(strArr[4]);
-                            y = double.Parse(strArr[5]);
-                            z = double.Parse(strArr[6]);
+                            x = double.Parse(strArr[4], CultureInfo.InvariantCulture);
+                            y = double.Parse(strArr[5], CultureInfo.InvariantCulture);
+                            z = double.Parse(strArr[6], CultureInfo.InvariantCulture);
                         }
 
                         // End of stream is tested after processing so the last line is still
@@ -190,27 +191,27 @@ namespace Code
                     // then reads "093012.50", nine characters, which matches Substring(4, 5) on
                     // read.
                     string date = dt.Year.ToString() + dt.Month.ToString("00") + dt.Day.ToString("00") + "," +
-                                  dt.Hour.ToString("00") + dt.Minute.ToString("00") + (dt.Second + dt.Millisecond / 1000.0).ToString("00.00");
+                                  dt.Hour.ToString("00") + dt.Minute.ToString("00") + (dt.Second + dt.Millisecond / 1000.0).ToString("00.00", CultureInfo.InvariantCulture);
 
                     // The order num,S,name,date,time,X,Y,Z,dH puts the height at index 8, where
                     // the reader looks for it. The trailing comma adds an empty tenth field that
                     // the reader ignores.
                     sw.WriteLine((2 * i + 1).ToString() + ",S," + KinInfos[i].markername.PadRight(6) + "," + date + ","
-                        + KinInfos[i].X.ToString("0.0000").PadLeft(14) + "," + KinInfos[i].Y.ToString("0.0000").PadLeft(14)
-                        + "," + KinInfos[i].Z.ToString("0.0000").PadLeft(14) + ","
-                        + KinInfos[i].deltaH.ToString("0.0000") + ",");
+                        + KinInfos[i].X.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14) + "," + KinInfos[i].Y.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14)
+                        + "," + KinInfos[i].Z.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14) + ","
+                        + KinInfos[i].deltaH.ToString("0.0000", CultureInfo.InvariantCulture) + ",");
 
                     dt = KinInfos[i].endtime.datetime;
                     date = dt.Year.ToString() + dt.Month.ToString("00") + dt.Day.ToString("00") + "," +
-                                  dt.Hour.ToString("00") + dt.Minute.ToString("00") + (dt.Second + dt.Millisecond / 1000.0).ToString("00.00");
+                                  dt.Hour.ToString("00") + dt.Minute.ToString("00") + (dt.Second + dt.Millisecond / 1000.0).ToString("00.00", CultureInfo.InvariantCulture);
 
                     // On reload the reader takes the name, coordinates and height only from the S
                     // line. The "_K1" suffix and the repeated values on the K line do not come
                     // back.
                     sw.WriteLine((2 * i + 2).ToString() + ",K," + (KinInfos[i].markername + "_K1").PadRight(6) + "," + date + ","
-                        + KinInfos[i].X.ToString("0.0000").PadLeft(14) + "," + KinInfos[i].Y.ToString("0.0000").PadLeft(14)
-                        + "," + KinInfos[i].Z.ToString("0.0000").PadLeft(14) + ","
-                        + KinInfos[i].deltaH.ToString("0.0000") + ",");
+                        + KinInfos[i].X.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14) + "," + KinInfos[i].Y.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14)
+                        + "," + KinInfos[i].Z.ToString("0.0000", CultureInfo.InvariantCulture).PadLeft(14) + ","
+                        + KinInfos[i].deltaH.ToString("0.0000", CultureInfo.InvariantCulture) + ",");
                 }
 
                 sw.Close();
@@ -276,7 +277,7 @@ namespace Code
             }
             else if (header.rinexVersion.Substring(0, 1) == "3")
             {
-                if (Convert.ToDouble(header.rinexVersion) >= 3.04)
+                if (Convert.ToDouble(header.rinexVersion, CultureInfo.InvariantCulture) >= 3.04)
                     return Rinex301.Load_OFile_304(FILESTRING, listObserv, ref header);
                 else
                     return Rinex301.Load_OFile(FILESTRING, listObserv, ref header);
@@ -477,9 +478,9 @@ namespace Code
                         string[] split = STRING.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         try
                         {
-                            header.approxPosX = double.Parse(split[0]);
-                            header.approxPosY = double.Parse(split[1]);
-                            header.approxPosZ = double.Parse(split[2]);
+                            header.approxPosX = double.Parse(split[0], CultureInfo.InvariantCulture);
+                            header.approxPosY = double.Parse(split[1], CultureInfo.InvariantCulture);
+                            header.approxPosZ = double.Parse(split[2], CultureInfo.InvariantCulture);
                         }
                         catch (Exception ex)
                         {
@@ -493,9 +494,9 @@ namespace Code
                         string[] split = STRING.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         try
                         {
-                            header.deltaH = double.Parse(split[0]);
-                            header.deltaE = double.Parse(split[1]);
-                            header.deltaN = double.Parse(split[2]);
+                            header.deltaH = double.Parse(split[0], CultureInfo.InvariantCulture);
+                            header.deltaE = double.Parse(split[1], CultureInfo.InvariantCulture);
+                            header.deltaN = double.Parse(split[2], CultureInfo.InvariantCulture);
                         }
                         catch (Exception ex)
                         {
@@ -579,17 +580,17 @@ namespace Code
                                     string[] split = STRING.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                                     // TryParse leaves zero when a token does not parse.
-                                    double.TryParse(split[0], out crdX);
-                                    double.TryParse(split[1], out crdY);
-                                    double.TryParse(split[2], out crdZ);
+                                    double.TryParse(split[0], NumberStyles.Float, CultureInfo.InvariantCulture, out crdX);
+                                    double.TryParse(split[1], NumberStyles.Float, CultureInfo.InvariantCulture, out crdY);
+                                    double.TryParse(split[2], NumberStyles.Float, CultureInfo.InvariantCulture, out crdZ);
                                 }
                                 else if (STRING.IndexOf("ANTENNA: DELTA H/E/N") != -1)
                                 {
                                     string[] split = STRING.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-                                    double.TryParse(split[0], out deltaH);
-                                    double.TryParse(split[1], out deltaE);
-                                    double.TryParse(split[2], out deltaN);
+                                    double.TryParse(split[0], NumberStyles.Float, CultureInfo.InvariantCulture, out deltaH);
+                                    double.TryParse(split[1], NumberStyles.Float, CultureInfo.InvariantCulture, out deltaE);
+                                    double.TryParse(split[2], NumberStyles.Float, CultureInfo.InvariantCulture, out deltaN);
                                 }
                             }
 
@@ -632,7 +633,7 @@ namespace Code
                             int day = int.Parse(STRING.Substring(6, 3));
                             int hour = int.Parse(STRING.Substring(9, 3));
                             int minute = int.Parse(STRING.Substring(12, 3));
-                            double second = double.Parse(STRING.Substring(15, 11));
+                            double second = double.Parse(STRING.Substring(15, 11), CultureInfo.InvariantCulture);
                             observ.EpochTime = new GPStime(year, month, day, hour, minute, second);
 
                             // These arrays are indexed from 1 to match slot J + I * 12. Element 0
@@ -747,7 +748,7 @@ namespace Code
                                             resstr = resstr.Replace("\t", "");
                                             if (resstr == "") resstr = "0";
 
-                                            tempres = Convert.ToDouble(resstr);   //数据转换为双精度型
+                                            tempres = Convert.ToDouble(resstr, CultureInfo.InvariantCulture);   //数据转换为双精度型
                                             // For GLONASS only L1, L2, C1, P2, C2, D1, D2, S1 and
                                             // S2 are stored. Other types are read and dropped.
                                             if (k == l1 - 5 * j - 1)
@@ -813,7 +814,7 @@ namespace Code
                                             resstr = resstr.Replace("\t", "");
                                             if (resstr == "") resstr = "0";
 
-                                            tempres = Convert.ToDouble(resstr);   //数据转换为双精度型
+                                            tempres = Convert.ToDouble(resstr, CultureInfo.InvariantCulture);   //数据转换为双精度型
                                             if (k == l1 - 5 * j - 1)
                                             {
                                                 observ.Gps.GpsObsevN[gpsnum].L1 = tempres;              //Double  L1
@@ -901,7 +902,7 @@ namespace Code
                                             resstr = resstr.Replace("\t", "");
                                             if (resstr == "") resstr = "0";
 
-                                            tempres = Convert.ToDouble(resstr);   //数据转换为双精度型
+                                            tempres = Convert.ToDouble(resstr, CultureInfo.InvariantCulture);   //数据转换为双精度型
 
                                             if (k == l1 - 5 * j - 1)
                                             {
@@ -984,7 +985,7 @@ namespace Code
                                             resstr = resstr.Replace("\t", "");
                                             if (resstr == "") resstr = "0";
 
-                                            tempres = Convert.ToDouble(resstr);   //数据转换为双精度型
+                                            tempres = Convert.ToDouble(resstr, CultureInfo.InvariantCulture);   //数据转换为双精度型
                                             // Galileo stores C1, C5, C7, C8 and the L, S and D
                                             // types of bands 1, 5, 7 and 8. Band 2 types and P1
                                             // are not stored.
@@ -1317,17 +1318,17 @@ namespace Code
                     {
                         // Alpha and beta are four 12-column fields from column 2. Their exponents
                         // use D, so "0.1118D-07" becomes 1.118E-08 after the replace.
-                        ion.A0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"));
-                        ion.A1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"));
-                        ion.A2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"));
-                        ion.A3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"));
+                        ion.A0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.A1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.A2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.A3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (STRING.IndexOf("ION BETA") != -1)
                     {
-                        ion.B0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"));
-                        ion.B1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"));
-                        ion.B2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"));
-                        ion.B3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"));
+                        ion.B0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.B1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.B2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.B3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (STRING.IndexOf("LEAP SECONDS") != -1)
                     {
@@ -1362,7 +1363,7 @@ namespace Code
                         int day = int.Parse(STRING.Substring(8, 3));
                         int hour = int.Parse(STRING.Substring(11, 3));
                         int minute = int.Parse(STRING.Substring(14, 3));
-                        double second = double.Parse(STRING.Substring(17, 5));
+                        double second = double.Parse(STRING.Substring(17, 5), CultureInfo.InvariantCulture);
 
                         // A seconds value of 60 rolls into the next minute, hour and day: 23:59:60
                         // becomes 00:00:00 of day + 1.
@@ -1386,48 +1387,48 @@ namespace Code
                         // that failed.
                         try
                         {
-                            tempsat.Clockd = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.Clockv = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.Clocka = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.Clockd = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Clockv = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Clocka = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.IODE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.Crs = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.deltan = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.M0 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.IODE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Crs = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.deltan = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.M0 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.Cuc = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.E = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.Cus = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.sA = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.Cuc = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.E = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Cus = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.sA = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.TOE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.Cic = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.Omega = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.Cis = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.TOE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Cic = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Omega = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Cis = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.I0 = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.Crc = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.W = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.Omegadot = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.I0 = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Crc = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.W = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Omegadot = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.Idot = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.L2 = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.GpsWeek = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.L2P = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.Idot = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.L2 = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.GpsWeek = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.L2P = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.SateN = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.SateHealth = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.TGD = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.IODC = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.SateN = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.SateHealth = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.TGD = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.IODC = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.Tom = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
+                            tempsat.Tom = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                         }
                         catch (Exception ex)
                         { continue; }
@@ -1566,34 +1567,34 @@ namespace Code
                         int minute = int.Parse(STRING.Substring(14, 3));
                         // Seconds go to GPStime as read, without the 60-second rollover the other
                         // loaders apply.
-                        double second = double.Parse(STRING.Substring(17, 5));
+                        double second = double.Parse(STRING.Substring(17, 5), CultureInfo.InvariantCulture);
                         GPStime t_gps = new GPStime(year, month, day, hour, minute, second);
                         tempsat.referenceTime = t_gps;
                         // GLONASS navigation epochs are given in UTC, hence the UTC conversion.
                         tempsat.Tb = Constant.GetTKFromUTC(t_gps);
                         try
                         {
-                            tempsat.TauN = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.GammaN = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.Tk = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.TauN = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.GammaN = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Tk = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.x = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.u = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.xls = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.status = (int)double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.x = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.u = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.xls = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.status = (int)double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.y = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.v = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.yls = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.channel = (int)double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.y = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.v = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.yls = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.channel = (int)double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.z = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.w = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.zls = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.rundays = (int)double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.z = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.w = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.zls = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.rundays = (int)double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                         }
                         catch (Exception ex)
                         {
@@ -1639,17 +1640,17 @@ namespace Code
                     }
                     else if (STRING.IndexOf("ION ALPHA") != -1)
                     {
-                        ion.A0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"));
-                        ion.A1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"));
-                        ion.A2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"));
-                        ion.A3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"));
+                        ion.A0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.A1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.A2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.A3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (STRING.IndexOf("ION BETA") != -1)
                     {
-                        ion.B0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"));
-                        ion.B1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"));
-                        ion.B2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"));
-                        ion.B3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"));
+                        ion.B0 = double.Parse(STRING.Substring(2, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.B1 = double.Parse(STRING.Substring(14, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.B2 = double.Parse(STRING.Substring(26, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
+                        ion.B3 = double.Parse(STRING.Substring(38, 12).Replace("D", "E"), CultureInfo.InvariantCulture);
                     }
                     else if (STRING.IndexOf("LEAP SECONDS") != -1)
                     {
@@ -1679,7 +1680,7 @@ namespace Code
                         int day = int.Parse(STRING.Substring(8, 3));
                         int hour = int.Parse(STRING.Substring(11, 3));
                         int minute = int.Parse(STRING.Substring(14, 3));
-                        double second = double.Parse(STRING.Substring(17, 5));
+                        double second = double.Parse(STRING.Substring(17, 5), CultureInfo.InvariantCulture);
 
                         if (second == 60.0)
                         {
@@ -1697,38 +1698,38 @@ namespace Code
                                                    hour, minute, (int)second);
                         try
                         {
-                            tempsat.Clockd = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.Clockv = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.Clocka = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.Clockd = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Clockv = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Clocka = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.IODE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));//Aode = Iode
-                            tempsat.Crs = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.deltan = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.M0 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.IODE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//Aode = Iode
+                            tempsat.Crs = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.deltan = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.M0 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.Cuc = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.E = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.Cus = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.sA = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));//sqrt
+                            tempsat.Cuc = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.E = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Cus = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.sA = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//sqrt
 
                             STRING = sr.ReadLine();
-                            tempsat.TOE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.Cic = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.Omega = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.Cis = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.TOE = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Cic = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Omega = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Cis = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.I0 = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.Crc = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.W = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.Omegadot = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.I0 = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Crc = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.W = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.Omegadot = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.Idot = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
+                            tempsat.Idot = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                             tempsat.L2 = 0;
-                            tempsat.GpsWeek = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));//GPS week num is added 1356
+                            tempsat.GpsWeek = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);//GPS week num is added 1356
                             tempsat.L2P = 0;
                             // BeiDou week 0 falls on GPS week 1356. A week below 1356 is taken as
                             // a BeiDou week, so 800 becomes 2156. A week already on the GPS count
@@ -1737,13 +1738,13 @@ namespace Code
                                 tempsat.GpsWeek = tempsat.GpsWeek + 1356;
 
                             STRING = sr.ReadLine();
-                            tempsat.SateN = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.SateHealth = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.TGD = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.IODC = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.SateN = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.SateHealth = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.TGD = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.IODC = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.Tom = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
+                            tempsat.Tom = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                         }
                         catch (Exception ex)
                         { continue; }
@@ -1855,7 +1856,7 @@ namespace Code
                         int day = int.Parse(STRING.Substring(8, 3));
                         int hour = int.Parse(STRING.Substring(11, 3));
                         int minute = int.Parse(STRING.Substring(14, 3));
-                        double second = double.Parse(STRING.Substring(17, 5));
+                        double second = double.Parse(STRING.Substring(17, 5), CultureInfo.InvariantCulture);
 
                         if (second == 60.0)
                         {
@@ -1873,57 +1874,57 @@ namespace Code
                                                    hour, minute, (int)second);
                         try
                         {
-                            tempsat.dAf0 = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.dAf1 = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.dAf2 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.dAf0 = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dAf1 = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dAf2 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            double iodnav = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
+                            double iodnav = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                             // Convert.ToInt32 rounds to the nearest integer, ties to even, so
                             // 12.0000001 gives 12.
                             tempsat.IODnav = Convert.ToInt32(iodnav);
-                            tempsat.dCrs = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.dDlta_N = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.dM0 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.dCrs = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dDlta_N = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dM0 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.dCuc = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.dE = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.dCus = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.dSqr_A = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.dCuc = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dE = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dCus = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dSqr_A = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.lToe = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.dCic = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.dOmega = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.dCis = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.lToe = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dCic = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dOmega = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dCis = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.dI = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            tempsat.dCrc = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
-                            tempsat.dW = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.dOmegaDot = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.dI = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dCrc = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dW = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.dOmegaDot = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.dIdot = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
+                            tempsat.dIdot = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                             // The field at column 22 of this line is not read. DataSources is
                             // always 0.
                             tempsat.DataSources = 0;
-                            double temp1 = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
+                            double temp1 = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                             tempsat.ulRefWeek = Convert.ToUInt64(temp1);
                             // Same rule as the BeiDou reader: a week below 1356 gets 1356 added.
                             if (tempsat.ulRefWeek < 1356)//周超过10位，err,so重算。
                                 tempsat.ulRefWeek = tempsat.ulRefWeek + 1356;
 
                             STRING = sr.ReadLine();
-                            tempsat.dSISA = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
-                            double temp2 = double.Parse(STRING.Substring(22, 19).Replace("D", "E"));
+                            tempsat.dSISA = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            double temp2 = double.Parse(STRING.Substring(22, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
                             tempsat.iSatHealth = Convert.ToInt32(temp2);
-                            tempsat.BGD1 = double.Parse(STRING.Substring(41, 19).Replace("D", "E"));
-                            tempsat.BGD2 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"));
+                            tempsat.BGD1 = double.Parse(STRING.Substring(41, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
+                            tempsat.BGD2 = double.Parse(STRING.Substring(60, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             STRING = sr.ReadLine();
-                            tempsat.TransTimeofMessage = double.Parse(STRING.Substring(3, 19).Replace("D", "E"));
+                            tempsat.TransTimeofMessage = double.Parse(STRING.Substring(3, 19).Replace("D", "E"), CultureInfo.InvariantCulture);
 
                             // The TOC conversion is inside the try, so a failure here drops only
                             // this record.
