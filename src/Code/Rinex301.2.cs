@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using GPSData;
 using System.Collections.Generic;
 
@@ -300,14 +301,14 @@ namespace Code
                             header.antennaType = oneRows.Substring(20, 20).Trim();
                             break;
                         case ("APPROX POSITION XYZ"):
-                            header.approxPosX = Convert.ToDouble(oneRows.Substring(0, 14).Trim());
-                            header.approxPosY = Convert.ToDouble(oneRows.Substring(14, 14).Trim());
-                            header.approxPosZ = Convert.ToDouble(oneRows.Substring(28, 14).Trim());
+                            header.approxPosX = Convert.ToDouble(oneRows.Substring(0, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.approxPosY = Convert.ToDouble(oneRows.Substring(14, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.approxPosZ = Convert.ToDouble(oneRows.Substring(28, 14).Trim(), CultureInfo.InvariantCulture);
                             break;
                         case ("ANTENNA: DELTA H/E/N"):
-                            header.deltaH = Convert.ToDouble(oneRows.Substring(0, 14).Trim());
-                            header.deltaE = Convert.ToDouble(oneRows.Substring(14, 14).Trim());
-                            header.deltaN = Convert.ToDouble(oneRows.Substring(28, 14).Trim());
+                            header.deltaH = Convert.ToDouble(oneRows.Substring(0, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.deltaE = Convert.ToDouble(oneRows.Substring(14, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.deltaN = Convert.ToDouble(oneRows.Substring(28, 14).Trim(), CultureInfo.InvariantCulture);
                             break;
                         case ("SYS / # / OBS TYPES"):
                             char sys = oneRows[0];
@@ -388,7 +389,7 @@ namespace Code
                             }
                             break;
                         case ("INTERVAL"):
-                            header.dataInterval = Convert.ToDouble(oneRows.Substring(0, 10).Trim());
+                            header.dataInterval = Convert.ToDouble(oneRows.Substring(0, 10).Trim(), CultureInfo.InvariantCulture);
                             break;
                         case ("TIME OF FIRST OBS"):
                             if (StrToGPStime(oneRows.Substring(0, 43).Trim(), ref tempTime))
@@ -588,7 +589,7 @@ namespace Code
                                             {
                                                 lableRows = "0";
                                             }
-                                            obsvalue[num] = double.Parse(lableRows);
+                                            obsvalue[num] = double.Parse(lableRows, CultureInfo.InvariantCulture);
                                         }
                                         // Each band call writes only its own fields, so the order
                                         // of these calls does not change the result.
@@ -618,7 +619,7 @@ namespace Code
                                             {
                                                 lableRows = "0";
                                             }
-                                            obsvalue[num] = double.Parse(lableRows);
+                                            obsvalue[num] = double.Parse(lableRows, CultureInfo.InvariantCulture);
                                         }
                                         GetGLOObs("1", header.glo_obstypelist, obsvalue, ref tempgloobs);
                                         GetGLOObs("2", header.glo_obstypelist, obsvalue, ref tempgloobs);
@@ -646,7 +647,7 @@ namespace Code
                                             {
                                                 lableRows = "0";
                                             }
-                                            obsvalue[num] = double.Parse(lableRows);
+                                            obsvalue[num] = double.Parse(lableRows, CultureInfo.InvariantCulture);
                                         }
                                         GetGALObs("1", header.geo_obstypelist, obsvalue, ref tempgalobs);
                                         GetGALObs("5", header.geo_obstypelist, obsvalue, ref tempgalobs);
@@ -675,7 +676,7 @@ namespace Code
                                             {
                                                 lableRows = "0";
                                             }
-                                            obsvalue[num] = double.Parse(lableRows);
+                                            obsvalue[num] = double.Parse(lableRows, CultureInfo.InvariantCulture);
                                         }
                                         //不同于之前的版本，确定频率，并且数据进行区分
                                         GetCMPObsBeiDou3(BDSObsType.B1I, header.cmp_obstypelist, obsvalue, ref tempcmpobs);
@@ -773,7 +774,7 @@ namespace Code
             // so unparsable text simply reads as 0.
             try
             {
-                p_2 = double.Parse(p);
+                p_2 = double.Parse(p, CultureInfo.InvariantCulture);
                 return true;
             }
             catch (Exception)

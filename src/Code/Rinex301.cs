@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 using System.Threading;
 using GPSData;
 using System.Windows.Forms;
@@ -141,14 +142,14 @@ namespace Code
                             header.antennaType = strbuf.Substring(20, 20).Trim();
                             break;
                         case "APPROX POSITION XYZ":
-                            header.approxPosX = Convert.ToDouble(strbuf.Substring(0, 14).Trim());
-                            header.approxPosY = Convert.ToDouble(strbuf.Substring(14, 14).Trim());
-                            header.approxPosZ = Convert.ToDouble(strbuf.Substring(28, 14).Trim());
+                            header.approxPosX = Convert.ToDouble(strbuf.Substring(0, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.approxPosY = Convert.ToDouble(strbuf.Substring(14, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.approxPosZ = Convert.ToDouble(strbuf.Substring(28, 14).Trim(), CultureInfo.InvariantCulture);
                             break;
                         case "ANTENNA: DELTA H/E/N":
-                            header.deltaH = Convert.ToDouble(strbuf.Substring(0, 14).Trim());
-                            header.deltaE = Convert.ToDouble(strbuf.Substring(14, 14).Trim());
-                            header.deltaN = Convert.ToDouble(strbuf.Substring(28, 14).Trim());
+                            header.deltaH = Convert.ToDouble(strbuf.Substring(0, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.deltaE = Convert.ToDouble(strbuf.Substring(14, 14).Trim(), CultureInfo.InvariantCulture);
+                            header.deltaN = Convert.ToDouble(strbuf.Substring(28, 14).Trim(), CultureInfo.InvariantCulture);
                             break;
                         case "SYS / # / OBS TYPES":
                             dataheader = strbuf[0];
@@ -310,7 +311,7 @@ namespace Code
                             }
                             break;
                         case "INTERVAL":
-                            header.dataInterval = Convert.ToDouble(strbuf.Substring(0, 10).Trim());
+                            header.dataInterval = Convert.ToDouble(strbuf.Substring(0, 10).Trim(), CultureInfo.InvariantCulture);
                             break;
                         case "TIME OF FIRST OBS":
                             if (StrToGPStime(strbuf.Substring(0, 43).Trim(), ref gps_atime))
@@ -503,7 +504,7 @@ namespace Code
                                                 {
                                                     strbuf2 = "0";
                                                 }
-                                                gaddr[i] = double.Parse(strbuf2);
+                                                gaddr[i] = double.Parse(strbuf2, CultureInfo.InvariantCulture);
                                             }
 
                                             // The values are picked out by band digit from the
@@ -536,7 +537,7 @@ namespace Code
                                                 {
                                                     strbuf2 = "0";
                                                 }
-                                                raddr[i] = double.Parse(strbuf2);
+                                                raddr[i] = double.Parse(strbuf2, CultureInfo.InvariantCulture);
                                             }
                                              // GLONASS keeps bands 1, 2 and 3.
                                              GetGLOObs("1", header.glo_obstypelist, raddr, ref glotemp);
@@ -564,7 +565,7 @@ namespace Code
                                                 {
                                                     strbuf2 = "0";
                                                 }
-                                                eaddr[i] = double.Parse(strbuf2);
+                                                eaddr[i] = double.Parse(strbuf2, CultureInfo.InvariantCulture);
                                             }
                                             // Galileo keeps bands 1, 5, 7 and 8.
                                             GetGALObs("1", header.geo_obstypelist, eaddr, ref galtemp);
@@ -594,7 +595,7 @@ namespace Code
                                                 {
                                                     strbuf2 = "0";
                                                 }
-                                                caddr[i] = double.Parse(strbuf2);
+                                                caddr[i] = double.Parse(strbuf2, CultureInfo.InvariantCulture);
                                             }
 
                                             // BeiDou keeps bands 1, 2 and 3 from the list as it
