@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using GPSData;
@@ -163,10 +164,10 @@ namespace Code
             if (NFHeader.A0 != 0)
             {
                 string textA = ("GPSA " +
-                   NFHeader.A0.ToString("e4").PadLeft(13) +
-                   NFHeader.A1.ToString("e4").PadLeft(13) +
-                   NFHeader.A2.ToString("e4").PadLeft(13) +
-                   NFHeader.A3.ToString("e4").PadLeft(13) + " ".PadLeft(7)).Replace("e+0", "D+").Replace("e-0", "D-");//"GPSA    0.2980D-07   0.2235D-07  -0.4768D-06  -0.4768D-06 ";
+                   NFHeader.A0.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) +
+                   NFHeader.A1.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) +
+                   NFHeader.A2.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) +
+                   NFHeader.A3.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) + " ".PadLeft(7)).Replace("e+0", "D+").Replace("e-0", "D-");//"GPSA    0.2980D-07   0.2235D-07  -0.4768D-06  -0.4768D-06 ";
                 f.WriteLine(textA + "IONOSPHERIC CORR    ");
             }
 
@@ -174,10 +175,10 @@ namespace Code
             if (NFHeader.B0 != 0)
             {
                 string textB = ("GPSB " +
-                   NFHeader.B0.ToString("e4").PadLeft(13) +
-                   NFHeader.B1.ToString("e4").PadLeft(13) +
-                   NFHeader.B2.ToString("e4").PadLeft(13) +
-                   NFHeader.B3.ToString("e4").PadLeft(13) + " ".PadLeft(7)).Replace("e+0", "D+").Replace("e-0", "D-");
+                   NFHeader.B0.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) +
+                   NFHeader.B1.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) +
+                   NFHeader.B2.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) +
+                   NFHeader.B3.ToString("e4", CultureInfo.InvariantCulture).PadLeft(13) + " ".PadLeft(7)).Replace("e+0", "D+").Replace("e-0", "D-");
                 f.WriteLine(textB + "IONOSPHERIC CORR    ");
             }
 
@@ -187,8 +188,8 @@ namespace Code
                 NFHeader.UTC_T != 0 || NFHeader.UTC_W != 0)
             {
                 string textC = ("GPUT " +
-                   NFHeader.UTC_A0.ToString("e10").PadLeft(18) +
-                   NFHeader.UTC_A1.ToString("e9").PadLeft(17) +
+                   NFHeader.UTC_A0.ToString("e10", CultureInfo.InvariantCulture).PadLeft(18) +
+                   NFHeader.UTC_A1.ToString("e9", CultureInfo.InvariantCulture).PadLeft(17) +
                    NFHeader.UTC_T.ToString().PadLeft(7) +
                    NFHeader.UTC_W.ToString().PadLeft(5) +
                     " ".PadLeft(10)).Replace("e+0", "D+").Replace("e-0", "D-");
@@ -230,7 +231,7 @@ namespace Code
                 "{7,20:e12}{8,20:e12}{9,20:e12}";
 
 
-            string textAll = string.Format(fontAll,
+            string textAll = string.Format(CultureInfo.InvariantCulture, fontAll,
                     one.ulPRN,
                     year, theTime.Month, theTime.Day, theTime.Hour, theTime.Minute,
                     theTime.Second,
@@ -246,38 +247,38 @@ namespace Code
             // The "e12" format gives a mantissa with 12 decimals and a three-digit exponent. The
             // Replace shortens the exponent to two digits. Example: 512.0 gives
             // "5.120000000000e+002", which becomes "5.120000000000D+02".
-            string text1 = string.Format(font1, one.iIODE, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text1 = string.Format(CultureInfo.InvariantCulture, font1, one.iIODE, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text1);
 
             ///*  2 */      2.66009569168 D-09    .01050657033920     8.30480456352 D-05
             string font2 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text2 = string.Format(font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text2 = string.Format(CultureInfo.InvariantCulture, font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text2);
 
             ///*  3 */     86400.00000000000   5.30605018139 D-08       2.781329449     9.03863179045 D-10
             string font3 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text3 = string.Format(font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text3 = string.Format(CultureInfo.InvariantCulture, font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text3);
 
             ///*  4 */      .9826096124840      -5.324062500 D-09       .590484604279     1.19939079528 D-08
             string font4 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text4 = string.Format(font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text4 = string.Format(CultureInfo.InvariantCulture, font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text4);
 
             ///*  5 */     6.35323195592 D-10    .125000000000000D+01    1356.00000000000   0.00000000000
             string font5 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text5 = string.Format(font5, one.dIdot, one.iL2, one.ulRefWeek, one.iL2p).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text5 = string.Format(CultureInfo.InvariantCulture, font5, one.dIdot, one.iL2, one.ulRefWeek, one.iL2p).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text5);
 
             ///*  6 */     2.40000000000               0              0.00000000000   1.40000000000E-08
             string font6 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text6 = string.Format(font6, one.dSatPrec, one.iSatHealth, one.dTGD, one.dIODC).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text6 = string.Format(CultureInfo.InvariantCulture, font6, one.dSatPrec, one.iSatHealth, one.dTGD, one.dIODC).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text6);
 
             // The last line has only two values. The two 19-wide blanks pad it out to the full
             // line width.
             string font7 = "    {0,20:e12}{1,20:e12}{2,19}{3,19}";
-            string text7 = string.Format(font7, one.tom, one.Fit_Interval, "", "").Replace("e+0", "D+").Replace("e-0", "D-");
+            string text7 = string.Format(CultureInfo.InvariantCulture, font7, one.tom, one.Fit_Interval, "", "").Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text7);
         }
 
@@ -296,7 +297,7 @@ namespace Code
                 "{7,20:e12}{8,20:e12}{9,20:e12}";
 
 
-            string textAll = string.Format(fontAll,
+            string textAll = string.Format(CultureInfo.InvariantCulture, fontAll,
                     one.ulPRN,
                     year, theTime.Month, theTime.Day, theTime.Hour, theTime.Minute,
                     theTime.Second,
@@ -308,31 +309,31 @@ namespace Code
             //广播星历数据块1 7行
             string font1 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
 
-            string text1 = string.Format(font1, one.iIODE, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text1 = string.Format(CultureInfo.InvariantCulture, font1, one.iIODE, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text1);
 
             string font2 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text2 = string.Format(font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text2 = string.Format(CultureInfo.InvariantCulture, font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text2);
 
             string font3 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text3 = string.Format(font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text3 = string.Format(CultureInfo.InvariantCulture, font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text3);
 
             string font4 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text4 = string.Format(font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text4 = string.Format(CultureInfo.InvariantCulture, font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text4);
 
             string font5 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text5 = string.Format(font5, one.dIdot, one.iL2, one.ulRefWeek, one.iL2p).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text5 = string.Format(CultureInfo.InvariantCulture, font5, one.dIdot, one.iL2, one.ulRefWeek, one.iL2p).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text5);
 
             string font6 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text6 = string.Format(font6, one.dSatPrec, one.iSatHealth, one.dTGD, one.dIODC).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text6 = string.Format(CultureInfo.InvariantCulture, font6, one.dSatPrec, one.iSatHealth, one.dTGD, one.dIODC).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text6);
 
             string font7 = "    {0,20:e12}{1,20:e12}{2,19}{3,19}";
-            string text7 = string.Format(font7, one.tom, one.Fit_Interval, "", "").Replace("e+0", "D+").Replace("e-0", "D-");
+            string text7 = string.Format(CultureInfo.InvariantCulture, font7, one.tom, one.Fit_Interval, "", "").Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text7);
         }
 
@@ -382,7 +383,7 @@ namespace Code
         /// </summary>
         private static string GetEString(double va)
         {
-            string str = string.Format("{0:0.000000000000E+00}", va).PadLeft(19);
+            string str = string.Format(CultureInfo.InvariantCulture, "{0:0.000000000000E+00}", va).PadLeft(19);
             str = str.Replace('E', 'D');
             return str;
         }
@@ -401,7 +402,7 @@ namespace Code
                 "{7,20:e12}{8,20:e12}{9,20:e12}";
 
 
-            string textAll = string.Format(fontAll,
+            string textAll = string.Format(CultureInfo.InvariantCulture, fontAll,
                     one.ulPRN,
                     year, theTime.Month, theTime.Day, theTime.Hour, theTime.Minute,
                     theTime.Second,
@@ -412,34 +413,34 @@ namespace Code
 
             //广播星历数据块1 7行
             string font1 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text1 = string.Format(font1, one.iIODE, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text1 = string.Format(CultureInfo.InvariantCulture, font1, one.iIODE, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text1);
 
             string font2 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text2 = string.Format(font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text2 = string.Format(CultureInfo.InvariantCulture, font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text2);
 
             string font3 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text3 = string.Format(font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text3 = string.Format(CultureInfo.InvariantCulture, font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text3);
 
             string font4 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text4 = string.Format(font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text4 = string.Format(CultureInfo.InvariantCulture, font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text4);
 
             // Week numbers above 1356 are reduced by 1356 before they are written. Example: 2100
             // gives 744. Values of 1356 or less are written unchanged.
             ulong ulRefWeek = one.ulRefWeek > 1356 ? one.ulRefWeek - 1356 : one.ulRefWeek;
             string font5 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text5 = string.Format(font5, one.dIdot, one.iL2, ulRefWeek, one.iL2p).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text5 = string.Format(CultureInfo.InvariantCulture, font5, one.dIdot, one.iL2, ulRefWeek, one.iL2p).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text5);
 
             string font6 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text6 = string.Format(font6, one.dSatPrec, one.iSatHealth, one.dTGD, one.dTGD2).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text6 = string.Format(CultureInfo.InvariantCulture, font6, one.dSatPrec, one.iSatHealth, one.dTGD, one.dTGD2).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text6);
 
             string font7 = "    {0,20:e12}{1,20:e12}{2,19}{3,19}";
-            string text7 = string.Format(font7, one.tom, one.dIODC, "", "").Replace("e+0", "D+").Replace("e-0", "D-");
+            string text7 = string.Format(CultureInfo.InvariantCulture, font7, one.tom, one.dIODC, "", "").Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text7);
         }
 
@@ -457,7 +458,7 @@ namespace Code
                 "{7,20:e12}{8,20:e12}{9,20:e12}";
 
 
-            string textAll = string.Format(fontAll,
+            string textAll = string.Format(CultureInfo.InvariantCulture, fontAll,
                     one.ulPRN,
                     year, theTime.Month, theTime.Day, theTime.Hour, theTime.Minute,
                     theTime.Second,
@@ -468,31 +469,31 @@ namespace Code
 
             //广播星历数据块1 7行
             string font1 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text1 = string.Format(font1, one.IODnav, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text1 = string.Format(CultureInfo.InvariantCulture, font1, one.IODnav, one.dCrs, one.dDlta_N, one.dM0).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text1);
 
             string font2 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text2 = string.Format(font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text2 = string.Format(CultureInfo.InvariantCulture, font2, one.dCuc, one.dE, one.dCus, one.dSqr_A).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text2);
 
             string font3 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text3 = string.Format(font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text3 = string.Format(CultureInfo.InvariantCulture, font3, one.lToe, one.dCic, one.dOmega, one.dCis).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text3);
 
             string font4 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text4 = string.Format(font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text4 = string.Format(CultureInfo.InvariantCulture, font4, one.dI, one.dCrc, one.dW, one.dOmegaDot).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text4);
 
             string font5 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,19}";
-            string text5 = string.Format(font5, one.dIdot, one.DataSources, one.ulRefWeek, "").Replace("e+0", "D+").Replace("e-0", "D-");
+            string text5 = string.Format(CultureInfo.InvariantCulture, font5, one.dIdot, one.DataSources, one.ulRefWeek, "").Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text5);
 
             string font6 = "    {0,20:e12}{1,20:e12}{2,20:e12}{3,20:e12}";
-            string text6 = string.Format(font6, one.dSISA, one.iSatHealth, one.BGD1, one.BGD2).Replace("e+0", "D+").Replace("e-0", "D-");
+            string text6 = string.Format(CultureInfo.InvariantCulture, font6, one.dSISA, one.iSatHealth, one.BGD1, one.BGD2).Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text6);
 
             string font7 = "    {0,20:e12}{1,19}{2,19}{3,19}";
-            string text7 = string.Format(font7, one.TransTimeofMessage, "", "", "").Replace("e+0", "D+").Replace("e-0", "D-");
+            string text7 = string.Format(CultureInfo.InvariantCulture, font7, one.TransTimeofMessage, "", "", "").Replace("e+0", "D+").Replace("e-0", "D-");
             fs.WriteLine(text7);
         }
 

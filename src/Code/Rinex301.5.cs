@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using System.Collections.Generic;
 
@@ -256,7 +257,7 @@ namespace Code
                 // The event line follows the RINEX 3 epoch layout: "> yyyy mm dd hh mm" plus
                 // seconds F11.7. sec1 is the fractional part returned by ConvertToDatetime and is
                 // added to the whole seconds.
-                string str = string.Format("> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
+                string str = string.Format(CultureInfo.InvariantCulture, "> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
                                         dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second + sec1);
                 // Event flag 3 marks a new site occupation, and the 4 that follows is the number
                 // of header records after it: marker name, position, antenna delta and the
@@ -265,14 +266,14 @@ namespace Code
 
                 sw.Write(info.markername.PadRight(60));
                 sw.WriteLine("MARKER NAME         ");
-                sw.Write(info.X.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.Y.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.Z.ToString("#0.0000").PadLeft(14));
+                sw.Write(info.X.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.Y.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.Z.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
                 sw.Write("".PadLeft(18));
                 sw.WriteLine("APPROX POSITION XYZ ");
-                sw.Write(info.deltaH.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.deltaE.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.deltaN.ToString("#0.0000").PadLeft(14));
+                sw.Write(info.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
                 sw.Write("".PadLeft(18));
                 sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -294,7 +295,7 @@ namespace Code
 
                 //标记动态数据结束
                 DateTime dtEnd = info.endtime.ConvertToDatetime(out sec1);
-                string strEnd = string.Format("> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
+                string strEnd = string.Format(CultureInfo.InvariantCulture, "> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
                                         dtEnd.Year, dtEnd.Month, dtEnd.Day, dtEnd.Hour, dtEnd.Minute, dtEnd.Second + sec1);
                 // Event flag 2 starts moving-antenna data, followed by one record, the comment
                 // line below.
@@ -441,20 +442,20 @@ namespace Code
                 if (tempepoch.Count == 0) goto writeStatic304;
                 double sec1;
                 DateTime dt = info.starttime.ConvertToDatetime(out sec1);
-                string str = string.Format("> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
+                string str = string.Format(CultureInfo.InvariantCulture, "> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
                                         dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second + sec1);
                 sw.WriteLine(str + "  3  4");
 
                 sw.Write(info.markername.PadRight(60));
                 sw.WriteLine("MARKER NAME         ");
-                sw.Write(info.X.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.Y.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.Z.ToString("#0.0000").PadLeft(14));
+                sw.Write(info.X.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.Y.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.Z.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
                 sw.Write("".PadLeft(18));
                 sw.WriteLine("APPROX POSITION XYZ ");
-                sw.Write(info.deltaH.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.deltaE.ToString("#0.0000").PadLeft(14));
-                sw.Write(info.deltaN.ToString("#0.0000").PadLeft(14));
+                sw.Write(info.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+                sw.Write(info.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
                 sw.Write("".PadLeft(18));
                 sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -474,7 +475,7 @@ namespace Code
 
                 //标记动态数据结束
                 DateTime dtEnd = info.endtime.ConvertToDatetime(out sec1);
-                string strEnd = string.Format("> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
+                string strEnd = string.Format(CultureInfo.InvariantCulture, "> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}",
                                         dtEnd.Year, dtEnd.Month, dtEnd.Day, dtEnd.Hour, dtEnd.Minute, dtEnd.Second + sec1);
                 sw.WriteLine(strEnd + "  2  1");
 
@@ -611,9 +612,9 @@ namespace Code
             sw.Write(header.antennaType.PadRight(20));
             sw.Write("".PadRight(20));
             sw.WriteLine("ANT # / TYPE        ");
-            sw.Write(header.approxPosX.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosY.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosZ.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.approxPosX.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosY.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosZ.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write("".PadLeft(18));
             sw.WriteLine("APPROX POSITION XYZ ");
 
@@ -641,9 +642,9 @@ namespace Code
                 sw.WriteLine("COMMENT             ");
             }
 
-            sw.Write(header.deltaH.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaE.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaN.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write("".PadLeft(18));
             sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -779,12 +780,12 @@ namespace Code
             }
 
             // INTERVAL is formatted as F10.3 followed by 50 blanks.
-            sw.Write(header.dataInterval.ToString("#0.000").PadLeft(10));
+            sw.Write(header.dataInterval.ToString("#0.000", CultureInfo.InvariantCulture).PadLeft(10));
             sw.Write("".PadLeft(50));
             sw.WriteLine("INTERVAL            ");
             // The time of first observation uses five 6-wide fields plus seconds F13.7. Then come
             // 5 blanks, the 3-character time system and 9 blanks, which reaches column 61.
-            string str = string.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
+            string str = string.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
                                     header.timeOfFirstObs.Year, header.timeOfFirstObs.Month, header.timeOfFirstObs.Day,
                                     header.timeOfFirstObs.Hour, header.timeOfFirstObs.Minute, header.timeOfFirstObs.Second + header.timeOfFirstObs.Millisecond / 1000.0);
             str += header.timetype;

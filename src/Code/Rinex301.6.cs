@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -123,9 +124,9 @@ namespace Code
 
             // Each coordinate is right-aligned in 14 columns with 4 decimals. 3 x 14 + 18 blanks =
             // 60. For example, 1234567.8 prints as "  1234567.8000".
-            sw.Write(header.approxPosX.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosY.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosZ.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.approxPosX.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosY.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosZ.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("APPROX POSITION XYZ ");
 
@@ -154,9 +155,9 @@ namespace Code
 
             // The antenna deltas use the same layout as the position: 14 columns each with 4
             // decimals, plus 18 blanks.
-            sw.Write(header.deltaH.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaE.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaN.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -384,7 +385,7 @@ namespace Code
 
             // The interval is right-aligned in 10 columns with 3 decimals, and 50 blanks follow. A
             // 1-second interval prints as "     1.000".
-            sw.Write(header.dataInterval.ToString("#0.000").PadLeft(10));// 1-10: F10.3    Interval
+            sw.Write(header.dataInterval.ToString("#0.000", CultureInfo.InvariantCulture).PadLeft(10));// 1-10: F10.3    Interval
             sw.Write(String.Empty.PadLeft(50));
             sw.WriteLine("INTERVAL            ");
 
@@ -393,7 +394,7 @@ namespace Code
             // Five integer fields 6 wide, then the seconds 13 wide with 7 decimals, then 5 blanks,
             // for 48 columns. Milliseconds become the fraction: 27 s and 500 ms prints as "
             // 27.5000000".
-            str = String.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
+            str = String.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
     header.timeOfFirstObs.Year, header.timeOfFirstObs.Month, header.timeOfFirstObs.Day,
     header.timeOfFirstObs.Hour, header.timeOfFirstObs.Minute, header.timeOfFirstObs.Second + header.timeOfFirstObs.Millisecond / 1000.0);
 
@@ -515,9 +516,9 @@ namespace Code
             sw.Write(String.Empty.PadRight(20));
             sw.WriteLine("ANT # / TYPE        ");
 
-            sw.Write(header.approxPosX.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosY.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosZ.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.approxPosX.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosY.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosZ.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("APPROX POSITION XYZ ");
 
@@ -540,9 +541,9 @@ namespace Code
                 sw.WriteLine("COMMENT             ");
             }
 
-            sw.Write(header.deltaH.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaE.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaN.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -753,7 +754,7 @@ namespace Code
             }
 
 
-            sw.Write(header.dataInterval.ToString("#0.000").PadLeft(10));// 1-10: F10.3    Interval
+            sw.Write(header.dataInterval.ToString("#0.000", CultureInfo.InvariantCulture).PadLeft(10));// 1-10: F10.3    Interval
             sw.Write(String.Empty.PadLeft(50));
             sw.WriteLine("INTERVAL            ");
 
@@ -761,7 +762,7 @@ namespace Code
             string str;
             // The time of first observation comes from ft here, not from header.timeOfFirstObs.
             // The column layout is the same: 48 columns before the time system.
-            str = String.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
+            str = String.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
     ft.datetime.Year, ft.datetime.Month, ft.datetime.Day,
     ft.datetime.Hour, ft.datetime.Minute, ft.datetime.Second + ft.datetime.Millisecond / 1000.0);
 
@@ -771,7 +772,7 @@ namespace Code
 
             //
             //2015    80    25     8    17   53.0000000     GPS         TIME OF LAST OBS    
-            str = String.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
+            str = String.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
     endtime.datetime.Year, endtime.datetime.Month, endtime.datetime.Day, 
     endtime.datetime.Hour, endtime.datetime.Minute, endtime.datetime.Second + endtime.datetime.Millisecond / 1000.0);
 

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Code
 {
     /// <summary>
@@ -118,9 +120,9 @@ namespace Code
             sw.WriteLine("ANT # / TYPE        ");
 
             //行8：APPROX POSITION XYZ
-            sw.Write(header.approxPosX.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosY.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosZ.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.approxPosX.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosY.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosZ.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write("".PadLeft(18));
             sw.WriteLine("APPROX POSITION XYZ ");
 
@@ -146,9 +148,9 @@ namespace Code
             // Fixed 14-column fields with four decimals. For example, 1.5 is written as "
             // 1.5000". A value needing more than 14 characters widens the line and moves the
             // label.
-            sw.Write(header.deltaH.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaE.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaN.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write("".PadLeft(18));
             sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -300,18 +302,18 @@ namespace Code
             }
 
             //时间间隔
-            sw.Write(header.dataInterval.ToString("#0.000").PadLeft(10));
+            sw.Write(header.dataInterval.ToString("#0.000", CultureInfo.InvariantCulture).PadLeft(10));
             sw.Write("".PadLeft(50));
             sw.WriteLine("INTERVAL            ");
 
             //时间基准, GPS LSC, UTC...
-            str = string.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", ft.datetime.Year, ft.datetime.Month, ft.datetime.Day, ft.datetime.Hour, ft.datetime.Minute, ft.datetime.Second + ft.datetime.Millisecond / 1000.0);
+            str = string.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", ft.datetime.Year, ft.datetime.Month, ft.datetime.Day, ft.datetime.Hour, ft.datetime.Minute, ft.datetime.Second + ft.datetime.Millisecond / 1000.0);
             // The time system code follows five spaces and then nine more, so a code longer than
             // three characters pushes the label past column 60.
             str += header.timetype + "".PadLeft(9) + "TIME OF FIRST OBS   ";
             sw.Write(str);
             sw.WriteLine();
-            str = string.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", endtime.datetime.Year, endtime.datetime.Month, endtime.datetime.Day, endtime.datetime.Hour, endtime.datetime.Minute, endtime.datetime.Second + endtime.datetime.Millisecond / 1000.0);
+            str = string.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", endtime.datetime.Year, endtime.datetime.Month, endtime.datetime.Day, endtime.datetime.Hour, endtime.datetime.Minute, endtime.datetime.Second + endtime.datetime.Millisecond / 1000.0);
             str += header.timetype + "".PadLeft(9) + "TIME OF LAST OBS    ";
             sw.Write(str);
             sw.WriteLine();

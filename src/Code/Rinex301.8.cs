@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using GPSData;
 
@@ -45,7 +46,7 @@ namespace Code
             // The epoch line is "> yyyy mm dd hh mm" followed by seconds in an 11-wide F7 field.
             // The seconds are the DateTime's whole second plus the fraction dt returned by
             // ConvertToDatetime. For example, Second 5 and dt 0.25 give " 5.2500000".
-            line = string.Format("> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}", date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second + dt);
+            line = string.Format(CultureInfo.InvariantCulture, "> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}", date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second + dt);
             // This appends the epoch flag, always 0, right-aligned in 3 characters, then the
             // satellite count in 3 characters. A count above 999 would widen the field and shift
             // the line.
@@ -242,7 +243,7 @@ namespace Code
                             // flag positions. For example, 20123456.789 becomes "  20123456.789"
                             // followed by two spaces. A value needing more than 14 characters
                             // widens the field and misaligns later columns.
-                            line = line + string.Format("{0,14:F3}", dat[j]) + "  ";
+                            line = line + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", dat[j]) + "  ";
                         }
                     }
 
@@ -424,7 +425,7 @@ namespace Code
                         }
                         else
                         {
-                            line = line + string.Format("{0,14:F3}", dat[j]) + "  ";
+                            line = line + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", dat[j]) + "  ";
                         }
                     }
 
@@ -610,7 +611,7 @@ namespace Code
                         }
                         else
                         {
-                            line = line + string.Format("{0,14:F3}", dat[j]) + "  ";
+                            line = line + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", dat[j]) + "  ";
                         }
                     }
                     sw.WriteLine(line);
@@ -762,7 +763,7 @@ namespace Code
                         }
                         else
                         {
-                            line = line + string.Format("{0,14:F3}", dat[j]) + "  ";
+                            line = line + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", dat[j]) + "  ";
                         }
                     }
 
@@ -943,7 +944,7 @@ namespace Code
                         }
                         else
                         {
-                            line = line + string.Format("{0,14:F3}", dat[j]) + "  ";
+                            line = line + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", dat[j]) + "  ";
                         }
                     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using GPSData;
@@ -56,7 +57,7 @@ namespace Code
             // Epoch line layout: "> yyyy mm dd hh mm" then the seconds in an 11-wide field with 7
             // decimals. For example, 2020-01-02 03:04 and 5.5 s gives "> 2020 01 02 03 04
             // 5.5000000".
-            str = string.Format("> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}", 
+            str = string.Format(CultureInfo.InvariantCulture, "> {0,4} {1,2:00} {2,2:00} {3,2:00} {4,2:00}{5,11:F7}", 
                 time.Year ,time.Month,time.Day,time.Hour,time.Minute,time.Second+ss);
             
             // The epoch flag is always written as 0 in a 3-wide field, so this writer never emits
@@ -305,7 +306,7 @@ namespace Code
                             // indicators would go. For example, 20123456.789 becomes "
                             // 20123456.789  ". The column width therefore stays fixed whether or
                             // not a slot is filled.
-                            str = str + string.Format("{0,14:F3}", aa[j]) + "  ";
+                            str = str + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", aa[j]) + "  ";
                         }
                     }
                     // One line per satellite is written, holding every header column. Trailing
@@ -521,7 +522,7 @@ namespace Code
                         }
                         else
                         {
-                            str = str + string.Format("{0,14:F3}", aa[j]) + "  ";
+                            str = str + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", aa[j]) + "  ";
                         }
                     }
                     sw.WriteLine(str);
@@ -731,7 +732,7 @@ namespace Code
                         }
                         else
                         {
-                            str = str + string.Format("{0,14:F3}", aa[j]) + "  ";
+                            str = str + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", aa[j]) + "  ";
                         }
                     }
                     sw.WriteLine(str);
@@ -1030,7 +1031,7 @@ namespace Code
                         }
                         else
                         {
-                            str = str + string.Format("{0,14:F3}", aa[j]) + "  ";
+                            str = str + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", aa[j]) + "  ";
                         }
                     }
                     sw.WriteLine(str);
@@ -1254,7 +1255,7 @@ namespace Code
                             }
                             else
                             {
-                                str = str + string.Format("{0,14:F3}", aa[j]) + "  ";
+                                str = str + string.Format(CultureInfo.InvariantCulture, "{0,14:F3}", aa[j]) + "  ";
                             }
                         }
                         sw.WriteLine(str);
