@@ -89,6 +89,58 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void LoadObsFile_imports_a_Galileo_MSM7_stream_with_its_E5b_and_AltBOC_observations()
+        {
+            // msm_GAL.GNS: msm_BASE.GNS with a 1097 (Galileo MSM7) for E11 (E1C, E5b I cells) and E12 (E1C,
+            // AltBOC I cells) at TOW 482430000 (14:00:30), put before that epoch's 1074, made in tests/data by
+            //   python3 - <<'EOF'
+            //   c=299792458.0; u=lambda v,w:format(v&(1<<w)-1,'0%db'%w)
+            //   # E11 with E1C (2) and E5b I (14) cells, E12 with E1C (2) and AltBOC I (18) cells: (signal, pseudorange m, phase m)
+            //   S={11:[(2,23456789.123,23456787.871),(14,23456791.205,23456788.650)],12:[(2,25012345.678,25012344.512),(18,25012347.456,25012345.004)]}
+            //   sig=sorted({s for v in S.values() for s,_,_ in v}); R={p:round(v[0][1]/c*1000*1024)/1024 for p,v in S.items()}
+            //   b=u(1097,12)+u(0,12)+u(482430000,30)+'0'*19+''.join('1' if k+1 in S else '0' for k in range(64))+''.join('1' if k+1 in sig else '0' for k in range(32))
+            //   b+=''.join('1' if s in [x[0] for x in S[p]] else '0' for p in S for s in sig)
+            //   b+=''.join(u(int(R[p]),8) for p in S)+'0000'*len(S)+''.join(u(round(R[p]%1*1024),10) for p in S)+u(-312,14)+u(187,14)
+            //   cells=[x for p in S for x in S[p]]; rr=[R[p] for p in S for x in S[p]]
+            //   b+=''.join(u(round((x[1]/c*1000-r)*2**29),20) for x,r in zip(cells,rr))+''.join(u(round((x[2]/c*1000-r)*2**31),24) for x,r in zip(cells,rr))
+            //   b+=''.join(u(500,10) for x in cells)+'0'*len(cells)+''.join(u(45*16,10) for x in cells)+''.join(u(1234,15) for x in cells)
+            //   m=int(b+'0'*(-len(b)%8),2).to_bytes((len(b)+7)//8,'big'); f=bytes([0xD3,len(m)>>8,len(m)&255])+m
+            //   k=0
+            //   for y in f:
+            //     k^=y<<16
+            //     for _ in range(8): k=(k<<1)^(0x1864CFB if k&0x800000 else 0)
+            //   f+=(k&0xFFFFFF).to_bytes(3,'big'); d=open('msm_BASE.GNS','rb').read(); open('msm_GAL.GNS','wb').write(d[:1438]+f+d[1438:])
+            //   EOF
+            // The importer does not merge MSM4 and MSM7 epochs; the later of the two at 14:00:30, the GPS one, is dropped.
+            string dir = TestData.NewTempDir();
+            File.Copy(TestData.File("msm_GAL.GNS"), Path.Combine(dir, "BASE1710.GNS"));
+            PostProjectDoc doc = new PostProjectDoc();
+            doc.ProInfo.SetProPath("p", TestData.NewTempDir());
+
+            doc.LoadObsFile(new[] { new loadfileArg(Path.Combine(dir, "BASE1710.GNS"), ObsFileType.QUADATIA_FORMAT, 1) });
+
+            ObsFile f = Assert.Single(doc.ObsFileList);
+            Assert.Equal(60, f.OFileHeader.EpochNum);
+            var epochs = new List<EpochObserv>();
+            var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            using (FileStream fs = File.OpenRead(f.FileProjectPath))
+            {
+                bf.Deserialize(fs);
+                for (int n = (int)bf.Deserialize(fs); n > 0; n--) epochs.Add((EpochObserv)bf.Deserialize(fs));
+            }
+            EpochObserv e = Assert.Single(epochs, x => x.Gal.obsnum > 0);
+            Assert.Equal(482430, e.EpochTime.Second, 6);
+            GALObsev e11 = e.Gal.GALObsevN[0], e12 = e.Gal.GALObsevN[1];
+            Assert.Equal(new short[] { 11, 12 }, new[] { e11.Prn, e12.Prn });
+            Assert.Equal(23456789.123, e11.C1, 0.01);
+            Assert.Equal(23456791.205, e11.C7, 0.01);
+            Assert.Equal(23456788.650 / 0.2483493695843067, e11.L7, 0.01);
+            Assert.Equal(45, e11.S7);
+            Assert.Equal(25012347.456, e12.C8, 0.01);
+            Assert.Equal(25012345.004 / 0.251547000952345, e12.L8, 0.01);
+        }
+
+        [Fact]
         public void LoadObsFile_takes_the_ionosphere_model_of_a_NovAtel_file_for_its_single_point_positions()
         {
             // nov_BASE.GNS: banner ver 56.00, the RINEX of BASE of the session above as RAWEPHEM and RANGE
