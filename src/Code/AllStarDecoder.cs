@@ -157,6 +157,8 @@ namespace Code
             // Past 4800 buffered bytes, the 1000 bytes starting at offset 3800 are moved to the
             // front, which bounds the amount of unmatched data kept.
             if (_datalength > 4800)
+                decode();
+            if (_datalength > 4800)
             {
                 for (int i = 0; i < 1000; i++)
                 {
@@ -345,6 +347,13 @@ namespace Code
                                                 continue;
                                             }
                                         }
+                                        else
+                                        {
+                                            // No usable phase: keep the code range with L1 = 0 and
+                                            // leave this PRN's rollover state untouched.
+                                            obsList.Add(obs);
+                                            continue;
+                                        }
                                         int prn = obs.Prn;
                                         //相位溢出控制
                                         if (ppiEpo[prn] >= 0)
@@ -455,7 +464,7 @@ namespace Code
                             weekNum += 1024 * ((new GPStime(utcDataTime).Week - weekNum + 512) / 1024);
                             int week = weekNum;
                             MACRO_MAKE_EPH_WORD(ref word1, 0, 1, 0, 2, hexEphemeris);
-                            int health = word1 >> 3 & 63;
+                            int health = word1 >> 2 & 63;
                             // A health code of 32 is stored as -1.
                             if (health == 32)
                             {

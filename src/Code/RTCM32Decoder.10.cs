@@ -246,11 +246,15 @@ namespace Code
             gnsstime += leapSeconds;
             tempgpstime += leapSeconds;
             // A gap of more than half a week (302400 s) means the message time belongs to the
-            // previous week relative to the reference. This correction is applied only when
-            // decoding live.
-            if (isReal && Math.Abs(gnsstime.Second - tempgpstime.Second) > 302400)
+            // neighbouring week on that side of the reference. This correction is applied only
+            // when decoding live.
+            if (isReal && gnsstime - tempgpstime > 302400)
             {
                 gnsstime.Week--;
+            }
+            else if (isReal && tempgpstime - gnsstime > 302400)
+            {
+                gnsstime.Week++;
             }
             // A new epoch time starts a fresh GLONASS list. Differences under 1 µs count as the
             // same epoch.
@@ -272,8 +276,8 @@ namespace Code
                     double L = (GLOSatInformation_GLOsatellitesatelliteRangeModulo[i] + GLOsatellitesderivedConstraintsGLORSRangemodulo[i] / (double)Math.Pow(2, 10) + GLOCellphaserangeData[i, j] / (double)Math.Pow(2, 29)) * 299792458.0 / 1000.0;
                     double L_SNR = GLOCellCNR[i, j];
                     // Doppler in units of the 14-bit satellite value plus the fine rate at 0.0001
-                    // per unit. It is divided by the wavelength below.
-                    double D = (GLOsatellitesrelatedConstraintsGLOfrequencyID[i] + GLOCellPhaserangerateData[i, j] * 0.0001);
+                    // per unit, negated. It is divided by the wavelength below.
+                    double D = -(GLOsatellitesrelatedConstraintsGLOfrequencyID[i] + GLOCellPhaserangerateData[i, j] * 0.0001);
                     // A cell whose fine pseudorange and fine phase are both zero adds nothing.
                     // This includes cells with no flag set.
                     if (GLOCellPseudorangeData[i, j] != 0 || GLOCellphaserangeData[i, j] != 0)
@@ -285,11 +289,11 @@ namespace Code
                             // A fine pseudorange whose magnitude equals 2^-10 ms (raw 16384 here)
                             // marks no valid value, so P is zeroed. The same check with 2^-8 ms
                             // (raw 2^21) applies to phase.
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)GLOCellPseudorangeData[i, j]) == 16384)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 2097152)
                             {
                                 L = 0;
                             }
@@ -320,11 +324,11 @@ namespace Code
                         }
                         else if (list_cell[j] == gloSigMask[2] || list_cell[j] == gloSigMask[3])//L2
                         {
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)GLOCellPseudorangeData[i, j]) == 16384)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 2097152)
                             {
                                 L = 0;
                             }
@@ -569,9 +573,13 @@ namespace Code
             tempgpstime -= 10800;
             gnsstime += leapSeconds;
             tempgpstime += leapSeconds;
-            if (isReal && Math.Abs(gnsstime.Second - tempgpstime.Second) > 302400)
+            if (isReal && gnsstime - tempgpstime > 302400)
             {
                 gnsstime.Week--;
+            }
+            else if (isReal && tempgpstime - gnsstime > 302400)
+            {
+                gnsstime.Week++;
             }
             if (Math.Abs(lastMsgTime_MSM6.Second - gnsstime.Second) >= 1.0e-6)
             {
@@ -592,11 +600,11 @@ namespace Code
                     {
                         if (list_cell[j] == gloSigMask[0] || list_cell[j] == gloSigMask[1])//L1
                         {
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(GLOCellPseudorangeData[i, j]) == 524288)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 8388608)
                             {
                                 L = 0;
                             }
@@ -619,11 +627,11 @@ namespace Code
                         }
                         else if (list_cell[j] == gloSigMask[2] || list_cell[j] == gloSigMask[3])//l2
                         {
-                            if (Math.Abs(Math.Abs(GLOCellPseudorangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(GLOCellPseudorangeData[i, j]) == 524288)
                             {
                                 P = 0;
                             }
-                            if (Math.Abs(Math.Abs(GLOCellphaserangeData[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(GLOCellphaserangeData[i, j]) == 8388608)
                             {
                                 L = 0;
                             }

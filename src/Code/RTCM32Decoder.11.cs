@@ -276,11 +276,13 @@ namespace Code
             timeTrans_Utc += leapSeconds;
             timeTrans_Utc_Rx += leapSeconds;
 
-            // The week is taken from the reference clock. If the decoded second differs from it by
-            // more than half a week (302400 s), the epoch is taken to belong to the previous week.
-            // This check runs only in real-time mode.
-            if (isReal &&Math.Abs(timeTrans_Utc.Second - timeTrans_Utc_Rx.Second) > 302400)
+            // The week is taken from the reference clock. If the decoded time differs from it by
+            // more than half a week (302400 s), the epoch is taken to belong to the neighbouring
+            // week on that side. This check runs only in real-time mode.
+            if (isReal &&timeTrans_Utc - timeTrans_Utc_Rx > 302400)
                 timeTrans_Utc.Week -= 1;
+            else if (isReal &&timeTrans_Utc_Rx - timeTrans_Utc > 302400)
+                timeTrans_Utc.Week += 1;
 
             // A time differing by at least 1e-6 s starts a new epoch, so leftover GLONASS
             // observations from the previous one are discarded. Continuation messages carrying the
@@ -306,7 +308,7 @@ namespace Code
                     // instead of 2^-29. Dividing by the band wavelength further down turns the
                     // result into cycles.
                     double nGloPhase = (nRough_3ms[i] + nExtendedsatelliteinfo[i] / Math.Pow(2, 10) + nFinephaserange[i, j] / Math.Pow(2, 31)) * 299792458.0 / 1000;
-                    double nGLOLockTimeIndicator = nCNR1ms[i, j];
+                    double nGLOLockTimeIndicator = nCNR1ms[i, j] * 0.0625;
                     // Rough rate plus fine rate in units of 0.0001 gives the rate in m/s. Example:
                     // rough -250 and fine 1234 give -249.8766 m/s. It is divided by the band
                     // wavelength before being stored in D1 or D2.
@@ -320,12 +322,12 @@ namespace Code
                         {
                             // A fine pseudorange whose magnitude equals 2^-10 ms is treated as a
                             // marker value, and the range is zeroed rather than kept.
-                            if (Math.Abs(Math.Abs(nFinePsuedorange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(nFinePsuedorange[i, j]) == 524288)
                             {
                                 nGloTime = 0;
                             }
                             // Likewise, a fine phase range of magnitude 2^-8 ms zeroes the phase.
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 8388608)
                             {
                                 nGloPhase = 0;
                             }
@@ -344,7 +346,7 @@ namespace Code
                                 glo.L1A = nGloPhase / WAVEGLO1;
                                 glo.S1A = nGLOLockTimeIndicator;
                                 glo.Ch1A = chTTT;
-                                glo.D1 = L / WAVEGLO1;
+                                glo.D1 = -L / WAVEGLO1;
                             }
                             else
                             {
@@ -352,16 +354,16 @@ namespace Code
                                 glo.L1 = nGloPhase / WAVEGLO1;
                                 glo.S1 = nGLOLockTimeIndicator;
                                 glo.Ch1 = chTTT;
-                                glo.D1 = L / WAVEGLO1;
+                                glo.D1 = -L / WAVEGLO1;
                             }
                         }
                         else if (gloSigMask[2] == lists[j] || gloSigMask[3] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePsuedorange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(nFinePsuedorange[i, j]) == 524288)
                             {
                                 nGloTime = 0;
                             }
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 8388608)
                             {
                                 nGloPhase = 0;
                             }
@@ -375,7 +377,7 @@ namespace Code
                                 glo.L2A = nGloPhase / WAVEGLO2;
                                 glo.S2A = nGLOLockTimeIndicator;
                                 glo.Ch2A = chTTT;
-                                glo.D2 = L / WAVEGLO2;
+                                glo.D2 = -L / WAVEGLO2;
                             }
                             else
                             {
@@ -383,7 +385,7 @@ namespace Code
                                 glo.L2 = nGloPhase / WAVEGLO2;
                                 glo.S2 = nGLOLockTimeIndicator;
                                 glo.Ch2 = chTTT;
-                                glo.D2 = L / WAVEGLO2;
+                                glo.D2 = -L / WAVEGLO2;
                             }
                         }
                     }
@@ -543,8 +545,10 @@ namespace Code
                 timeTrans_Utc_Rx = new GPSData.GPStime(utcDataTime.AddSeconds(leapSeconds));//GalileoSystemTime与GPS
             timeTrans_Utc.Week = timeTrans_Utc_Rx.Week;
             timeTrans_Utc.Second = nGPSWeekNumber / 1000.0;
-            if (isReal && Math.Abs(timeTrans_Utc.Second - timeTrans_Utc_Rx.Second) > 302400)
+            if (isReal && timeTrans_Utc.Second - timeTrans_Utc_Rx.Second > 302400)
                 timeTrans_Utc.Week -= 1;
+            else if (isReal && timeTrans_Utc_Rx.Second - timeTrans_Utc.Second > 302400)
+                timeTrans_Utc.Week += 1;
 
             // A new epoch time discards Galileo observations left from the previous epoch under
             // the MSM1 state.
@@ -576,7 +580,7 @@ namespace Code
                         {
                             // A fine value of magnitude 2^-10 ms is treated as a marker value, and
                             // the range is zeroed.
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换
 
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
@@ -586,7 +590,7 @@ namespace Code
                         else if (galSigMask[16] == lists[j] || galSigMask[17] == lists[j]
                             || galSigMask[18] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换
 
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
@@ -596,7 +600,7 @@ namespace Code
                         else if (galSigMask[10] == lists[j] || galSigMask[11] == lists[j]
                             || galSigMask[12] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换                             
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             gal.C7 = GALTime9;
@@ -605,7 +609,7 @@ namespace Code
                         else if (galSigMask[13] == lists[j] || galSigMask[14] == lists[j]
                             || galSigMask[15] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinePhaseRate[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换                   
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             gal.C7 = GALTime9;
@@ -799,9 +803,11 @@ namespace Code
             timeTrans_Utc.Second = nGPSWeekNumber / 1000.0;
 
             // In real-time mode only, a difference of more than half a week means the epoch
-            // belongs to the previous week.
-            if (isReal && Math.Abs(timeTrans_Utc.Second - timeTrans_Utc_Rx.Second) > 302400)//大于半周
+            // belongs to the neighbouring week on that side.
+            if (isReal && timeTrans_Utc.Second - timeTrans_Utc_Rx.Second > 302400)//大于半周
                 timeTrans_Utc.Week -= 1;
+            else if (isReal && timeTrans_Utc_Rx.Second - timeTrans_Utc.Second > 302400)
+                timeTrans_Utc.Week += 1;
 
             // A new epoch time clears the Galileo list collected under the MSM2 state.
             if (Math.Abs(lastMsgTime_MSM2.Second - timeTrans_Utc.Second) >= 1e-6)
@@ -825,7 +831,7 @@ namespace Code
                             || galSigMask[4] == lists[j])
                         {
                             // A fine phase range of magnitude 2^-8 ms zeroes the range.
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换
 
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
@@ -838,7 +844,7 @@ namespace Code
                         else if (galSigMask[16] == lists[j] || galSigMask[17] == lists[j]
                             || galSigMask[18] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             double GALTime25L = GALTimes / 0.25482804879085386;
@@ -848,7 +854,7 @@ namespace Code
                         else if (galSigMask[10] == lists[j] || galSigMask[11] == lists[j]
                             || galSigMask[12] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换                             
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             double GALTime27L = GALTimes / 0.2483493695843067;
@@ -858,7 +864,7 @@ namespace Code
                         else if (galSigMask[13] == lists[j] || galSigMask[14] == lists[j]
                             || galSigMask[15] == lists[j])
                         {
-                            if (Math.Abs(Math.Abs(nFinephaserange[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(nFinephaserange[i, j]) == 2097152)
                                 GALTimes = 0;//时间转换                   
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
                             double GALTime29L = GALTimes / 0.251547000952345;

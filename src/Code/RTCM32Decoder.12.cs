@@ -256,11 +256,13 @@ namespace Code {
             gpsTime.Second = (double)gnssEpochTime / 1000;
 
             // In live mode, a gap of more than half a week (302400 s) between the message time and
-            // the clock is taken to mean the epoch belongs to the previous week. Replayed data is
-            // never adjusted.
+            // the clock is taken to mean the epoch belongs to the neighbouring week on that side.
+            // Replayed data is never adjusted.
             if (isReal)
-                if (Math.Abs(gpsTime.Second - gpsTime1.Second) > 3600 * 24 * 3.5)
+                if (gpsTime.Second - gpsTime1.Second > 3600 * 24 * 3.5)
                     gpsTime.Week--;
+                else if (gpsTime1.Second - gpsTime.Second > 3600 * 24 * 3.5)
+                    gpsTime.Week++;
 
             // A change in epoch time drops Galileo observations gathered for an earlier,
             // unfinished epoch. This stops satellites from two epochs being mixed in one list.
@@ -299,9 +301,9 @@ namespace Code {
                         // A fine pseudorange of magnitude 2^-10 ms (raw ±16384) is taken as no
                         // measurement, and the code is zeroed. The same applies to phase at 2^-8
                         // ms (raw ±2097152) on the next check.
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
                         Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C1 = _gnssSatelliteRoughRange;
@@ -312,20 +314,20 @@ namespace Code {
                     }
                     else if (gnssSignalNumber[j] == galSigMask[16] || gnssSignalNumber[j] == galSigMask[17] || gnssSignalNumber[j] == galSigMask[18])
                     {
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
-                        Channel Ch = GetGPSCode(gnssSignalNumber[j]);
+                        Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C5 = _gnssSatelliteRoughRange;
                         GalGPS.L5 = _phaseRangeData / 0.25482804879085386;
                         GalGPS.Ch5 = Ch;
                     }
                     else if (gnssSignalNumber[j] == galSigMask[10] || gnssSignalNumber[j] == galSigMask[11] || gnssSignalNumber[j] == galSigMask[12])
                     {
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
                         Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C7 = _gnssSatelliteRoughRange;
@@ -334,9 +336,9 @@ namespace Code {
                     }
                     else if (gnssSignalNumber[j] == galSigMask[13] || gnssSignalNumber[j] == galSigMask[14] || gnssSignalNumber[j] == galSigMask[15])
                     {
-                        if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                        if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                             _gnssSatelliteRoughRange = 0;
-                        if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                        if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                             _phaseRangeData = 0;
                         Channel Ch = GetGALCode(gnssSignalNumber[j]);
                         GalGPS.C8 = _gnssSatelliteRoughRange;
@@ -633,8 +635,10 @@ namespace Code {
             gpsTime.Second = (double)gnssEpochTime / 1000;
 
             if (isReal)
-                if (Math.Abs(gpsTime.Second - gpsTime1.Second) > 3600 * 24 * 3.5)
+                if (gpsTime.Second - gpsTime1.Second > 3600 * 24 * 3.5)
                     gpsTime.Week--;
+                else if (gpsTime1.Second - gpsTime.Second > 3600 * 24 * 3.5)
+                    gpsTime.Week++;
 
             // This works as in the compact variant: a new epoch time discards Galileo observations
             // left over from an unfinished MSM4 epoch.
@@ -667,9 +671,9 @@ namespace Code {
                     {
                         if (gnssSignalNumber[j] == galSigMask[0] || gnssSignalNumber[j] == galSigMask[1] || gnssSignalNumber[j] == galSigMask[2] || gnssSignalNumber[j] == galSigMask[3] || gnssSignalNumber[j] == galSigMask[4])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C1 = _gnssSatelliteRoughRange;
@@ -679,9 +683,9 @@ namespace Code {
                         }
                         else if (gnssSignalNumber[j] == galSigMask[16] || gnssSignalNumber[j] == galSigMask[17] || gnssSignalNumber[j] == galSigMask[18])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C5 = _gnssSatelliteRoughRange;
@@ -691,9 +695,9 @@ namespace Code {
                         }
                         else if (gnssSignalNumber[j] == galSigMask[10] || gnssSignalNumber[j] == galSigMask[11] || gnssSignalNumber[j] == galSigMask[12])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C7 = _gnssSatelliteRoughRange;
@@ -703,9 +707,9 @@ namespace Code {
                         }
                         else if (gnssSignalNumber[j] == galSigMask[13] || gnssSignalNumber[j] == galSigMask[14] || gnssSignalNumber[j] == galSigMask[15])
                         {
-                            if (Math.Abs(Math.Abs(((double)gnssSignalFinePseudorangeData[i, j] / Math.Pow(2, 24))) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)gnssSignalFinePseudorangeData[i, j]) == 16384)
                                 _gnssSatelliteRoughRange = 0;
-                            if (Math.Abs(Math.Abs((double)gnssSignalPhaserangeData[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(gnssSignalPhaserangeData[i, j]) == 2097152)
                                 _phaseRangeData = 0;
                             Channel Ch = GetGALCode(gnssSignalNumber[j]);
                             GalGPS.C8 = _gnssSatelliteRoughRange;

@@ -229,8 +229,10 @@ namespace Code
                 // becomes 345600.0 s.
                 gpstime.Second = epochTime / 1000.0;
                 // A gap of more than half a week (302400 s) between the message second and the
-                // clock second is taken to mean the epoch belongs to the previous week.
-                if (isReal && Math.Abs(gpstime.Second - rcTime.Second) > 302400) { gpstime.Week--; }
+                // clock second is taken to mean the epoch belongs to the neighbouring week on that
+                // side.
+                if (isReal && gpstime.Second - rcTime.Second > 302400) { gpstime.Week--; }
+                else if (isReal && rcTime.Second - gpstime.Second > 302400) { gpstime.Week++; }
 
                 // A change of epoch second drops any Galileo entries left over from an epoch that
                 // never got its final message. This way one epoch's satellites are not mixed into
@@ -257,7 +259,7 @@ namespace Code
                         double adr = (double)(DF_397[k] + (double)DF_399[k] / Math.Pow(2, 10) + (double)DF_396[k, i] / Math.Pow(2, 29)) * 299792458.0 / 1000.0;
 
                         double signal_cno = (double)DF_404[k, i];
-                        double doppler = (double)DF_394[k] + (double)DF_405[k, i] * 0.0001;
+                        double doppler = -((double)DF_394[k] + (double)DF_405[k, i] * 0.0001);
 
                         // A cell with both fine values at zero is treated as having no data, and
                         // no frequency slot is written for it.
@@ -271,13 +273,13 @@ namespace Code
                                 // For 15 bits at 2^-24, the most negative value equals exactly
                                 // -2^-10 ms. A value that matches this magnitude zeroes the range
                                 // instead of using it.
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
                                 // For 22 bits at 2^-29, the most negative value equals -2^-8 ms.
                                 // Matching this magnitude zeroes the phase.
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -294,11 +296,11 @@ namespace Code
                             }
                             else if (sigVcs[i] == galSigMask[16] || (sigVcs[i] == galSigMask[17]) || (sigVcs[i] == galSigMask[18]))
                             {
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -312,11 +314,11 @@ namespace Code
                             }
                             else if (sigVcs[i] == galSigMask[10] || (sigVcs[i] == galSigMask[11]) || (sigVcs[i] == galSigMask[12]))
                             {
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -330,11 +332,11 @@ namespace Code
                             }
                             else if (sigVcs[i] == galSigMask[13] || (sigVcs[i] == galSigMask[14]) || (sigVcs[i] == galSigMask[15]))
                             {
-                                if (Math.Abs(Math.Abs((double)DF_395[k, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                                if (Math.Abs((int)DF_395[k, i]) == 16384)
                                 {
                                     pr = 0;
                                 }
-                                if (Math.Abs(Math.Abs((double)DF_396[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                                if (Math.Abs(DF_396[k, i]) == 2097152)
                                 {
                                     adr = 0;
                                 }
@@ -555,7 +557,8 @@ namespace Code
             }
             gpstime.Week = rcTime.Week;
             gpstime.Second = epochTime / 1000.0;
-            if (isReal && Math.Abs(gpstime.Second - rcTime.Second) > 302400) { gpstime.Week--; }
+            if (isReal && gpstime.Second - rcTime.Second > 302400) { gpstime.Week--; }
+            else if (isReal && rcTime.Second - gpstime.Second > 302400) { gpstime.Week++; }
 
             if (Math.Abs(lastMsgTime_MSM6.Second - gpstime.Second) >= 1e-6)
             {
@@ -585,12 +588,12 @@ namespace Code
                         {
                             // For 20 bits at 2^-29, the most negative value is -2^-10 ms. This
                             // matches the invalid-range check used in 1095.
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
                             // For 24 bits at 2^-31, the most negative value is -2^-8 ms.
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }
@@ -602,11 +605,11 @@ namespace Code
                         }
                         else if (sigVcs[i] == galSigMask[16] || (sigVcs[i] == galSigMask[17]) || (sigVcs[i] == galSigMask[18]))
                         {
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }
@@ -616,13 +619,13 @@ namespace Code
                             obs.S5 = signal_cno;
                             obs.Ch5 = code;
                         }
-                        else if (sigVcs[i] == gpsSigMask[10] || (sigVcs[i] == gpsSigMask[11]) || (sigVcs[i] == gpsSigMask[12]))
+                        else if (sigVcs[i] == galSigMask[10] || (sigVcs[i] == galSigMask[11]) || (sigVcs[i] == galSigMask[12]))
                         {
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }
@@ -632,13 +635,13 @@ namespace Code
                             obs.S7 = signal_cno;
                             obs.Ch7 = code;
                         }
-                        else if (sigVcs[i] == gpsSigMask[13] || (sigVcs[i] == gpsSigMask[14]) || (sigVcs[i] == gpsSigMask[15]))
+                        else if (sigVcs[i] == galSigMask[13] || (sigVcs[i] == galSigMask[14]) || (sigVcs[i] == galSigMask[15]))
                         {
-                            if (Math.Abs(Math.Abs((double)DF_401[k, i] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(DF_401[k, i]) == 524288)
                             {
                                 pr = 0;
                             }
-                            if (Math.Abs(Math.Abs((double)DF_407[k, i] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(DF_407[k, i]) == 8388608)
                             {
                                 adr = 0;
                             }

@@ -278,11 +278,15 @@ namespace Code
            // GPSTOW is in milliseconds. Example: 345600000 becomes 345600.0 s.
            ts0.Second = (double)GPSTOW / 1000;
            // In real-time mode, a TOW more than half a week (302400 s) away from the clock means
-           // the week already rolled over. The message then belongs to the previous week. In
-           // replay mode the week is taken as is.
-           if (isReal&&((Math.Abs(ts0.Second - timeNow.Second) > 604800/2)))
+           // the message belongs to the neighbouring week on that side. In replay mode the week
+           // is taken as is.
+           if (isReal&&((ts0.Second - timeNow.Second > 604800/2)))
            {
                ts0.Week -= 1;
+           }
+           else if (isReal&&((timeNow.Second - ts0.Second > 604800/2)))
+           {
+               ts0.Week += 1;
            }
 
            // A different TOW starts a new epoch, and only the Galileo list is discarded here.
@@ -311,10 +315,10 @@ namespace Code
                    // Phase uses the same rough range but a 2^-31 ms fine scale. The result is also
                    // in metres before division by the wavelength.
                    tempPhas = ((u16PseuRangeInt[i] + u16ExGLOFrequency[i] / Math.Pow(2, 10) + u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) * 299792458d) / 1000;
-                   tempCNR = u16CNR[i, j];
+                   tempCNR = u16CNR[i, j] / 16.0;
                    // The rate adds the per-satellite integer rate and the per-cell fine rate in
                    // units of 1e-4.
-                   tempDop = ((double)u16PhaseRangeRate[i] + (double)u16PhaseRangeRateRate[i, j] * Math.Pow(10, -4));
+                   tempDop = -((double)u16PhaseRangeRate[i] + (double)u16PhaseRangeRateRate[i, j] * Math.Pow(10, -4));
                    // A cell with both fine parts at zero is skipped, so no observation slot is
                    // written for it.
                    if (u32RangeFinePart[i, j] != 0 || u32PhaseRangeFinePart[i, j] != 0)
@@ -324,13 +328,13 @@ namespace Code
                        {
                            // A fine range whose magnitude is exactly 2^-10 ms marks an undefined
                            // pseudorange. It is stored as 0.
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
                            // A fine phase whose magnitude is exactly 2^-8 ms marks an undefined
                            // phase. It is stored as 0.
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }
@@ -346,11 +350,11 @@ namespace Code
                        }
                        else if (listSig[j] == galSigMask[16] || listSig[j] == galSigMask[17] || listSig[j] == galSigMask[18])
                        {
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }
@@ -363,13 +367,13 @@ namespace Code
                            oneOBEV.Ch5 = code;
                            oneOBEV.D5 = tempDop / 0.25482804879085386;
                        }
-                       else if (listSig[j] == gpsSigMask[10] || listSig[j] == gpsSigMask[11] || listSig[j] == gpsSigMask[12])
+                       else if (listSig[j] == galSigMask[10] || listSig[j] == galSigMask[11] || listSig[j] == galSigMask[12])
                        {
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }
@@ -382,13 +386,13 @@ namespace Code
                            oneOBEV.Ch7 = code;
                            oneOBEV.D7 = tempDop / 0.2483493695843067;
                        }
-                       else if (listSig[j] == gpsSigMask[13] || listSig[j] == gpsSigMask[14] || listSig[j] == gpsSigMask[15])
+                       else if (listSig[j] == galSigMask[13] || listSig[j] == galSigMask[14] || listSig[j] == galSigMask[15])
                        {
-                           if (Math.Abs(Math.Abs(u32RangeFinePart[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                           if (Math.Abs(u32RangeFinePart[i, j]) == 524288)
                            {
                                tempPseu = 0; // not defined
                            }
-                           if (Math.Abs(Math.Abs(u32PhaseRangeFinePart[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                           if (Math.Abs(u32PhaseRangeFinePart[i, j]) == 8388608)
                            {
                                tempPhas = 0; // not defined
                            }
@@ -451,7 +455,8 @@ namespace Code
             int strPos = 12;
             ulong ulPRN = GetBitUInt64(tempdata, strPos, 6); strPos = strPos + 6;
             //导航数据参考时间 //GPS week count
-            ulong lWeek = GetBitUInt64(tempdata, strPos, 10) + 1024; strPos = strPos + 10;
+            ulong lWeek = GetBitUInt64(tempdata, strPos, 10); strPos = strPos + 10;
+            lWeek += (ulong)(1024 * ((new GPSData.GPStime(this.isReal ? DateTime.UtcNow : this.utcDataTime).Week - (int)lWeek + 512) / 1024));
             // 6 bits not used
             strPos = strPos + 6;
             // Angle fields are in semicircles. Multiplying by pi gives radians.
@@ -538,8 +543,9 @@ namespace Code
 
             ulong prn = GetBitUInt64(tempdata, strPos, 6); strPos = strPos + 6;
 
-            // 1024 is added to the week here as well.
-            ulong ulWeek = GetBitUInt64(tempdata, strPos, 10) + 1024; strPos = strPos + 10;
+            // The 10-bit week is taken in the 1024-week period of the data's time.
+            ulong ulWeek = GetBitUInt64(tempdata, strPos, 10); strPos = strPos + 10;
+            ulWeek += (ulong)(1024 * ((new GPSData.GPStime(this.isReal ? DateTime.UtcNow : this.utcDataTime).Week - (int)ulWeek + 512) / 1024));
             double lToc = GetBitUInt64(tempdata, strPos, 16) * Math.Pow(2, 4); strPos = strPos + 16;
 
             double dAf2 = GetBitInt64(tempdata, strPos, 8) / Math.Pow(2, 55); strPos = strPos + 8;

@@ -388,11 +388,15 @@ namespace Code
             rectime.Week = recTimeTemp.Week;
             rectime.Second = TOW / 1000.0;
             // A gap of more than half a week (302400 s) between the message TOW and the clock
-            // means the message belongs to the previous week. This correction is applied only in
-            // real time.
-            if ((isReal) && (Math.Abs(rectime.Second - recTimeTemp.Second) > 302400.0))
+            // means the message belongs to the neighbouring week on that side. This correction is
+            // applied only in real time.
+            if ((isReal) && (rectime.Second - recTimeTemp.Second > 302400.0))
             {
                 rectime.Week--;
+            }
+            else if ((isReal) && (recTimeTemp.Second - rectime.Second > 302400.0))
+            {
+                rectime.Week++;
             }
 
             // A new TOW discards any GPS observations left from an unfinished earlier epoch, so
@@ -433,7 +437,7 @@ namespace Code
                             // The 15-bit field can reach magnitude 2^-10 ms (raw value -16384)
                             // only at its most negative value. That value marks an invalid range,
                             // so the range is stored as 0.
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2,24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)Pseudorange_Fine[j, i]) == 16384)
                             {
 
                                 composedMs = 0;
@@ -444,8 +448,11 @@ namespace Code
                                 obj.P1 = composedMs;
                                 obj.Ch1A = p1C;
                             }
-                            obj.C1 = composedMs;
-                            obj.Ch1 = p1C;
+                            else
+                            {
+                                obj.C1 = composedMs;
+                                obj.Ch1 = p1C;
+                            }
                         }
                         // 2 L2
                         else if (SignalMask_[i] == this.gpsSigMask[3] ||
@@ -455,7 +462,7 @@ namespace Code
                             SignalMask_[i] == this.gpsSigMask[7] ||
                             SignalMask_[i] == this.gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)Pseudorange_Fine[j, i]) == 16384)
                             {
 
                                 composedMs = 0;
@@ -467,15 +474,18 @@ namespace Code
                                 obj.C2A = composedMs;
                                 obj.Ch2A = p2Ch;
                             }
-                            obj.P2 = composedMs;
-                            obj.Ch2 = p2Ch;
+                            else
+                            {
+                                obj.P2 = composedMs;
+                                obj.Ch2 = p2Ch;
+                            }
                         }
                         // 5 L5
                         else if (SignalMask_[i] == this.gpsSigMask[9] ||
                             SignalMask_[i] == this.gpsSigMask[10] ||
                             SignalMask_[i] == this.gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)Pseudorange_Fine[j, i]) == 16384)
                             {
 
                                 composedMs = 0;
@@ -487,8 +497,11 @@ namespace Code
                                 obj.P5A = composedMs;
                                 obj.Ch5A = p5Ch;
                             }
-                            obj.P5 = composedMs;
-                            obj.Ch5 = p5Ch;
+                            else
+                            {
+                                obj.P5 = composedMs;
+                                obj.Ch5 = p5Ch;
+                            }
                         }
                     }
                 }
@@ -698,9 +711,13 @@ namespace Code
             }
             rectime.Week = recTimeTemp.Week;
             rectime.Second = TOW / 1000.0;
-            if ((isReal) && (Math.Abs(rectime.Second - recTimeTemp.Second) > 302400.0))
+            if ((isReal) && (rectime.Second - recTimeTemp.Second > 302400.0))
             {
                 rectime.Week--;
+            }
+            else if ((isReal) && (recTimeTemp.Second - rectime.Second > 302400.0))
+            {
+                rectime.Week++;
             }
 
             // A new TOW drops any leftover GPS phase observations from an unfinished epoch, kept
@@ -738,7 +755,7 @@ namespace Code
                             // The 22-bit fine phase reaches magnitude 2^-8 ms (raw -2097152) only
                             // at its most negative value. That value marks an invalid phase, so it
                             // is stored as 0.
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(Pseudorange_Fine[j, i]) == 2097152)
                             {
 
                                 composedMs = 0;
@@ -769,7 +786,7 @@ namespace Code
                              SignalMask_[i] == this.gpsSigMask[7] ||
                              SignalMask_[i] == this.gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(Pseudorange_Fine[j, i]) == 2097152)
                             {
 
                                 composedMs = 0;
@@ -794,7 +811,7 @@ namespace Code
                             SignalMask_[i] == this.gpsSigMask[10] ||
                             SignalMask_[i] == this.gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(Pseudorange_Fine[j, i] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(Pseudorange_Fine[j, i]) == 2097152)
                             {
 
                                 composedMs = 0;

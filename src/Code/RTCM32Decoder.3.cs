@@ -269,11 +269,16 @@ namespace Code
             // Milliseconds to seconds. For example, 345600000 becomes 345600.0 s of week.
             obstime.Second = timestap / 1000.0;
             // In real-time mode, a gap of more than half a week (302400 s) between the message
-            // time and the clock is taken to mean the epoch belongs to the previous week. For
-            // example, the clock at second 10 and a message at 604790 gives week-1.
-            if (isReal && Math.Abs(obstime.Second - castedtime.Second) > 302400)
+            // time and the clock is taken to mean the epoch belongs to the adjacent week. For
+            // example, the clock at second 10 and a message at 604790 gives week-1, and the
+            // clock at 604790 and a message at second 10 gives week+1.
+            if (isReal && obstime.Second - castedtime.Second > 302400)
             {
                 obstime.Week--;
+            }
+            else if (isReal && castedtime.Second - obstime.Second > 302400)
+            {
+                obstime.Week++;
             }
             // A new time of week starts a new epoch. GPS observations collected for an earlier
             // time that never got an end flag are discarded.
@@ -319,11 +324,11 @@ namespace Code
                         {
                             // Only the most negative 15-bit value, -16384, gives exactly 2^-10
                             // after scaling by 2^-24, so that reading sets the range to 0.
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
                             // Likewise, only -2097152, the most negative 22-bit value, gives 2^-8
                             // after scaling by 2^-29, and it sets the phase to 0.
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // The first L1 signal of a satellite fills C1/L1/Ch1, and a later one
@@ -353,9 +358,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[7] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // For L2 the primary slot is P2, and a second L2 signal goes to
@@ -380,9 +385,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[10] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // For L5 a second signal goes to the P5A/L5A/Ch5A slots.
@@ -707,11 +712,15 @@ namespace Code
             }
             obstime.Week = castedtime.Week;
             obstime.Second = time_stap / 1000.0;
-            // More than 302400 s from the clock means the epoch belongs to the previous week, in
-            // real-time mode only.
-            if (isReal && Math.Abs(obstime.Second - castedtime.Second) > 302400)
+            // More than 302400 s from the clock means the epoch belongs to the previous or next
+            // week, in real-time mode only.
+            if (isReal && obstime.Second - castedtime.Second > 302400)
             {
                 obstime.Week--;
+            }
+            else if (isReal && castedtime.Second - obstime.Second > 302400)
+            {
+                obstime.Week++;
             }
             // A changed time of week discards MSM4 GPS observations from an unfinished earlier
             // epoch.
@@ -749,11 +758,11 @@ namespace Code
                         {
                             // The most negative 15-bit value, -16384, scales to exactly 2^-10 and
                             // sets the range to 0.
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
                             // The most negative 22-bit value, -2097152, scales to exactly 2^-8 and
                             // sets the phase to 0.
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // A second L1 signal on the same satellite goes to the alternate
@@ -783,9 +792,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[7] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // A second L2 signal fills C2A/L2A/S2A/Ch2A.
@@ -811,9 +820,9 @@ namespace Code
                                  MaskOfSignalList[Signal] == gpsSigMask[10] ||
                                  MaskOfSignalList[Signal] == gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(GnssModulo1ms_RangeN[SatelliteOrder, Signal] / Math.Pow(2, 24)) - Math.Pow(2, -(10))) < 1e-6)
+                            if (Math.Abs((int)GnssModulo1ms_RangeN[SatelliteOrder, Signal]) == 16384)
                                 dRange = 0;
-                            if (Math.Abs(Math.Abs(GnssFineRangeN[SatelliteOrder, Signal] / Math.Pow(2, 29)) - Math.Pow(2, -(8))) < 1e-6)
+                            if (Math.Abs(GnssFineRangeN[SatelliteOrder, Signal]) == 2097152)
                                 dPhaseRange = 0;
                             Channel num = GetGPSCode(MaskOfSignalList[Signal]);
                             // A second L5 signal fills the P5A/L5A/S5A/Ch5A slots.

@@ -281,10 +281,15 @@ namespace Code
             if (isReal)
             {
                 // If the message second differs from the clock by more than half a week, it is
-                // taken to belong to the previous week. This is checked only in real-time mode.
-                if (Math.Abs(MsgTime.Second - curTime.Second) > 604800.0 / 2.0)
+                // taken to belong to the neighbouring week on that side. This is checked only in
+                // real-time mode.
+                if (MsgTime.Second - curTime.Second > 604800.0 / 2.0)
                 {
                     MsgTime.Week--;
+                }
+                else if (curTime.Second - MsgTime.Second > 604800.0 / 2.0)
+                {
+                    MsgTime.Week++;
                 }
             }
 
@@ -308,9 +313,10 @@ namespace Code
                     // Phase range uses the same rough parts, but the fine phase is scaled by
                     // 2^-31.
                     double psedoPhaseRj = (roughRage[i] + roughPsedoCarrRanRng[i] / Math.Pow(2, 10) + carrRng[i, j] / Math.Pow(2, 31)) * 2.99792458e+8 / 1e3;
-                    double ssi = numSig[i, j];
-                    // Phase range rate is the rough value plus the fine value × 0.0001.
-                    double CPhaseRateRange = roughPhaseRateRange[i] + phaseRange[i, j] * 0.0001;
+                    double ssi = numSig[i, j] / 16.0;
+                    // Phase range rate is the rough value plus the fine value × 0.0001, negated so
+                    // that the Doppler below is positive for an approaching satellite.
+                    double CPhaseRateRange = -(roughPhaseRateRange[i] + phaseRange[i, j] * 0.0001);
                     // A cell where both fine values are 0 is skipped, so absent cells leave the
                     // observation fields at 0.
                     if (fineRage[i, j] != 0 || carrRng[i, j] != 0)
@@ -324,11 +330,11 @@ namespace Code
                         {
                             // A fine value whose magnitude is exactly 2^-10 ms is treated as an
                             // invalid marker, and the range is zeroed.
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 524288)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
-                            if (Math.Abs(Math.Abs(carrRng[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(carrRng[i, j]) == 8388608)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 psedoPhaseRj = 0;
                             }
@@ -362,11 +368,11 @@ namespace Code
                             sigList[j] == gpsSigMask[7] ||
                             sigList[j] == gpsSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 524288)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
-                            if (Math.Abs(Math.Abs(carrRng[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(carrRng[i, j]) == 8388608)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 psedoPhaseRj = 0;
                             }
@@ -394,11 +400,11 @@ namespace Code
                             sigList[j] == gpsSigMask[10] ||
                             sigList[j] == gpsSigMask[11])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 524288)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
-                            if (Math.Abs(Math.Abs(carrRng[i, j] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(carrRng[i, j]) == 8388608)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 psedoPhaseRj = 0;
                             }
@@ -587,9 +593,13 @@ namespace Code
             MsgTime += 14.0;
             if (isReal)
             {
-                if (Math.Abs(MsgTime.Second - curTime.Second) > 604800.0 / 2.0)
+                if (MsgTime - curTime > 604800.0 / 2.0)
                 {
                     MsgTime.Week--;
+                }
+                else if (curTime - MsgTime > 604800.0 / 2.0)
+                {
+                    MsgTime.Week++;
                 }
             }
 
@@ -619,27 +629,29 @@ namespace Code
                         {
                             // A fine value that equals 2^-10 ms in magnitude is treated as a
                             // marker, and the range is zeroed.
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)fineRage[i, j]) == 16384)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
                             Channel chl = GetBDSCode(sigList[j]);
-                            // Unlike the GPS path, the primary C1 is overwritten on every matching
-                            // signal. The earlier value is kept in P1 only when C1 was already
-                            // non-zero.
+                            // As in the GPS path, the first matching signal fills C1. A later one
+                            // goes to P1 only when C1 was already non-zero.
                             if (tmpCmpObsev.C1 != 0)
                             {
                                 tmpCmpObsev.P1 = phaseRj;
                                 tmpCmpObsev.Ch1A = chl;
                             }
-                            tmpCmpObsev.C1 = phaseRj;
-                            tmpCmpObsev.Ch1 = chl;
+                            else
+                            {
+                                tmpCmpObsev.C1 = phaseRj;
+                                tmpCmpObsev.Ch1 = chl;
+                            }
                         }
                         else if (sigList[j] == bdSigMask[3] ||
                             sigList[j] == bdSigMask[4] ||
                             sigList[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)fineRage[i, j]) == 16384)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -649,14 +661,17 @@ namespace Code
                                 tmpCmpObsev.P5A = phaseRj;
                                 tmpCmpObsev.Ch5A = chl;
                             }
-                            tmpCmpObsev.P5 = phaseRj;
-                            tmpCmpObsev.Ch5 = chl;
+                            else
+                            {
+                                tmpCmpObsev.P5 = phaseRj;
+                                tmpCmpObsev.Ch5 = chl;
+                            }
                         }
                         else if (sigList[j] == bdSigMask[6] ||
                             sigList[j] == bdSigMask[7] ||
                             sigList[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)fineRage[i, j]) == 16384)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -666,8 +681,11 @@ namespace Code
                                 tmpCmpObsev.C2A = phaseRj;
                                 tmpCmpObsev.Ch2A = chl;
                             }
-                            tmpCmpObsev.P2 = phaseRj;
-                            tmpCmpObsev.Ch2 = chl;
+                            else
+                            {
+                                tmpCmpObsev.P2 = phaseRj;
+                                tmpCmpObsev.Ch2 = chl;
+                            }
                         }
                     }
                 }
@@ -870,9 +888,13 @@ namespace Code
             MsgTime += 14.0;
             if (isReal)
             {
-                if (Math.Abs(MsgTime.Second - curTime.Second) > 604800.0 / 2.0)
+                if (MsgTime - curTime > 604800.0 / 2.0)
                 {
                     MsgTime.Week--;
+                }
+                else if (curTime - MsgTime > 604800.0 / 2.0)
+                {
+                    MsgTime.Week++;
                 }
             }
 
@@ -898,7 +920,7 @@ namespace Code
                             sigList[j] == bdSigMask[2])
                         {
                             // For 1122 the marker value checked is 2^-8 ms rather than 2^-10.
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 2097152)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -920,7 +942,7 @@ namespace Code
                             sigList[j] == bdSigMask[4] ||
                             sigList[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 2097152)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }
@@ -941,7 +963,7 @@ namespace Code
                             sigList[j] == bdSigMask[7] ||
                             sigList[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(fineRage[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(fineRage[i, j]) == 2097152)
                             {//如果是伪距，但是原始值为0.0005*0.29979偏差，则置为0
                                 phaseRj = 0;
                             }

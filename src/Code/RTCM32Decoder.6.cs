@@ -269,12 +269,16 @@ namespace Code
             gpstime.Second = EpochTime / 1000.0;
             gpstime += 14;
 
-            // If the decoded second of week lies more than half a week (302400 s) from the
-            // reference, the message is taken to belong to the previous week. This is done only in
-            // real-time mode.
-            if (isReal && Math.Abs(gpstime.Second - starttime.Second) > 604800 / 2)
+            // If the decoded time lies more than half a week (302400 s) from the reference, the
+            // message is taken to belong to the neighbouring week on that side. This is done only
+            // in real-time mode.
+            if (isReal && gpstime - starttime > 604800 / 2)
             {
                 gpstime.Week--;
+            }
+            else if (isReal && starttime - gpstime > 604800 / 2)
+            {
+                gpstime.Week++;
             }
 
             // A time that differs from the last message's time starts a new epoch. BeiDou
@@ -313,7 +317,7 @@ namespace Code
                             // treated as the marker for an invalid fine pseudorange, and the range
                             // is zeroed. A 15-bit signed field reaches that magnitude only at
                             // -16384.
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
@@ -321,7 +325,7 @@ namespace Code
                             // A raw value of magnitude 2097152 (2^-8 ms at the 2^-29 scale) is the
                             // invalid marker for the 22-bit fine phase range, which reaches it
                             // only at -2097152. The phase is zeroed.
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -345,12 +349,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[3] || frequencyNo[j] == bdSigMask[4] || frequencyNo[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -370,12 +374,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[6] || frequencyNo[j] == bdSigMask[7] || frequencyNo[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -698,9 +702,13 @@ namespace Code
             gpstime.Second = EpochTime / 1000.0;
             gpstime += 14;
 
-            if (isReal && Math.Abs(gpstime.Second - starttime.Second) > 604800 / 2)
+            if (isReal && gpstime - starttime > 604800 / 2)
             {
                 gpstime.Week--;
+            }
+            else if (isReal && starttime - gpstime > 604800 / 2)
+            {
+                gpstime.Week++;
             }
 
             // A new time resets only the MSM4 BeiDou list. The other system lists are cleared only
@@ -729,12 +737,12 @@ namespace Code
 
                         if (frequencyNo[j] == bdSigMask[0] || frequencyNo[j] == bdSigMask[1] || frequencyNo[j] == bdSigMask[2])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -757,12 +765,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[3] || frequencyNo[j] == bdSigMask[4] || frequencyNo[j] == bdSigMask[5])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }
@@ -785,12 +793,12 @@ namespace Code
                         }
                         else if (frequencyNo[j] == bdSigMask[6] || frequencyNo[j] == bdSigMask[7] || frequencyNo[j] == bdSigMask[8])
                         {
-                            if (Math.Abs(Math.Abs(cpc_pc[i, j] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 1e-6)
+                            if (Math.Abs((int)cpc_pc[i, j]) == 16384)
                             {
                                 ranges = 0;
                             }
 
-                            if (Math.Abs(Math.Abs(cpc_ph[i, j] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 1e-6)
+                            if (Math.Abs(cpc_ph[i, j]) == 2097152)
                             {
                                 phaseranges = 0;
                             }

@@ -309,12 +309,16 @@ namespace Code
             // DF004 counts milliseconds in the week, so 345600500 becomes 345600.5 s.
             nowtime.Second = DF004/1000.0;//周内秒
             nowtime += 14.0;//从北斗时算过来，要加14秒
-            // If the message second and the clock second differ by more than half a week (302400
-            // s), the clock has already rolled into a new week while the epoch belongs to the old
-            // one. This is corrected only in real-time mode.
-            if (isReal && Math.Abs((nowtime.Second - nowtime_tmp.Second))> 302400.0)
+            // If the message time and the clock differ by more than half a week (302400 s), the
+            // epoch belongs to the neighbouring week on that side. This is corrected only in
+            // real-time mode.
+            if (isReal && nowtime - nowtime_tmp > 302400.0)
             {
                 nowtime.Week = nowtime.Week-1;
+            }
+            else if (isReal && nowtime_tmp - nowtime > 302400.0)
+            {
+                nowtime.Week = nowtime.Week+1;
             }
             //说明已经解算过来上一历元
             if (Math.Abs(lastMsgTime_MSM5.Second - nowtime.Second) >= 0.000001)
@@ -341,9 +345,9 @@ namespace Code
                     // 2^-29 ms.
                     double L1_0 = (DF398[j] + DF399[j] / Math.Pow(2, 10) + DF401[j, k1] / Math.Pow(2, 29)) * BaseData.C / 1000.0;
                     double rsig_val_1 = DF402[j, k1];
-                    // Doppler is the 14-bit rough rate plus the 15-bit fine rate in steps of
+                    // Doppler is the negated 14-bit rough rate plus 15-bit fine rate in steps of
                     // 0.0001. Both the rough and fine values are signed.
-                    double rdop = DF397[j] + DF406[j, k1] * 0.0001;
+                    double rdop = -(DF397[j] + DF406[j, k1] * 0.0001);
 
                     //如果相位和伪距是不为0的时候再赋值
                     if (DF400[j, k1] != 0 || DF401[j, k1] != 0)
@@ -353,12 +357,12 @@ namespace Code
                         if (listsignalindex[k1] == bdSigMask[0] || listsignalindex[k1] == bdSigMask[1] || listsignalindex[k1] == bdSigMask[2])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF400[j, k1] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)DF400[j, k1]) == 16384)
                             {
                                 rrom_dm = 0.0;
                             }
                             // Likewise, a fine phase of -2^21/2^29 = 2^-8 ms zeroes the phase.
-                            if (Math.Abs(Math.Abs(DF401[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF401[j, k1]) == 2097152)
                             {
                                 L1_0 = 0.0;
                             }
@@ -386,11 +390,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[3] || listsignalindex[k1] == bdSigMask[4] || listsignalindex[k1] == bdSigMask[5])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF400[j, k1] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)DF400[j, k1]) == 16384)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF401[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF401[j, k1]) == 2097152)
                             {
                                 L1_0 = 0.0;
                             }
@@ -419,11 +423,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[6] || listsignalindex[k1] == bdSigMask[7] || listsignalindex[k1] == bdSigMask[8])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF400[j, k1] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)DF400[j, k1]) == 16384)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF401[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF401[j, k1]) == 2097152)
                             {
                                 L1_0 = 0.0;
                             }
@@ -750,9 +754,13 @@ namespace Code
             // BDS time runs 14 s behind GPS time. Adding 14 can carry past the end of the week,
             // and that is left to the GPStime operator.
             nowtime += 14.0;//从北斗时算过来，要加14秒
-            if (isReal && Math.Abs((nowtime.Second - nowtime_tmp.Second))>302400.0)
+            if (isReal && nowtime - nowtime_tmp > 302400.0)
             {
                 nowtime.Week = nowtime.Week-1;
+            }
+            else if (isReal && nowtime_tmp - nowtime > 302400.0)
+            {
+                nowtime.Week = nowtime.Week+1;
             }
 
             //说明已经解算过来上一历元
@@ -788,13 +796,13 @@ namespace Code
                         if (listsignalindex[k1] == bdSigMask[0] || listsignalindex[k1] == bdSigMask[1] || listsignalindex[k1] == bdSigMask[2])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF408[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(DF408[j, k1]) == 524288)
                             {
                                 rrom_dm = 0.0;
                             }
                             // The marker for no valid phase is the most negative 24-bit value,
                             // -2^23/2^31 = 2^-8 ms.
-                            if (Math.Abs(Math.Abs(DF407[j, k1] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF407[j, k1]) == 8388608)
                             {
                                 L1_0 = 0.0;
                             }
@@ -820,11 +828,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[3] || listsignalindex[k1] == bdSigMask[4] || listsignalindex[k1] == bdSigMask[5])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF408[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(DF408[j, k1]) == 524288)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF407[j, k1] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF407[j, k1]) == 8388608)
                             {
                                 L1_0 = 0.0;
                             }
@@ -849,11 +857,11 @@ namespace Code
                         else if (listsignalindex[k1] == bdSigMask[6] || listsignalindex[k1] == bdSigMask[7] || listsignalindex[k1] == bdSigMask[8])
                         {
                             //7.6.8 修改
-                            if (Math.Abs(Math.Abs(DF408[j, k1] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(DF408[j, k1]) == 524288)
                             {
                                 rrom_dm = 0.0;
                             }
-                            if (Math.Abs(Math.Abs(DF407[j, k1] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(DF407[j, k1]) == 8388608)
                             {
                                 L1_0 = 0.0;
                             }

@@ -320,9 +320,13 @@ namespace Code
             // This adds 14 s to move BeiDou time onto the GPS time scale used by the epochs.
             tAtomicTime = tAtomicTime + 14;
             //以下判断实时消警秒跨越
-            if (isReal && Math.Abs(tAtomicTime.Second - utcTime.Second) > 604800 * 0.5)
+            if (isReal && tAtomicTime - utcTime > 604800 * 0.5)
             {
                 tAtomicTime.Week = tAtomicTime.Week - 1;
+            }
+            else if (isReal && utcTime - tAtomicTime > 604800 * 0.5)
+            {
+                tAtomicTime.Week = tAtomicTime.Week + 1;
             }
 
             //计算时间与上一个时刻时间是否相同
@@ -348,11 +352,12 @@ namespace Code
 
                     double phaseRange = (Rough_Range_Int_ms_Vaule[X] + Rough_Range_Mudulo_ms[X] / Math.Pow(2, 10) + Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) * 2.99792458e8 / 1000.0;
 
-                    double iSnr = Carrier_Noise_Ratio[X, Y];
+                    double iSnr = Carrier_Noise_Ratio[X, Y] / 16.0;
 
-                    // The rough rate in m/s is combined with the fine rate × 0.0001 m/s. Dividing
-                    // by the carrier wavelength below turns it into Doppler in cycles per second.
-                    double radialVelocity = Rough_PhaseRangeRate_Vaule[X] + Finephaserate_Value[X, Y] * 0.0001;
+                    // The rough rate in m/s is combined with the fine rate × 0.0001 m/s and negated.
+                    // Dividing by the carrier wavelength below turns it into Doppler in cycles per
+                    // second.
+                    double radialVelocity = -(Rough_PhaseRangeRate_Vaule[X] + Finephaserate_Value[X, Y] * 0.0001);
 
                     //剔除模糊伪距值很大和模糊的相位值都为0
                     if (Fine_Pseudorange_Vaule[X, Y] != 0 || Fine_PhaseRange_Vaule[X, Y] != 0)
@@ -364,12 +369,12 @@ namespace Code
                         {
 
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(Fine_Pseudorange_Vaule[X, Y]) == 524288)
                             {
                                 pseudoRange = 0;
                             }
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 8388608)
                             {
                                 phaseRange = 0;
                             }
@@ -401,12 +406,12 @@ namespace Code
                         else if (sig[Y] == bdSigMask[3] || sig[Y] == bdSigMask[4] || sig[Y] == bdSigMask[5])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(Fine_Pseudorange_Vaule[X, Y]) == 524288)
                             {
                                 pseudoRange = 0;
                             }
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 8388608)
                             {
                                 phaseRange = 0;
                             }
@@ -438,12 +443,12 @@ namespace Code
                         else if (sig[Y] == bdSigMask[6] || sig[Y] == bdSigMask[7] || sig[Y] == bdSigMask[8])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs(Fine_Pseudorange_Vaule[X, Y]) == 524288)
                             {
                                 pseudoRange = 0;
                             }
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 31)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 8388608)
                             {
                                 phaseRange = 0;
                             }
@@ -670,9 +675,13 @@ namespace Code
             tAtomicTime = tAtomicTime + leapSeconds;
             utcTime = utcTime + leapSeconds;
             //以下判断实时消警秒跨越
-            if (isReal && Math.Abs(tAtomicTime.Second - utcTime.Second) > 604800 * 0.5)
+            if (isReal && tAtomicTime - utcTime > 604800 * 0.5)
             {
                 tAtomicTime.Week = tAtomicTime.Week - 1;
+            }
+            else if (isReal && utcTime - tAtomicTime > 604800 * 0.5)
+            {
+                tAtomicTime.Week = tAtomicTime.Week + 1;
             }
 
             //计算时间与上一个时刻时间是否相同
@@ -701,7 +710,7 @@ namespace Code
                         if (sig[Y] == gloSigMask[0] || sig[Y] == gloSigMask[1])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)Fine_Pseudorange_Vaule[X, Y]) == 16384)
                             {
                                 pseudoRange = 0;
                             }
@@ -722,7 +731,7 @@ namespace Code
                         else if (sig[Y] == gloSigMask[2] || sig[Y] == gloSigMask[3])
                         {
                             //剔除伪距很大
-                            if (Math.Abs(Math.Abs(Fine_Pseudorange_Vaule[X, Y] / Math.Pow(2, 24)) - Math.Pow(2, -10)) < 0.000001)
+                            if (Math.Abs((int)Fine_Pseudorange_Vaule[X, Y]) == 16384)
                             {
                                 pseudoRange = 0;
                             }
@@ -978,9 +987,13 @@ namespace Code
             tAtomicTime = tAtomicTime + leapSeconds;
             utcTime = utcTime + leapSeconds;
             //以下判断实时消警秒跨越
-            if (isReal && Math.Abs(tAtomicTime.Second - utcTime.Second) > 604800 * 0.5)
+            if (isReal && tAtomicTime - utcTime > 604800 * 0.5)
             {
                 tAtomicTime.Week = tAtomicTime.Week - 1;
+            }
+            else if (isReal && utcTime - tAtomicTime > 604800 * 0.5)
+            {
+                tAtomicTime.Week = tAtomicTime.Week + 1;
             }
 
 
@@ -1011,7 +1024,7 @@ namespace Code
                         if (sig[Y] == gloSigMask[0] || sig[Y] == gloSigMask[1])
                         {
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 2097152)
                             {
                                 phaseRange = 0;
                             }
@@ -1041,7 +1054,7 @@ namespace Code
                         else if (sig[Y] == gloSigMask[2] || sig[Y] == gloSigMask[3])
                         {
                             //剔除相偏很大情况
-                            if (Math.Abs(Math.Abs(Fine_PhaseRange_Vaule[X, Y] / Math.Pow(2, 29)) - Math.Pow(2, -8)) < 0.000001)
+                            if (Math.Abs(Fine_PhaseRange_Vaule[X, Y]) == 2097152)
                             {
 
                                 phaseRange = 0;

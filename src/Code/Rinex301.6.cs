@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -59,7 +60,9 @@ namespace Code
             // The 20-character labels depend on their trailing spaces. Labels shorter than 20
             // characters carry explicit padding so that each line has the same length.
             sw.WriteLine("RINEX VERSION / TYPE");
-            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS, M = MIXED".PadRight(60)); //Clarity
+            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL,".PadRight(60)); //Clarity
+            sw.WriteLine("COMMENT             ");
+            sw.Write("J = QZSS, M = MIXED".PadRight(60));
             sw.WriteLine("COMMENT             ");
 
             // Program name, agency and date are each padded to 20 columns. Values longer than 20
@@ -121,9 +124,9 @@ namespace Code
 
             // Each coordinate is right-aligned in 14 columns with 4 decimals. 3 x 14 + 18 blanks =
             // 60. For example, 1234567.8 prints as "  1234567.8000".
-            sw.Write(header.approxPosX.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosY.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosZ.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.approxPosX.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosY.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosZ.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("APPROX POSITION XYZ ");
 
@@ -152,9 +155,9 @@ namespace Code
 
             // The antenna deltas use the same layout as the position: 14 columns each with 4
             // decimals, plus 18 blanks.
-            sw.Write(header.deltaH.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaE.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaN.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -185,14 +188,27 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.gps_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.gps_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
                     }
                     // Continuation lines start with 6 blanks, so n types use 6 + 4n columns and 54
                     // - 4n blanks fill up to 60. For 21 GPS types, 8 go on this line and 54 - 32 =
                     // 22 blanks are added.
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.gps_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.gps_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -216,11 +232,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.glo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.glo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.glo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.glo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -244,11 +273,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.geo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.geo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.geo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.geo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -271,8 +313,8 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    // BDS is the only system here that can spill onto a third line, at types 27 to
-                    // 39. The first two lines hold 13 types each.
+                    // Types 27 to 39 spill onto a third line. The first two lines hold 13 types
+                    // each.
                     for (; i < Math.Min(26, header.cmp_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.cmp_obstypelist[i].PadRight(3));
@@ -315,11 +357,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.qzs_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.qzs_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.qzs_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.qzs_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -330,7 +385,7 @@ namespace Code
 
             // The interval is right-aligned in 10 columns with 3 decimals, and 50 blanks follow. A
             // 1-second interval prints as "     1.000".
-            sw.Write(header.dataInterval.ToString("#0.000").PadLeft(10));// 1-10: F10.3    Interval
+            sw.Write(header.dataInterval.ToString("#0.000", CultureInfo.InvariantCulture).PadLeft(10));// 1-10: F10.3    Interval
             sw.Write(String.Empty.PadLeft(50));
             sw.WriteLine("INTERVAL            ");
 
@@ -339,7 +394,7 @@ namespace Code
             // Five integer fields 6 wide, then the seconds 13 wide with 7 decimals, then 5 blanks,
             // for 48 columns. Milliseconds become the fraction: 27 s and 500 ms prints as "
             // 27.5000000".
-            str = String.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
+            str = String.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
     header.timeOfFirstObs.Year, header.timeOfFirstObs.Month, header.timeOfFirstObs.Day,
     header.timeOfFirstObs.Hour, header.timeOfFirstObs.Minute, header.timeOfFirstObs.Second + header.timeOfFirstObs.Millisecond / 1000.0);
 
@@ -414,7 +469,9 @@ namespace Code
             }
             sw.Write(header.defaultSatelliteSystem.PadRight(20)); //41-60: A20, Satellite System
             sw.WriteLine("RINEX VERSION / TYPE");
-            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS, M = MIXED".PadRight(60)); //Clarity
+            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL,".PadRight(60)); //Clarity
+            sw.WriteLine("COMMENT             ");
+            sw.Write("J = QZSS, M = MIXED".PadRight(60));
             sw.WriteLine("COMMENT             ");
 
             sw.Write(header.nameOfPGM.PadRight(20));// 1-20: A20, Program name
@@ -459,9 +516,9 @@ namespace Code
             sw.Write(String.Empty.PadRight(20));
             sw.WriteLine("ANT # / TYPE        ");
 
-            sw.Write(header.approxPosX.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosY.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosZ.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.approxPosX.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosY.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosZ.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("APPROX POSITION XYZ ");
 
@@ -484,9 +541,9 @@ namespace Code
                 sw.WriteLine("COMMENT             ");
             }
 
-            sw.Write(header.deltaH.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaE.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaN.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write(String.Empty.PadLeft(18));
             sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -510,11 +567,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.gps_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.gps_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.gps_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.gps_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -536,11 +606,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.glo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.glo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.glo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.glo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -606,11 +689,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.geo_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.geo_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.geo_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.geo_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -632,11 +728,24 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write(String.Empty.PadLeft(6));
-                    for (; i < header.qzs_obstypelist.Count; i++)
+                    for (; i < Math.Min(26, header.qzs_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    if (header.qzs_obstypelist.Count > 26)
+                    {
+                        sw.WriteLine("  SYS / # / OBS TYPES ");
+                        sw.Write(String.Empty.PadLeft(6));
+                        for (; i < header.qzs_obstypelist.Count; i++)
+                        {
+                            sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
+                        }
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 26) * 4) + "SYS / # / OBS TYPES ");
+                    }
+                    else
+                    {
+                        sw.WriteLine(String.Empty.PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    }
                 }
                 else
                 {
@@ -645,7 +754,7 @@ namespace Code
             }
 
 
-            sw.Write(header.dataInterval.ToString("#0.000").PadLeft(10));// 1-10: F10.3    Interval
+            sw.Write(header.dataInterval.ToString("#0.000", CultureInfo.InvariantCulture).PadLeft(10));// 1-10: F10.3    Interval
             sw.Write(String.Empty.PadLeft(50));
             sw.WriteLine("INTERVAL            ");
 
@@ -653,7 +762,7 @@ namespace Code
             string str;
             // The time of first observation comes from ft here, not from header.timeOfFirstObs.
             // The column layout is the same: 48 columns before the time system.
-            str = String.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
+            str = String.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
     ft.datetime.Year, ft.datetime.Month, ft.datetime.Day,
     ft.datetime.Hour, ft.datetime.Minute, ft.datetime.Second + ft.datetime.Millisecond / 1000.0);
 
@@ -663,7 +772,7 @@ namespace Code
 
             //
             //2015    80    25     8    17   53.0000000     GPS         TIME OF LAST OBS    
-            str = String.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
+            str = String.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ",
     endtime.datetime.Year, endtime.datetime.Month, endtime.datetime.Day, 
     endtime.datetime.Hour, endtime.datetime.Minute, endtime.datetime.Second + endtime.datetime.Millisecond / 1000.0);
 

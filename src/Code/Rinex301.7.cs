@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Code
 {
     /// <summary>
@@ -66,7 +68,9 @@ namespace Code
             sw.Write(header.defaultSatelliteSystem.PadRight(20));
             sw.WriteLine("RINEX VERSION / TYPE");
 
-            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS, M = MIXED".PadRight(60));
+            sw.Write("BLANK OR G = GPS, R = GLONASS, C = BDS, E = GAL, J = QZSS,".PadRight(60));
+            sw.WriteLine("COMMENT             ");
+            sw.Write("M = MIXED".PadRight(60));
             sw.WriteLine("COMMENT             ");
 
             //行2：PGM/RUN BY/DATE
@@ -116,9 +120,9 @@ namespace Code
             sw.WriteLine("ANT # / TYPE        ");
 
             //行8：APPROX POSITION XYZ
-            sw.Write(header.approxPosX.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosY.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.approxPosZ.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.approxPosX.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosY.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.approxPosZ.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write("".PadLeft(18));
             sw.WriteLine("APPROX POSITION XYZ ");
 
@@ -144,9 +148,9 @@ namespace Code
             // Fixed 14-column fields with four decimals. For example, 1.5 is written as "
             // 1.5000". A value needing more than 14 characters widens the line and moves the
             // label.
-            sw.Write(header.deltaH.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaE.ToString("#0.0000").PadLeft(14));
-            sw.Write(header.deltaN.ToString("#0.0000").PadLeft(14));
+            sw.Write(header.deltaH.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaE.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
+            sw.Write(header.deltaN.ToString("#0.0000", CultureInfo.InvariantCulture).PadLeft(14));
             sw.Write("".PadLeft(18));
             sw.WriteLine("ANTENNA: DELTA H/E/N");
 
@@ -167,12 +171,13 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.gps_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.gps_obstypelist[i].PadRight(3));
                     }
                     // Continuation line: 6 blank columns plus 4 columns per type, padded so the
                     // label starts at column 61. With 15 GPS types, 2 remain, giving 8 columns and
                     // 46 spaces of padding.
-                    sw.WriteLine("".PadLeft(54 - (header.gps_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.gps_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -196,9 +201,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.glo_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.glo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.glo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.glo_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -220,9 +226,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.geo_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.geo_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.geo_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.geo_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -241,10 +248,8 @@ namespace Code
                 {
                     sw.WriteLine("  SYS / # / OBS TYPES ");
                     sw.Write("".PadLeft(6));
-                    // This system alone may need a third line, so the second line stops at 26
-                    // types. Lists longer than 26 go on to the next line; the other systems only
-                    // allow two lines, and more than 26 types there would make the padding width
-                    // negative.
+                    // The second line stops at 26 types. Lists longer than 26 go on to the next
+                    // line.
                     for (; i < System.Math.Min(26, header.cmp_obstypelist.Count); i++)
                     {
                         sw.Write(" " + header.cmp_obstypelist[i].PadRight(3));
@@ -285,9 +290,10 @@ namespace Code
                     sw.Write("".PadLeft(6));
                     for (; i < header.qzs_obstypelist.Count; i++)
                     {
+                        if (i > 13 && i % 13 == 0) { sw.WriteLine("  SYS / # / OBS TYPES "); sw.Write("".PadLeft(6)); }
                         sw.Write(" " + header.qzs_obstypelist[i].PadRight(3));
                     }
-                    sw.WriteLine("".PadLeft(54 - (header.qzs_obstypelist.Count - 13) * 4) + "SYS / # / OBS TYPES ");
+                    sw.WriteLine("".PadLeft(54 - ((header.qzs_obstypelist.Count - 1) % 13 + 1) * 4) + "SYS / # / OBS TYPES ");
                 }
                 else
                 {
@@ -296,18 +302,18 @@ namespace Code
             }
 
             //时间间隔
-            sw.Write(header.dataInterval.ToString("#0.000").PadLeft(10));
+            sw.Write(header.dataInterval.ToString("#0.000", CultureInfo.InvariantCulture).PadLeft(10));
             sw.Write("".PadLeft(50));
             sw.WriteLine("INTERVAL            ");
 
             //时间基准, GPS LSC, UTC...
-            str = string.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", ft.datetime.Year, ft.datetime.Month, ft.datetime.Day, ft.datetime.Hour, ft.datetime.Minute, ft.datetime.Second + ft.datetime.Millisecond / 1000.0);
+            str = string.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", ft.datetime.Year, ft.datetime.Month, ft.datetime.Day, ft.datetime.Hour, ft.datetime.Minute, ft.datetime.Second + ft.datetime.Millisecond / 1000.0);
             // The time system code follows five spaces and then nine more, so a code longer than
             // three characters pushes the label past column 60.
             str += header.timetype + "".PadLeft(9) + "TIME OF FIRST OBS   ";
             sw.Write(str);
             sw.WriteLine();
-            str = string.Format("{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", endtime.datetime.Year, endtime.datetime.Month, endtime.datetime.Day, endtime.datetime.Hour, endtime.datetime.Minute, endtime.datetime.Second + endtime.datetime.Millisecond / 1000.0);
+            str = string.Format(CultureInfo.InvariantCulture, "{0,6}{1,6}{2,6}{3,6}{4,6}{5,13:F7}     ", endtime.datetime.Year, endtime.datetime.Month, endtime.datetime.Day, endtime.datetime.Hour, endtime.datetime.Minute, endtime.datetime.Second + endtime.datetime.Millisecond / 1000.0);
             str += header.timetype + "".PadLeft(9) + "TIME OF LAST OBS    ";
             sw.Write(str);
             sw.WriteLine();

@@ -617,9 +617,9 @@ namespace PostProcess
                     {
                         startTime = ((BaseObsData)this._UsedData[i + 1]).EpochTime.Clone();
                         startIndex = i + 1;
-                        num = 0;
-                        continue;
                     }
+                    num = 0;
+                    continue;
                 }
                 num++;
             }
@@ -1045,6 +1045,7 @@ namespace PostProcess
 
                     //单位权中误差
                     pvv -= (U.Transpose() * dx)[0, 0];
+                    if (usedNum <= 3) return false;
                     pvv = Math.Sqrt(pvv / (usedNum - 3));
 
                     dxyz = NInv * pvv * pvv;
@@ -1313,6 +1314,7 @@ namespace PostProcess
                                     }
                                 }
 
+                                ambEnd[prn] = epochnum - continuousNum[prn] - 1;
                                 continuousNum[prn] = 1;
                                 brokenNum[prn] = 0;
                                 lastL1[prn, 0] = epochnum;
@@ -1322,7 +1324,6 @@ namespace PostProcess
                                 dDiL1 = 0;
                                 dDiL2 = 0;
 
-                                ambEnd[prn] = epochnum - continuousNum[prn] - 1;
                                 if (ambEnd[prn] - ambStart[prn] >= interval - 1 && ambEnd[prn] > -1 && ambStart[prn] > -1)
                                 {
                                     AmbiguityParm temp = new AmbiguityParm(prn, ambStart[prn], ambEnd[prn]);
@@ -1342,6 +1343,7 @@ namespace PostProcess
                                     }
                                 }
 
+                                ambEnd[prn] = epochnum - brokenNum[prn] - 1;
                                 continuousNum[prn] = 1;
                                 brokenNum[prn] = 0;
                                 lastL1[prn, 0] = epochnum;
@@ -1351,7 +1353,6 @@ namespace PostProcess
                                 dDiL1 = 0;
                                 dDiL2 = 0;
 
-                                ambEnd[prn] = epochnum - continuousNum[prn] - 1;
                                 if (ambEnd[prn] - ambStart[prn] >= interval - 1 && ambEnd[prn] > -1 && ambStart[prn] > -1)
                                 {
                                     AmbiguityParm temp = new AmbiguityParm(prn, ambStart[prn], ambEnd[prn]);
@@ -2102,7 +2103,7 @@ namespace PostProcess
                         }
                         amList.RemoveAt(maxIndex);
                         dAm = dAm.Submatrix(maxIndex, maxIndex);
-                        dAm = dAm.Submatrix(maxIndex + amNum / 2, maxIndex + amNum / 2);
+                        dAm = dAm.Submatrix(maxIndex + amList.Count, maxIndex + amList.Count);
                     }
                     else
                     {
@@ -2128,7 +2129,7 @@ namespace PostProcess
                                 }
                                 amList.RemoveAt(removeIndex);
                                 dAm = dAm.Submatrix(removeIndex, removeIndex);
-                                dAm = dAm.Submatrix(removeIndex + amNum / 2, removeIndex + amNum / 2);
+                                dAm = dAm.Submatrix(removeIndex + amList.Count, removeIndex + amList.Count);
                             }
                             else
                             {
@@ -2495,6 +2496,7 @@ namespace PostProcess
                     double dxNorm = Math.Sqrt(dx[0, 0] * dx[0, 0] + dx[1, 0] * dx[1, 0] + dx[2, 0] * dx[2, 0]);
 
                     pvv -= (U.Transpose() * dx)[0, 0];
+                    if (usedNum <= 3) return false;
                     pvv = Math.Sqrt(pvv / (usedNum - 3));
 
                     dxyz = NInv * pvv * pvv;

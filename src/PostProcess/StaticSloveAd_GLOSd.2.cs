@@ -169,15 +169,14 @@ namespace PostProcess
                     solvePeriods.Add(period);
 
                     // The next period starts on the following epoch. On the final epoch there is
-                    // no following epoch, so the count is not reset and the code falls through to
-                    // the increment.
+                    // no following epoch, and the count reset to 0 leaves no tail period.
                     if (i != observations.Count - 1)
                     {
                         StartTime = observations[i + 1].EpochTime.Clone();
                         StartIndex = i + 1;
-                        epochNumInPeriod = 0;
-                        continue;
                     }
+                    epochNumInPeriod = 0;
+                    continue;
                 }
                 epochNumInPeriod++;
 
@@ -406,6 +405,11 @@ namespace PostProcess
                 if (numold < refnum)
                 {
                     refnum = (int)(numold / 1.5);
+                }
+                // The reference must itself survive the MinSloveEpoch rejection below.
+                if (refnum < Staticline.SolveConfig.MinSloveEpoch)
+                {
+                    refnum = Staticline.SolveConfig.MinSloveEpoch;
                 }
                 refsateele = 0.0;
                 // The candidates are ordered by channel, and the search moves outward from the

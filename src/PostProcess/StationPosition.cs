@@ -70,8 +70,7 @@ namespace PostProcess
             }
             else
             {
-                // Comparing with any other type throws, rather than returning false.
-                throw new ArgumentOutOfRangeException("obj is not StationPosion!");
+                return false;
             }
         }
 
@@ -225,15 +224,14 @@ namespace PostProcess
         /// <returns></returns>
         public override bool Equals(object obj)
         {
-            // Stations are equal by name alone; a non-Station argument throws instead of returning
-            // false.
+            // Stations are equal by name alone; a non-Station argument returns false.
             if (obj is Station)
             {
                 return this.stationname.Equals(((Station)obj).stationname);
             }
             else
             {
-                throw new ArgumentOutOfRangeException("obj is not Station!");
+                return false;
             }
         }
 

@@ -65,7 +65,7 @@ namespace PostProcess
                     // In Lc mode the GLONASS pair starts at zero because it is recomputed per
                     // satellite from that satellite's channel frequencies.
                     coefL1_Ln = 0; coefL2_Ln = 0;
-                    coefL1_Lc = 2.4871683136169254; coefL2_Lc = -1.955833536264948;
+                    coefL1_Lc = 2.4871683136169254; coefL2_Lc = -1.9232363106605321;
                 }
 
                 // f1 and f2 scale the fixed ambiguities into the GPS Lc ambiguity term. Other
@@ -121,8 +121,8 @@ namespace PostProcess
                     //  SSQ   求解法方程系数矩阵
                     int ssqIndex = 3;
                     // ssqMat1, ssqMat2 and ssqMat3 accumulate the normal equations over all epochs
-                    // of the current stop point. They are solved when the first go epoch after the
-                    // stop is reached.
+                    // of the current stop point. They are solved when the stop ends at a go epoch
+                    // or at another stop.
                     Matrix ssqMat1 = new Matrix(ssqIndex, ssqIndex);
                     Matrix ssqMat2 = new Matrix(ssqIndex, 1);
                     Matrix ssqMat3 = new Matrix(ssqIndex, 1);
@@ -130,7 +130,7 @@ namespace PostProcess
                     String mkname = Dynamicline.MovObsfile.OFileHeader.MarkerName;
                     int index = 0;
                     // Stop index of the previous epoch, or -1 if it was a go epoch. A change from
-                    // a stop index to -1 marks the end of a stop period.
+                    // a stop index to -1 or to another stop index marks the end of a stop period.
                     int preindexObsXX = -1;
                     for (int epochIndex = 0; epochIndex < sdObsList.Count; epochIndex++)
                     {
@@ -641,13 +641,20 @@ namespace PostProcess
                             ssqTemp3 += (matA.Transpose() * matL);
                         }
 
-                        // A go epoch ends any stop period in progress, so that period is solved
-                        // before this epoch.
-                        if (inindex < 0)
+                        // A go epoch or a different stop ends any stop period in progress, so
+                        // that period is solved before this epoch.
                         {
                             //  STOP STOP STOP 
-                            if (preindexObsXX > -1)
+                            if (preindexObsXX > -1 && preindexObsXX != inindex)
                             {
+                                // On a change straight to another stop this epoch's residuals are
+                                // already in the stop sums; they belong to the new stop.
+                                if (inindex > -1)
+                                {
+                                    pEpoch -= sumvP;
+                                    pEpoch_Div -= sumvP_Div;
+                                    countn_Div -= countnReal;
+                                }
                                 OnePeriodResult onePdRes = new OnePeriodResult();
                                 Matrix dx = new Matrix();
                                 try
@@ -743,7 +750,16 @@ namespace PostProcess
                                 pEpoch = 0;
                                 pEpoch_Div = 0;
                                 countn_Div = 0;
+                                if (inindex > -1)
+                                {
+                                    pEpoch = sumvP;
+                                    pEpoch_Div = sumvP_Div;
+                                    countn_Div = countnReal;
+                                }
                             }
+                        }
+                        if (inindex < 0)
+                        {
                             //  GO GO GO GO GO
                             OneRTKResult rtkRes = new OneRTKResult();
                             Matrix invN = null;
@@ -819,8 +835,7 @@ namespace PostProcess
                         else
                         {
                             // A stop epoch only accumulates; its point is solved when the stop
-                            // ends at a go epoch. A stop still open when the data ends is never
-                            // solved into a period result.
+                            // ends, or after the loop when the data end inside it.
                             ssqMat1 += ssqTemp1;
                             ssqMat2 += ssqTemp2;
                             ssqMat3 += ssqTemp3;
@@ -828,6 +843,72 @@ namespace PostProcess
                         // Recorded after each processed epoch so the next epoch can tell whether a
                         // stop just ended.
                         preindexObsXX = inindex;
+                    }
+                    // A stop still open when the data end is solved here, as a stop is above.
+                    if (preindexObsXX > -1)
+                    {
+                        OnePeriodResult onePdRes = new OnePeriodResult();
+                        Matrix dx = new Matrix();
+                        try
+                        {
+                            Matrix invM = ssqMat1.InvertGaussJordan();
+                            dx = invM * ssqMat2;
+                            Parkpos[preindexObsXX].x += dx[0, 0];
+                            Parkpos[preindexObsXX].y += dx[1, 0];
+                            Parkpos[preindexObsXX].z += dx[2, 0];
+
+                            pEpoch_Div -= (ssqMat2.Transpose() * dx)[0, 0];
+                            pEpoch_Div = Math.Sqrt(pEpoch_Div / (countn_Div - ssqIndex));
+                            Qx = invM * pEpoch_Div * pEpoch_Div;
+
+                            pEpoch -= (ssqMat3.Transpose() * dx)[0, 0];
+                            pEpoch = Math.Sqrt(pEpoch / countn_Div);
+                            sump -= (ssqMat3.Transpose() * dx)[0, 0];
+                        }
+                        catch (Exception)
+                        {
+                            onePdRes.ResultCk = 1;
+                        }
+
+                        if (onePdRes.ResultCk != 1)
+                        {
+                            double aprioriRms = Dynamicline.SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
+                            double x2 = pEpoch_Div * pEpoch_Div / (aprioriRms * aprioriRms);
+                            if (sresult.Ratio > Dynamicline.SolveConfig.MinRatio && x2 < Dynamicline.SolveConfig.X2CheckCoef)
+                            {
+                                onePdRes.ResultCk = 3;
+                            }
+                            else
+                            {
+                                onePdRes.ResultCk = 2;
+                            }
+
+                            GeoPosition gpstest = Parkpos[preindexObsXX].ConvertToGeoPosition();
+                            Matrix invA = PositionTransform.GetXYZToxyHDiffMatrix(gpstest);
+                            sresult.DxyH = invA * Qx * invA.Transpose();
+
+                            onePdRes.StTime = stopAndGolist[preindexObsXX].starttime;
+                            onePdRes.EndTime = stopAndGolist[preindexObsXX].endtime;
+                            onePdRes.PtName = stopAndGolist[preindexObsXX].markername;
+                            onePdRes.SolveMode = SolvModeUsed;
+                            onePdRes.Status = 3;
+                            onePdRes.Ratio = (ushort)(sresult.Ratio * 10);
+                            onePdRes.Rms = (ushort)(pEpoch * 1000 * 10);
+                            onePdRes.Std_Hori = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[0, 0] + sresult.DxyH[1, 1])) * 1000 * 10);
+                            onePdRes.Std_Ver = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[2, 2])) * 1000 * 10);
+                            double nx = 0;
+                            double ny = 0;
+                            double nz = 0;
+                            Coord.BLHtoxyh(Dynamicline.ProDoc.ProInfo.myDatumPar,
+                                           Dynamicline.ProDoc.ProInfo.myTempPar, gpstest.b, gpstest.l, gpstest.h, ref nx, ref ny, ref nz);
+                            onePdRes.b = gpstest.b;
+                            onePdRes.l = gpstest.l;
+                            onePdRes.h = gpstest.h;
+                            onePdRes.N = (float)nx;
+                            onePdRes.E = (float)ny;
+                            onePdRes.U = (float)nz;
+                        }
+                        dres.PeriodResults.Add(onePdRes);
                     }
 
                     // The pass-wide RMS becomes the next estimate. The loop ends when it changes
