@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.IO;
 namespace Code
 {
-#if REPEATED_TYPES // structure_1021/structure_1023 are built from 01_Const.cs, Grid_Points_16 from Common.cs
+#if REPEATED_TYPES // structure_1021/structure_1023 are built from TransformationMessages.cs, Grid_Points_16 from Common.cs
     /// <summary>
     /// One decoded 1021 record: the source and target datum names, plus Helmert/Molodensky
     /// parameters scaled to the units applied during decoding.
