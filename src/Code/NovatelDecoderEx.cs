@@ -1303,7 +1303,7 @@ namespace Code
 
         }
         
-        // The receivers of the same family that ObsFile.2/.3 decode with this class also send
+        // The receivers of the same family that the ObsFile scanners decode with this class also send
         // Galileo and QZSS ephemerides; this decoder reads neither, so those flags stay false.
         public bool _bIs_1022Finished = false;
         public bool _bIs_1023Finished = false;

@@ -22,8 +22,6 @@ namespace PostProcess
         {
             const double gpsWaveL1 = 0.19029367279836487;
             const double gpsWaveL2 = 0.24421021342456825;
-            // Comment order: least obvious first. Each line is "line: text" and goes above that
-            // line.
             const double cmpWaveB1 = 0.19203948631027648;
             const double cmpWaveB2 = 0.2483493695843067;
             const double gloFreFactor = 2.4819481764e+18;

@@ -446,12 +446,5 @@ namespace PostProcess
                 ambiguityParams.AddRange(aAmbiguityParms);
             }
         }
-
-        // declared once, in StaticSloveAd_GLOSd.5.cs
-        //private struct CandidateSample
-        //{
-        //    public int Index;
-        //    public double Value;
-        //}
     }
 }
