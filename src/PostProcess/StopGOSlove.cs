@@ -455,7 +455,7 @@ namespace PostProcess
         /// </summary>
         /// <param name="sdould"></param>
         /// <returns></returns>
-        private bool RuRstZcAG(string shortName, SdObsData sdould, double deltaH, ref SpatialPosition myApproximatePosition, out OneEpochResult epochResult)
+        private bool SolveEpochByIteration(string shortName, SdObsData sdould, double deltaH, ref SpatialPosition myApproximatePosition, out OneEpochResult epochResult)
         {
             double[] DBH = null;
             double xcczd1 = 0;
