@@ -132,6 +132,106 @@ namespace PostProcess
                     // Stop index of the previous epoch, or -1 if it was a go epoch. A change from
                     // a stop index to -1 or to another stop index marks the end of a stop period.
                     int preindexObsXX = -1;
+                    // Closes a stop: solves its point, adds its period result and clears the stop
+                    // accumulators. Called when the next epoch leaves the stop and when the data end.
+                    void CloseStop(int stop, StaticSloveFixedResult fixedResult)
+                    {
+                        OnePeriodResult onePdRes = new OnePeriodResult();
+                        Matrix dx = new Matrix();
+                        try
+                        {
+                            // Solves the stop point from the normal equations of all its
+                            // epochs. A singular matrix throws, and the period is then
+                            // recorded with ResultCk = 1.
+                            Matrix invM = ssqMat1.InvertGaussJordan();
+                            dx = invM * ssqMat2;
+                            Parkpos[stop].x += dx[0, 0];
+                            Parkpos[stop].y += dx[1, 0];
+                            Parkpos[stop].z += dx[2, 0];
+
+                            // Weighted residual sum after adjustment, vᵀPv = lᵀPl − bᵀdx.
+                            // Divided by redundancy n − 3 this gives the unit-weight
+                            // sigma. For example, 20 observations with a sum of 0.0017
+                            // give sqrt(0.0017/17) = 0.01 m.
+                            pEpoch_Div -= (ssqMat2.Transpose() * dx)[0, 0];
+                            // If the period has 3 or fewer accepted observations the
+                            // divisor is zero or negative, and the sigma becomes infinite
+                            // or NaN.
+                            pEpoch_Div = Math.Sqrt(pEpoch_Div / (countn_Div - ssqIndex));
+                            Qx = invM * pEpoch_Div * pEpoch_Div;
+
+                            pEpoch -= (ssqMat3.Transpose() * dx)[0, 0];
+                            pEpoch = Math.Sqrt(pEpoch / countn_Div);
+                            // The pass-wide sum is reduced by the same correction, so the
+                            // convergence RMS reflects adjusted residuals.
+                            sump -= (ssqMat3.Transpose() * dx)[0, 0];
+                        }
+                        catch (Exception)
+                        {
+                            onePdRes.ResultCk = 1;
+                        }
+
+                        if (onePdRes.ResultCk != 1)
+                        {
+                            // The a-priori sigma of a double difference is phase std ×
+                            // wavelength × 2 × the coefficient norm. The factor 2 covers
+                            // the double differencing. The variance ratio to this sigma is
+                            // compared with X2CheckCoef.
+                            double aprioriRms = Dynamicline.SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
+                            double x2 = pEpoch_Div * pEpoch_Div / (aprioriRms * aprioriRms);
+                            // A stop point is graded 3 only if the ambiguity ratio also
+                            // passes; go epochs below use the variance test alone.
+                            if (fixedResult.Ratio > Dynamicline.SolveConfig.MinRatio && x2 < Dynamicline.SolveConfig.X2CheckCoef)
+                            {
+                                onePdRes.ResultCk = 3;
+                            }
+                            else
+                            {
+                                onePdRes.ResultCk = 2;
+                            }
+
+                            GeoPosition gpstest = Parkpos[stop].ConvertToGeoPosition();
+                            Matrix invA = PositionTransform.GetXYZToxyHDiffMatrix(gpstest);
+                            // The XYZ covariance is rotated to local horizontal and
+                            // vertical, giving the standard deviations below.
+                            fixedResult.DxyH = invA * Qx * invA.Transpose();
+
+                            onePdRes.StTime = stopAndGolist[stop].starttime;
+                            onePdRes.EndTime = stopAndGolist[stop].endtime;
+                            onePdRes.PtName = stopAndGolist[stop].markername;
+                            onePdRes.SolveMode = SolvModeUsed;
+                            onePdRes.Status = 3;
+                            // Ratio, RMS and std values are stored as scaled ushorts:
+                            // ratio ×10, metres ×10000. An RMS of 0.0123 m is stored as
+                            // 123. Values above 6.5535 m wrap on the cast.
+                            onePdRes.Ratio = (ushort)(fixedResult.Ratio * 10);
+                            onePdRes.Rms = (ushort)(pEpoch * 1000 * 10);
+                            onePdRes.Std_Hori = (ushort)(Math.Sqrt(Math.Abs(fixedResult.DxyH[0, 0] + fixedResult.DxyH[1, 1])) * 1000 * 10);
+                            onePdRes.Std_Ver = (ushort)(Math.Sqrt(Math.Abs(fixedResult.DxyH[2, 2])) * 1000 * 10);
+                            double nx = 0;
+                            double ny = 0;
+                            double nz = 0;
+                            // Converts latitude, longitude and height to project grid
+                            // N/E/U using the project datum and transformation parameters.
+                            Coord.BLHtoxyh(Dynamicline.ProDoc.ProInfo.myDatumPar,
+                                           Dynamicline.ProDoc.ProInfo.myTempPar, gpstest.b, gpstest.l, gpstest.h, ref nx, ref ny, ref nz);
+                            onePdRes.b = gpstest.b;
+                            onePdRes.l = gpstest.l;
+                            onePdRes.h = gpstest.h;
+                            onePdRes.N = (float)nx;
+                            onePdRes.E = (float)ny;
+                            onePdRes.U = (float)nz;
+                        }
+                        dres.PeriodResults.Add(onePdRes);
+                        // The stop accumulators are cleared so the next stop period starts
+                        // fresh.
+                        ssqMat1 = new Matrix(ssqIndex, ssqIndex);
+                        ssqMat2 = new Matrix(ssqIndex, 1);
+                        ssqMat3 = new Matrix(ssqIndex, 1);
+                        pEpoch = 0;
+                        pEpoch_Div = 0;
+                        countn_Div = 0;
+                    }
                     for (int epochIndex = 0; epochIndex < sdObsList.Count; epochIndex++)
                     {
                         sumvP = 0;
@@ -655,101 +755,7 @@ namespace PostProcess
                                     pEpoch_Div -= sumvP_Div;
                                     countn_Div -= countnReal;
                                 }
-                                OnePeriodResult onePdRes = new OnePeriodResult();
-                                Matrix dx = new Matrix();
-                                try
-                                {
-                                    // Solves the stop point from the normal equations of all its
-                                    // epochs. A singular matrix throws, and the period is then
-                                    // recorded with ResultCk = 1.
-                                    Matrix invM = ssqMat1.InvertGaussJordan();
-                                    dx = invM * ssqMat2;
-                                    Parkpos[preindexObsXX].x += dx[0, 0];
-                                    Parkpos[preindexObsXX].y += dx[1, 0];
-                                    Parkpos[preindexObsXX].z += dx[2, 0];
-
-                                    // Weighted residual sum after adjustment, vᵀPv = lᵀPl − bᵀdx.
-                                    // Divided by redundancy n − 3 this gives the unit-weight
-                                    // sigma. For example, 20 observations with a sum of 0.0017
-                                    // give sqrt(0.0017/17) = 0.01 m.
-                                    pEpoch_Div -= (ssqMat2.Transpose() * dx)[0, 0];
-                                    // If the period has 3 or fewer accepted observations the
-                                    // divisor is zero or negative, and the sigma becomes infinite
-                                    // or NaN.
-                                    pEpoch_Div = Math.Sqrt(pEpoch_Div / (countn_Div - ssqIndex));
-                                    Qx = invM * pEpoch_Div * pEpoch_Div;
-
-                                    pEpoch -= (ssqMat3.Transpose() * dx)[0, 0];
-                                    pEpoch = Math.Sqrt(pEpoch / countn_Div);
-                                    // The pass-wide sum is reduced by the same correction, so the
-                                    // convergence RMS reflects adjusted residuals.
-                                    sump -= (ssqMat3.Transpose() * dx)[0, 0];
-                                }
-                                catch (Exception)
-                                {
-                                    onePdRes.ResultCk = 1;
-                                }
-
-                                if (onePdRes.ResultCk != 1)
-                                {
-                                    // The a-priori sigma of a double difference is phase std ×
-                                    // wavelength × 2 × the coefficient norm. The factor 2 covers
-                                    // the double differencing. The variance ratio to this sigma is
-                                    // compared with X2CheckCoef.
-                                    double aprioriRms = Dynamicline.SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
-                                    double x2 = pEpoch_Div * pEpoch_Div / (aprioriRms * aprioriRms);
-                                    // A stop point is graded 3 only if the ambiguity ratio also
-                                    // passes; go epochs below use the variance test alone.
-                                    if (sresult.Ratio > Dynamicline.SolveConfig.MinRatio && x2 < Dynamicline.SolveConfig.X2CheckCoef)
-                                    {
-                                        onePdRes.ResultCk = 3;
-                                    }
-                                    else
-                                    {
-                                        onePdRes.ResultCk = 2;
-                                    }
-
-                                    GeoPosition gpstest = Parkpos[preindexObsXX].ConvertToGeoPosition();
-                                    Matrix invA = PositionTransform.GetXYZToxyHDiffMatrix(gpstest);
-                                    // The XYZ covariance is rotated to local horizontal and
-                                    // vertical, giving the standard deviations below.
-                                    sresult.DxyH = invA * Qx * invA.Transpose();
-
-                                    onePdRes.StTime = stopAndGolist[preindexObsXX].starttime;
-                                    onePdRes.EndTime = stopAndGolist[preindexObsXX].endtime;
-                                    onePdRes.PtName = stopAndGolist[preindexObsXX].markername;
-                                    onePdRes.SolveMode = SolvModeUsed;
-                                    onePdRes.Status = 3;
-                                    // Ratio, RMS and std values are stored as scaled ushorts:
-                                    // ratio ×10, metres ×10000. An RMS of 0.0123 m is stored as
-                                    // 123. Values above 6.5535 m wrap on the cast.
-                                    onePdRes.Ratio = (ushort)(sresult.Ratio * 10);
-                                    onePdRes.Rms = (ushort)(pEpoch * 1000 * 10);
-                                    onePdRes.Std_Hori = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[0, 0] + sresult.DxyH[1, 1])) * 1000 * 10);
-                                    onePdRes.Std_Ver = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[2, 2])) * 1000 * 10);
-                                    double nx = 0;
-                                    double ny = 0;
-                                    double nz = 0;
-                                    // Converts latitude, longitude and height to project grid
-                                    // N/E/U using the project datum and transformation parameters.
-                                    Coord.BLHtoxyh(Dynamicline.ProDoc.ProInfo.myDatumPar,
-                                                   Dynamicline.ProDoc.ProInfo.myTempPar, gpstest.b, gpstest.l, gpstest.h, ref nx, ref ny, ref nz);
-                                    onePdRes.b = gpstest.b;
-                                    onePdRes.l = gpstest.l;
-                                    onePdRes.h = gpstest.h;
-                                    onePdRes.N = (float)nx;
-                                    onePdRes.E = (float)ny;
-                                    onePdRes.U = (float)nz;
-                                }
-                                dres.PeriodResults.Add(onePdRes);
-                                // The stop accumulators are cleared so the next stop period starts
-                                // fresh.
-                                ssqMat1 = new Matrix(ssqIndex, ssqIndex);
-                                ssqMat2 = new Matrix(ssqIndex, 1);
-                                ssqMat3 = new Matrix(ssqIndex, 1);
-                                pEpoch = 0;
-                                pEpoch_Div = 0;
-                                countn_Div = 0;
+                                CloseStop(preindexObsXX, sresult);
                                 if (inindex > -1)
                                 {
                                     pEpoch = sumvP;
@@ -847,68 +853,7 @@ namespace PostProcess
                     // A stop still open when the data end is solved here, as a stop is above.
                     if (preindexObsXX > -1)
                     {
-                        OnePeriodResult onePdRes = new OnePeriodResult();
-                        Matrix dx = new Matrix();
-                        try
-                        {
-                            Matrix invM = ssqMat1.InvertGaussJordan();
-                            dx = invM * ssqMat2;
-                            Parkpos[preindexObsXX].x += dx[0, 0];
-                            Parkpos[preindexObsXX].y += dx[1, 0];
-                            Parkpos[preindexObsXX].z += dx[2, 0];
-
-                            pEpoch_Div -= (ssqMat2.Transpose() * dx)[0, 0];
-                            pEpoch_Div = Math.Sqrt(pEpoch_Div / (countn_Div - ssqIndex));
-                            Qx = invM * pEpoch_Div * pEpoch_Div;
-
-                            pEpoch -= (ssqMat3.Transpose() * dx)[0, 0];
-                            pEpoch = Math.Sqrt(pEpoch / countn_Div);
-                            sump -= (ssqMat3.Transpose() * dx)[0, 0];
-                        }
-                        catch (Exception)
-                        {
-                            onePdRes.ResultCk = 1;
-                        }
-
-                        if (onePdRes.ResultCk != 1)
-                        {
-                            double aprioriRms = Dynamicline.SolveConfig.PhaseStd * wlen_L1L2 * 2 * Math.Sqrt((coefL1 * coefL1 + coefL2 * coefL2));
-                            double x2 = pEpoch_Div * pEpoch_Div / (aprioriRms * aprioriRms);
-                            if (sresult.Ratio > Dynamicline.SolveConfig.MinRatio && x2 < Dynamicline.SolveConfig.X2CheckCoef)
-                            {
-                                onePdRes.ResultCk = 3;
-                            }
-                            else
-                            {
-                                onePdRes.ResultCk = 2;
-                            }
-
-                            GeoPosition gpstest = Parkpos[preindexObsXX].ConvertToGeoPosition();
-                            Matrix invA = PositionTransform.GetXYZToxyHDiffMatrix(gpstest);
-                            sresult.DxyH = invA * Qx * invA.Transpose();
-
-                            onePdRes.StTime = stopAndGolist[preindexObsXX].starttime;
-                            onePdRes.EndTime = stopAndGolist[preindexObsXX].endtime;
-                            onePdRes.PtName = stopAndGolist[preindexObsXX].markername;
-                            onePdRes.SolveMode = SolvModeUsed;
-                            onePdRes.Status = 3;
-                            onePdRes.Ratio = (ushort)(sresult.Ratio * 10);
-                            onePdRes.Rms = (ushort)(pEpoch * 1000 * 10);
-                            onePdRes.Std_Hori = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[0, 0] + sresult.DxyH[1, 1])) * 1000 * 10);
-                            onePdRes.Std_Ver = (ushort)(Math.Sqrt(Math.Abs(sresult.DxyH[2, 2])) * 1000 * 10);
-                            double nx = 0;
-                            double ny = 0;
-                            double nz = 0;
-                            Coord.BLHtoxyh(Dynamicline.ProDoc.ProInfo.myDatumPar,
-                                           Dynamicline.ProDoc.ProInfo.myTempPar, gpstest.b, gpstest.l, gpstest.h, ref nx, ref ny, ref nz);
-                            onePdRes.b = gpstest.b;
-                            onePdRes.l = gpstest.l;
-                            onePdRes.h = gpstest.h;
-                            onePdRes.N = (float)nx;
-                            onePdRes.E = (float)ny;
-                            onePdRes.U = (float)nz;
-                        }
-                        dres.PeriodResults.Add(onePdRes);
+                        CloseStop(preindexObsXX, sresult);
                     }
 
                     // The pass-wide RMS becomes the next estimate. The loop ends when it changes

@@ -169,6 +169,31 @@ namespace PostProcess
                 // Line 163 updates it at each stop epoch.
                 double HeightTrueAnti = Dynamicline.MovObsfile.OFileHeader.trueAntiHeight;
                 int stopIndex_saved = -1;
+                // Reduces the block accumulated for one stop into ZAm/ZMTotal, keyed by its stop
+                // index. If the reduction throws, the block is dropped: it adds nothing to ZAm and
+                // gets no saLinear entry, so its position is not corrected in this pass. The
+                // accumulators are reset after a flush so that the next stop starts from zero and
+                // does not carry the previous stop's normals.
+                void FlushStop(int stop)
+                {
+                    Algorithm.Matrix tempDet = null;
+                    Algorithm.Matrix tempDet2 = null;
+                    Algorithm.Matrix ZAmTemp = null;
+                    Algorithm.Matrix ZMTotalTemp = null;
+                    try
+                    {
+                        this.FANMatrix(DAm, MB, 3, out tempDet, out tempDet2, out ZAmTemp, out ZMTotalTemp);
+                        ZAm += tempDet;
+                        ZMTotal += tempDet2;
+                        saLinear.Add(stop, new Algorithm.Matrix[3] { ZAmTemp, ZMTotalTemp, MTotal });
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    DAm = new Algorithm.Matrix(Numers, Numers);
+                    MB = new Algorithm.Matrix(Numers, 1);
+                    MTotal = new Algorithm.Matrix(Numers, 1);
+                }
                 //站基线
                 for (int epn = 0; epn < sdObsList.Count; ++epn)
                 {
@@ -736,28 +761,10 @@ namespace PostProcess
                         Algorithm.Matrix ZMTotalTemp = null;
                         // stopIndex_saved holds the previous epoch's stop index. Being > -1 here
                         // means the epoch just before this moving one belonged to a stop, so that
-                        // stop's accumulated block is flushed now and keyed by its stop index.
+                        // stop's accumulated block is flushed now.
                         if (stopIndex_saved > -1)
                         {
-                            try
-                            {
-                                // If the reduction throws, the block is dropped: it adds nothing
-                                // to ZAm and gets no saLinear entry, so its position is not
-                                // corrected in this pass.
-                                this.FANMatrix(DAm, MB, 3, out tempDet, out tempDet2, out ZAmTemp, out ZMTotalTemp);
-                                ZAm += tempDet;
-                                ZMTotal += tempDet2;
-                                saLinear.Add(stopIndex_saved, new Algorithm.Matrix[3] { ZAmTemp, ZMTotalTemp, MTotal });
-                            }
-                            catch (Exception)
-                            {
-                            }
-
-                            // The accumulators are reset after a flush so that the next stop
-                            // starts from zero and does not carry the previous stop's normals.
-                            DAm = new Algorithm.Matrix(Numers, Numers);
-                            MB = new Algorithm.Matrix(Numers, 1);
-                            MTotal = new Algorithm.Matrix(Numers, 1);
+                            FlushStop(stopIndex_saved);
                         }
 
 
@@ -780,23 +787,7 @@ namespace PostProcess
                         // block is flushed first, as at a moving epoch.
                         if (stopIndex_saved > -1 && stopIndex_saved != stopIndex)
                         {
-                            Algorithm.Matrix tempDet = null;
-                            Algorithm.Matrix tempDet2 = null;
-                            Algorithm.Matrix ZAmTemp = null;
-                            Algorithm.Matrix ZMTotalTemp = null;
-                            try
-                            {
-                                this.FANMatrix(DAm, MB, 3, out tempDet, out tempDet2, out ZAmTemp, out ZMTotalTemp);
-                                ZAm += tempDet;
-                                ZMTotal += tempDet2;
-                                saLinear.Add(stopIndex_saved, new Algorithm.Matrix[3] { ZAmTemp, ZMTotalTemp, MTotal });
-                            }
-                            catch (Exception)
-                            {
-                            }
-                            DAm = new Algorithm.Matrix(Numers, Numers);
-                            MB = new Algorithm.Matrix(Numers, 1);
-                            MTotal = new Algorithm.Matrix(Numers, 1);
+                            FlushStop(stopIndex_saved);
                         }
                         DAm = DAm + DAmOneEpoch;
                         MB = MB + MBOneEpoch;
@@ -808,20 +799,7 @@ namespace PostProcess
                 }
                 if (stopIndex_saved > -1)
                 {
-                    Algorithm.Matrix tempDet = null;
-                    Algorithm.Matrix tempDet2 = null;
-                    Algorithm.Matrix ZAmTemp = null;
-                    Algorithm.Matrix ZMTotalTemp = null;
-                    try
-                    {
-                        this.FANMatrix(DAm, MB, 3, out tempDet, out tempDet2, out ZAmTemp, out ZMTotalTemp);
-                        ZAm += tempDet;
-                        ZMTotal += tempDet2;
-                        saLinear.Add(stopIndex_saved, new Algorithm.Matrix[3] { ZAmTemp, ZMTotalTemp, MTotal });
-                    }
-                    catch (Exception)
-                    {
-                    }
+                    FlushStop(stopIndex_saved);
                 }
                 #endregion
                 #region 得到位置后计算模糊度
