@@ -1303,11 +1303,11 @@ namespace Code
                             GGA.w = z;
                             GGA.zls = dz0;
                             GGA.rundays = (int)totalDate;
-                            // The date comes from the local clock, not the message, so replayed
+                            // The date is today's Moscow date, not the message's, so replayed
                             // data gets today's date. Subtracting 10800 s converts tb from Moscow
                             // time (UTC+3) to UTC; a tb below 3 h moves the reference to the
                             // previous day.
-                            DateTime now = System.DateTime.Now;
+                            DateTime now = System.DateTime.UtcNow.AddHours(3);
                             DateTime utc = new DateTime(now.Year, now.Month, now.Day);
                             utc = utc.AddSeconds((long)(time - 10800));
                             GGA.referenceTime = new GPSData.GPStime(utc);

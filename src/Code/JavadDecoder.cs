@@ -377,6 +377,8 @@ namespace Code
                                         EpochObserv epoch = new EpochObserv();
                                         // The Observ instance is stored, and a new one, holding
                                         // the same time, is filled for the next epoch.
+                                        oneObserv.GpsObsevN = Array.FindAll(oneObserv.GpsObsevN, o => o.Prn != 0);
+                                        oneObserv.obsnum = oneObserv.GpsObsevN.Length;
                                         epoch.Gps = oneObserv;
                                         epoch.EpochTime = oneObserv.Gpstime;
                                         GNSSObservs.Add(epoch);
@@ -391,12 +393,12 @@ namespace Code
                                     {
                                         GpsObsev tmp = new GpsObsev();
                                         tmp.Prn = (int)data[j];
-                                        // Out-of-range PRNs are dropped, so the slot order is that
-                                        // of the remaining valid PRNs.
+                                        // An out-of-range PRN keeps its slot as PRN 0, so the
+                                        // values of the other satellites stay in theirs; it is
+                                        // dropped when the epoch is stored.
                                         if (tmp.Prn < 0 || tmp.Prn >= TotalSatNum)
                                         {
                                             tmp.Prn = 0;
-                                            continue;
                                         }
                                         newObsev.Add(tmp);
                                     }

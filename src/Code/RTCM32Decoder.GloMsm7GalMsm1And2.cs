@@ -612,8 +612,8 @@ namespace Code
                             if (Math.Abs((int)nFinePhaseRate[i, j]) == 16384)
                                 GALTime9 = 0;//时间转换                   
                             GPSData.Channel chTTT = GetGALCode(lists[j]);
-                            gal.C7 = GALTime9;
-                            gal.Ch7 = chTTT;
+                            gal.C8 = GALTime9;
+                            gal.Ch8 = chTTT;
                         }
                     }
                 }

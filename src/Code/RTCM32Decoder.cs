@@ -753,7 +753,7 @@ namespace Code
                 zls = num19,
                 rundays = (int)num26
             };
-            DateTime now = DateTime.Now;
+            DateTime now = DateTime.UtcNow.AddHours(3);
             if (this.softmode == 1)
             {
                 now = this.CurrentNavTime;

@@ -217,7 +217,7 @@ namespace Code
                             TrimbleData.countOfPage = 0x00;
                             return true;
                         }
-                        else if (TrimbleData.queueArray[4] == 0x06)
+                        else if (TrimbleData.queueArray[4] == 0x06 || TrimbleData.queueArray[4] == 0x11)
                         {
                             TrimbleData.totalPage = (TrimbleData.queueArray[5] & (0x0F));
                             TrimbleData.currentPage = ((TrimbleData.queueArray[5] & (0xF0)) >> 4);

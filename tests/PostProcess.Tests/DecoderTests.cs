@@ -77,6 +77,25 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void RTCM32Decoder_keeps_the_Galileo_MSM1_E5b_and_AltBOC_ranges_apart()
+        {
+            // A 1091 (Galileo MSM1) at TOW 482430 s for E12 with E5b I (14) and AltBOC I (18) cells: rough range
+            // 500 * 2^-10 ms, fine ranges 1000 and 2000 * 2^-24 ms; made as msm_GAL.GNS's 1097 (ProjectTests).
+            string hex = "D3001B443000730530C000000008000000000000000220006FA03E80FA0037FA9F";
+            byte[] frame = new byte[hex.Length / 2];
+            for (int i = 0; i < frame.Length; i++) frame[i] = Convert.ToByte(hex.Substring(2 * i, 2), 16);
+            var dec = new RTCM32Decoder(18);
+            dec.isReal = false;
+            dec.utcDataTime = new DateTime(2024, 3, 15);
+
+            dec.ParseByteArray(frame, 0, frame.Length);
+
+            GALObsev e12 = Assert.Single(Assert.Single(dec.GetGNSSEpochdatas_MSM1()).Gal.GALObsevN);
+            Assert.Equal((500 / 1024.0 + 1000 / 16777216.0) * 299792.458, e12.C7, 6);
+            Assert.Equal((500 / 1024.0 + 2000 / 16777216.0) * 299792.458, e12.C8, 6);
+        }
+
+        [Fact]
         public void CRTCM3Decode_rejects_a_frame_with_a_bad_CRC()
         {
             byte[] all = File.ReadAllBytes(TestData.File("r3_BASE.rtcm3"));
@@ -107,6 +126,64 @@ namespace PostProcess.Tests
             Assert.Single(blh);
             Assert.Equal(30.5 * Math.PI / 180, blh[0][0], 12);
             Assert.Equal(50.0, blh[0][2], 6);
+        }
+
+        [Fact]
+        public void TrimbleDecoder_queues_the_station_position_of_a_0x57_0x11_record()
+        {
+            var body = new List<byte> { 0x00, 0x57, 28, 0x11, 0x11, 0x01, 0x00 };
+            foreach (double v in new[] { 30.5 * Math.PI / 180, 114.3 * Math.PI / 180, 50.0 })
+            {
+                byte[] b = BitConverter.GetBytes(v);
+                Array.Reverse(b);
+                body.AddRange(b);
+            }
+            int sum = 0;
+            body.ForEach(b => sum += b);
+            var packet = new List<byte> { 0x02 };
+            packet.AddRange(body);
+            packet.Add((byte)sum);
+            packet.Add(0x03);
+            var dec = new TrimbleDecoder();
+
+            dec.ParseByteArray(packet.ToArray(), 0, packet.Count);
+
+            Assert.True(dec._bIs_POSBLHFinished);
+            double[] blh = Assert.Single(dec.GetStationBLH());
+            Assert.Equal(30.5 * Math.PI / 180, blh[0], 12);
+            Assert.Equal(50.0, blh[2], 6);
+        }
+
+        [Fact]
+        public void JavadDecoder_keeps_each_value_with_its_satellite_behind_an_unknown_one()
+        {
+            var stream = new List<byte>();
+            stream.AddRange(JavadMessage("SI", new byte[] { 70, 5, 7 }));
+            stream.AddRange(JavadMessage("GT", new byte[] { 0x00, 0x51, 0x25, 0x02, 0x00, 0x09 })); // 36000 s
+            var ranges = new List<byte>();
+            foreach (double t in new[] { 0.070, 0.071, 0.072 }) ranges.AddRange(BitConverter.GetBytes(t));
+            stream.AddRange(JavadMessage("RC", ranges.ToArray()));
+            stream.AddRange(JavadMessage("SI", new byte[] { 5 }));
+            stream.AddRange(new byte[16]);
+            var dec = new JavadDecoder();
+
+            dec.ParseByteArray(stream.ToArray(), 0, stream.Count);
+
+            Observ gps = Assert.Single(dec.GetGNSSEpochdatas()).Gps;
+            Assert.Equal(new[] { 5, 7 }, Array.ConvertAll(gps.GpsObsevN, o => o.Prn));
+            Assert.Equal(0.071 * 2.99792458e8, gps.GpsObsevN[0].C1, 3);
+            Assert.Equal(0.072 * 2.99792458e8, gps.GpsObsevN[1].C1, 3);
+        }
+
+        /// <summary>A GREIS message: id, 3 hex digits of length, body and its 8-bit checksum.</summary>
+        static byte[] JavadMessage(string id, byte[] payload)
+        {
+            var m = new List<byte>(System.Text.Encoding.ASCII.GetBytes(id + (payload.Length + 1).ToString("X3")));
+            m.AddRange(payload);
+            byte cs = 0;
+            foreach (byte b in m) cs = (byte)(((cs << 2) | (cs >> 6)) ^ b);
+            m.Add((byte)((cs << 2) | (cs >> 6)));
+            return m.ToArray();
         }
 
         /// <summary>
