@@ -646,6 +646,13 @@ namespace Code
                             k = header.geo_obstypelist.IndexOf(header.GetObsCode("L5", data.Gal.GALObsevN[i].Ch5));
                             if (k >= 0) dat[k] = data.Gal.GALObsevN[i].L5;
                         }
+                        if (data.Gal.GALObsevN[i].Ch6 != Channel.None)
+                        {
+                            k = header.geo_obstypelist.IndexOf(header.GetObsCode("C6", data.Gal.GALObsevN[i].Ch6));
+                            if (k >= 0) dat[k] = data.Gal.GALObsevN[i].C6;
+                            k = header.geo_obstypelist.IndexOf(header.GetObsCode("L6", data.Gal.GALObsevN[i].Ch6));
+                            if (k >= 0) dat[k] = data.Gal.GALObsevN[i].L6;
+                        }
                         if (data.Gal.GALObsevN[i].Ch7 != Channel.None)
                         {
                             k = header.geo_obstypelist.IndexOf(header.GetObsCode("C7", data.Gal.GALObsevN[i].Ch7));
@@ -661,9 +668,6 @@ namespace Code
                             if (k >= 0) dat[k] = data.Gal.GALObsevN[i].L8;
                         }
 
-                        // Inside this SNR block, the Ch6 case assigns pseudorange and phase codes
-                        // rather than S codes. As a result, those values appear only when
-                        // IsWriteSNR is set.
                         if (RinexBuilder.IsWriteSNR)
                         {
                             if (data.Gal.GALObsevN[i].Ch1 != Channel.None)
@@ -678,10 +682,8 @@ namespace Code
                             }
                             if (data.Gal.GALObsevN[i].Ch6 != Channel.None)
                             {
-                                k = header.geo_obstypelist.IndexOf(header.GetObsCode("C6", data.Gal.GALObsevN[i].Ch6));
-                                if (k >= 0) dat[k] = data.Gal.GALObsevN[i].C6;
-                                k = header.geo_obstypelist.IndexOf(header.GetObsCode("L6", data.Gal.GALObsevN[i].Ch6));
-                                if (k >= 0) dat[k] = data.Gal.GALObsevN[i].L6;
+                                k = header.geo_obstypelist.IndexOf(header.GetObsCode("S6", data.Gal.GALObsevN[i].Ch6));
+                                if (k >= 0) dat[k] = data.Gal.GALObsevN[i].S6;
                             }
                             if (data.Gal.GALObsevN[i].Ch7 != Channel.None)
                             {
@@ -695,8 +697,6 @@ namespace Code
                             }
                         }
 
-                        // Inside this Doppler block, the Ch6 case assigns an S6 code. Its value
-                        // therefore appears only when IsWriteDOP is set.
                         if (RinexBuilder.IsWriteDOP)
                         {
                             if (data.Gal.GALObsevN[i].Ch1 != Channel.None)
@@ -711,8 +711,8 @@ namespace Code
                             }
                             if (data.Gal.GALObsevN[i].Ch6 != Channel.None)
                             {
-                                k = header.geo_obstypelist.IndexOf(header.GetObsCode("S6", data.Gal.GALObsevN[i].Ch6));
-                                if (k >= 0) dat[k] = data.Gal.GALObsevN[i].S6;
+                                k = header.geo_obstypelist.IndexOf(header.GetObsCode("D6", data.Gal.GALObsevN[i].Ch6));
+                                if (k >= 0) dat[k] = data.Gal.GALObsevN[i].D6;
                             }
                             if (data.Gal.GALObsevN[i].Ch7 != Channel.None)
                             {
@@ -728,8 +728,7 @@ namespace Code
                     }
                     else
                     {
-                        // These are fixed Galileo "X" codes for bands 1, 5, 6, 7 and 8. The band 6
-                        // pseudorange is not among them.
+                        // These are fixed Galileo "X" codes for bands 1, 5, 6, 7 and 8.
                         if ((k = header.geo_obstypelist.IndexOf("C1X")) >= 0) dat[k] = data.Gal.GALObsevN[i].C1;
                         if ((k = header.geo_obstypelist.IndexOf("L1X")) >= 0) dat[k] = data.Gal.GALObsevN[i].L1;
                         if ((k = header.geo_obstypelist.IndexOf("S1X")) >= 0) dat[k] = data.Gal.GALObsevN[i].S1;
@@ -738,6 +737,7 @@ namespace Code
                         if ((k = header.geo_obstypelist.IndexOf("C5X")) >= 0) dat[k] = data.Gal.GALObsevN[i].C5;
                         if ((k = header.geo_obstypelist.IndexOf("S5X")) >= 0) dat[k] = data.Gal.GALObsevN[i].S5;
                         if ((k = header.geo_obstypelist.IndexOf("D5X")) >= 0) dat[k] = data.Gal.GALObsevN[i].D5;
+                        if ((k = header.geo_obstypelist.IndexOf("C6X")) >= 0) dat[k] = data.Gal.GALObsevN[i].C6;
                         if ((k = header.geo_obstypelist.IndexOf("L6X")) >= 0) dat[k] = data.Gal.GALObsevN[i].L6;
                         if ((k = header.geo_obstypelist.IndexOf("S6X")) >= 0) dat[k] = data.Gal.GALObsevN[i].S6;
                         if ((k = header.geo_obstypelist.IndexOf("D6X")) >= 0) dat[k] = data.Gal.GALObsevN[i].D6;

@@ -57,6 +57,41 @@ namespace PostProcess.Tests
             }
         }
 
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ConvertRinex_writes_each_Galileo_band_6_value_under_its_own_type(bool writeSNR)
+        {
+            List<NavData> gps;
+            List<EpochObserv> epochs = Epochs(out gps);
+            foreach (EpochObserv e in epochs)
+            {
+                e.Gal.GALObsevN = new[] { new GALObsev { Prn = 11, Ch1 = Channel.GAL_E1BC, C1 = 23000001.5, L1 = 120000001.25,
+                    Ch6 = Channel.GAL_E6BC, C6 = 23000002.5, L6 = 95000001.25, S6 = 45, D6 = -1234.5 } };
+                e.Gal.obsnum = 1;
+            }
+            string dir = TestData.NewTempDir();
+            RinexBuilder.IsWriteSNR = writeSNR;
+            try
+            {
+                Assert.Equal(1, ExternalFun.ConvertRinex("BASE0750.GNS", "BASE", "", "", "", 0, 18, new[] { 0.5, 2.0, 50 },
+                    epochs.ToArray(), gps.ToArray(), new GLONav[0], new CMPNav[0], new GALNav[0], dir));
+            }
+            finally
+            {
+                RinexBuilder.IsWriteSNR = true;
+            }
+
+            string[] lines = File.ReadAllLines(Directory.GetFiles(dir, "*O.RNX")[0]);
+            string[] types = Array.Find(lines, l => l.StartsWith("E") && l.Contains("SYS / # / OBS TYPES")).Substring(7, 53).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string sat = Array.Find(lines, l => l.StartsWith("E11"));
+            Func<string, string> value = t => sat.Substring(3 + 16 * Array.IndexOf(types, t), 14).Trim();
+            Assert.Equal("23000002.500", value("C6X"));
+            Assert.Equal("95000001.250", value("L6X"));
+            Assert.Equal("-1234.500", value("D6X"));
+            Assert.Equal(writeSNR ? "45.000" : "", value("S6X"));
+        }
+
         [Fact]
         public void ConvertRinex_refuses_too_few_epochs_and_a_missing_folder()
         {
