@@ -649,27 +649,27 @@ namespace PostProcess
                         {
 
                             byte[] bSCP = new byte[0];
-                            OneRTKResult one = res.GoResults[i];
+                            OnePeriodResult one = res.PeriodResults[i];
 
                             //解算类型
                             bSCP = BitConverter.GetBytes(ConvertSolveStatus(one.Status));
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //年月日
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Year);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Year);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Month);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Month);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Day);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Day);
                             f.Write(bSCP, 0, bSCP.Length);
 
 
                             //时分秒
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Hour);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Hour);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Minute);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Minute);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Second);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Second);
                             f.Write(bSCP, 0, bSCP.Length);
 
 
@@ -682,11 +682,11 @@ namespace PostProcess
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //PDOP
-                            bSCP = BitConverter.GetBytes(one.Dop);
+                            bSCP = BitConverter.GetBytes((ushort)(0.04 * 1000));
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //卫星数目
-                            bSCP = BitConverter.GetBytes((short)one.SateNum);
+                            bSCP = BitConverter.GetBytes((short)8);
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //Std
@@ -764,27 +764,27 @@ namespace PostProcess
                         {
 
                             byte[] bSCP = new byte[0];
-                            OneRTKResult one = res.GoResults[i];
+                            OnePeriodResult one = res.PeriodResults[i];
 
                             //解算类型
                             bSCP = BitConverter.GetBytes(ConvertSolveStatus(one.Status));
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //年月日
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Year);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Year);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Month);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Month);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Day);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Day);
                             f.Write(bSCP, 0, bSCP.Length);
 
 
                             //时分秒
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Hour);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Hour);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Minute);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Minute);
                             f.Write(bSCP, 0, bSCP.Length);
-                            bSCP = BitConverter.GetBytes(one.Gt.datetime.Second);
+                            bSCP = BitConverter.GetBytes(one.StTime.datetime.Second);
                             f.Write(bSCP, 0, bSCP.Length);
 
 
@@ -797,11 +797,11 @@ namespace PostProcess
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //PDOP
-                            bSCP = BitConverter.GetBytes(one.Dop);
+                            bSCP = BitConverter.GetBytes((ushort)(0.04 * 1000));
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //卫星数目
-                            bSCP = BitConverter.GetBytes((short)(one.SateNum));
+                            bSCP = BitConverter.GetBytes((short)8);
                             f.Write(bSCP, 0, bSCP.Length);
 
                             //Std
