@@ -795,9 +795,9 @@ namespace PostProcess
 
             SBLProcess.GetProcessPeriodData(StartTow, StartSecond, EndTow, EndSecond, StartIndex, EndIndex, SdEpochNum, RefsatG, RefsatR, RefsatC, RefsatE);
 
-            StaticSolvePeriod period = new StaticSolvePeriod();
             for (i = 0; i < ProPeriodNum; i++)
             {
+                StaticSolvePeriod period = new StaticSolvePeriod();
                 period.StartTime.Week = StartTow[i];
                 period.StartTime.Second = StartSecond[i];
                 period.EndTime.Week = EndTow[i];
