@@ -615,10 +615,7 @@ namespace PostProcess
                             wkpL2 = GetCombinedIoef(0, 1, cfreqGLO1, cfreqGLO2);
 
                             this.sdObsDatas[i].GetPhaseModSdf(wkpL2, refsatglo, RefSite_Pos, pos0, out vsglo0, out nsglo0);
-                            // The GLONASS L2 reference ionospheric correction here passes the L1
-                            // wavelength twice, while the per-satellite call below passes L1 and
-                            // L2.
-                            nl1l2 = AntennaHeightCorrection(0, 1, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO1, sdObsDatas[i].AEle[refsatglo], sdObsDatas[i].BEle[refsatglo]);
+                            nl1l2 = AntennaHeightCorrection(0, 1, 2.99792458e8 / cfreqGLO1, 2.99792458e8 / cfreqGLO2, sdObsDatas[i].AEle[refsatglo], sdObsDatas[i].BEle[refsatglo]);
                             nsglo0 -= nl1l2;
 
                             lmdRefGlo = GetCombinedWavelength(0, 1, cfreqGLO1, cfreqGLO2);

@@ -34,8 +34,8 @@ namespace PostProcess
             double[,] DualPhaseResi = new double[103, 5];
             // 各卫星上一历元的L2单差相位残差：[历元, 系数x, 系数y, 系数z, 残差]
             double[,] DualPhaseResi_ = new double[103, 5];
-            // Scale for the prior weight and the output ratio: configured phase std times the GPS
-            // L1 wavelength times 2·√2. The factor 2 comes from single then epoch differencing,
+            // Std of a triple difference, whose square scales the prior weight, and the output
+            // ratio: configured phase std times the GPS L1 wavelength times 2·√2. The factor 2 comes from single then epoch differencing,
             // each doubling the variance. Example: std 0.01 cycles gives about 0.00538 m.
             double waveL1 = Staticline.SolveConfig.PhaseStd * gpsWaveL1 * 2 * Math.Sqrt(2);
             // Working copy of the rover position, refined by each iteration. The rover field is
@@ -458,7 +458,7 @@ namespace PostProcess
                     //如果有先验值则引入先验方差阵
                     if (IsQuickMode && DgpsPosition != null && DgpsCovariance != null && DgpsCovariance.Columns == 3 && DgpsCovariance.Rows == 3)
                     {
-                        Matrix PP = DgpsCovariance.InvertGaussJordan() * waveL1;
+                        Matrix PP = DgpsCovariance.InvertGaussJordan() * (waveL1 * waveL1);
                         Matrix LL = new Matrix(3, 1);
                         LL[0, 0] = DgpsPosition.x - adjustP.x;
                         LL[1, 0] = DgpsPosition.y - adjustP.y;

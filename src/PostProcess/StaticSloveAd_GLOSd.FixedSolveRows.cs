@@ -451,8 +451,8 @@ namespace PostProcess
 
                     if (observations[Dindex].prnForSolve.Contains(RefprnCom))
                     {
-                        // 1.7032461936225223 equals (f1/f2)^2 for the BeiDou frequencies used
-                        // here, i.e. (1561.098/1207.14)^2.
+                        // 1.7032461936225223 equals (1575.42/1207.14)^2: the B2 ionosphere on the
+                        // GPS L1 scale of GetCombinedIoef.
                         double WCombinedLoef = 1.7032461936225223;
                         observations[Dindex].GetPhaseModSdf(WCombinedLoef, RefprnCom, basePosition, del, out startRefCom, out WideStartRefCom);
                         cdelay = ComputeAntennaCorrection(0, 1, CL1Waveleth, CL2Waveleth, observations[Dindex].AEle[RefprnCom], observations[Dindex].BEle[RefprnCom]);

@@ -88,15 +88,16 @@ namespace PostProcess
                         }
                     }
                     while (!flag);
-                    // MinSloveEpoch minus 1 surviving epochs are enough. Otherwise RefSdAM1 keeps
-                    // its prior value.
+                    // MinSloveEpoch minus 1 surviving epochs are enough. Otherwise the arc is
+                    // dropped from mTotProResultList.
                     if (euro.Count >= (this.Dynamicline.SolveConfig.MinSloveEpoch - 1))
                     {
                         this.mTotProResultList[i].RefSdAM1 = Math.Round(num11);
                     }
                     else
                     {
-                        euro.RemoveAt(i);
+                        this.mTotProResultList.RemoveAt(i);
+                        continue;
                     }
                     // The L2 estimate repeats the same rejection independently, so the L1 and L2
                     // results may be based on different numbers of epochs.
@@ -133,7 +134,7 @@ namespace PostProcess
                     }
                     else
                     {
-                        list3.RemoveAt(i);
+                        this.mTotProResultList.RemoveAt(i);
                     }
                 }
             }

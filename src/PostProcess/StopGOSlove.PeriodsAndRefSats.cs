@@ -34,7 +34,7 @@ namespace PostProcess
                 }
                 else if (mode == StaticSloveMode.L2)
                 {
-                    sdObsList[n].prnForSolve = new List<int>(sdObsList[n].prnForL1AboveCutAngle);
+                    sdObsList[n].prnForSolve = new List<int>(sdObsList[n].prnForL2AboveCutAngle);
                 }
                 else
                 {

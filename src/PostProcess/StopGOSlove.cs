@@ -603,7 +603,7 @@ namespace PostProcess
                         PhR[0] = DBH[0] - phm2[0];
                         PhR[1] = DBH[1] - phm2[1];
                         PhR[2] = DBH[2] - phm2[2];
-                        ioned = ((sdould.CM[pI] - xcczd1) - (sdould.CM[prnI0] - deh1));
+                        ioned = ((sdould.CM[pI] - xcczd1) - (sdould.CM[prnIj0] - deh2));
                     }
                     else if (pI > 67 && isWL2 == true)
                     {
@@ -613,7 +613,7 @@ namespace PostProcess
                         PhR[0] = DBH[0] - phm3[0];
                         PhR[1] = DBH[1] - phm3[1];
                         PhR[2] = DBH[2] - phm3[2];
-                        ioned = ((sdould.CM[pI] - xcczd1) - (sdould.CM[prnI0] - deh1));
+                        ioned = ((sdould.CM[pI] - xcczd1) - (sdould.CM[prnIk0] - deh3));
                     }
                     else
                     {
