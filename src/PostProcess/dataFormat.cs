@@ -254,9 +254,11 @@ namespace PostProcess
             {
                 onestr = sr.ReadLine();
             } while (onestr.Contains("Q  ns") == false);
-            // Two reads follow, so parsing starts on the second line after the header.
-            onestr = sr.ReadLine();
-            onestr = sr.ReadLine();
+            // Comment lines after the header are skipped, so parsing starts on the first data line.
+            do
+            {
+                onestr = sr.ReadLine();
+            } while (onestr.StartsWith("%"));
             while (true)
             {
                 onePos onepos = new onePos();
@@ -347,8 +349,10 @@ namespace PostProcess
             {
                 onestr = sr.ReadLine();
             } while (onestr.Contains("ns  nf") == false);
-            onestr = sr.ReadLine();
-            onestr = sr.ReadLine();
+            do
+            {
+                onestr = sr.ReadLine();
+            } while (onestr.StartsWith("%"));
             while (true)
             {
                 onePos onepos = new onePos();
@@ -454,9 +458,8 @@ namespace PostProcess
                         int ii = 0, jj = 0;
                         string newstr;
                         newstr = onestr.Substring(ipos, onestr.Length - ipos);
-                        // Empty fields are removed by the split, so the fixed indices below assume
-                        // every GGA field up to 13 is filled.
-                        strarr = newstr.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToArray();
+                        // Empty fields are kept by the split, so each field stays at its GGA index.
+                        strarr = newstr.Split(new char[] { ',' }, StringSplitOptions.None).ToArray();
                         if (strarr[1] != null)
                         {
                             // The time field is hhmmss.sss. "235959.500" gives 23, 59 and 59.5.

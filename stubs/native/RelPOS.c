@@ -290,7 +290,7 @@ static int runrtk(void)
     return ok;
 }
 
-/* rnx2rtkp's .pos, with one line after the "Q  ns" column header, which ReadPosFile skips */
+/* rnx2rtkp's .pos without its blank lines */
 static int writeresult(const char *pos, const char *out)
 {
     char line[1024];
@@ -302,8 +302,7 @@ static int writeresult(const char *pos, const char *out)
     while (fgets(line, sizeof(line), in)) {
         if (line[0] == '\n' || line[0] == '\r') continue;
         fputs(line, fp);
-        if (line[0] == '%' && strstr(line, "Q  ns")) fputs("%\n", fp);
-        else if (line[0] != '%') n++;
+        if (line[0] != '%') n++;
     }
     fclose(in);
     if (fclose(fp) != 0) n = 0;

@@ -68,9 +68,27 @@ namespace PostProcess.Tests
 
             string gga = Path.ChangeExtension(path, ".gga");
             Assert.StartsWith("$GPGGA,105942.000,4506.971995,N,00736.845997,E,4,08,", File.ReadAllLines(gga)[0]);
-            onePos back = Assert.Single(dataFormat.ReadGGAFile(gga, p.Time).Data);
-            Assert.Equal(45 + 6.971995 / 60, back.Lat, 9);
-            Assert.Equal(7 + 36.845997 / 60, back.Lon, 9);
+            // a receiver's line with a blank HDOP field follows
+            File.AppendAllText(gga, "$GPGGA,105943.000,4506.971995,N,00736.845997,E,1,08,,250.500,M,47.000,M,,*70\r\n", System.Text.Encoding.Unicode);
+            List<onePos> back = dataFormat.ReadGGAFile(gga, p.Time).Data;
+            Assert.Equal(2, back.Count);
+            Assert.Equal(45 + 6.971995 / 60, back[0].Lat, 9);
+            Assert.Equal(7 + 36.845997 / 60, back[0].Lon, 9);
+            Assert.Equal(297.5, back[1].H_Earth, 6);
+        }
+
+        [Fact]
+        public void Pos_file_reads_back_from_its_first_epoch()
+        {
+            onePos p = new onePos { Time = new DateTime(2024, 3, 15, 10, 59, 42), ecef_X = -2263483.8885, ecef_Y = 5013061.1228, ecef_Z = 3218279.9226, result_type = 4, sateNumber = 8 };
+            string path = Path.Combine(TestData.NewTempDir(), "line.pos");
+
+            Assert.True(dataFormat.ConvertToPosfile(new ResultPos { Data = new List<onePos> { p } }, path, 18));
+
+            onePos back = Assert.Single(dataFormat.ReadPosFile(path, 18).Data);
+            Assert.Equal(p.Time, back.Time);
+            Assert.Equal(p.ecef_X, back.ecef_X, 4);
+            Assert.Equal(4, back.result_type);
         }
     }
 }
