@@ -886,8 +886,8 @@ namespace PostProcess
     , List<GPSData.CMPNav> RoverCMPEphemeris, ref string basedstring, ref string roverstring, ref string GPSEphemerisString, ref string GlonassEphemerisString, ref string CompassEphemerisString,int isIMU)
         {
             
-            // All outputs are reset first, so on an exception they hold only what was built up to
-            // that point.
+            // All outputs are reset first. An exception is passed on, so the caller solves no
+            // epoch from strings built only in part.
             basedstring = String.Empty;
             roverstring = String.Empty;
 
@@ -1238,9 +1238,9 @@ namespace PostProcess
                 }
             }
             
-            catch (Exception e)
+            catch (Exception)
             {
-                e.ToString();
+                throw;
             }
         }
 
