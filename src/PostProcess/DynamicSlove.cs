@@ -832,7 +832,7 @@ namespace PostProcess
 
                 double slaveGap = Dynamicline.SolveConfig.SloveEpochGap; //解算采样周期  
 
-                BinaryFormatter binFormat = new BinaryFormatter();
+                BinaryFormatter binFormat = new BinaryFormatter() { Binder = new ProjectFileBinder() };
                 double FirstTimeA = 0;
                 double FirstTimeB = 0;
                 EpochObserv AObsData = new EpochObserv();
@@ -959,7 +959,7 @@ namespace PostProcess
 
                 double slaveGap = Dynamicline.SolveConfig.SloveEpochGap; //解算采样周期  
 
-                BinaryFormatter binFormat = new BinaryFormatter();
+                BinaryFormatter binFormat = new BinaryFormatter() { Binder = new ProjectFileBinder() };
                 double FirstTimeA = 0;
                 double FirstTimeB = 0;
                 EpochObserv AObsData = new EpochObserv();

@@ -188,7 +188,7 @@ namespace PostProcess
         {
             // first read all the observation data
             FileStream fileStream = new FileStream(this.FileProjectPath, FileMode.Open);
-            BinaryFormatter binaryFormatter = new BinaryFormatter();
+            BinaryFormatter binaryFormatter = new BinaryFormatter() { Binder = new ProjectFileBinder() };
             double interval = (double)binaryFormatter.Deserialize(fileStream);
             int EpochCount = (int)binaryFormatter.Deserialize(fileStream);
             List<EpochObserv> GNSSOdatas=new List<EpochObserv>();
@@ -281,7 +281,7 @@ namespace PostProcess
 
             // first read all the observation data
             FileStream fileStream = new FileStream(this.FileProjectPath, FileMode.Open);
-            BinaryFormatter binaryFormatter = new BinaryFormatter();
+            BinaryFormatter binaryFormatter = new BinaryFormatter() { Binder = new ProjectFileBinder() };
             double interval = (double)binaryFormatter.Deserialize(fileStream);
             int EpochCount = (int)binaryFormatter.Deserialize(fileStream);
             List<EpochObserv> GNSSOdatas = new List<EpochObserv>();

@@ -34,7 +34,7 @@ namespace PostProcess
         {
             //获取原始观测数据list
             FileStream fsobs = File.Open(FileProjectPath, FileMode.Open);
-            BinaryFormatter binFmtobs = new BinaryFormatter();
+            BinaryFormatter binFmtobs = new BinaryFormatter() { Binder = new ProjectFileBinder() };
             double obsInterval = (double)binFmtobs.Deserialize(fsobs);
             int obscount = (int)binFmtobs.Deserialize(fsobs);
             List<EpochObserv> GNSSOdatas = new List<EpochObserv>();

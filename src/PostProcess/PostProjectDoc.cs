@@ -207,7 +207,7 @@ namespace PostProcess
             PostProjectDoc doc = new PostProjectDoc();
             using (FileStream fs = new FileStream(projectFile, FileMode.Open))
             {
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter() { Binder = new ProjectFileBinder() };
                 doc.ProInfo = (ProjectInfo)bf.Deserialize(fs);
                 doc.StationList = (List<Station>)bf.Deserialize(fs);
                 doc.ObsFileList = (List<ObsFile>)bf.Deserialize(fs);
@@ -220,7 +220,7 @@ namespace PostProcess
             doc.ProInfo.SetProPath(Path.GetFileNameWithoutExtension(fi.Name), fi.Directory.Parent.FullName);
             using (FileStream fs = new FileStream(doc.ProInfo.TotalBrodEphData.EphProjectPath, FileMode.Open))
             {
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter() { Binder = new ProjectFileBinder() };
                 bf.Deserialize(fs);
                 doc.ProInfo.TotalBrodEphData = (EphemerisInfo)bf.Deserialize(fs);
             }

@@ -417,7 +417,7 @@ namespace PostProcess
 
                 FileStream s2 = File.Open(Staticline.MovObsfile.FileProjectPath, FileMode.Open);
 
-                BinaryFormatter b1 = new BinaryFormatter();
+                BinaryFormatter b1 = new BinaryFormatter() { Binder = new ProjectFileBinder() };
 
                 //跳过2个文件的预留信息段
                 double tinternal1 = (double)(b1.Deserialize(s1));

@@ -446,7 +446,7 @@ namespace PostProcess
                 FileStream fsRfn = null;
                 FileStream fsMov = null;
 
-                BinaryFormatter m_BinaryFormatter = new BinaryFormatter();
+                BinaryFormatter m_BinaryFormatter = new BinaryFormatter() { Binder = new ProjectFileBinder() };
 
 
                 int AObsCount = 0;

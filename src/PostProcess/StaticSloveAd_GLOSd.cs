@@ -476,7 +476,7 @@ namespace PostProcess
                 double shortest = this.Staticline.SolveConfig.SloveEpochGap; //解算历元间隔
                 FileStream fsRef = null;
                 FileStream fsMov = null;
-                BinaryFormatter bf = new BinaryFormatter();
+                BinaryFormatter bf = new BinaryFormatter() { Binder = new ProjectFileBinder() };
 
                 int refEpochNum = 0;
                 int movEpochNum = 0;

@@ -479,7 +479,7 @@ namespace PostProcess
 
                 FileStream fs1 = null;
                 FileStream fs2 = null;
-                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter() { Binder = new ProjectFileBinder() };
                 int epochal_Ref = 0;
                 int epochal_Rov =0 ;
                 if (flag == 0)

@@ -46,6 +46,28 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void OpenProject_builds_no_type_that_a_project_does_not_hold()
+        {
+            string file = System.IO.Path.Combine(TestData.NewTempDir(), "p.prj");
+            using (var fs = System.IO.File.Create(file))
+            {
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(fs, new Foreign());
+            }
+
+            Assert.ThrowsAny<Exception>(() => PostProjectDoc.OpenProject(file));
+            Assert.False(Foreign.Built);
+        }
+
+        [Serializable]
+        class Foreign : System.Runtime.Serialization.ISerializable
+        {
+            public static bool Built;
+            public Foreign() { }
+            Foreign(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) { Built = true; }
+            public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) { }
+        }
+
+        [Fact]
         public void SloveStaticLine_reports_too_few_common_epochs()
         {
             var messages = new List<string>();
