@@ -35,8 +35,9 @@ namespace PostProcess
             // 各卫星上一历元的L2单差相位残差：[历元, 系数x, 系数y, 系数z, 残差]
             double[,] DualPhaseResi_ = new double[103, 5];
             // Std of a triple difference, whose square scales the prior weight, and the output
-            // ratio: configured phase std times the GPS L1 wavelength times 2·√2. The factor 2 comes from single then epoch differencing,
-            // each doubling the variance. Example: std 0.01 cycles gives about 0.00538 m.
+            // ratio: configured phase std times the GPS L1 wavelength times 2·√2. The factor 2
+            // comes from single then epoch differencing, each doubling the variance. Example: std
+            // 0.01 cycles gives about 0.00538 m.
             double waveL1 = Staticline.SolveConfig.PhaseStd * gpsWaveL1 * 2 * Math.Sqrt(2);
             // Working copy of the rover position, refined by each iteration. The rover field is
             // only overwritten at the end, after a successful solve.
