@@ -154,15 +154,15 @@ namespace Code
                 _data[_datalength] = ReadByts[start + i];
                 _datalength++;
             }
-            // Past 4800 buffered bytes, the 1000 bytes starting at offset 3800 are moved to the
-            // front, which bounds the amount of unmatched data kept.
+            // Past 4800 buffered bytes, the newest 1000 bytes are moved to the front, which bounds the amount of unmatched data kept.
             if (_datalength > 4800)
                 decode();
             if (_datalength > 4800)
             {
+                int keepFrom = _datalength - 1000;
                 for (int i = 0; i < 1000; i++)
                 {
-                    _data[i] = _data[3800 + i];
+                    _data[i] = _data[keepFrom + i];
                     _datalength = 1000;
                     stindex = 0;
                 }

@@ -399,14 +399,15 @@ namespace Code
             // frames.
             _data[_datalength] = ReadByt;
             _datalength++;
-            // When more than 4800 bytes are pending, the 1000 bytes at offsets 3800 to 4799 move
-            // to the front and everything else is dropped. This keeps the 6000-byte buffer from
+            // When more than 4800 bytes are pending, the newest 1000 bytes move to the front and
+            // everything else is dropped. This keeps the 6000-byte buffer from
             // overflowing; a frame split across the cut is lost.
             if (_datalength > 4800)
             {
+                int keepFrom = _datalength - 1000;
                 for (int i = 0; i < 1000; i++)
                 {
-                    _data[i] = _data[3800 + i];
+                    _data[i] = _data[keepFrom + i];
                     _datalength = 1000;
                     stindex = 0;
                 }
@@ -431,9 +432,10 @@ namespace Code
                     decode();
                     if (_datalength > 4800)
                     {
+                        int keepFrom = _datalength - 1000;
                         for (int k = 0; k < 1000; k++)
                         {
-                            _data[k] = _data[3800 + k];
+                            _data[k] = _data[keepFrom + k];
                         }
                         _datalength = 1000;
                         stindex = 0;
@@ -448,9 +450,10 @@ namespace Code
                 decode();
             if (_datalength > 4800)
             {
+                int keepFrom = _datalength - 1000;
                 for (int i = 0; i < 1000; i++)
                 {
-                    _data[i] = _data[3800 + i];
+                    _data[i] = _data[keepFrom + i];
                     _datalength = 1000;
                     stindex = 0;
                 }

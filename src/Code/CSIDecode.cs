@@ -76,14 +76,15 @@ namespace Code
             _data[_datalength] = ReadByt;
             _datalength++;
 
-            // Once more than 4800 bytes are buffered without a full frame, only the 1000 bytes
-            // starting at offset 3800 are kept and moved to the front, and scanning restarts at 0.
+            // Once more than 4800 bytes are buffered without a full frame, only the newest 1000
+            // bytes are kept and moved to the front, and scanning restarts at 0.
             // This keeps writes inside the 6000-byte array.
             if (_datalength > 4800)
             {
+                int keepFrom = _datalength - 1000;
                 for (int i = 0; i < 1000; i++)
                 {
-                    _data[i] = _data[3800 + i];
+                    _data[i] = _data[keepFrom + i];
                     _datalength = 1000;
                     stindex = 0;
                 }
@@ -103,9 +104,10 @@ namespace Code
                     decode();
                 if (_datalength > 4800)
                 {
+                    int keepFrom = _datalength - 1000;
                     for (int j = 0; j < 1000; j++)
                     {
-                        _data[j] = _data[3800 + j];
+                        _data[j] = _data[keepFrom + j];
                         _datalength = 1000;
                         stindex = 0;
                     }

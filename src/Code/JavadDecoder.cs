@@ -93,15 +93,15 @@ namespace Code
                 _data[_datalength] = ReadByts[start + i];
                 _datalength++;
             }
-            // Above 4800 bytes, the 1000 bytes from offset 3800 are moved to the front. Bytes past
-            // 4800 are dropped even though they are newer.
+            // Above 4800 bytes, the newest 1000 bytes are moved to the front and older ones dropped.
             if (_datalength > 4800)
                 decode();
             if (_datalength > 4800)
             {
+                int keepFrom = _datalength - 1000;
                 for (int i = 0; i < 1000; i++)
                 {
-                    _data[i] = _data[3800 + i];
+                    _data[i] = _data[keepFrom + i];
                     _datalength = 1000;
                     stindex = 0;
                 }

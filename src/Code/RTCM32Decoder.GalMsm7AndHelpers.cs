@@ -1079,25 +1079,25 @@ namespace Code
             switch (tracktype)
             {
                 case 2:
-                    return GPSData.Channel.E1B;
+                    return GPSData.Channel.E1C;
                 case 3:
-                    return GPSData.Channel.E1C;
+                    return GPSData.Channel.E1A;
                 case 4:
-                    return GPSData.Channel.E1X;
-                case 5:
-                    return GPSData.Channel.E1Z;
-                case 6:
-                    return GPSData.Channel.E1A;
-                case 8:
                     return GPSData.Channel.E1B;
-                case 9:
-                    return GPSData.Channel.E1C;
-                case 10:
+                case 5:
                     return GPSData.Channel.E1X;
-                case 11:
+                case 6:
                     return GPSData.Channel.E1Z;
+                case 8:
+                    return GPSData.Channel.GALC;
+                case 9:
+                    return GPSData.Channel.GALA;
+                case 10:
+                    return GPSData.Channel.GALB;
+                case 11:
+                    return GPSData.Channel.GAL_E6BC;
                 case 12:
-                    return GPSData.Channel.E1A;
+                    return GPSData.Channel.GALZ;
                 case 14:
                     return GPSData.Channel.L5I;
                 case 15:

@@ -1730,7 +1730,6 @@ namespace Code
                 {
                     GPSData.GLONav glonav = ParseGloNav(frame);
                     this._bIs_1020Finished = true;
-                    this.GLONavs.Add(glonav);
                 }
                 else if (frame[0] == 0x03)
                 {
@@ -1778,6 +1777,7 @@ namespace Code
                     if (ephemeris.lToe < 0)   //保护
                     {
                         ephemeris.ulRefWeek--;
+                        ephemeris.lWeek--;
                         // 0x93A80 is 604800, the number of seconds in a week. For example, a toe
                         // of -10 becomes 604790 and the reference week drops by one.
                         ephemeris.lToe = ephemeris.lToe + 0x93A80;

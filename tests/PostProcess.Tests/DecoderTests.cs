@@ -155,6 +155,30 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void TrimbleDecoder_queues_a_GLONASS_ephemeris_once_and_a_BeiDou_toe_of_0_in_the_week_before()
+        {
+            var stream = new List<byte>();
+            // 0x55 records: GLONASS (0x09) R05; BeiDou (0x15) C05 of GPS week 2300 (0x08FC), toe 0
+            foreach (byte[] body in new[] { new byte[] { 0x00, 0x55, 4, 0x09, 0x05, 0x00, 0x00 }, new byte[] { 0x00, 0x55, 4, 0x15, 0x05, 0x08, 0xFC } })
+            {
+                int sum = 0;
+                Array.ForEach(body, b => sum += b);
+                stream.Add(0x02);
+                stream.AddRange(body);
+                stream.Add((byte)sum);
+                stream.Add(0x03);
+            }
+            var dec = new TrimbleDecoder();
+
+            dec.ParseByteArray(stream.ToArray(), 0, stream.Count);
+
+            Assert.Equal(5, Assert.Single(dec.GetGLONdatas()).prn);
+            GPStime toe = Assert.Single(dec.GetCMPNdatas()).referenceTime;
+            Assert.Equal(2299, toe.Week);
+            Assert.Equal(604800 - 14, toe.Second, 6);
+        }
+
+        [Fact]
         public void JavadDecoder_keeps_each_value_with_its_satellite_behind_an_unknown_one()
         {
             var stream = new List<byte>();
@@ -173,6 +197,24 @@ namespace PostProcess.Tests
             Assert.Equal(new[] { 5, 7 }, Array.ConvertAll(gps.GpsObsevN, o => o.Prn));
             Assert.Equal(0.071 * 2.99792458e8, gps.GpsObsevN[0].C1, 3);
             Assert.Equal(0.072 * 2.99792458e8, gps.GpsObsevN[1].C1, 3);
+        }
+
+        [Fact]
+        public void JavadDecoder_completes_a_message_split_behind_more_than_4800_unread_bytes()
+        {
+            var stream = new List<byte>(new byte[4900]);
+            stream.AddRange(JavadMessage("SI", new byte[] { 5 }));
+            stream.AddRange(JavadMessage("GT", new byte[] { 0x00, 0x51, 0x25, 0x02, 0x00, 0x09 }));
+            stream.AddRange(JavadMessage("RC", BitConverter.GetBytes(0.071)));
+            stream.AddRange(JavadMessage("SI", new byte[] { 5 }));
+            stream.AddRange(new byte[16]);
+            var dec = new JavadDecoder();
+
+            dec.ParseByteArray(stream.ToArray(), 0, 4905); // ends inside the first SI
+            dec.ParseByteArray(stream.ToArray(), 4905, stream.Count - 4905);
+
+            GpsObsev g5 = Assert.Single(Assert.Single(dec.GetGNSSEpochdatas()).Gps.GpsObsevN);
+            Assert.Equal(0.071 * 2.99792458e8, g5.C1, 3);
         }
 
         /// <summary>A GREIS message: id, 3 hex digits of length, body and its 8-bit checksum.</summary>

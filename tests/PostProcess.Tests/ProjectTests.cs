@@ -133,6 +133,7 @@ namespace PostProcess.Tests
             GALObsev e11 = e.Gal.GALObsevN[0], e12 = e.Gal.GALObsevN[1];
             Assert.Equal(new short[] { 11, 12 }, new[] { e11.Prn, e12.Prn });
             Assert.Equal(23456789.123, e11.C1, 0.01);
+            Assert.Equal(Channel.E1C, e11.Ch1);
             Assert.Equal(23456791.205, e11.C7, 0.01);
             Assert.Equal(23456788.650 / 0.2483493695843067, e11.L7, 0.01);
             Assert.Equal(45, e11.S7);
