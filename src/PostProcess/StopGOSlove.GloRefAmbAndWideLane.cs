@@ -247,8 +247,8 @@ namespace PostProcess
                                 double num15 = 0.0;
                                 // Keys of 35 and below use the first reference satellite. Keys 36
                                 // to 66 use the GLONASS reference with per-channel frequencies.
-                                // Keys above 67 use the third reference. Key 35 and key 67 match
-                                // no branch, so num15 stays 0 and still counts as an observation.
+                                // Keys above 67 use the third reference. A key that matches no
+                                // branch (35, 67, or a system whose reference is absent) is skipped.
                                 if ((key < 0x23) && flag)
                                 {
                                     num14 = 0.12408759124087591;
@@ -269,6 +269,10 @@ namespace PostProcess
                                 {
                                     num14 = 0.1278640059127864;
                                     num15 = ((num6 * (this.sdObsList[num2].L1[key] - this.sdObsList[num2].L1[num10])) + (num7 * (this.sdObsList[num2].L2[key] - this.sdObsList[num2].L2[num10]))) - (num14 * (((num6 * (this.sdObsList[num2].CA[key] - this.sdObsList[num2].CA[num10])) / 0.19203948631027648) - ((num7 * (this.sdObsList[num2].CY[key] - this.sdObsList[num2].CY[num10])) / 0.2483493695843067)));
+                                }
+                                else
+                                {
+                                    continue;
                                 }
                                 // Pass 0 only sums and counts. Pass 1 needs the candidate lists
                                 // that are built after pass 0 ends, so the two passes must stay in

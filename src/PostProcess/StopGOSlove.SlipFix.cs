@@ -323,12 +323,14 @@ namespace PostProcess
                                 }
 
                                 // Only when a previous base epoch exists, the same single
-                                // difference is recomputed at that epoch h. The epoch-to-epoch
+                                // difference is recomputed at that epoch h, with h's own rover
+                                // position (its stop or moving position). The epoch-to-epoch
                                 // change minus corrections already applied gives the L1 jump dMwA
                                 // in cycles.
                                 if (arrBSliderRect[k2, 0] >= 0.0)
                                 {
                                     int h = (int)arrBSliderRect[k2, 0];
+                                    SpatialPosition RefPosH = GetStopIndex(sdObsList[h].EpochTime) > -1 ? Parkpos[GetStopIndex(sdObsList[h].EpochTime)] : RefpositionBUfferList[h];
                                     double deltaa1 = 0;
                                     double[] satpos1 = new double[3], satpos2 = new double[3], satpos3 = new double[3];
                                     double temp11 = 0, temp22 = 0, temp33 = 0;
@@ -336,11 +338,11 @@ namespace PostProcess
                                     {
                                         fre = 1.0;
                                         lambda = 0.19029367279836487;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPosH, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, out satpos1, out temp11);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPosH, out satpos1, out temp11);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[nRefSatGps], sdObsList[h].BEle[nRefSatGps]);
                                         temp11 = temp11 - dDiff;
@@ -350,12 +352,12 @@ namespace PostProcess
                                     {
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[k2]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[k2]));
                                         lambda = GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]);
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPosH, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]), sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL1Fre((int)sdObsList[h].channel[nRefSatGlo]));
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, out satpos2, out temp22);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPosH, out satpos2, out temp22);
 
                                         dDiff = GetZpd(1.0, 0.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[nRefSatGlo]), sdObsList[h].AEle[nRefSatGlo], sdObsList[h].BEle[nRefSatGlo]);
                                         temp22 = temp22 - dDiff;
@@ -366,11 +368,11 @@ namespace PostProcess
                                     {
                                         fre = 1.0184327918525378;
                                         lambda = 0.19203948631027648;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPosH, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, out satpos3, out temp33);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPosH, out satpos3, out temp33);
 
                                         dDiff = GetZpd(1.0, 0.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[nRefSatCmp], sdObsList[h].BEle[nRefSatCmp]);
                                         temp33 = temp33 - dDiff;
@@ -431,6 +433,7 @@ namespace PostProcess
                                 if (arrBCos[k2, 0] >= 0.0)
                                 {
                                     int h = (int)arrBCos[k2, 0];
+                                    SpatialPosition RefPosH = GetStopIndex(sdObsList[h].EpochTime) > -1 ? Parkpos[GetStopIndex(sdObsList[h].EpochTime)] : RefpositionBUfferList[h];
                                     double deltaa1 = 0;
                                     double[] satpos1 = new double[3];
                                     double[] satpos2 = new double[3];
@@ -442,11 +445,11 @@ namespace PostProcess
                                     {
                                         fre = 1.6469444444444445;
                                         lambda = 0.24421021342456825;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPosH, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPos, out satpos1, out temp11);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGps, myApproximatePosition, RefPosH, out satpos1, out temp11);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19029367279836487, 0.24421021342456825, sdObsList[h].AEle[nRefSatGps], sdObsList[h].BEle[nRefSatGps]);
                                         temp11 = temp11 - dDiff;
@@ -456,12 +459,12 @@ namespace PostProcess
                                     {
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[k2]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[k2]));
                                         lambda = GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]);
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPosH, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[k2]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[k2]), sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
                                         fre = 2.4819481764e+18 / (GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[nRefSatGlo]) * GPSData.Constant.GetGloL2Fre((int)sdObsList[h].channel[nRefSatGlo]));
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPos, out satpos2, out temp22);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatGlo, myApproximatePosition, RefPosH, out satpos2, out temp22);
 
                                         dDiff = GetZpd(0.0, 1.0, GPSData.Constant.GetGloL1B1((int)sdObsList[h].channel[nRefSatGlo]), GPSData.Constant.GetGloL2B2((int)sdObsList[h].channel[nRefSatGlo]), sdObsList[h].AEle[nRefSatGlo], sdObsList[h].BEle[nRefSatGlo]);
                                         temp22 = temp22 - dDiff;
@@ -472,11 +475,11 @@ namespace PostProcess
                                     {
                                         fre = 1.7032461936225223;
                                         lambda = 0.2483493695843067;
-                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPos, out satPos, out dSatDist);
+                                        sdObsList[h].GetPhaseModSdf(fre, k2, myApproximatePosition, RefPosH, out satPos, out dSatDist);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[k2], sdObsList[h].BEle[k2]);
                                         dSatDist = dSatDist - dDiff;
-                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPos, out satpos3, out temp33);
+                                        sdObsList[h].GetPhaseModSdf(fre, nRefSatCmp, myApproximatePosition, RefPosH, out satpos3, out temp33);
 
                                         dDiff = GetZpd(0.0, 1.0, 0.19203948631027648, 0.2483493695843067, sdObsList[h].AEle[nRefSatCmp], sdObsList[h].BEle[nRefSatCmp]);
                                         temp33 = temp33 - dDiff;
