@@ -671,7 +671,7 @@ namespace PostProcess
             // the writer throw.
             if (idot > 0)
                 filename = path.Substring(0, idot) + ".kml";
-            StreamWriter sw1 = new StreamWriter(filename, false, System.Text.Encoding.GetEncoding("Unicode"));
+            StreamWriter sw1 = new StreamWriter(filename, false, System.Text.Encoding.UTF8);
             sw1.WriteLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
             sw1.WriteLine("<kml xmlns=\"http://earth.google.com/kml/2.1\">");
             sw1.WriteLine("<Document>");
@@ -878,8 +878,7 @@ namespace PostProcess
                 strb.Append(",");
                 strb.Append(posfile.Data[i].H_Earth.ToString("f3", CultureInfo.InvariantCulture));
                 strb.Append(",");
-                // Codes outside the four known ones get no status text and no separator. That
-                // shifts the remaining cells of that row one column left.
+                // Codes outside the four known ones get an empty status cell.
                 if (posfile.Data[i].result_type == 4)
                 {
                     if (lang == 0)
@@ -926,6 +925,10 @@ namespace PostProcess
                     {
                         strb.Append("SPP");
                     }
+                    strb.Append(",");
+                }
+                else
+                {
                     strb.Append(",");
                 }
                 strb.Append(((int)posfile.Data[i].chafen).ToString());

@@ -78,6 +78,24 @@ namespace PostProcess.Tests
         }
 
         [Fact]
+        public void CSV_and_KML_exports_keep_a_point_of_any_quality_in_a_form_their_readers_take()
+        {
+            onePos fix = new onePos { Time = new DateTime(2024, 3, 15, 10, 59, 42), X = 5000000.5, Y = 500000.5, H = 250.5, Lat_du = 45, Lat_min = 6, Lat_sec = 58.3197, Lon_du = 7, Lon_min = 36, Lon_sec = 50.7598, H_Earth = 250.5, result_type = 4, sateNumber = 8 };
+            onePos none = new onePos { Time = fix.Time.AddSeconds(1), X = fix.X, Y = fix.Y, H = fix.H, Lat_du = 45, Lat_min = 6, Lat_sec = 58.3197, Lon_du = 7, Lon_min = 36, Lon_sec = 50.7598, H_Earth = 250.5, result_type = 0, sateNumber = 8 };
+            ResultPos pos = new ResultPos { Data = new List<onePos> { fix, none } };
+            string path = Path.Combine(TestData.NewTempDir(), "line.pos");
+
+            Assert.True(dataFormat.ConvertToCSVfile(pos, path, 0, 0));
+            Assert.True(dataFormat.ConvertToKmlfile(pos, path));
+
+            List<onePos> back = dataFormat.ReadCSVFile(Path.ChangeExtension(path, ".csv")).Data;
+            Assert.Equal(new[] { 4.0, 0.0 }, back.ConvertAll(p => p.result_type));
+            Assert.Equal(none.Time, back[1].Time);
+            string kml = new System.Text.UTF8Encoding(false).GetString(File.ReadAllBytes(Path.ChangeExtension(path, ".kml")));
+            Assert.StartsWith("\uFEFF<?xml version=\"1.0\" encoding=\"UTF-8\"?>", kml, StringComparison.Ordinal);
+        }
+
+        [Fact]
         public void Pos_file_reads_back_from_its_first_epoch()
         {
             onePos p = new onePos { Time = new DateTime(2024, 3, 15, 10, 59, 42), ecef_X = -2263483.8885, ecef_Y = 5013061.1228, ecef_Z = 3218279.9226, result_type = 4, sateNumber = 8 };
