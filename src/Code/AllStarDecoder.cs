@@ -154,7 +154,8 @@ namespace Code
                 _data[_datalength] = ReadByts[start + i];
                 _datalength++;
             }
-            // Past 4800 buffered bytes, the newest 1000 bytes are moved to the front, which bounds the amount of unmatched data kept.
+            // Past 4800 buffered bytes, the newest 1000 bytes are moved to the front, which bounds
+            // the amount of unmatched data kept.
             if (_datalength > 4800)
                 decode();
             if (_datalength > 4800)

@@ -400,8 +400,8 @@ namespace Code
             _data[_datalength] = ReadByt;
             _datalength++;
             // When more than 4800 bytes are pending, the newest 1000 bytes move to the front and
-            // everything else is dropped. This keeps the 6000-byte buffer from
-            // overflowing; a frame split across the cut is lost.
+            // everything else is dropped. This keeps the 6000-byte buffer from overflowing; a
+            // frame split across the cut is lost.
             if (_datalength > 4800)
             {
                 int keepFrom = _datalength - 1000;

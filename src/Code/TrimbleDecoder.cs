@@ -1730,6 +1730,7 @@ namespace Code
                 {
                     GPSData.GLONav glonav = ParseGloNav(frame);
                     this._bIs_1020Finished = true;
+                    this.GLONavs.Add(glonav);
                 }
                 else if (frame[0] == 0x03)
                 {
@@ -2007,8 +2008,6 @@ namespace Code
             glonav.w = w / 1000;
             glonav.zls = zls / 1000;
             glonav.rundays = 0;
-            this.GLONavs.Add(glonav);
-            this._bIs_1020Finished = true;
             return glonav;
         }
         /// <summary>

@@ -330,7 +330,8 @@ namespace PostProcess
                                 if (arrBSliderRect[k2, 0] >= 0.0)
                                 {
                                     int h = (int)arrBSliderRect[k2, 0];
-                                    SpatialPosition RefPosH = GetStopIndex(sdObsList[h].EpochTime) > -1 ? Parkpos[GetStopIndex(sdObsList[h].EpochTime)] : RefpositionBUfferList[h];
+                                    int staIndexH = GetStopIndex(sdObsList[h].EpochTime);
+                                    SpatialPosition RefPosH = staIndexH > -1 ? Parkpos[staIndexH] : RefpositionBUfferList[h];
                                     double deltaa1 = 0;
                                     double[] satpos1 = new double[3], satpos2 = new double[3], satpos3 = new double[3];
                                     double temp11 = 0, temp22 = 0, temp33 = 0;
@@ -433,7 +434,8 @@ namespace PostProcess
                                 if (arrBCos[k2, 0] >= 0.0)
                                 {
                                     int h = (int)arrBCos[k2, 0];
-                                    SpatialPosition RefPosH = GetStopIndex(sdObsList[h].EpochTime) > -1 ? Parkpos[GetStopIndex(sdObsList[h].EpochTime)] : RefpositionBUfferList[h];
+                                    int staIndexH = GetStopIndex(sdObsList[h].EpochTime);
+                                    SpatialPosition RefPosH = staIndexH > -1 ? Parkpos[staIndexH] : RefpositionBUfferList[h];
                                     double deltaa1 = 0;
                                     double[] satpos1 = new double[3];
                                     double[] satpos2 = new double[3];
